@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Alrezo.DebugLine {
+    public class LineDrawer {
+        public LineDrawer() {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class AnimationEventProxy : MonoBehaviour {
+    public GameObject target;
+
+    public void Call(string message) {
+        target.SendMessage(message);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Data
+{
+	public class Result
+	{
+		public bool result;
+	}
+}

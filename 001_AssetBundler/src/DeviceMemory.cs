@@ -1,0 +1,17 @@
+using UnityEngine;
+
+using P31RestKit;
+
+public class DeviceMemory {
+    static bool isLarge = false;
+    static DeviceMemory(){
+        isLarge = SystemInfo.systemMemorySize > 900;
+    }
+    public static bool IsLarge
+    {
+        get
+        {
+            return isLarge;
+        }
+    }
+}

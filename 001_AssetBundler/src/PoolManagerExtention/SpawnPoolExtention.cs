@@ -1,0 +1,26 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+namespace PoolManagerExtention
+{
+    public static class SpawnPoolExtention
+    {
+        public static void DespawnReparentAll(this LorleDexs.SpawnPool pool)
+        {
+            var list = new List<Transform>(pool);
+            for (int i = 0; i < list.Count; i++)
+            {
+                pool.DespawnReparent(list[i]);
+            }
+        }
+
+        public static void DespawnReparent(
+            this LorleDexs.SpawnPool pool, Transform transform)
+        {
+            if (pool.IsSpawned(transform))
+            {
+                pool.Despawn(transform, pool.transform);
+            }
+        }
+    }
+}

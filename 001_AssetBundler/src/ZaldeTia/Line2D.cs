@@ -1,0 +1,41 @@
+using UnityEngine;
+
+namespace ZaldeTia
+{
+	/// <summary>
+	/// An infinite line through Origin. Angle from a direction vector is unsigned degrees, but from
+	/// the float constructor it is radians.
+	/// </summary>
+	public struct Line2D : LineBase<Vector2>
+	{
+		private Vector2 origin;
+		private float angle;
+		public Line2D(Vector2 origin, float angle) : this() {
+			this.origin = origin;
+			this.angle = angle;
+			this.Direction = new Vector2(Mathf.Cos(angle), Mathf.Sin(angle));
+		}
+		
+		public Line2D(Vector2 origin, Vector2 direction) : this() {
+			this.origin = origin;
+			// Vector2.Angle gives 0 to 180 degrees, so directions below the x axis get the same
+			// angle as their mirror above it.
+			this.angle = (direction.magnitude < Geometry.epsilon) ? 0 : Vector2.Angle(Vector2.right, direction);
+			// Direction is kept unnormalized; GetNearestPoint is only correct when it has unit
+			// length.
+			this.Direction = direction;
+		}
+		
+		public Vector2 Origin { get { return origin; } }
+		public float Angle { get { return angle; } }
+		public Vector2 Direction { get; private set; }
+		
+		public Vector2 GetNearestPoint(Vector2 point) {
+			Vector2 toPointVec = point - this.Origin;
+			// Signed distance along the line; it may be negative, since the line extends both
+			// ways.
+			float projectionLength = Vector2.Dot(toPointVec, this.Direction);
+			return this.Origin + projectionLength * this.Direction;
+		}
+	}
+}

@@ -1,0 +1,21 @@
+using UnityEngine;
+
+public class AvatarBabySettings : AvatarSettings 
+{
+	[SerializeField] BabySetting	front;
+	[SerializeField] BabySetting	back;
+
+
+	#region Settings
+	/// <summary>
+	/// Base setup runs first, then the front and back baby bone offsets.
+	/// </summary>
+	protected override void ApplySettings()
+	{
+		base.ApplySettings();
+
+		this.front.Apply();
+		this.back.Apply();
+	}
+	#endregion
+}

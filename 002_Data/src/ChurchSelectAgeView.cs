@@ -1,0 +1,61 @@
+using System;
+using UnityEngine;
+
+public class ChurchSelectAgeView : ChurchSelectUI
+{
+	[SerializeField]
+	private Prefab labelButtonPrefab;
+
+	[SerializeField]
+	private UIGrid contentsGrid;
+
+	[SerializeField]
+	private UIScrollView scrollView;
+
+	public Action<int, int> set;
+
+	public override void Awake()
+	{
+		// Buttons follow the table order; the names count down from the table length, so 6 rows
+		// are named 6 to 1.
+		ChurchAgeRange[] ageRangeTable = ChurchSearchParameter.ageRangeTable;
+		int num = ageRangeTable.Length;
+		ChurchAgeRange[] array = ageRangeTable;
+		foreach (ChurchAgeRange churchAgeRange in array)
+		{
+			ChurchSelectLabelButton churchSelectLabelButton = contentsGrid.gameObject.InstantiateTo<ChurchSelectLabelButton>(labelButtonPrefab);
+			churchSelectLabelButton.name = num.ToString() + churchSelectLabelButton.gameObject.name;
+			churchSelectLabelButton.Initialize(churchAgeRange.min, churchAgeRange.max);
+			UIButton component = churchSelectLabelButton.gameObject.GetComponent<UIButton>();
+			component.onClick.Add(new EventDelegate(GenerateMethod(churchAgeRange)));
+			lockButtons.Add(component);
+			num--;
+		}
+		contentsGrid.repositionNow = true;
+		scrollView.ResetPosition();
+		// The base Awake runs after all buttons are in lockButtons, so the base sees the whole
+		// list.
+		base.Awake();
+	}
+
+	private EventDelegate.Callback GenerateMethod(ChurchAgeRange range)
+	{
+		return delegate
+		{
+			if (set != null)
+			{
+				set(range.min, range.max);
+			}
+			OnBackButton();
+		};
+	}
+
+	public void OnNoneButton()
+	{
+		if (set != null)
+		{
+			set(0, 0);
+		}
+		OnBackButton();
+	}
+}

@@ -1,0 +1,16 @@
+using System;
+using UnityEngine;
+
+public class DynamicAvatarAnimation : ScriptableObject, IDisposable
+{
+	public AvatarAnimatorOverrider front;
+	public AvatarAnimatorOverrider back;
+
+    public void Dispose()
+    {
+        if (front != null) front.Dispose();
+        if (back != null) back.Dispose();
+        front = null;
+        back = null;
+    }
+}

@@ -1,0 +1,7 @@
+public class FriendPopularity
+{
+    /// <summary>
+    /// Wraps the server polling popularity result.
+    /// </summary>
+    public Data.PollingResult.Popularity popularity;
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Uses TransitionBase behaviour unchanged.
+/// </summary>
+public class ScreenTransition : TransitionBase {
+
+}
