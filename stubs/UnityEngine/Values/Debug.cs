@@ -1,0 +1,34 @@
+// Stands in for UnityEngine.Debug: writes the log to the console.
+using System;
+
+namespace UnityEngine
+{
+	public static class Debug
+	{
+		public static bool isDebugBuild { get { return true; } }
+
+		public static void Log(object message) { Write(LogType.Log, message); }
+		public static void LogWarning(object message) { Write(LogType.Warning, message); }
+		public static void LogError(object message) { Write(LogType.Error, message); }
+
+		public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args)); }
+		public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args)); }
+		public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args)); }
+
+		public static void LogException(Exception exception) { Write(LogType.Exception, exception); }
+
+		// Nothing is drawn.
+		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
+
+		static void Write(LogType type, object message)
+		{
+			string text = message == null ? "Null" : message.ToString();
+			switch (type) {
+			case LogType.Log: Console.WriteLine(text); break;
+			case LogType.Warning: Console.WriteLine("Warning: " + text); break;
+			default: Console.WriteLine(type + ": " + text); break;
+			}
+			// TODO: raise Application's log callback once Application (u2) is merged.
+		}
+	}
+}
