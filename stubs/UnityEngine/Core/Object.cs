@@ -1,0 +1,177 @@
+// Stand-in for UnityEngine.Object: the base of everything the engine owns (name, instance id, destroy, instantiate, find).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public class Object
+	{
+		static int s_NextInstanceId;
+
+		readonly int m_InstanceId = System.Threading.Interlocked.Increment(ref s_NextInstanceId);
+		string m_Name;
+		internal bool m_Destroyed;
+		internal bool m_DestroyPending;
+
+		public virtual string name
+		{
+			get { return m_Name ?? ""; }
+			set { m_Name = value; }
+		}
+
+		// hideFlags: once HideFlags (u1) is in
+		//public HideFlags hideFlags { get; set; }
+
+		public int GetInstanceID()
+		{
+			return m_InstanceId;
+		}
+
+		internal bool IsAlive
+		{
+			get { return !m_Destroyed; }
+		}
+
+		static bool IsNull(Object o)
+		{
+			return ReferenceEquals(o, null) || o.m_Destroyed;
+		}
+
+		public static bool operator ==(Object x, Object y)
+		{
+			bool xNull = IsNull(x), yNull = IsNull(y);
+			if (xNull || yNull)
+				return xNull && yNull;
+			return ReferenceEquals(x, y);
+		}
+
+		public static bool operator !=(Object x, Object y)
+		{
+			return !(x == y);
+		}
+
+		public static implicit operator bool(Object exists)
+		{
+			return !IsNull(exists);
+		}
+
+		public override bool Equals(object other)
+		{
+			var o = other as Object;
+			if (o == null && other != null)
+				return false;
+			return this == o;
+		}
+
+		public override int GetHashCode()
+		{
+			return m_InstanceId;
+		}
+
+		public override string ToString()
+		{
+			return name + " (" + GetType().FullName + ")";
+		}
+
+		// ---- destroy ----
+
+		public static void Destroy(Object obj)
+		{
+			Destroy(obj, 0f);
+		}
+
+		public static void Destroy(Object obj, float t)
+		{
+			if (IsNull(obj))
+				return;
+			Engine.ScheduleDestroy(obj, t);
+		}
+
+		public static void DestroyImmediate(Object obj)
+		{
+			DestroyImmediate(obj, false);
+		}
+
+		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
+		{
+			if (IsNull(obj))
+				return;
+			Engine.DestroyNow(obj);
+		}
+
+		public static void DestroyObject(Object obj)
+		{
+			Destroy(obj);
+		}
+
+		// Called once when the object is destroyed (GameObject and Component override it).
+		internal virtual void OnDestroyInternal()
+		{
+			m_Destroyed = true;
+		}
+
+		public static void DontDestroyOnLoad(Object target)
+		{
+			if (IsNull(target))
+				return;
+			var go = target as GameObject ?? (target as Component)?.gameObject;
+			if (go != null)
+				go.transform.root.gameObject.m_DontDestroyOnLoad = true;
+		}
+
+		// ---- instantiate ----
+
+		public static Object Instantiate(Object original)
+		{
+			return Cloner.Clone(original, null, false, null, null);
+		}
+
+		public static Object Instantiate(Object original, Transform parent)
+		{
+			return Cloner.Clone(original, parent, false, null, null);
+		}
+
+		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
+		{
+			return Cloner.Clone(original, parent, instantiateInWorldSpace, null, null);
+		}
+
+		public static T Instantiate<T>(T original) where T : Object
+		{
+			return (T)Cloner.Clone(original, null, false, null, null);
+		}
+
+		public static T Instantiate<T>(T original, Transform parent) where T : Object
+		{
+			return (T)Cloner.Clone(original, parent, false, null, null);
+		}
+
+		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
+		{
+			return (T)Cloner.Clone(original, parent, worldPositionStays, null, null);
+		}
+
+		// ---- find ----
+
+		public static Object FindObjectOfType(Type type)
+		{
+			return Engine.FindObjects(type).FirstOrDefault();
+		}
+
+		public static T FindObjectOfType<T>() where T : Object
+		{
+			return (T)Engine.FindObjects(typeof(T)).FirstOrDefault();
+		}
+
+		public static Object[] FindObjectsOfType(Type type)
+		{
+			return Engine.FindObjects(type).ToArray();
+		}
+
+		public static T[] FindObjectsOfType<T>() where T : Object
+		{
+			return Engine.FindObjects(typeof(T)).Cast<T>().ToArray();
+		}
+	}
+}

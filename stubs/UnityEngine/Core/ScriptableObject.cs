@@ -1,0 +1,26 @@
+// Stand-in for UnityEngine.ScriptableObject: a data object that lives outside scenes.
+using System;
+
+namespace UnityEngine
+{
+	public class ScriptableObject : Object
+	{
+		public static ScriptableObject CreateInstance(Type type)
+		{
+			var so = (ScriptableObject)Activator.CreateInstance(type, true);
+			Engine.InitScriptableObject(so);
+			return so;
+		}
+
+		public static ScriptableObject CreateInstance(string className)
+		{
+			var type = Engine.FindType(className);
+			return type == null ? null : CreateInstance(type);
+		}
+
+		public static T CreateInstance<T>() where T : ScriptableObject
+		{
+			return (T)CreateInstance(typeof(T));
+		}
+	}
+}
