@@ -279,6 +279,21 @@ namespace UnityEngine
 			return c;
 		}
 
+		// A fresh component of the same type on the copy that Instantiate makes; its fields are copied after.
+		internal static Component AttachCopy(GameObject go, Component original)
+		{
+			var c = (Component)Activator.CreateInstance(original.GetType(), true);
+			c.m_GameObject = go;
+			var b = c as Behaviour;
+			if (b != null)
+				b.m_Enabled = ((Behaviour)original).m_Enabled;
+			go.m_Components.Add(c);
+			var mb = c as MonoBehaviour;
+			if (mb != null)
+				s_Behaviours.Add(mb);
+			return c;
+		}
+
 		// Awake (once) and OnEnable for a component whose GameObject is active.
 		static void Activate(Component c)
 		{

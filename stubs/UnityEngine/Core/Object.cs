@@ -9,7 +9,7 @@ namespace UnityEngine
 	{
 		static int s_NextInstanceId;
 
-		readonly int m_InstanceId = System.Threading.Interlocked.Increment(ref s_NextInstanceId);
+		int m_InstanceId = System.Threading.Interlocked.Increment(ref s_NextInstanceId);
 		string m_Name;
 		internal bool m_Destroyed;
 		internal bool m_DestroyPending;
@@ -26,6 +26,13 @@ namespace UnityEngine
 		public int GetInstanceID()
 		{
 			return m_InstanceId;
+		}
+
+		internal void NewIdentity()
+		{
+			m_InstanceId = System.Threading.Interlocked.Increment(ref s_NextInstanceId);
+			m_Destroyed = false;
+			m_DestroyPending = false;
 		}
 
 		internal bool IsAlive
@@ -124,32 +131,32 @@ namespace UnityEngine
 
 		public static Object Instantiate(Object original)
 		{
-			return Cloner.Clone(original, null, false, null, null);
+			return Cloner.Clone(original, null, false, null);
 		}
 
 		public static Object Instantiate(Object original, Transform parent)
 		{
-			return Cloner.Clone(original, parent, false, null, null);
+			return Cloner.Clone(original, parent, false, null);
 		}
 
 		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
 		{
-			return Cloner.Clone(original, parent, instantiateInWorldSpace, null, null);
+			return Cloner.Clone(original, parent, instantiateInWorldSpace, null);
 		}
 
 		public static T Instantiate<T>(T original) where T : Object
 		{
-			return (T)Cloner.Clone(original, null, false, null, null);
+			return (T)Cloner.Clone(original, null, false, null);
 		}
 
 		public static T Instantiate<T>(T original, Transform parent) where T : Object
 		{
-			return (T)Cloner.Clone(original, parent, false, null, null);
+			return (T)Cloner.Clone(original, parent, false, null);
 		}
 
 		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
 		{
-			return (T)Cloner.Clone(original, parent, worldPositionStays, null, null);
+			return (T)Cloner.Clone(original, parent, worldPositionStays, null);
 		}
 
 		// ---- find ----

@@ -1,15 +1,129 @@
-// Stand-in for Unity's deserialization of scene and prefab data: fills the serialized fields that are null.
+// Stand-in for Unity's deserialization of scene and prefab data, which the project does not have:
+// fills the serialized fields that are null, and copies them for Instantiate.
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
 {
 	internal static class SerializedFields
 	{
+		// How deep blank children are made for fields of fields.
+		const int MaxDepth = 2;
+
+		[ThreadStatic]
+		static int s_Depth;
+
+		static readonly Dictionary<Type, FieldInfo[]> s_Fields = new Dictionary<Type, FieldInfo[]>();
+
+		// The stand-ins' own components hold no scene data.
+		static bool IsStandIn(Type declaring)
+		{
+			var asm = declaring.Assembly;
+			return asm == typeof(Object).Assembly || asm.GetName().Name == "Plugins";
+		}
+
+		// Public or [SerializeField] instance fields that Unity would serialize, the bases' ones included.
+		internal static FieldInfo[] Of(Type type)
+		{
+			FieldInfo[] fields;
+			lock (s_Fields)
+			{
+				if (s_Fields.TryGetValue(type, out fields))
+					return fields;
+			}
+			var list = new List<FieldInfo>();
+			for (var t = type; t != null && t != typeof(object); t = t.BaseType)
+			{
+				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (f.IsInitOnly || f.IsNotSerialized || f.IsLiteral)
+						continue;
+					if (!f.IsPublic && !f.GetCustomAttributes(true).Any(a => a.GetType().FullName == "UnityEngine.SerializeField"))
+						continue;
+					if (typeof(Delegate).IsAssignableFrom(f.FieldType))
+						continue;
+					list.Add(f);
+				}
+			}
+			fields = list.ToArray();
+			lock (s_Fields)
+				s_Fields[type] = fields;
+			return fields;
+		}
+
+		internal static bool IsSerializableClass(Type t)
+		{
+			return t.IsClass && !t.IsAbstract && t != typeof(string) && !typeof(Object).IsAssignableFrom(t)
+				&& t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t)
+				&& t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
+		}
+
 		internal static void Fill(Object target)
 		{
+			if (s_Depth > MaxDepth)
+				return;
+			s_Depth++;
+			try
+			{
+				FillObject(target, target, 0);
+			}
+			finally
+			{
+				s_Depth--;
+			}
+		}
+
+		// owner: the component (or ScriptableObject) whose GameObject gets the blank children.
+		static void FillObject(object obj, Object owner, int nesting)
+		{
+			var component = owner as Component;
+			foreach (var f in Of(obj.GetType()))
+			{
+				if (IsStandIn(f.DeclaringType))
+					continue;
+				if (f.GetValue(obj) != null)
+					continue;
+				var ft = f.FieldType;
+				try
+				{
+					object value = null;
+					if (ft == typeof(string))
+						value = "";
+					else if (ft.IsArray && ft.GetArrayRank() == 1)
+						value = Array.CreateInstance(ft.GetElementType(), 0);
+					else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
+						value = Activator.CreateInstance(ft);
+					else if (component != null && ft == typeof(GameObject))
+						value = Child(component, f.Name).gameObject;
+					else if (component != null && typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && s_Depth <= MaxDepth)
+					{
+						var child = Child(component, f.Name);
+						value = ft == typeof(Transform) ? child : child.gameObject.AddComponent(ft);
+					}
+					else if (IsSerializableClass(ft) && nesting < MaxDepth)
+					{
+						value = Activator.CreateInstance(ft, true);
+						FillObject(value, owner, nesting + 1);
+					}
+					if (value != null)
+						f.SetValue(obj, value);
+				}
+				catch (Exception e)
+				{
+					Engine.LogException(e);
+				}
+			}
+		}
+
+		static Transform Child(Component owner, string name)
+		{
+			var go = new GameObject(name);
+			go.layer = owner.gameObject.layer;
+			go.transform.SetParentNoNotify(owner.transform, false);
+			return go.transform;
 		}
 	}
 }

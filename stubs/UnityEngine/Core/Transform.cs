@@ -63,6 +63,10 @@ namespace UnityEngine
 		{
 		}
 
+		internal void CopyLocal(Transform source)
+		{
+		}
+
 		public Transform root
 		{
 			get
