@@ -49,6 +49,18 @@ namespace UnityEngine
 			get { return this; }
 		}
 
+		public SceneManagement.Scene scene
+		{
+			get
+			{
+				if (IsAssetTree)
+					return default(SceneManagement.Scene);
+				if (m_Transform.root.gameObject.m_DontDestroyOnLoad)
+					return new SceneManagement.Scene("DontDestroyOnLoad");
+				return SceneManagement.SceneManager.GetActiveScene();
+			}
+		}
+
 		public string tag { get; set; } = "Untagged";
 
 		public int layer { get; set; }
