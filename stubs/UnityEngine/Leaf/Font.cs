@@ -1,0 +1,7 @@
+// Stands in for UnityEngine.Font.
+namespace UnityEngine
+{
+	public class Font : Object
+	{
+	}
+}

@@ -1,0 +1,7 @@
+// Stands in for UnityEngine.MeshFilter.
+namespace UnityEngine
+{
+	public class MeshFilter : Component
+	{
+	}
+}

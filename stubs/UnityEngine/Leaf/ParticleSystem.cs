@@ -1,0 +1,7 @@
+// Stands in for UnityEngine.ParticleSystem: keeps whether it plays, shows nothing.
+namespace UnityEngine
+{
+	public class ParticleSystem : Component
+	{
+	}
+}

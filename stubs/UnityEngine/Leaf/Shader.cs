@@ -1,0 +1,7 @@
+// Stands in for UnityEngine.Shader: a named shader.
+namespace UnityEngine
+{
+	public class Shader : Object
+	{
+	}
+}

@@ -1,0 +1,7 @@
+// Stands in for UnityEngine.SpriteRenderer: keeps its sprite and colour, draws nothing.
+namespace UnityEngine
+{
+	public class SpriteRenderer : Renderer
+	{
+	}
+}

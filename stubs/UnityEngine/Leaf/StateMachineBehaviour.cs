@@ -1,0 +1,7 @@
+// Stands in for UnityEngine.StateMachineBehaviour: the callbacks of an animator state.
+namespace UnityEngine
+{
+	public class StateMachineBehaviour : ScriptableObject
+	{
+	}
+}

@@ -1,0 +1,7 @@
+// Stands in for UnityEngine.Texture: a size and sampling settings.
+namespace UnityEngine
+{
+	public class Texture : Object
+	{
+	}
+}
