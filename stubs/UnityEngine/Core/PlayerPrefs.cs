@@ -34,8 +34,8 @@ namespace UnityEngine
 						var parts = line.Split('\t');
 						if (parts.Length != 3)
 							continue;
-						var key = Uri.UnescapeDataString(parts[1]);
-						var text = Uri.UnescapeDataString(parts[2]);
+						var key = Unescape(parts[1]);
+						var text = Unescape(parts[2]);
 						switch (parts[0])
 						{
 						case "i":
@@ -52,6 +52,16 @@ namespace UnityEngine
 				}
 				return s_Values;
 			}
+		}
+
+		static string Escape(string s)
+		{
+			return s.Replace("%", "%25").Replace("\t", "%09").Replace("\n", "%0A").Replace("\r", "%0D");
+		}
+
+		static string Unescape(string s)
+		{
+			return s.Replace("%0D", "\r").Replace("%0A", "\n").Replace("%09", "\t").Replace("%25", "%");
 		}
 
 		public static void SetInt(string key, int value)
@@ -138,7 +148,7 @@ namespace UnityEngine
 					type = "s";
 					text = (string)pair.Value;
 				}
-				sb.Append(type).Append('\t').Append(Uri.EscapeDataString(pair.Key)).Append('\t').Append(Uri.EscapeDataString(text)).Append('\n');
+				sb.Append(type).Append('\t').Append(Escape(pair.Key)).Append('\t').Append(Escape(text)).Append('\n');
 			}
 			Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
 			File.WriteAllText(FilePath, sb.ToString(), new UTF8Encoding(false));

@@ -1,0 +1,92 @@
+// Stand-in for UnityEngine.Application: paths under Engine.DataRoot, platform facts, quit and the log events.
+using System.IO;
+
+namespace UnityEngine
+{
+	public static class Application
+	{
+		public delegate void LogCallback(string condition, string stackTrace, LogType type);
+
+		public static event LogCallback logMessageReceived;
+
+		public static event LogCallback logMessageReceivedThreaded;
+
+		static string Folder(string name)
+		{
+			var path = Path.Combine(Engine.DataRoot, name);
+			Directory.CreateDirectory(path);
+			return path.Replace('\\', '/');
+		}
+
+		public static string persistentDataPath
+		{
+			get { return Folder("persistent"); }
+		}
+
+		public static string temporaryCachePath
+		{
+			get { return Folder("cache"); }
+		}
+
+		public static string dataPath
+		{
+			get { return Folder("data"); }
+		}
+
+		public static string streamingAssetsPath
+		{
+			get { return Folder("data/StreamingAssets"); }
+		}
+
+		// The game is built for Android.
+		public static RuntimePlatform platform
+		{
+			get { return RuntimePlatform.Android; }
+		}
+
+		public static string bundleIdentifier { get; set; } = "com.example.game";
+
+		public static string version { get; set; } = "1.0.0";
+
+		public static bool isPlaying
+		{
+			get { return true; }
+		}
+
+		public static bool isEditor
+		{
+			get { return false; }
+		}
+
+		public static int targetFrameRate { get; set; } = -1;
+
+		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.Japanese;
+
+		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+
+		public static void OpenURL(string url)
+		{
+			Debug.Log("Application.OpenURL: " + url);
+		}
+
+		// The Player sees it as Engine.HasQuit and stops running frames.
+		public static void Quit()
+		{
+			Debug.Log("Application.Quit");
+			Engine.Broadcast("OnApplicationQuit", null);
+			PlayerPrefs.Save();
+			Engine.HasQuit = true;
+		}
+
+		// Debug calls this for every message it logs.
+		internal static void CallLogCallback(string condition, string stackTrace, LogType type)
+		{
+			var threaded = logMessageReceivedThreaded;
+			if (threaded != null)
+				threaded(condition, stackTrace, type);
+			var handler = logMessageReceived;
+			if (handler != null && System.Threading.SynchronizationContext.Current is Engine.FrameContext)
+				handler(condition, stackTrace, type);
+		}
+	}
+}

@@ -1,0 +1,48 @@
+// Stand-in for UnityEngine.Resources: the assets built into the game, here blank placeholders.
+using System;
+
+namespace UnityEngine
+{
+	public static class Resources
+	{
+		static readonly Assets.Cache s_Cache = new Assets.Cache();
+
+		public static Object Load(string path)
+		{
+			return Load(path, typeof(Object));
+		}
+
+		public static Object Load(string path, Type systemTypeInstance)
+		{
+			return s_Cache.Load(path, systemTypeInstance);
+		}
+
+		public static T Load<T>(string path) where T : Object
+		{
+			return Load(path, typeof(T)) as T;
+		}
+
+		// What a folder holds is not known here: nothing.
+		public static Object[] LoadAll(string path)
+		{
+			return new Object[0];
+		}
+
+		public static void UnloadAsset(Object assetToUnload)
+		{
+			if (assetToUnload is GameObject || assetToUnload is Component)
+			{
+				Debug.LogError("UnloadAsset may only be used on individual assets and can not be used on GameObject's / Components or AssetBundles");
+				return;
+			}
+			s_Cache.Unload(assetToUnload);
+		}
+
+		public static AsyncOperation UnloadUnusedAssets()
+		{
+			var op = new AsyncOperation();
+			op.Finish();
+			return op;
+		}
+	}
+}
