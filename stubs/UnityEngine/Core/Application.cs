@@ -81,12 +81,26 @@ namespace UnityEngine
 		// Debug calls this for every message it logs.
 		internal static void CallLogCallback(string condition, string stackTrace, LogType type)
 		{
-			var threaded = logMessageReceivedThreaded;
-			if (threaded != null)
-				threaded(condition, stackTrace, type);
-			var handler = logMessageReceived;
-			if (handler != null && System.Threading.SynchronizationContext.Current is Engine.FrameContext)
-				handler(condition, stackTrace, type);
+			if (s_InCallback)
+				return;
+			s_InCallback = true;
+			try
+			{
+				var threaded = logMessageReceivedThreaded;
+				if (threaded != null)
+					threaded(condition, stackTrace, type);
+				var handler = logMessageReceived;
+				if (handler != null && Engine.IsMainThread)
+					handler(condition, stackTrace, type);
+			}
+			finally
+			{
+				s_InCallback = false;
+			}
 		}
+
+		// A message that a log handler logs itself is not handed back to the handlers.
+		[System.ThreadStatic]
+		static bool s_InCallback;
 	}
 }

@@ -49,7 +49,7 @@ namespace UnityEngine
 			go.m_ActiveSelf = source.m_ActiveSelf;
 			go.tag = source.tag;
 			go.layer = source.layer;
-			//go.hideFlags = source.hideFlags;
+			go.hideFlags = source.hideFlags;
 			map[source] = go;
 			map[source.transform] = go.transform;
 			go.transform.CopyLocal(source.transform);

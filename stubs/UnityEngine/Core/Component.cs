@@ -147,6 +147,11 @@ namespace UnityEngine
 			m_GameObject.SendMessage(methodName, value);
 		}
 
+		public void SendMessage(string methodName, object value, SendMessageOptions options)
+		{
+			m_GameObject.SendMessage(methodName, value, options);
+		}
+
 		public void BroadcastMessage(string methodName)
 		{
 			m_GameObject.BroadcastMessage(methodName);

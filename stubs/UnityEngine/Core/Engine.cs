@@ -269,10 +269,10 @@ namespace UnityEngine
 			var mb = c as MonoBehaviour;
 			if (mb != null)
 				s_Behaviours.Add(mb);
-			/*foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
+			foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
 				foreach (var t in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
 					if (t != null && go.GetComponent(t) == null && !t.IsAbstract)
-						go.AddComponent(t);*/
+						go.AddComponent(t);
 			SerializedFields.Fill(c);
 			if (go.activeInHierarchy)
 				Activate(c);
@@ -554,8 +554,17 @@ namespace UnityEngine
 
 		static readonly FrameContext s_Context = new FrameContext();
 
+		static int s_MainThread = -1;
+
+		// The thread that runs the frames (any thread before the first frame).
+		internal static bool IsMainThread
+		{
+			get { return s_MainThread < 0 || s_MainThread == Thread.CurrentThread.ManagedThreadId; }
+		}
+
 		static void InstallContext()
 		{
+			s_MainThread = Thread.CurrentThread.ManagedThreadId;
 			if (SynchronizationContext.Current != s_Context)
 				SynchronizationContext.SetSynchronizationContext(s_Context);
 		}
@@ -564,17 +573,17 @@ namespace UnityEngine
 
 		internal static void Log(object message)
 		{
-			Console.WriteLine(message);
+			Debug.Log(message);
 		}
 
 		internal static void LogError(object message)
 		{
-			Console.Error.WriteLine(message);
+			Debug.LogError(message);
 		}
 
 		internal static void LogException(Exception e)
 		{
-			Console.Error.WriteLine(e);
+			Debug.LogException(e);
 		}
 	}
 

@@ -278,6 +278,11 @@ namespace UnityEngine
 			SendMessage(methodName, value, true);
 		}
 
+		public void SendMessage(string methodName, object value, SendMessageOptions options)
+		{
+			SendMessage(methodName, value, options == SendMessageOptions.RequireReceiver);
+		}
+
 		internal void SendMessage(string methodName, object value, bool requireReceiver)
 		{
 			if (!Engine.Send(this, methodName, value) && requireReceiver)

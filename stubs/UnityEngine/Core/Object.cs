@@ -20,8 +20,7 @@ namespace UnityEngine
 			set { m_Name = value; }
 		}
 
-		// hideFlags: once HideFlags (u1) is in
-		//public HideFlags hideFlags { get; set; }
+		public HideFlags hideFlags { get; set; }
 
 		public int GetInstanceID()
 		{
@@ -142,6 +141,26 @@ namespace UnityEngine
 		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
 		{
 			return Cloner.Clone(original, parent, instantiateInWorldSpace, null);
+		}
+
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
+		{
+			return Cloner.Clone(original, null, false, t => { t.position = position; t.rotation = rotation; });
+		}
+
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
+		{
+			return Cloner.Clone(original, parent, false, t => { t.position = position; t.rotation = rotation; });
+		}
+
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
+		{
+			return (T)Instantiate((Object)original, position, rotation);
+		}
+
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
+		{
+			return (T)Instantiate((Object)original, position, rotation, parent);
 		}
 
 		public static T Instantiate<T>(T original) where T : Object

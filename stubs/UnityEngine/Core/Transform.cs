@@ -10,6 +10,9 @@ namespace UnityEngine
 	{
 		internal Transform m_Parent;
 		internal readonly List<Transform> m_Children = new List<Transform>();
+		Vector3 m_LocalPosition;
+		Quaternion m_LocalRotation = Quaternion.identity;
+		Vector3 m_LocalScale = Vector3.one;
 
 		internal Transform()
 		{
@@ -44,12 +47,25 @@ namespace UnityEngine
 
 		internal void SetParentNoNotify(Transform p, bool worldPositionStays)
 		{
-			KeepWorld(p, worldPositionStays);
+			var worldPosition = position;
+			var worldRotation = rotation;
+			var worldScale = lossyScale;
 			if (m_Parent != null)
 				m_Parent.m_Children.Remove(this);
 			m_Parent = p;
 			if (p != null)
 				p.m_Children.Add(this);
+			if (!worldPositionStays)
+				return;
+			position = worldPosition;
+			rotation = worldRotation;
+			if (p != null)
+			{
+				var s = p.lossyScale;
+				m_LocalScale = new Vector3(s.x == 0f ? 0f : worldScale.x / s.x, s.y == 0f ? 0f : worldScale.y / s.y, s.z == 0f ? 0f : worldScale.z / s.z);
+			}
+			else
+				m_LocalScale = worldScale;
 		}
 
 		internal void DetachFromParent()
@@ -59,12 +75,152 @@ namespace UnityEngine
 			m_Parent = null;
 		}
 
-		void KeepWorld(Transform p, bool worldPositionStays)
-		{
-		}
-
 		internal void CopyLocal(Transform source)
 		{
+			m_LocalPosition = source.m_LocalPosition;
+			m_LocalRotation = source.m_LocalRotation;
+			m_LocalScale = source.m_LocalScale;
+		}
+
+		// ---- position, rotation, scale ----
+
+		public Vector3 localPosition
+		{
+			get { return m_LocalPosition; }
+			set { m_LocalPosition = value; }
+		}
+
+		public Quaternion localRotation
+		{
+			get { return m_LocalRotation; }
+			set { m_LocalRotation = value; }
+		}
+
+		public Vector3 localScale
+		{
+			get { return m_LocalScale; }
+			set { m_LocalScale = value; }
+		}
+
+		public Vector3 localEulerAngles
+		{
+			get { return m_LocalRotation.eulerAngles; }
+			set { m_LocalRotation = Quaternion.Euler(value); }
+		}
+
+		public Vector3 position
+		{
+			get { return m_Parent == null ? m_LocalPosition : m_Parent.localToWorldMatrix.MultiplyPoint3x4(m_LocalPosition); }
+			set { m_LocalPosition = m_Parent == null ? value : m_Parent.worldToLocalMatrix.MultiplyPoint3x4(value); }
+		}
+
+		public Quaternion rotation
+		{
+			get { return m_Parent == null ? m_LocalRotation : m_Parent.rotation * m_LocalRotation; }
+			set { m_LocalRotation = m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value; }
+		}
+
+		public Vector3 eulerAngles
+		{
+			get { return rotation.eulerAngles; }
+			set { rotation = Quaternion.Euler(value); }
+		}
+
+		public Vector3 lossyScale
+		{
+			get { return m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale); }
+		}
+
+		public Vector3 right
+		{
+			get { return rotation * Vector3.right; }
+		}
+
+		public Vector3 up
+		{
+			get { return rotation * Vector3.up; }
+		}
+
+		public Vector3 forward
+		{
+			get { return rotation * Vector3.forward; }
+		}
+
+		public Matrix4x4 localToWorldMatrix
+		{
+			get
+			{
+				var local = Matrix4x4.TRS(m_LocalPosition, m_LocalRotation, m_LocalScale);
+				return m_Parent == null ? local : m_Parent.localToWorldMatrix * local;
+			}
+		}
+
+		public Matrix4x4 worldToLocalMatrix
+		{
+			get { return localToWorldMatrix.inverse; }
+		}
+
+		public Vector3 TransformPoint(Vector3 position)
+		{
+			return localToWorldMatrix.MultiplyPoint3x4(position);
+		}
+
+		public Vector3 TransformPoint(float x, float y, float z)
+		{
+			return TransformPoint(new Vector3(x, y, z));
+		}
+
+		public Vector3 InverseTransformPoint(Vector3 position)
+		{
+			return worldToLocalMatrix.MultiplyPoint3x4(position);
+		}
+
+		public Vector3 InverseTransformPoint(float x, float y, float z)
+		{
+			return InverseTransformPoint(new Vector3(x, y, z));
+		}
+
+		public Vector3 TransformDirection(Vector3 direction)
+		{
+			return rotation * direction;
+		}
+
+		public Vector3 InverseTransformDirection(Vector3 direction)
+		{
+			return Quaternion.Inverse(rotation) * direction;
+		}
+
+		public void LookAt(Vector3 worldPosition)
+		{
+			var dir = worldPosition - position;
+			if (dir != Vector3.zero)
+				rotation = Quaternion.LookRotation(dir, Vector3.up);
+		}
+
+		public void LookAt(Transform target)
+		{
+			if (target != null)
+				LookAt(target.position);
+		}
+
+		public void Translate(Vector3 translation)
+		{
+			position += TransformDirection(translation);
+		}
+
+		public void Translate(float x, float y, float z)
+		{
+			Translate(new Vector3(x, y, z));
+		}
+
+		public void Rotate(Vector3 eulers)
+		{
+			m_LocalRotation = m_LocalRotation * Quaternion.Euler(eulers);
+		}
+
+		public void Rotate(float xAngle, float yAngle, float zAngle)
+		{
+			Rotate(new Vector3(xAngle, yAngle, zAngle));
 		}
 
 		public Transform root
