@@ -1,4 +1,4 @@
-// Stands in for UnityEngine.MeshRenderer: draws nothing.
+// Stands in for UnityEngine.MeshRenderer: keeps its materials, draws nothing.
 namespace UnityEngine
 {
 	public class MeshRenderer : Renderer

@@ -15,7 +15,11 @@ namespace UnityEngine
 		public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args)); }
 		public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args)); }
 
-		public static void LogException(Exception exception) { Write(LogType.Exception, exception); }
+		public static void LogException(Exception exception)
+		{
+			Console.WriteLine("Exception: " + exception);
+			Application.CallLogCallback(exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "", LogType.Exception);
+		}
 
 		// Nothing is drawn.
 		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
@@ -28,7 +32,7 @@ namespace UnityEngine
 			case LogType.Warning: Console.WriteLine("Warning: " + text); break;
 			default: Console.WriteLine(type + ": " + text); break;
 			}
-			// TODO: raise Application's log callback once Application (u2) is merged.
+			Application.CallLogCallback(text, new System.Diagnostics.StackTrace(2, false).ToString(), type);
 		}
 	}
 }
