@@ -1,4 +1,4 @@
-// Stands in for UnityEngine.AnimationClip: a named clip with a length.
+// Stands in for UnityEngine.AnimationClip: a named clip; its curves are not here.
 namespace UnityEngine
 {
 	public class AnimationClip : Object

@@ -1,7 +1,9 @@
-// Stands in for UnityEngine.AnimationClipPair: a clip and the clip that overrides it.
+// Stands in for UnityEngine.AnimationClipPair: a controller's clip and the clip that overrides it.
 namespace UnityEngine
 {
 	public class AnimationClipPair
 	{
+		public AnimationClip originalClip;
+		public AnimationClip overrideClip;
 	}
 }

@@ -1,7 +1,167 @@
-// Stands in for UnityEngine.Animator: keeps the state and parameters it is given, animates nothing.
+// Stands in for UnityEngine.Animator: keeps the state it is put in and the parameters it is given; its controller's
+// states, transitions and clips are not here, so nothing moves and only Play changes the state.
+using System;
+using System.Collections.Generic;
+using System.Text;
+
 namespace UnityEngine
 {
-	public class Animator : Behaviour
+	public class Animator : Behaviour, ILifeCycle
 	{
+		// Every state lasts this long: a state with no clip lasts one second in Unity.
+		const float StateLength = 1f;
+
+		static readonly Dictionary<int, string> hashedNames = new Dictionary<int, string>();
+
+		readonly Dictionary<int, float> m_Floats = new Dictionary<int, float>();
+		readonly Dictionary<int, int> m_Ints = new Dictionary<int, int>();
+		readonly Dictionary<int, bool> m_Bools = new Dictionary<int, bool>();
+		readonly Dictionary<Type, StateMachineBehaviour> m_Behaviours = new Dictionary<Type, StateMachineBehaviour>();
+		int m_FullPathHash;
+		int m_ShortNameHash;
+		float m_StateTime;
+		float m_LastTime;
+
+		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+		public float speed { get; set; } = 1f;
+		public AnimatorCullingMode cullingMode { get; set; } = AnimatorCullingMode.AlwaysAnimate;
+
+		// Set up once it has a controller and its object is active.
+		public bool isInitialized
+		{
+			get { return runtimeAnimatorController != null && gameObject.activeInHierarchy; }
+		}
+
+		// A CRC-32 of the name; the names are remembered so a state played by hash still answers IsName.
+		public static int StringToHash(string name)
+		{
+			uint crc = 0xFFFFFFFFu;
+			foreach (byte b in Encoding.UTF8.GetBytes(name ?? "")) {
+				crc ^= b;
+				for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? 0xEDB88320u ^ (crc >> 1) : crc >> 1;
+			}
+			int hash = (int)(crc ^ 0xFFFFFFFFu);
+			lock (hashedNames) hashedNames[hash] = name;
+			return hash;
+		}
+
+		void ILifeCycle.OnMessage(string message)
+		{
+			if (message == "OnEnable") {
+				m_LastTime = Time.time;
+			} else if (message == "OnDisable") {
+				m_StateTime += (Time.time - m_LastTime) * speed;
+				m_LastTime = Time.time;
+			}
+		}
+
+		// The state's time runs with the frame loop while the animator is enabled on an active object.
+		void Advance()
+		{
+			if (isActiveAndEnabled) m_StateTime += (Time.time - m_LastTime) * speed;
+			m_LastTime = Time.time;
+		}
+
+		// The controller's states are not here: any state can be played once there is a controller.
+		public bool HasState(int layerIndex, int stateID)
+		{
+			return runtimeAnimatorController != null;
+		}
+
+		public void Play(string stateName) { Play(stateName, -1, float.NegativeInfinity); }
+		public void Play(string stateName, int layer) { Play(stateName, layer, float.NegativeInfinity); }
+
+		public void Play(string stateName, int layer, float normalizedTime)
+		{
+			string full = stateName.Contains(".") ? stateName : "Base Layer." + stateName;
+			string shortName = full.Substring(full.LastIndexOf('.') + 1);
+			Enter(StringToHash(full), StringToHash(shortName), normalizedTime);
+		}
+
+		public void Play(int stateNameHash) { Play(stateNameHash, -1, float.NegativeInfinity); }
+		public void Play(int stateNameHash, int layer) { Play(stateNameHash, layer, float.NegativeInfinity); }
+
+		// The hash of a full path ("Base Layer.Idle") or of a short name.
+		public void Play(int stateNameHash, int layer, float normalizedTime)
+		{
+			string name;
+			lock (hashedNames) hashedNames.TryGetValue(stateNameHash, out name);
+			if (name == null) {
+				Enter(stateNameHash, stateNameHash, normalizedTime);
+			} else if (name.Contains(".")) {
+				Enter(stateNameHash, StringToHash(name.Substring(name.LastIndexOf('.') + 1)), normalizedTime);
+			} else {
+				Enter(StringToHash("Base Layer." + name), stateNameHash, normalizedTime);
+			}
+		}
+
+		// With no transitions to blend, the state changes at once.
+		public void CrossFade(string stateName, float transitionDuration)
+		{
+			Play(stateName, -1, 0f);
+		}
+
+		// Without a time given, a state that is already playing goes on.
+		void Enter(int fullPathHash, int shortNameHash, float normalizedTime)
+		{
+			Advance();
+			if (float.IsNegativeInfinity(normalizedTime)) {
+				if (fullPathHash == m_FullPathHash) return;
+				normalizedTime = 0f;
+			}
+			m_FullPathHash = fullPathHash;
+			m_ShortNameHash = shortNameHash;
+			m_StateTime = normalizedTime * StateLength;
+		}
+
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+		{
+			Advance();
+			return new AnimatorStateInfo(m_FullPathHash, m_ShortNameHash, m_StateTime / StateLength, StateLength, speed);
+		}
+
+		// Back to no state and no parameters set.
+		public void Rebind()
+		{
+			m_Floats.Clear();
+			m_Ints.Clear();
+			m_Bools.Clear();
+			m_FullPathHash = 0;
+			m_ShortNameHash = 0;
+			m_StateTime = 0f;
+			m_LastTime = Time.time;
+		}
+
+		// One instance of each behaviour type, made when first asked for.
+		public T GetBehaviour<T>() where T : StateMachineBehaviour
+		{
+			StateMachineBehaviour b;
+			if (!m_Behaviours.TryGetValue(typeof(T), out b) || b == null) {
+				b = ScriptableObject.CreateInstance<T>();
+				m_Behaviours[typeof(T)] = b;
+			}
+			return (T)b;
+		}
+
+		// A trigger stays set: there are no transitions to use it up.
+		public void SetTrigger(string name) { m_Bools[StringToHash(name)] = true; }
+		public void SetTrigger(int id) { m_Bools[id] = true; }
+		public void ResetTrigger(string name) { m_Bools[StringToHash(name)] = false; }
+		public void ResetTrigger(int id) { m_Bools[id] = false; }
+
+		public void SetBool(string name, bool value) { m_Bools[StringToHash(name)] = value; }
+		public void SetBool(int id, bool value) { m_Bools[id] = value; }
+		public bool GetBool(string name) { return GetBool(StringToHash(name)); }
+		public bool GetBool(int id) { bool v; return m_Bools.TryGetValue(id, out v) && v; }
+
+		public void SetInteger(string name, int value) { m_Ints[StringToHash(name)] = value; }
+		public void SetInteger(int id, int value) { m_Ints[id] = value; }
+		public int GetInteger(string name) { return GetInteger(StringToHash(name)); }
+		public int GetInteger(int id) { int v; return m_Ints.TryGetValue(id, out v) ? v : 0; }
+
+		public void SetFloat(string name, float value) { m_Floats[StringToHash(name)] = value; }
+		public void SetFloat(int id, float value) { m_Floats[id] = value; }
+		public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
+		public float GetFloat(int id) { float v; return m_Floats.TryGetValue(id, out v) ? v : 0f; }
 	}
 }

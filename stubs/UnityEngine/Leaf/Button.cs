@@ -1,7 +1,7 @@
-// Stands in for UnityEngine.UI.Button: keeps its click listeners.
+// Stands in for UnityEngine.UI.Button: a uGUI button; nothing presses it here.
 namespace UnityEngine.UI
 {
-	public class Button : UnityEngine.MonoBehaviour
+	public class Button : MonoBehaviour
 	{
 	}
 }

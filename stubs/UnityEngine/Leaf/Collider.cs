@@ -3,5 +3,7 @@ namespace UnityEngine
 {
 	public class Collider : Component
 	{
+		public bool enabled { get; set; } = true;
+		public bool isTrigger { get; set; }
 	}
 }

@@ -1,7 +1,10 @@
 // Stands in for UnityEngine.StateMachineBehaviour: the callbacks of an animator state.
 namespace UnityEngine
 {
-	public class StateMachineBehaviour : ScriptableObject
+	public abstract class StateMachineBehaviour : ScriptableObject
 	{
+		public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+		public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+		public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
 	}
 }

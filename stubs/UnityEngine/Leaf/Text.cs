@@ -1,7 +1,8 @@
 // Stands in for UnityEngine.UI.Text: keeps its text, draws nothing.
 namespace UnityEngine.UI
 {
-	public class Text : UnityEngine.MonoBehaviour
+	public class Text : MonoBehaviour
 	{
+		public string text { get; set; } = "";
 	}
 }
