@@ -21,6 +21,9 @@ namespace UnityEngine
 			}
 		}
 
+		// Nothing runs shaders here, as nothing runs image effects (SystemInfo.supportsImageEffects).
+		public bool isSupported { get { return false; } }
+
 		// The same Shader for the same name.
 		public static Shader Find(string name)
 		{
