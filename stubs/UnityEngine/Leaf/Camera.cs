@@ -25,7 +25,7 @@ namespace UnityEngine
 		// The first enabled camera tagged MainCamera.
 		public static Camera main
 		{
-			get { return allCameras.FirstOrDefault(c => c.CompareTag("MainCamera")); }
+			get { return allCameras.FirstOrDefault(c => c.tag == "MainCamera"); }
 		}
 
 		// The enabled cameras on active objects, by depth.
