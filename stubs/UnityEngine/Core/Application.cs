@@ -44,9 +44,15 @@ namespace UnityEngine
 			get { return RuntimePlatform.Android; }
 		}
 
-		public static string bundleIdentifier { get; set; } = "com.example.game";
+		public static string bundleIdentifier
+		{
+			get { return "com.example.game"; }
+		}
 
-		public static string version { get; set; } = "1.0.0";
+		public static string version
+		{
+			get { return "1.0.0"; }
+		}
 
 		public static bool isPlaying
 		{

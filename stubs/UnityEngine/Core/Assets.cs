@@ -52,7 +52,9 @@ namespace UnityEngine
 
 			internal Object Load(string path, Type type)
 			{
-				var key = (type == null ? "" : type.FullName) + "|" + path;
+				if (type == null || type == typeof(Object))
+					type = typeof(GameObject);
+				var key = type.FullName + "|" + path;
 				Object asset;
 				if (m_Assets.TryGetValue(key, out asset) && asset)
 					return asset;

@@ -32,11 +32,6 @@ namespace UnityEngine
 			set { m_GameObject.tag = value; }
 		}
 
-		public bool CompareTag(string tag)
-		{
-			return m_GameObject.CompareTag(tag);
-		}
-
 		public Component GetComponent(Type type)
 		{
 			return m_GameObject.GetComponent(type);

@@ -109,8 +109,6 @@ namespace UnityEngine
 	public class AsyncOperation : YieldInstruction
 	{
 		bool m_IsDone;
-		float m_Progress;
-		internal System.Action m_OnDone;
 
 		public bool isDone
 		{
@@ -119,27 +117,12 @@ namespace UnityEngine
 
 		public float progress
 		{
-			get { return m_IsDone ? 1f : m_Progress; }
-		}
-
-		public bool allowSceneActivation { get; set; } = true;
-
-		public int priority { get; set; }
-
-		public event System.Action<AsyncOperation> completed;
-
-		internal void SetProgress(float value)
-		{
-			m_Progress = value;
+			get { return m_IsDone ? 1f : 0f; }
 		}
 
 		internal void Finish()
 		{
-			if (m_IsDone)
-				return;
 			m_IsDone = true;
-			m_OnDone?.Invoke();
-			completed?.Invoke(this);
 		}
 	}
 

@@ -11,6 +11,7 @@
 //                           (default: env var GAME_DATA_ROOT, else ./UserData).
 //   Engine.CreatePrefab(n)  a GameObject that is an asset (a prefab): in no scene, no life cycle; Instantiate
 //                           makes live copies of it.
+//   Engine.Pause(paused)    tells every script OnApplicationPause(paused), as when the app goes to the background.
 //   Engine.Reset()          destroys everything and starts time and scenes anew (for tests).
 using System;
 using System.Collections.Generic;
@@ -71,6 +72,11 @@ namespace UnityEngine
 				run++;
 			}
 			return run;
+		}
+
+		public static void Pause(bool paused)
+		{
+			Broadcast("OnApplicationPause", paused);
 		}
 
 		public static GameObject CreatePrefab(string name)

@@ -65,11 +65,6 @@ namespace UnityEngine
 
 		public int layer { get; set; }
 
-		public bool CompareTag(string tag)
-		{
-			return this.tag == tag;
-		}
-
 		public bool activeSelf
 		{
 			get { return m_ActiveSelf; }
@@ -339,17 +334,7 @@ namespace UnityEngine
 
 		public static GameObject FindWithTag(string tag)
 		{
-			return FindGameObjectWithTag(tag);
-		}
-
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
 			return Engine.SceneObjects().FirstOrDefault(go => go.tag == tag && go.activeInHierarchy);
-		}
-
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			return Engine.SceneObjects().Where(go => go.tag == tag && go.activeInHierarchy).ToArray();
 		}
 
 		internal override void OnDestroyInternal()

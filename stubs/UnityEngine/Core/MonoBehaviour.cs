@@ -7,8 +7,6 @@ namespace UnityEngine
 	{
 		internal bool m_Started;
 
-		public bool useGUILayout { get; set; } = true;
-
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
 			return Coroutines.Start(this, routine, null);

@@ -106,11 +106,6 @@ namespace UnityEngine
 			Engine.DestroyNow(obj);
 		}
 
-		public static void DestroyObject(Object obj)
-		{
-			Destroy(obj);
-		}
-
 		// Called once when the object is destroyed (GameObject and Component override it).
 		internal virtual void OnDestroyInternal()
 		{

@@ -28,8 +28,6 @@ namespace UnityEngine
 
 		public static int frameCount { get; internal set; }
 
-		public static float fixedDeltaTime { get; set; } = 0.02f;
-
 		public static float timeScale
 		{
 			get { return s_TimeScale; }

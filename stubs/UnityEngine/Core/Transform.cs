@@ -165,29 +165,14 @@ namespace UnityEngine
 			return localToWorldMatrix.MultiplyPoint3x4(position);
 		}
 
-		public Vector3 TransformPoint(float x, float y, float z)
-		{
-			return TransformPoint(new Vector3(x, y, z));
-		}
-
 		public Vector3 InverseTransformPoint(Vector3 position)
 		{
 			return worldToLocalMatrix.MultiplyPoint3x4(position);
 		}
 
-		public Vector3 InverseTransformPoint(float x, float y, float z)
-		{
-			return InverseTransformPoint(new Vector3(x, y, z));
-		}
-
 		public Vector3 TransformDirection(Vector3 direction)
 		{
 			return rotation * direction;
-		}
-
-		public Vector3 InverseTransformDirection(Vector3 direction)
-		{
-			return Quaternion.Inverse(rotation) * direction;
 		}
 
 		public void LookAt(Vector3 worldPosition)
@@ -197,30 +182,14 @@ namespace UnityEngine
 				rotation = Quaternion.LookRotation(dir, Vector3.up);
 		}
 
-		public void LookAt(Transform target)
-		{
-			if (target != null)
-				LookAt(target.position);
-		}
-
 		public void Translate(Vector3 translation)
 		{
 			position += TransformDirection(translation);
 		}
 
-		public void Translate(float x, float y, float z)
-		{
-			Translate(new Vector3(x, y, z));
-		}
-
 		public void Rotate(Vector3 eulers)
 		{
 			m_LocalRotation = m_LocalRotation * Quaternion.Euler(eulers);
-		}
-
-		public void Rotate(float xAngle, float yAngle, float zAngle)
-		{
-			Rotate(new Vector3(xAngle, yAngle, zAngle));
 		}
 
 		public Transform root

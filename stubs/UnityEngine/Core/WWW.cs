@@ -27,11 +27,7 @@ namespace UnityEngine
 		{
 		}
 
-		public WWW(string url, byte[] postData) : this(url, postData, null)
-		{
-		}
-
-		public WWW(string url, byte[] postData, Dictionary<string, string> headers)
+		WWW(string url, byte[] postData, Dictionary<string, string> headers)
 		{
 			m_Url = url;
 			Start(postData, headers);
@@ -130,11 +126,6 @@ namespace UnityEngine
 		public override bool keepWaiting
 		{
 			get { return !m_IsDone; }
-		}
-
-		public string url
-		{
-			get { return m_Url; }
 		}
 
 		public bool isDone

@@ -33,11 +33,6 @@ namespace UnityEngine.SceneManagement
 			if (s_Pending == null)
 				return;
 			var op = s_PendingOperation;
-			if (op != null && !op.allowSceneActivation)
-			{
-				op.SetProgress(0.9f);
-				return;
-			}
 			var name = s_Pending;
 			s_Pending = null;
 			s_PendingOperation = null;
