@@ -125,7 +125,7 @@ namespace UnityEngine
 			return SceneObjects().Where(go => go.transform.parent == null);
 		}
 
-		// Active components of the given type in the scene (FindObjectOfType); GameObjects too.
+		// Components of the given type on active GameObjects in the scene (FindObjectOfType); GameObjects too.
 		internal static IEnumerable<Object> FindObjects(Type type)
 		{
 			foreach (var go in SceneObjects())
@@ -136,12 +136,8 @@ namespace UnityEngine
 					yield return go;
 				foreach (var c in go.m_Components.ToArray())
 				{
-					if (!c.IsAlive || !type.IsInstanceOfType(c))
-						continue;
-					var b = c as Behaviour;
-					if (b != null && !b.enabled)
-						continue;
-					yield return c;
+					if (c.IsAlive && type.IsInstanceOfType(c))
+						yield return c;
 				}
 			}
 		}
@@ -193,30 +189,52 @@ namespace UnityEngine
 			return Methods(target.GetType(), name).Length > 0;
 		}
 
-		// Calls target.name() or target.name(value) as Unity does for messages; logs what the call throws.
+		// Whether the type has a parameterless method of that name (a life-cycle message).
+		static bool HasMessage(object target, string name)
+		{
+			var key = new KeyValuePair<Type, string>(target.GetType(), name);
+			bool has;
+			if (!s_HasMessage.TryGetValue(key, out has))
+				s_HasMessage[key] = has = Methods(key.Key, name).Any(m => m.GetParameters().Length == 0);
+			return has;
+		}
+
+		static readonly Dictionary<KeyValuePair<Type, string>, bool> s_HasMessage = new Dictionary<KeyValuePair<Type, string>, bool>();
+
+		// Calls target.name(value) or target.name() as Unity does for messages (withValue false: only
+		// name()); the most derived method wins. Logs what the call throws.
 		internal static object CallByName(object target, string name, object value, bool withValue)
 		{
+			MethodInfo chosen = null;
+			object[] args = null;
 			foreach (var m in Methods(target.GetType(), name))
 			{
 				var ps = m.GetParameters();
-				object[] args;
 				if (ps.Length == 0)
-					args = null;
-				else if (value == null ? !ps[0].ParameterType.IsValueType : ps[0].ParameterType.IsInstanceOfType(value))
-					args = new[] { value };
-				else
-					continue;
-				try
 				{
-					return m.Invoke(target, args);
+					if (chosen == null)
+						chosen = m;
+					if (!withValue)
+						break;
 				}
-				catch (TargetInvocationException e)
+				else if (withValue && (value == null ? !ps[0].ParameterType.IsValueType : ps[0].ParameterType.IsInstanceOfType(value)))
 				{
-					LogException(e.InnerException ?? e);
-					return null;
+					chosen = m;
+					args = new[] { value };
+					break;
 				}
 			}
-			return null;
+			if (chosen == null)
+				return null;
+			try
+			{
+				return chosen.Invoke(target, args);
+			}
+			catch (TargetInvocationException e)
+			{
+				LogException(e.InnerException ?? e);
+				return null;
+			}
 		}
 
 		// Sends a message to every MonoBehaviour on the GameObject; true if one had the method.
@@ -394,7 +412,7 @@ namespace UnityEngine
 		{
 			foreach (var mb in s_Behaviours.ToArray())
 			{
-				if (!mb.IsAlive || !mb.m_Started || !mb.isActiveAndEnabled || !HasMethod(mb, message))
+				if (!mb.IsAlive || !mb.m_Started || !mb.isActiveAndEnabled || !HasMessage(mb, message))
 					continue;
 				CallByName(mb, message, null, false);
 			}
