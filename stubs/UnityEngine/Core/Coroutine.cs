@@ -18,6 +18,8 @@ namespace UnityEngine
 		internal object m_Wait;
 		internal float m_ResumeTime;
 		internal int m_LastStepFrame;
+		// The routine that yielded this one as a nested IEnumerator; stopping it stops this one too.
+		internal Coroutine m_Parent;
 
 		internal Coroutine()
 		{
@@ -175,6 +177,10 @@ namespace UnityEngine
 			if (!more || co.m_Done)
 			{
 				Finish(co);
+				// A routine that waits on this one goes on at once, as in Unity.
+				foreach (var waiter in s_Running.ToArray())
+					if (waiter.m_Wait == co && !waiter.m_Done)
+						Step(waiter);
 				return;
 			}
 			var current = co.m_Routine.Current;
@@ -183,7 +189,12 @@ namespace UnityEngine
 				co.m_ResumeTime = Time.time + seconds.m_Seconds;
 			var nested = current as IEnumerator;
 			if (nested != null)
-				current = Start(co.m_Owner, nested, null);
+			{
+				var child = Start(co.m_Owner, nested, null);
+				if (child != null)
+					child.m_Parent = co;
+				current = child;
+			}
 			co.m_Wait = current;
 		}
 
@@ -191,6 +202,9 @@ namespace UnityEngine
 		{
 			co.m_Done = true;
 			s_Running.Remove(co);
+			foreach (var child in s_Running.ToArray())
+				if (child.m_Parent == co)
+					Finish(child);
 		}
 
 		static bool Ready(Coroutine co, bool endOfFrame)

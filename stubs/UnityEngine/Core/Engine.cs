@@ -142,26 +142,6 @@ namespace UnityEngine
 			}
 		}
 
-		internal static Type FindType(string name)
-		{
-			foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
-			{
-				var t = asm.GetType(name, false);
-				if (t != null)
-					return t;
-			}
-			foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
-			{
-				Type[] types;
-				try { types = asm.GetTypes(); }
-				catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
-				var t = types.FirstOrDefault(x => x.Name == name);
-				if (t != null)
-					return t;
-			}
-			return null;
-		}
-
 		// ---- messages by name ----
 
 		static readonly Dictionary<Type, Dictionary<string, MethodInfo[]>> s_Methods = new Dictionary<Type, Dictionary<string, MethodInfo[]>>();

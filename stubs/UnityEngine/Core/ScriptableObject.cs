@@ -12,12 +12,6 @@ namespace UnityEngine
 			return so;
 		}
 
-		public static ScriptableObject CreateInstance(string className)
-		{
-			var type = Engine.FindType(className);
-			return type == null ? null : CreateInstance(type);
-		}
-
 		public static T CreateInstance<T>() where T : ScriptableObject
 		{
 			return (T)CreateInstance(typeof(T));
