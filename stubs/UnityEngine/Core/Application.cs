@@ -99,6 +99,11 @@ namespace UnityEngine
 				if (handler != null && Engine.IsMainThread)
 					handler(condition, stackTrace, type);
 			}
+			catch (System.Exception e)
+			{
+				// What a handler throws does not reach the code that logged.
+				System.Console.WriteLine("Exception: " + e);
+			}
 			finally
 			{
 				s_InCallback = false;
