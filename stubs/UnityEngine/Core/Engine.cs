@@ -5,7 +5,8 @@
 //   Engine.Frame()          runs exactly one frame: scene load if one is pending, Start, Update, invokes,
 //                           coroutines, LateUpdate, end-of-frame coroutines, then pending destroys.
 //   Engine.RunFrames(n)     runs up to n frames, stopping early when the game has quit; returns frames run.
-//   Engine.SceneBuilder     called with a scene's name to make its root objects (SceneManager.LoadScene).
+//   Engine.SceneBuilder     called with a scene's name to make its root objects (SceneManager.LoadScene);
+//                           Awake and OnEnable of what it makes run once it has returned, as for a scene file.
 //   Engine.HasQuit          true once the game called Application.Quit.
 //   Engine.DataRoot         the folder that holds Application.persistentDataPath, dataPath, PlayerPrefs, …
 //                           (default: env var GAME_DATA_ROOT, else ./UserData).
@@ -92,6 +93,7 @@ namespace UnityEngine
 			s_GameObjects.Clear();
 			s_Behaviours.Clear();
 			s_PendingDestroys.Clear();
+			s_Loading = false;
 			Coroutines.Reset();
 			Invokes.Reset();
 			Time.Reset();
@@ -278,7 +280,7 @@ namespace UnityEngine
 					if (t != null && go.GetComponent(t) == null && !t.IsAbstract)
 						go.AddComponent(t);
 			SerializedFields.Fill(c);
-			if (go.activeInHierarchy)
+			if (go.activeInHierarchy && !s_Loading)
 				Activate(c);
 			return c;
 		}
@@ -296,6 +298,29 @@ namespace UnityEngine
 			if (mb != null)
 				s_Behaviours.Add(mb);
 			return c;
+		}
+
+		// While the scene builder makes a scene, Awake and OnEnable wait until the whole scene exists.
+		static bool s_Loading;
+
+		internal static void BuildScene(string name)
+		{
+			s_Loading = true;
+			try
+			{
+				if (SceneBuilder != null)
+					SceneBuilder(name);
+			}
+			catch (Exception e)
+			{
+				LogException(e);
+			}
+			finally
+			{
+				s_Loading = false;
+			}
+			foreach (var root in SceneRoots())
+				ActivateTree(root);
 		}
 
 		// Awake (once) and OnEnable for a component whose GameObject is active.
@@ -344,6 +369,8 @@ namespace UnityEngine
 
 		internal static void ApplyActivityChange(GameObject go, Dictionary<GameObject, bool> before)
 		{
+			if (s_Loading)
+				return;
 			foreach (var pair in before)
 			{
 				var g = pair.Key;
@@ -370,6 +397,8 @@ namespace UnityEngine
 		// Life cycle of the copies that Instantiate made, once the whole copy exists.
 		internal static void ActivateTree(GameObject root)
 		{
+			if (s_Loading)
+				return;
 			foreach (var t in root.transform.SelfAndDescendants())
 				if (t.gameObject.activeInHierarchy)
 					foreach (var c in t.gameObject.m_Components.ToArray())

@@ -41,17 +41,7 @@ namespace UnityEngine.SceneManagement
 					Engine.DestroyNow(go);
 			s_Active = new Scene(name);
 			Time.levelLoadTime = Time.time;
-			if (Engine.SceneBuilder != null)
-			{
-				try
-				{
-					Engine.SceneBuilder(name);
-				}
-				catch (System.Exception e)
-				{
-					Engine.LogException(e);
-				}
-			}
+			Engine.BuildScene(name);
 			if (op != null)
 				op.Finish();
 		}
