@@ -44,9 +44,15 @@ namespace UnityEngine
 			get { return RuntimePlatform.Android; }
 		}
 
-		public static string bundleIdentifier { get; set; } = "com.example.game";
+		public static string bundleIdentifier
+		{
+			get { return "com.example.game"; }
+		}
 
-		public static string version { get; set; } = "1.0.0";
+		public static string version
+		{
+			get { return "1.0.0"; }
+		}
 
 		public static bool isPlaying
 		{
@@ -92,6 +98,11 @@ namespace UnityEngine
 				var handler = logMessageReceived;
 				if (handler != null && Engine.IsMainThread)
 					handler(condition, stackTrace, type);
+			}
+			catch (System.Exception e)
+			{
+				// What a handler throws does not reach the code that logged.
+				System.Console.WriteLine("Exception: " + e);
 			}
 			finally
 			{

@@ -18,6 +18,8 @@ namespace UnityEngine
 		internal object m_Wait;
 		internal float m_ResumeTime;
 		internal int m_LastStepFrame;
+		// The routine that yielded this one as a nested IEnumerator; stopping it stops this one too.
+		internal Coroutine m_Parent;
 
 		internal Coroutine()
 		{
@@ -109,8 +111,6 @@ namespace UnityEngine
 	public class AsyncOperation : YieldInstruction
 	{
 		bool m_IsDone;
-		float m_Progress;
-		internal System.Action m_OnDone;
 
 		public bool isDone
 		{
@@ -119,27 +119,12 @@ namespace UnityEngine
 
 		public float progress
 		{
-			get { return m_IsDone ? 1f : m_Progress; }
-		}
-
-		public bool allowSceneActivation { get; set; } = true;
-
-		public int priority { get; set; }
-
-		public event System.Action<AsyncOperation> completed;
-
-		internal void SetProgress(float value)
-		{
-			m_Progress = value;
+			get { return m_IsDone ? 1f : 0f; }
 		}
 
 		internal void Finish()
 		{
-			if (m_IsDone)
-				return;
 			m_IsDone = true;
-			m_OnDone?.Invoke();
-			completed?.Invoke(this);
 		}
 	}
 
@@ -192,6 +177,10 @@ namespace UnityEngine
 			if (!more || co.m_Done)
 			{
 				Finish(co);
+				// A routine that waits on this one goes on at once, as in Unity.
+				foreach (var waiter in s_Running.ToArray())
+					if (waiter.m_Wait == co && !waiter.m_Done)
+						Step(waiter);
 				return;
 			}
 			var current = co.m_Routine.Current;
@@ -200,7 +189,12 @@ namespace UnityEngine
 				co.m_ResumeTime = Time.time + seconds.m_Seconds;
 			var nested = current as IEnumerator;
 			if (nested != null)
-				current = Start(co.m_Owner, nested, null);
+			{
+				var child = Start(co.m_Owner, nested, null);
+				if (child != null)
+					child.m_Parent = co;
+				current = child;
+			}
 			co.m_Wait = current;
 		}
 
@@ -208,6 +202,9 @@ namespace UnityEngine
 		{
 			co.m_Done = true;
 			s_Running.Remove(co);
+			foreach (var child in s_Running.ToArray())
+				if (child.m_Parent == co)
+					Finish(child);
 		}
 
 		static bool Ready(Coroutine co, bool endOfFrame)

@@ -33,11 +33,6 @@ namespace UnityEngine.SceneManagement
 			if (s_Pending == null)
 				return;
 			var op = s_PendingOperation;
-			if (op != null && !op.allowSceneActivation)
-			{
-				op.SetProgress(0.9f);
-				return;
-			}
 			var name = s_Pending;
 			s_Pending = null;
 			s_PendingOperation = null;
@@ -46,17 +41,7 @@ namespace UnityEngine.SceneManagement
 					Engine.DestroyNow(go);
 			s_Active = new Scene(name);
 			Time.levelLoadTime = Time.time;
-			if (Engine.SceneBuilder != null)
-			{
-				try
-				{
-					Engine.SceneBuilder(name);
-				}
-				catch (System.Exception e)
-				{
-					Engine.LogException(e);
-				}
-			}
+			Engine.BuildScene(name);
 			if (op != null)
 				op.Finish();
 		}
