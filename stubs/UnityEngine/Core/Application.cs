@@ -28,11 +28,6 @@ namespace UnityEngine
 			get { return Folder("cache"); }
 		}
 
-		public static string dataPath
-		{
-			get { return Folder("data"); }
-		}
-
 		public static string streamingAssetsPath
 		{
 			get { return Folder("data/StreamingAssets"); }
@@ -57,11 +52,6 @@ namespace UnityEngine
 		public static bool isPlaying
 		{
 			get { return true; }
-		}
-
-		public static bool isEditor
-		{
-			get { return false; }
 		}
 
 		public static int targetFrameRate { get; set; } = -1;

@@ -26,16 +26,6 @@ namespace UnityEngine
 			return new AssetBundleCreateRequest(LoadFromMemory(binary));
 		}
 
-		public static AssetBundle LoadFromFile(string path)
-		{
-			return File.Exists(path) ? new AssetBundle(Path.GetFileName(path), File.ReadAllBytes(path)) : null;
-		}
-
-		public static AssetBundleCreateRequest LoadFromFileAsync(string path)
-		{
-			return new AssetBundleCreateRequest(LoadFromFile(path));
-		}
-
 		internal static AssetBundle FromDownload(string url, byte[] bytes)
 		{
 			var name = url;
@@ -72,12 +62,6 @@ namespace UnityEngine
 		public AssetBundleRequest LoadAssetAsync(string name, Type type)
 		{
 			return new AssetBundleRequest(LoadAsset(name, type));
-		}
-
-		// What the bundle holds is not known here: nothing.
-		public string[] GetAllAssetNames()
-		{
-			return new string[0];
 		}
 
 		public void Unload(bool unloadAllLoadedObjects)

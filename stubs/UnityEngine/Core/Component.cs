@@ -42,11 +42,6 @@ namespace UnityEngine
 			return m_GameObject.GetComponent<T>();
 		}
 
-		public Component GetComponent(string type)
-		{
-			return m_GameObject.GetComponent(type);
-		}
-
 		public Component[] GetComponents(Type type)
 		{
 			return m_GameObject.GetComponents(type);

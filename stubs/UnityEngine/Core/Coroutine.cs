@@ -40,10 +40,6 @@ namespace UnityEngine
 	{
 	}
 
-	public sealed class WaitForFixedUpdate : YieldInstruction
-	{
-	}
-
 	public abstract class CustomYieldInstruction : IEnumerator
 	{
 		public abstract bool keepWaiting { get; }
@@ -75,36 +71,6 @@ namespace UnityEngine
 		public override bool keepWaiting
 		{
 			get { return !m_Predicate(); }
-		}
-	}
-
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly System.Func<bool> m_Predicate;
-
-		public WaitWhile(System.Func<bool> predicate)
-		{
-			m_Predicate = predicate;
-		}
-
-		public override bool keepWaiting
-		{
-			get { return m_Predicate(); }
-		}
-	}
-
-	public class WaitForSecondsRealtime : CustomYieldInstruction
-	{
-		float m_WaitUntil;
-
-		public WaitForSecondsRealtime(float time)
-		{
-			m_WaitUntil = Time.realtimeSinceStartup + time;
-		}
-
-		public override bool keepWaiting
-		{
-			get { return Time.realtimeSinceStartup < m_WaitUntil; }
 		}
 	}
 

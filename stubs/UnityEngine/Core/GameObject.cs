@@ -126,22 +126,6 @@ namespace UnityEngine
 			return c == null ? default(T) : (T)(object)c;
 		}
 
-		public Component GetComponent(string type)
-		{
-			foreach (var c in m_Components)
-				if (c.IsAlive && HasTypeName(c.GetType(), type))
-					return c;
-			return null;
-		}
-
-		static bool HasTypeName(Type t, string name)
-		{
-			for (; t != null; t = t.BaseType)
-				if (t.Name == name || t.FullName == name)
-					return true;
-			return false;
-		}
-
 		public Component[] GetComponents(Type type)
 		{
 			return m_Components.Where(c => c.IsAlive && type.IsInstanceOfType(c)).ToArray();
@@ -330,11 +314,6 @@ namespace UnityEngine
 				return null;
 			}
 			return Engine.SceneObjects().FirstOrDefault(go => go.name == name && go.activeInHierarchy);
-		}
-
-		public static GameObject FindWithTag(string tag)
-		{
-			return Engine.SceneObjects().FirstOrDefault(go => go.tag == tag && go.activeInHierarchy);
 		}
 
 		internal override void OnDestroyInternal()

@@ -141,12 +141,7 @@ namespace UnityEngine
 			get { return rotation * Vector3.up; }
 		}
 
-		public Vector3 forward
-		{
-			get { return rotation * Vector3.forward; }
-		}
-
-		public Matrix4x4 localToWorldMatrix
+		internal Matrix4x4 localToWorldMatrix
 		{
 			get
 			{
@@ -155,7 +150,7 @@ namespace UnityEngine
 			}
 		}
 
-		public Matrix4x4 worldToLocalMatrix
+		internal Matrix4x4 worldToLocalMatrix
 		{
 			get { return localToWorldMatrix.inverse; }
 		}
@@ -170,11 +165,6 @@ namespace UnityEngine
 			return worldToLocalMatrix.MultiplyPoint3x4(position);
 		}
 
-		public Vector3 TransformDirection(Vector3 direction)
-		{
-			return rotation * direction;
-		}
-
 		public void LookAt(Vector3 worldPosition)
 		{
 			var dir = worldPosition - position;
@@ -182,15 +172,6 @@ namespace UnityEngine
 				rotation = Quaternion.LookRotation(dir, Vector3.up);
 		}
 
-		public void Translate(Vector3 translation)
-		{
-			position += TransformDirection(translation);
-		}
-
-		public void Rotate(Vector3 eulers)
-		{
-			m_LocalRotation = m_LocalRotation * Quaternion.Euler(eulers);
-		}
 
 		public Transform root
 		{
