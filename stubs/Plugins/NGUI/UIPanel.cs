@@ -84,13 +84,13 @@ public class UIPanel : UIRect
 	}
 
 	/// <summary>
-	/// The clip rectangle moved by the clip offset; without clipping, the screen around the panel's origin.
+	/// The clip rectangle moved by the clip offset; without clipping, a screen-sized rectangle moved by it.
 	/// </summary>
 	internal Vector4 finalClipRegion
 	{
 		get
 		{
-			if (mClipping == UIDrawCall.Clipping.None) return new Vector4(0f, 0f, Screen.width, Screen.height);
+			if (mClipping == UIDrawCall.Clipping.None) return new Vector4(mClipOffset.x, mClipOffset.y, Screen.width, Screen.height);
 			return new Vector4(mClipRange.x + mClipOffset.x, mClipRange.y + mClipOffset.y, mClipRange.z, mClipRange.w);
 		}
 	}

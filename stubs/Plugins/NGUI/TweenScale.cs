@@ -1,0 +1,22 @@
+// Stand-in for NGUI's TweenScale: changes its object's local scale from one size to another.
+using UnityEngine;
+
+public class TweenScale : UITweener
+{
+	public Vector3 from = Vector3.one;
+	public Vector3 to = Vector3.one;
+
+	protected override void OnUpdate(float factor, bool isFinished)
+	{
+		transform.localScale = from * (1f - factor) + to * factor;
+	}
+
+	public static TweenScale Begin(GameObject go, float duration, Vector3 scale)
+	{
+		var comp = Begin<TweenScale>(go, duration);
+		comp.from = go.transform.localScale;
+		comp.to = scale;
+		if (duration <= 0f) comp.FinishAtOnce();
+		return comp;
+	}
+}
