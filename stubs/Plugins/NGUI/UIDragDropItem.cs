@@ -69,7 +69,7 @@ public class UIDragDropItem : MonoBehaviour
 	/// <summary>
 	/// Ends the drag, dropping the item onto the surface.
 	/// </summary>
-	public void StopDragging(GameObject go)
+	public void StopDragging(GameObject go = null)
 	{
 		if (!mDragging) return;
 		mDragging = false;

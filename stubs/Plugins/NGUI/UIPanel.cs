@@ -19,6 +19,11 @@ public class UIPanel : UIRect
 	public RenderQueue renderQueue = RenderQueue.Automatic;
 	public int startingRenderQueue = 3000;
 
+	/// <summary>
+	/// The sorting order of the panel's draw calls among the renderers.
+	/// </summary>
+	public int sortingOrder = 0;
+
 	float mAlpha = 1f;
 	int mDepth = 0;
 	UIDrawCall.Clipping mClipping = UIDrawCall.Clipping.None;
@@ -84,13 +89,17 @@ public class UIPanel : UIRect
 	}
 
 	/// <summary>
-	/// The clip rectangle moved by the clip offset; without clipping, a screen-sized rectangle moved by it.
+	/// The clip rectangle moved by the clip offset; without clipping, the window moved by it.
 	/// </summary>
 	internal Vector4 finalClipRegion
 	{
 		get
 		{
-			if (mClipping == UIDrawCall.Clipping.None) return new Vector4(mClipOffset.x, mClipOffset.y, Screen.width, Screen.height);
+			if (mClipping == UIDrawCall.Clipping.None)
+			{
+				var size = GetWindowSize();
+				return new Vector4(mClipOffset.x, mClipOffset.y, size.x, size.y);
+			}
 			return new Vector4(mClipRange.x + mClipOffset.x, mClipRange.y + mClipOffset.y, mClipRange.z, mClipRange.w);
 		}
 	}
@@ -107,6 +116,17 @@ public class UIPanel : UIRect
 			cr.w *= 0.5f;
 			return cr;
 		}
+	}
+
+	/// <summary>
+	/// The size of the screen in the units of the UI root above the panel.
+	/// </summary>
+	public Vector2 GetWindowSize()
+	{
+		var size = new Vector2(Screen.width, Screen.height);
+		var root = NGUITools.FindInParents<UIRoot>(cachedTransform);
+		if (root != null && Screen.height > 0) size *= (float)root.activeHeight / Screen.height;
+		return size;
 	}
 
 	public Vector2 GetViewSize()
