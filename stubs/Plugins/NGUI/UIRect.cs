@@ -29,8 +29,8 @@ public abstract class UIRect : MonoBehaviour
 
 	public AnchorPoint leftAnchor = new AnchorPoint(0f);
 	public AnchorPoint rightAnchor = new AnchorPoint(1f);
-	public AnchorPoint bottomAnchor = new AnchorPoint(0f);
-	public AnchorPoint topAnchor = new AnchorPoint(1f);
+	internal AnchorPoint bottomAnchor = new AnchorPoint(0f);
+	internal AnchorPoint topAnchor = new AnchorPoint(1f);
 
 	Transform mTrans;
 

@@ -45,12 +45,6 @@ public class UIWidget : UIRect
 		set { mDepth = value; }
 	}
 
-	public Pivot pivot
-	{
-		get { return mPivot; }
-		set { mPivot = value; }
-	}
-
 	internal Vector2 pivotOffset { get { return NGUIMath.GetPivotOffset(mPivot); } }
 
 	public virtual int width
