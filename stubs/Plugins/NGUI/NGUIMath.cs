@@ -4,15 +4,15 @@ using UnityEngine;
 public static class NGUIMath
 {
 	/// <summary>
-	/// The bounds of every widget under the transform (the transform's own included), in its local space.
+	/// The bounds of the enabled widgets on active objects under the transform (the transform's own included), in its local space.
 	/// </summary>
 	public static Bounds CalculateRelativeWidgetBounds(Transform trans)
 	{
-		return CalculateRelativeWidgetBounds(trans, true);
+		return CalculateRelativeWidgetBounds(trans, false);
 	}
 
 	/// <summary>
-	/// As above; widgets that are disabled or on inactive objects count only when considerInactive is true.
+	/// As above; with considerInactive, disabled widgets and those on inactive objects count too.
 	/// </summary>
 	public static Bounds CalculateRelativeWidgetBounds(Transform trans, bool considerInactive)
 	{

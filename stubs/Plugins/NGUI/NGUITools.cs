@@ -52,7 +52,7 @@ public static class NGUITools
 	public static void MarkParentAsChanged(GameObject go) { }
 
 	/// <summary>
-	/// Fits the object's box collider to its widget's rectangle.
+	/// Fits the object's box collider to its widget's rectangle (widgets here are centred on their object).
 	/// </summary>
 	public static void UpdateWidgetCollider(GameObject go)
 	{
@@ -60,11 +60,6 @@ public static class NGUITools
 		var box = go.GetComponent<BoxCollider>();
 		var widget = go.GetComponent<UIWidget>();
 		if (box == null || widget == null) return;
-
-		var corners = widget.localCorners;
-		var min = corners[0];
-		var max = corners[2];
-		box.center = new Vector3((min.x + max.x) * 0.5f, (min.y + max.y) * 0.5f, box.center.z);
-		box.size = new Vector3(max.x - min.x, max.y - min.y, 0f);
+		box.size = new Vector3(widget.width, widget.height, 0f);
 	}
 }

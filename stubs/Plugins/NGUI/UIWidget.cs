@@ -1,4 +1,4 @@
-// Stand-in for NGUI's UIWidget: a rectangle with colour, alpha, depth, size and pivot; it keeps its values and draws nothing.
+// Stand-in for NGUI's UIWidget: a rectangle centred on its object, with colour, alpha, depth and size; it keeps its values and draws nothing.
 using UnityEngine;
 
 public class UIWidget : UIRect
@@ -16,11 +16,10 @@ public class UIWidget : UIRect
 		BottomRight,
 	}
 
-	protected Color mColor = Color.white;
-	protected Pivot mPivot = Pivot.Center;
-	protected int mWidth = 100;
-	protected int mHeight = 100;
-	protected int mDepth = 0;
+	Color mColor = Color.white;
+	int mWidth = 100;
+	int mHeight = 100;
+	int mDepth = 0;
 
 	/// <summary>
 	/// Nothing is drawn here, so a widget never gets a draw call.
@@ -45,15 +44,13 @@ public class UIWidget : UIRect
 		set { mDepth = value; }
 	}
 
-	internal Vector2 pivotOffset { get { return NGUIMath.GetPivotOffset(mPivot); } }
-
-	public virtual int width
+	public int width
 	{
 		get { return mWidth; }
 		set { mWidth = Mathf.Max(value, 0); }
 	}
 
-	public virtual int height
+	public int height
 	{
 		get { return mHeight; }
 		set { mHeight = Mathf.Max(value, 0); }
@@ -72,42 +69,28 @@ public class UIWidget : UIRect
 	{
 		this.width = Mathf.FloorToInt(width + 0.5f);
 		this.height = Mathf.FloorToInt(height + 0.5f);
-		var po = pivotOffset;
 		var pos = cachedTransform.localPosition;
-		pos.x = x + po.x * this.width;
-		pos.y = y + po.y * this.height;
+		pos.x = x + this.width * 0.5f;
+		pos.y = y + this.height * 0.5f;
 		cachedTransform.localPosition = pos;
 	}
 
 	/// <summary>
-	/// Corners in the widget's own space: bottom left, top left, top right, bottom right.
+	/// Corners in world space: bottom left, top left, top right, bottom right.
 	/// </summary>
-	internal Vector3[] localCorners
-	{
-		get
-		{
-			var po = pivotOffset;
-			float x0 = -po.x * mWidth;
-			float y0 = -po.y * mHeight;
-			float x1 = x0 + mWidth;
-			float y1 = y0 + mHeight;
-			return new Vector3[]
-			{
-				new Vector3(x0, y0),
-				new Vector3(x0, y1),
-				new Vector3(x1, y1),
-				new Vector3(x1, y0),
-			};
-		}
-	}
-
 	public Vector3[] worldCorners
 	{
 		get
 		{
-			var corners = localCorners;
-			for (int i = 0; i < 4; ++i) corners[i] = cachedTransform.TransformPoint(corners[i]);
-			return corners;
+			float x1 = mWidth * 0.5f;
+			float y1 = mHeight * 0.5f;
+			return new Vector3[]
+			{
+				cachedTransform.TransformPoint(new Vector3(-x1, -y1)),
+				cachedTransform.TransformPoint(new Vector3(-x1, y1)),
+				cachedTransform.TransformPoint(new Vector3(x1, y1)),
+				cachedTransform.TransformPoint(new Vector3(x1, -y1)),
+			};
 		}
 	}
 
@@ -125,10 +108,12 @@ public class UIWidget : UIRect
 		UpdateAnchors();
 	}
 
+	/// <summary>
+	/// Places each anchored edge; an axis with both edges anchored also takes their distance as its size.
+	/// </summary>
 	protected override void OnAnchor()
 	{
 		var parent = cachedTransform.parent;
-		var po = pivotOffset;
 		var pos = cachedTransform.localPosition;
 
 		float left, right;
@@ -137,10 +122,10 @@ public class UIWidget : UIRect
 			if (leftAnchor.target != null && rightAnchor.target != null)
 			{
 				width = Mathf.FloorToInt(right - left + 0.5f);
-				pos.x = left + po.x * width;
+				pos.x = (left + right) * 0.5f;
 			}
-			else if (leftAnchor.target != null) pos.x = left + po.x * mWidth;
-			else pos.x = right - (1f - po.x) * mWidth;
+			else if (leftAnchor.target != null) pos.x = left + mWidth * 0.5f;
+			else pos.x = right - mWidth * 0.5f;
 		}
 
 		float bottom, top;
@@ -149,10 +134,10 @@ public class UIWidget : UIRect
 			if (bottomAnchor.target != null && topAnchor.target != null)
 			{
 				height = Mathf.FloorToInt(top - bottom + 0.5f);
-				pos.y = bottom + po.y * height;
+				pos.y = (bottom + top) * 0.5f;
 			}
-			else if (bottomAnchor.target != null) pos.y = bottom + po.y * mHeight;
-			else pos.y = top - (1f - po.y) * mHeight;
+			else if (bottomAnchor.target != null) pos.y = bottom + mHeight * 0.5f;
+			else pos.y = top - mHeight * 0.5f;
 		}
 		cachedTransform.localPosition = pos;
 	}
@@ -169,6 +154,9 @@ public class UIWidget : UIRect
 		return true;
 	}
 
+	/// <summary>
+	/// The edge at the anchor's fraction of its target's extent (the target's widget, else its position), plus the offset.
+	/// </summary>
 	static float AnchorEdge(AnchorPoint anchor, Transform parent, bool horizontal)
 	{
 		var widget = anchor.target.GetComponent<UIWidget>();
