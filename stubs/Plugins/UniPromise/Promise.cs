@@ -1,6 +1,8 @@
 // Stand-in for UniPromise's Promise<T>: a value to come, with callbacks for success, failure and disposal.
 using System;
 using System.Collections.Generic;
+using UnityEngine;
+using UniRx;
 
 namespace UniPromise
 {
@@ -114,6 +116,12 @@ namespace UniPromise
 			Fail(result.Reject);
 			Disposed(result.Dispose);
 			return result;
+		}
+
+		/// <summary>The promise is disposed when the component's GameObject is destroyed.</summary>
+		public Promise<T> AddTo(Component component)
+		{
+			return DisposableExtensions.AddTo(this, component);
 		}
 
 		public void Dispose()

@@ -182,9 +182,21 @@ namespace UniRx
 		}
 
 		/// <summary>Runs the coroutine on the dispatcher; the coroutine itself tells the observer.</summary>
+		public static IObservable<Unit> FromCoroutine(Func<IObserver<Unit>, IEnumerator> coroutine)
+		{
+			return FromCoroutine<Unit>(coroutine);
+		}
+
+		/// <summary>Runs the coroutine on the dispatcher; the coroutine itself tells the observer.</summary>
 		public static IObservable<T> FromCoroutine<T>(Func<IObserver<T>, IEnumerator> coroutine)
 		{
 			return Create<T>(observer => RunCoroutine(_ => coroutine(observer), () => { }, observer.OnError));
+		}
+
+		/// <summary>For each value, runs the coroutine and then gives a Unit.</summary>
+		public static IObservable<Unit> SelectMany<T>(this IObservable<T> source, IEnumerator coroutine)
+		{
+			return source.SelectMany(_ => FromCoroutine((CancellationToken token) => coroutine));
 		}
 
 		static IDisposable RunCoroutine(Func<CancellationToken, IEnumerator> coroutine, Action onEnd, Action<Exception> onError)
