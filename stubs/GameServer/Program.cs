@@ -1,0 +1,129 @@
+// Stand-in for the game's server: answers the paths the client calls from JSON data files, holds no game rules.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Text;
+using MessagePack;
+using Newtonsoft.Json;
+
+namespace GameServer
+{
+	/// <summary>
+	/// Serves `data/&lt;path&gt;.json` for a request to `/&lt;path&gt;` (or `data/&lt;path&gt;.&lt;METHOD&gt;.json` where
+	/// that exists); a path ending in `.mpac` gets the same JSON packed as MessagePack. `&lt;path&gt;.headers.json`
+	/// adds response headers; `&lt;path&gt;.status.json` (a number) sets the status. Other files under data are
+	/// served as they are. Sign-in answers 401 with a nonce first, as the real server's challenge does.
+	/// </summary>
+	public class Server
+	{
+		readonly HttpListener listener = new HttpListener();
+		readonly string dataPath;
+
+		public Server(string prefix, string dataPath)
+		{
+			this.dataPath = dataPath;
+			listener.Prefixes.Add(prefix);
+		}
+
+		public void Start()
+		{
+			listener.Start();
+			listener.BeginGetContext(OnContext, null);
+		}
+
+		public void Stop()
+		{
+			listener.Close();
+		}
+
+		void OnContext(IAsyncResult ar)
+		{
+			HttpListenerContext context;
+			try {
+				context = listener.EndGetContext(ar);
+			} catch (ObjectDisposedException) {
+				return;
+			} catch (HttpListenerException) {
+				return;
+			}
+			listener.BeginGetContext(OnContext, null);
+			try {
+				Answer(context);
+			} catch (Exception e) {
+				Console.WriteLine("error: " + e);
+				context.Response.StatusCode = 500;
+			}
+			context.Response.Close();
+		}
+
+		void Answer(HttpListenerContext context)
+		{
+			var request = context.Request;
+			var response = context.Response;
+			var path = Uri.UnescapeDataString(request.Url.AbsolutePath).Trim('/');
+			Console.WriteLine(request.HttpMethod + " /" + path + request.Url.Query);
+
+			if (path == "authenticator/sign_in" && request.Headers["Authorization"] == null) {
+				response.StatusCode = 401;
+				response.AddHeader("WWW-Authenticate", "Digest realm=\"game\", nonce=\"" + Guid.NewGuid().ToString("N") + "\"");
+				return;
+			}
+
+			var packed = path.EndsWith(".mpac");
+			var name = packed ? path.Substring(0, path.Length - ".mpac".Length) : path;
+			if (name.EndsWith(".json")) name = name.Substring(0, name.Length - ".json".Length);
+			var file = Find(name + "." + request.HttpMethod.ToUpperInvariant() + ".json") ?? Find(name + ".json");
+			byte[] body;
+			if (file != null) {
+				var json = File.ReadAllText(file);
+				if (packed) {
+					body = MessagePackSerializer.ConvertFromJson(json);
+					response.ContentType = "application/msgpack";
+				} else {
+					body = Encoding.UTF8.GetBytes(json);
+					response.ContentType = "application/json; charset=utf-8";
+				}
+			} else if ((file = Find(path)) != null) {
+				body = File.ReadAllBytes(file);
+				response.ContentType = "application/octet-stream";
+			} else {
+				Console.WriteLine("  no data for /" + path);
+				response.StatusCode = 404;
+				return;
+			}
+			var headers = Find(name + ".headers.json");
+			if (headers != null) {
+				foreach (var header in JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(headers))) {
+					response.AddHeader(header.Key, header.Value);
+				}
+			}
+			var status = Find(name + ".status.json");
+			if (status != null) {
+				response.StatusCode = int.Parse(File.ReadAllText(status).Trim());
+			}
+			response.ContentLength64 = body.Length;
+			response.OutputStream.Write(body, 0, body.Length);
+		}
+
+		string Find(string relative)
+		{
+			var full = Path.Combine(dataPath, relative.Replace('/', Path.DirectorySeparatorChar));
+			return File.Exists(full) ? full : null;
+		}
+	}
+
+	static class Program
+	{
+		/// <summary>Usage: GameServer [port] [data folder]. Defaults: 3000, the data folder beside the program.</summary>
+		static void Main(string[] args)
+		{
+			var port = args.Length > 0 ? int.Parse(args[0]) : 3000;
+			var data = args.Length > 1 ? args[1] : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data");
+			var server = new Server("http://localhost:" + port + "/", data);
+			server.Start();
+			Console.WriteLine("game-server stand-in on http://localhost:" + port + "/, data from " + data);
+			new System.Threading.ManualResetEvent(false).WaitOne();
+		}
+	}
+}
