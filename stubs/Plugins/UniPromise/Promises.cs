@@ -16,7 +16,7 @@ namespace UniPromise
 		/// Resolves with every value, in the order of the promises, once all resolved; rejects with the
 		/// first failure and is disposed when one of them is. Disposing it disposes them all.
 		/// </summary>
-		public static Promise<T[]> AllDone<T>(this IEnumerable<Promise<T>> promises)
+		public static Promise<T[]> AllDone<T>(IEnumerable<Promise<T>> promises)
 		{
 			var all = promises.ToArray();
 			var result = new Deferred<T[]>();
@@ -41,5 +41,14 @@ namespace UniPromise
 				result.Resolve(values);
 			return result;
 		}
+	}
+}
+
+/// <summary>Promises.AllDone as an extension of a sequence of promises, seen without importing UniPromise.</summary>
+public static class UniPromiseEnumerableExtensions
+{
+	public static UniPromise.Promise<T[]> AllDone<T>(this IEnumerable<UniPromise.Promise<T>> promises)
+	{
+		return UniPromise.Promises.AllDone(promises);
 	}
 }

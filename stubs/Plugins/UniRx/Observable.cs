@@ -92,6 +92,11 @@ namespace UniRx
 			}, observer.OnError, observer.OnCompleted));
 		}
 
+		public static IObservable<TResult> Cast<T, TResult>(this IObservable<T> source)
+		{
+			return source.Select(x => (TResult)(object)x);
+		}
+
 		public static IObservable<T> AsObservable<T>(this IObservable<T> source)
 		{
 			return Create<T>(observer => source.Subscribe(observer));
