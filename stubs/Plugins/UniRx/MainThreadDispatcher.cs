@@ -110,10 +110,17 @@ namespace UniRx
 			}
 		}
 
+		// The frame-based work ends with the dispatcher (the engine destroys it only when it starts anew).
 		void OnDestroy()
 		{
-			if (instance == this)
-				instance = null;
+			if (instance != this)
+				return;
+			instance = null;
+			lock (gate)
+				posted.Clear();
+			update.Clear();
+			lateUpdate.Clear();
+			endOfFrame.Clear();
 		}
 	}
 
@@ -141,6 +148,12 @@ namespace UniRx
 			lock (gate)
 				entries.Add(entry);
 			return entry;
+		}
+
+		public void Clear()
+		{
+			lock (gate)
+				entries.Clear();
 		}
 
 		public void Run()
