@@ -733,7 +733,7 @@ public class IngameController : SceneController
     var doClear = false;
 
     // 指集中状態開始
-    if (e.Phase == FingerConcentrationPhase.Began)
+    if (e.Phase == FingerConcentrationPhase.Started)
     {
       if (e.Selection != null)
       {
@@ -746,7 +746,7 @@ public class IngameController : SceneController
     }
 
     // 指集中状態継続
-    else if (e.Phase == FingerConcentrationPhase.Continue)
+    else if (e.Phase == FingerConcentrationPhase.Updated)
     {
       // Timeline: nothing happens before chargeDelay (0.01 s). After that the charge UI appears
       // once. When more than chargeTime (0.3 s) has passed beyond the delay, the move starts:
@@ -758,7 +758,7 @@ public class IngameController : SceneController
 
       var facility = this.FocusedObject as FacilityBase;
       // The charge goes on only while the finger stays on the same movable facility that was
-      // focused at Began. Anything else clears the charge.
+      // focused at Started. Anything else clears the charge.
       if (this.IsMovableFacility(facility) &&
           e.Selection != null &&
           e.Selection == facility.gameObject)
@@ -786,7 +786,7 @@ public class IngameController : SceneController
     }
 
     // 指集中状態終了
-    else if (e.Phase == FingerConcentrationPhase.CancelOrEnd)
+    else if (e.Phase == FingerConcentrationPhase.Ended)
     {
       doClear = true;
     }

@@ -1,0 +1,10 @@
+/// <summary>
+/// Phase of a finger held still on one spot (FingerConcentrationDetector).
+/// </summary>
+public enum FingerConcentrationPhase
+{
+	None,
+	Started,
+	Updated,
+	Ended,
+}
