@@ -93,17 +93,17 @@ public class ParadeAssignConditionView : MonoBehaviour
 
 	private ParadeAssignConditionItem GetConditionItemAtNobleType(ParadeNobleType nobleType)
 	{
-		if (nobleType == ParadeNobleType.MINISTER)
+		if (nobleType == ParadeNobleType.Minister)
 			return ministerCondition;
-		if (nobleType == ParadeNobleType.PRINCESS)
+		if (nobleType == ParadeNobleType.Princess)
 			return princessCondition;
 		// Prince and the second prince share one slot, filled from whichever receptions
 		// CreateConditions chose.
-		if (nobleType == ParadeNobleType.PRINCE || nobleType == ParadeNobleType.PRINCE_2)
+		if (nobleType == ParadeNobleType.Prince || nobleType == ParadeNobleType.Prince2)
 			return princeCondition;
-		if (nobleType == ParadeNobleType.QUEEN)
+		if (nobleType == ParadeNobleType.Queen)
 			return queenCondition;
-		if (nobleType == ParadeNobleType.KING)
+		if (nobleType == ParadeNobleType.King)
 			return kingCondition;
 
 		return null;
@@ -143,19 +143,19 @@ public class ParadeAssignConditionView : MonoBehaviour
 		}
 
 		// 接受イベント種別毎の身分イベント受付リストを取得
-		ministerReceptions = receptions.FindAll(reception => reception.nobleType == ParadeNobleType.MINISTER);
-		princessReceptions = receptions.FindAll(reception => reception.nobleType == ParadeNobleType.PRINCESS);
+		ministerReceptions = receptions.FindAll(reception => reception.nobleType == ParadeNobleType.Minister);
+		princessReceptions = receptions.FindAll(reception => reception.nobleType == ParadeNobleType.Princess);
 		// Only one prince variant is shown, chosen by the parade's flag.
 		if (isPrince2)
 		{
-			princeReceptions = receptions.FindAll(reception => reception.nobleType == ParadeNobleType.PRINCE_2);
+			princeReceptions = receptions.FindAll(reception => reception.nobleType == ParadeNobleType.Prince2);
 		}
 		else
 		{
-			princeReceptions = receptions.FindAll(reception => reception.nobleType == ParadeNobleType.PRINCE);
+			princeReceptions = receptions.FindAll(reception => reception.nobleType == ParadeNobleType.Prince);
 		}
-		queenReceptions = receptions.FindAll(reception => reception.nobleType == ParadeNobleType.QUEEN);
-		kingReceptions = receptions.FindAll(reception => reception.nobleType == ParadeNobleType.KING);
+		queenReceptions = receptions.FindAll(reception => reception.nobleType == ParadeNobleType.Queen);
+		kingReceptions = receptions.FindAll(reception => reception.nobleType == ParadeNobleType.King);
 		
 		ministerCondition = InstantiateToParadeAssignConditionItem(ministerConditionPos.transform);
 		princessCondition = InstantiateToParadeAssignConditionItem(princessConditionPos.transform);

@@ -9,14 +9,14 @@ public class ParadeComparerDecorator
 	{
 		switch(comparer.CurrentKey)
 		{
-		case 				ParadeMemberComparer.Key.Minister:	return ParadeNobleType.MINISTER;
-		case					ParadeMemberComparer.Key.Princess:	return ParadeNobleType.PRINCESS;
-		case						ParadeMemberComparer.Key.Prince:	return ParadeNobleType.PRINCE;
-		case						 ParadeMemberComparer.Key.Prince2:	return ParadeNobleType.PRINCE2;
-		case					  ParadeMemberComparer.Key.Queen:	return ParadeNobleType.QUEEN;
-		case						ParadeMemberComparer.Key.King:		return ParadeNobleType.KING;
+		case 				ParadeMemberComparer.Key.Minister:	return ParadeNobleType.Minister;
+		case					ParadeMemberComparer.Key.Princess:	return ParadeNobleType.Princess;
+		case						ParadeMemberComparer.Key.Prince:	return ParadeNobleType.Prince;
+		case						 ParadeMemberComparer.Key.Prince2:	return ParadeNobleType.Prince2;
+		case					  ParadeMemberComparer.Key.Queen:	return ParadeNobleType.Queen;
+		case						ParadeMemberComparer.Key.King:		return ParadeNobleType.King;
 		// Any key without its own case, including keys added later, falls back to the minister.
-		default:												return ParadeNobleType.MINISTER;
+		default:												return ParadeNobleType.Minister;
 		}
 	}
 

@@ -22,19 +22,19 @@ public class ParadeFaceIcon : MonoBehaviour
 	{
 		switch(nobleType)
 		{
-		case ParadeNobleType.KNIGHT:
+		case ParadeNobleType.Knight:
 			return "FaceIconKnight";
-		case ParadeNobleType.MINISTER:
+		case ParadeNobleType.Minister:
 			return "FaceIconMinister";
-		case ParadeNobleType.PRINCESS:
+		case ParadeNobleType.Princess:
 			return "FaceIconPrincess";
-		case ParadeNobleType.PRINCE:
+		case ParadeNobleType.Prince:
 			return "FaceIconPrince";
-		case ParadeNobleType.SECOND_PRINCE:
+		case ParadeNobleType.Prince2:
 			return "FaceIconSecondPrince";
-		case ParadeNobleType.QUEEN:
+		case ParadeNobleType.Queen:
 			return "FaceIconQueen";
-		case ParadeNobleType.KING:
+		case ParadeNobleType.King:
 			return "FaceIconKing";
 		default:
 			return string.Empty;

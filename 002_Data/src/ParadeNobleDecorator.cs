@@ -138,19 +138,19 @@ public class ParadeNobleDecorator
 	static string NobleName(ParadeNobleType nobleType)
 	{
 		// NONE is the knight, so the knight's lines share the same word lookup.
-		if (nobleType == ParadeNobleType.NONE) {
+		if (nobleType == ParadeNobleType.None) {
 			return "Knight";
-		} else if (nobleType == ParadeNobleType.MINISTER) {
+		} else if (nobleType == ParadeNobleType.Minister) {
 			return "Minister";
-		} else if (nobleType == ParadeNobleType.PRINCESS) {
+		} else if (nobleType == ParadeNobleType.Princess) {
 			return "Princess";
-		} else if (nobleType == ParadeNobleType.PRINCE) {
+		} else if (nobleType == ParadeNobleType.Prince) {
 			return "Prince";
-		} else if (nobleType == ParadeNobleType.PRINCE2) {
+		} else if (nobleType == ParadeNobleType.Prince2) {
 			return "Prince2";
-		} else if (nobleType == ParadeNobleType.QUEEN) {
+		} else if (nobleType == ParadeNobleType.Queen) {
 			return "Queen";
-		} else if (nobleType == ParadeNobleType.KING) {
+		} else if (nobleType == ParadeNobleType.King) {
 			return "King";
 		}
 		return null;

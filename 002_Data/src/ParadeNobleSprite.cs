@@ -14,29 +14,29 @@ public class ParadeNobleSprite : MonoBehaviour
 	{
 		switch(nobleType)
 		{
-		case ParadeNobleType.MINISTER:
+		case ParadeNobleType.Minister:
 			finishButtonSprite.spriteName = finishButtonSpriteName.minister;
 			break;
-		case ParadeNobleType.PRINCESS:
+		case ParadeNobleType.Princess:
 			finishButtonSprite.spriteName = finishButtonSpriteName.princess;
 			break;
-		case ParadeNobleType.PRINCE:
+		case ParadeNobleType.Prince:
 			finishButtonSprite.spriteName = finishButtonSpriteName.prince;
 			break;
-		case ParadeNobleType.SECOND_PRINCE:
+		case ParadeNobleType.Prince2:
 			finishButtonSprite.spriteName = finishButtonSpriteName.prince2;
 			break;
-		case ParadeNobleType.QUEEN:
+		case ParadeNobleType.Queen:
 			finishButtonSprite.spriteName = finishButtonSpriteName.queen;
 			break;
-		case ParadeNobleType.KING:
+		case ParadeNobleType.King:
 			finishButtonSprite.spriteName = finishButtonSpriteName.king;
 			break;
 		}
 	}
 
 	/// <summary>
-	/// Serialized so each sprite name can be set in the inspector; prince2 goes with SECOND_PRINCE.
+	/// Serialized so each sprite name can be set in the inspector; prince2 goes with Prince2.
 	/// </summary>
 	[System.Serializable]
 	struct FinishButtonSpriteName

@@ -26,7 +26,7 @@ public class SequenceParadeNobleEntry : SequenceBase
         // starts the order tooltip.
         SingletonBehaviour<TutorialManager>.Instance.Insert(SupplementalTutorialModel.Categories.ParadeHonoraryCostume, () => finish = true);
         var noble = troopsHandler.Noble;
-        if (noble != null && noble.NobleType == ParadeNobleType.PRINCESS && noble.Demand != null && noble.Demand.IsCostume)
+        if (noble != null && noble.NobleType == ParadeNobleType.Princess && noble.Demand != null && noble.Demand.IsCostume)
         {
             ApparelToolTip.StartPrincessOrder();
         }
