@@ -124,14 +124,14 @@ public class FriendAvatarItem : MonoBehaviour
 		FriendAvatarItem.FriendStatus status = FriendAvatarItem.FriendStatus.Others;
 		switch (friend.Category)
 		{
-		case FriendCategory.SAME_AREA:
+		case FriendCategory.bookmark:
 			status = FriendAvatarItem.FriendStatus.Bookmark;
 			break;
-		case FriendCategory.TUGUTOMO:
+		case FriendCategory.game:
 			status = FriendAvatarItem.FriendStatus.Tugutomo;
 			break;
-		case FriendCategory.FRIEND:
-		case FriendCategory.FAMILY:
+		case FriendCategory.real:
+		case FriendCategory.relation:
 			status = FriendAvatarItem.FriendStatus.Friend;
 			break;
 		}
@@ -253,7 +253,7 @@ public class FriendAvatarItem : MonoBehaviour
 		if (this.onOffer != null)
 		{
 			// An offer always asks for the Tugutomo category.
-			this.onOffer(this.friendUser, FriendCategory.TUGUTOMO);
+			this.onOffer(this.friendUser, FriendCategory.game);
 		}
 	}
 

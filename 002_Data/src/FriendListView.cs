@@ -832,7 +832,7 @@ public class FriendListView : BaseUI
             {
                 // Deleting a bookmark lowers the local friend count and clears the relative cache,
                 // so the Relative tab reloads the next time it is opened.
-                if (friend.Category == FriendCategory.Bookmark) {
+                if (friend.Category == FriendCategory.bookmark) {
                     var user = Game.User;
                     user.popularity.friendCount -= 1;
                     relativeModels.Clear();
@@ -871,7 +871,7 @@ public class FriendListView : BaseUI
                 var message = string.Empty;
                 // Real and Relation requests both produce a real friendship. Every other category
                 // produces a game friendship.
-                if (category == FriendCategory.Real || category == FriendCategory.Relation) {
+                if (category == FriendCategory.real || category == FriendCategory.relation) {
                     message = Localization.Format("FriendList.BecomeRealFriend");
                 }
                 else {

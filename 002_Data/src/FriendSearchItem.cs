@@ -65,13 +65,13 @@ public class FriendSearchItem : MonoBehaviour
         else
         {
             var confirmWindow = FriendRequestConfirmWindow.GenerateYesNo(Localization.Format("FriendList.ConfirmSentRealFriend"), friendUser);
-            // The request is sent only when the player confirms, and always as a RealUser
+            // The request is sent only when the player confirms, and always as a real
             // category.
             confirmWindow.onOK = (d) =>
             {
                 if (onFriendRequestListener != null)
                 {
-                    onFriendRequestListener(friendUser, FriendCategory.RealUser);
+                    onFriendRequestListener(friendUser, FriendCategory.real);
                 }
             };
         }

@@ -158,7 +158,7 @@ public class LocationAvatarSelectView : BaseUI
 
 			// Only acquaintances skip the butler message; a missing category is handled just
 			// above, so this test only sees values that are set.
-			if (them.FriendCategory != FriendCategory.ACQUAINTANCE || !them.FriendCategory.HasValue)
+			if (them.FriendCategory != FriendCategory.acquaintance || !them.FriendCategory.HasValue)
 			{
 				var win = AvatarConfirmWindow.GenerateOKAsButler(Localization.Get("LocationMatchingAvatarSelectView.Relation.ButlerMessage"));
 				win.onOK = _ =>

@@ -121,10 +121,10 @@ public class MarriageOfferView : BaseUI
     private void SetRightContents() {
         foreach (var proposal in proposalModels) {
             var offerAvatarItem = Util.InstantiateTo<OfferAvatarItem>(offerAvatarContentsObj, offerAvatarItemPrefab);
-            // A sender can match as fan and as best friend separately; either lookup is null when
+            // A sender can match as real and as game friend separately; either lookup is null when
             // there is no match.
-            var friend = friendModels.Find(f => f.User.Id == proposal.fromAvatar.user.id && f.Category == FriendCategory.fan);
-            var bestFriend = friendModels.Find(f => f.User.Id == proposal.fromAvatar.user.id && f.Category == FriendCategory.best);
+            var friend = friendModels.Find(f => f.User.Id == proposal.fromAvatar.user.id && f.Category == FriendCategory.real);
+            var bestFriend = friendModels.Find(f => f.User.Id == proposal.fromAvatar.user.id && f.Category == FriendCategory.game);
             offerAvatarItem.Initialize(proposal, friend, bestFriend, this.navigation);
             offerAvatarItem.onDetail = OnDetail;
             offerAvatarItem.onAccept = p => OnAccept(p, null);

@@ -104,6 +104,6 @@ public class OrderBoardManager : SingletonBehaviour<OrderBoardManager>
 		var tutorialState = IngameController.Instance.User.TutorialState;
 		// The truck shows outside the tutorial, or once the state is past InitializeStep1.
 		return !SingletonBehaviour<TutorialManager>.Instance.InTutorial ||
-			(int)Tutorial.State.InitializeStep1 < (int)tutorialState;
+			(int)TutorialStates.InitializeStep1 < (int)tutorialState;
 	}
 }

@@ -314,7 +314,7 @@ public class TradeShipStatusView : NavigationUI
 	{
 		switch (category)
 		{
-			case UpgradeCategory.Container: return capacityLevelLabel;
+			case UpgradeCategory.Capacity: return capacityLevelLabel;
 			case UpgradeCategory.Durability: return durabilityLevelLabel;
 			case UpgradeCategory.Fuel: return fuelLevelLabel;
 			case UpgradeCategory.Velocity: return speedLevelLabel;
@@ -326,7 +326,7 @@ public class TradeShipStatusView : NavigationUI
 	{
 		switch (category)
 		{
-			case UpgradeCategory.Container: return capacityLabel;
+			case UpgradeCategory.Capacity: return capacityLabel;
 			case UpgradeCategory.Durability: return durabilityLabel;
 			case UpgradeCategory.Fuel: return fuelLabel;
 			case UpgradeCategory.Velocity: return speedLabel;

@@ -68,19 +68,19 @@ namespace Model
 		}
 
 		public static MstTradeShipUpgrade FindFuelUpgradeByLevel(int level) {
-			return FindByCategoryAndLevel (UpgradeCategory.fuel, level);
+			return FindByCategoryAndLevel (UpgradeCategory.Fuel, level);
 		}
 
 		public static MstTradeShipUpgrade FindDurabilityUpgradeByLevel(int level) {
-			return FindByCategoryAndLevel (UpgradeCategory.durability, level);
+			return FindByCategoryAndLevel (UpgradeCategory.Durability, level);
 		}
 
 		public static MstTradeShipUpgrade FindCapacityUpgradeByLevel(int level) {
-			return FindByCategoryAndLevel (UpgradeCategory.capacity, level);
+			return FindByCategoryAndLevel (UpgradeCategory.Capacity, level);
 		}
 
 		public static MstTradeShipUpgrade FindVelocityUpgradeByLevel(int level) {
-			return FindByCategoryAndLevel (UpgradeCategory.velocity, level);
+			return FindByCategoryAndLevel (UpgradeCategory.Velocity, level);
 		}
 	}
 }

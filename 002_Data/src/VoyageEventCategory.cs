@@ -1,0 +1,43 @@
+/// <summary>
+/// Kind of an event of a trade ship's voyage, as the server sends it. The names also build
+/// localization keys and asset paths.
+/// </summary>
+public enum VoyageEventCategory
+{
+	None,
+	Normal,
+	Event,
+	VoyageStart,
+	Port,
+	Sea,
+	FairWind,
+	WindOfLevel1,
+	WindOfLevel2,
+	WindOfLevel3,
+	WindOfLevel4,
+	WindOfLevel5,
+	Typhoon,
+	Pirate,
+	Hijacking,
+	Treasure,
+	Discovery,
+	HappeningPositive,
+	HappeningNegative,
+	BrokenShip,
+	Wreck,
+	Repairshop,
+	EmptyFuel,
+	OutOfFuel,
+	AutoFuelCharge,
+	InvoluntaryChargeFuel,
+	Retire,
+	Retiring,
+	AutoRetireing,
+	Abort,
+	Die,
+	Waste,
+	Complete,
+	Ended,
+	CutIn,
+	Sbicard,
+}
