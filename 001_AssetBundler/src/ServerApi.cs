@@ -224,7 +224,7 @@ public class ServerApi {
   /* Response Filter Helpers
    * -------------------------------- */
   private static bool ShouldTriggerTimeoutGlobal(HTTPResponse res) {
-    return res.StatusCode == HTTPStatusCodes.ConnectionTimedOut && requestQueue.Exists(res.Request);
+    return res.StatusCode == HTTPStatusCodes.ConnectionTimeout && requestQueue.Exists(res.Request);
   }
 
   /// <summary>

@@ -92,7 +92,7 @@ public class GameController : SingletonBehaviour<GameController>
 
 	void InitAdvertiseSDK()
 	{
-		FoxHelper.SendInstall(FoxEnvironment.PRODUCTION);
+		FoxHelper.SendInstall(FoxEnvironment.Production);
 	}
 
 	public static ChunkedProgresses Initialize()

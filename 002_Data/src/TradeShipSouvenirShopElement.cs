@@ -96,7 +96,7 @@ public class TradeShipSouvenirShopElement : MonoBehaviour
 			costumeItem.EnabledColorPattern = false;
 			break;
 		}
-		case MstCitySouvenirCategory.Decoration: {
+		case MstCitySouvenirCategory.DecorationFacility: {
 			productIcon.gameObject.SetActive(true);
 			productIcon.Load(MstCitySouvenir.ImagePath);
 			actionDecoration.SetActive(MstShop.FindByFacilityID(MstCitySouvenir.ProductId).Playable);

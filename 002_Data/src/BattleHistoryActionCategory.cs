@@ -1,0 +1,9 @@
+/// <summary>
+/// What a line of a voyage battle history reports.
+/// </summary>
+public enum BattleHistoryActionCategory
+{
+	NormalAttack,
+	ShipRecover,
+	TurnDetail,
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Text colour of a line of a voyage battle history.
+/// </summary>
+public enum BattleHistoryColorType
+{
+	Default,
+	MyShip,
+	EnemyShip,
+}

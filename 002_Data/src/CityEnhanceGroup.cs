@@ -1,0 +1,14 @@
+/// <summary>
+/// How a city enhances products; the name also builds its localization key.
+/// </summary>
+public enum CityEnhanceGroup
+{
+	None,
+	Normal,
+	Unique,
+	Pill,
+	Process,
+	Advance,
+	Awabi,
+	Okinawa,
+}
