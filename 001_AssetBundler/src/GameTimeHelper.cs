@@ -3,6 +3,8 @@ using System;
 
 public static class GameTimeHelper
 {
+	public const int SECONDS_MINUTE = 60;
+
     /// <summary>
     /// Returns true when the device clock's offset from the given time differs from
     /// GameTime.BaseTimeGap by more than permittedSecounds.
@@ -175,7 +177,7 @@ public static class GameTimeHelper
 	/// <summary>
 	/// Formats as H:MM:SS, or MM:SS when under an hour; hours are not wrapped at 24.
 	/// </summary>
-	public static string GetHHMMSSTimeText(int seconds, bool isOver = false)
+	public static string GetHHMMSSTimeText(this int seconds, bool isOver = false)
 	{
 		System.Text.StringBuilder source = new System.Text.StringBuilder();
 		
@@ -195,7 +197,7 @@ public static class GameTimeHelper
 	/// <summary>
 	/// lhs - rhsの秒を返す
 	/// </summary>
-	public static int SubtractSeconds(GameTime lhs, GameTime rhs)
+	public static int SubtractSeconds(this GameTime lhs, GameTime rhs)
 	{
 		// Each side is cast to int before subtracting, so times beyond the int range of Unix
 		// seconds wrap.

@@ -5,6 +5,7 @@ public class NavigationUI<T> : BaseUI where T : UINavigationBar
 
 	[SerializeField]
 	protected T navigationBar;
+	public T NavigationBar { get { return navigationBar; } }
 	
 	public override void Open(bool animation)
 	{

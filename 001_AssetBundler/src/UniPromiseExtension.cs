@@ -3,7 +3,6 @@ using UniRx;
 using System.Collections;
 using System;
 using System.Collections.Generic;
-using Common;
 
 public static class UniPromiseExtension
 {

@@ -8,7 +8,7 @@ using P31RestKit;
 
 namespace AssetBundler
 {
-    public abstract class AssetBundleManagerBase<LoadType> : AbstractManager where LoadType : class, IAssetBundleLoad, new()
+    public abstract class AssetBundleManagerBase<LoadType> : AbstractManager where LoadType : class, IAssetBundleLoad, IDisposable, new()
     {
         /// <summary>
         /// Multiplier that keeps in-flight progress below 1.0, so 1.0 is only seen once an
@@ -355,7 +355,7 @@ namespace AssetBundler
                     }
 
                     // 非同期ロードの開始
-                    var assetReq = abRefe.Content.AssetBundle.LoadAssetAsync(request.AssetName, typeof(T));
+                    var assetReq = abRefe.Content.LoadAssetAsync(request.AssetName, typeof(T));
                     while (!assetReq.isDone)
                     {
                         request.CallProgress(assetReq.progress);

@@ -47,5 +47,49 @@ namespace ZaldeTia {
 				return cost + 1;
 			}
 		}
+
+		/// <summary>
+		/// A* search from start to target; the route is the positions from start to target, or
+		/// empty when target cannot be reached.
+		/// </summary>
+		public static Path2D SearchPath<TLocation, TNode>(TLocation start, TLocation target)
+			where TLocation : Location
+			where TNode : Node, new() {
+			var open = new List<Node>();
+			var closed = new List<Node>();
+			var first = new TNode();
+			first.Set(start, 0, start.CulculateHeuristic(target));
+			open.Add(first);
+			while (open.Count > 0) {
+				var current = open[0];
+				foreach (var node in open) {
+					if (node.Score < current.Score) current = node;
+				}
+				if (current.Location.Equals(target)) {
+					var path = new Path2D();
+					for (var node = current; node != null; node = node.Link) {
+						path.Add(node.Location.Position);
+					}
+					path.Reverse();
+					return path;
+				}
+				open.Remove(current);
+				closed.Add(current);
+				foreach (var joinLoc in current.Location.GetJoinLocation(target)) {
+					if (closed.Exists(n => n.Location.Equals(joinLoc))) continue;
+					float cost = current.CalculateJoinCost(joinLoc);
+					var known = open.Find(n => n.Location.Equals(joinLoc));
+					if (known != null) {
+						if (known.Cost <= cost) continue;
+						open.Remove(known);
+					}
+					var next = new TNode();
+					next.Set(joinLoc, cost, joinLoc.CulculateHeuristic(target));
+					next.SetLink(current);
+					open.Add(next);
+				}
+			}
+			return new Path2D();
+		}
 	}
 }

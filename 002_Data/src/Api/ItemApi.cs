@@ -14,7 +14,7 @@ namespace Api
         {
         }
 
-        public static Promise<Unit> Vend(MstItem mstItem, int requireAmount, int? mstFacilityId)
+        public static Promise<Unit> Vend(Model.MstItem mstItem, int requireAmount, int? mstFacilityId)
         {
             var param = new WWWForm();
             param.AddField("mst_item_id", mstItem.Id);

@@ -80,8 +80,8 @@ namespace Api
         /// <summary>
         /// 売店から廃棄
         /// </summary>
-        public static UniPromise.Promise<KioskProductModel.DisposeResult> DisposeProduct(MstProduct product,
-            MstCostumeColor mstCostumeColor, int amount)
+        public static UniPromise.Promise<KioskProductModel.DisposeResult> DisposeProduct(Model.MstProduct product,
+            Model.MstCostumeColor mstCostumeColor, int amount)
         {
             var param = new WWWForm();
             param.AddField("mst_product_id", product.Id);

@@ -1,6 +1,5 @@
 using Data;
 using Model;
-using ModelMapper;
 using UniRx;
 using UnityEngine;
 using UniPromise;
@@ -37,7 +36,7 @@ namespace Api
       return ServerApi.Delete(ServerApi.MakePath(basePath, "force_graduate"), param).AsUnit();
     }
 
-    public static UniPromise.Promise<SchoolFacilityStudentModel> Attend(AvatarModel avatar, MstSkillCurriculum skillCurriculum)
+    public static UniPromise.Promise<SchoolFacilityStudentModel> Attend(AvatarModel avatar, Model.MstSkillCurriculum skillCurriculum)
     {
       var param = new WWWForm();
       // avatar.id is sent through ToString(), so its string form has to be the bare number the
@@ -51,7 +50,7 @@ namespace Api
     /// <summary>
     /// Same form as Attend; only the route, force_attend, differs.
     /// </summary>
-    public static UniPromise.Promise<SchoolFacilityStudentModel> AttendWithCrystal(AvatarModel avatar, MstSkillCurriculum skillCurriculum)
+    public static UniPromise.Promise<SchoolFacilityStudentModel> AttendWithCrystal(AvatarModel avatar, Model.MstSkillCurriculum skillCurriculum)
     {
       var param = new WWWForm();
       param.AddField("avatar_id", avatar.id.ToString());

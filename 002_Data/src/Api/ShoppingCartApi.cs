@@ -1,6 +1,5 @@
 using Data;
 using Model;
-using ModelMapper;
 using UnityEngine;
 using UniPromise;
 using System.Linq;
@@ -52,7 +51,7 @@ namespace Api
       return ServerApi.Post(basePath + "/free_rental").AsUnit();
     }
 
-    public static Promise<Unit> GoCart(ShoppingCartModel cart, AvatarModel avatar, int mstProductId, int amount, MstCostumeColor mstCostumeColor)
+    public static Promise<Unit> GoCart(ShoppingCartModel cart, AvatarModel avatar, int mstProductId, int amount, Model.MstCostumeColor mstCostumeColor)
     {
       var param = new WWWForm();
       param.AddField("cart_number", cart.cartNumber);

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Data;
 using Model;
-using ModelMapper;
 using UnityEngine;
 using UniRx;
 using UniRx.Async.Triggers;
@@ -39,7 +38,7 @@ namespace Api
       return ServerApi.Patch<Data.TradeShip>(basePath + "/voyage_complete");
     }
 
-    public static UniPromise.Promise<Data.TradeShip> SelectDestination(MstCity mstCity)
+    public static UniPromise.Promise<Data.TradeShip> SelectDestination(Model.MstCity mstCity)
     {
       var param = new WWWForm();
       param.AddField("mst_city_id", mstCity.Id);

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Data;
 using Model;
-using ModelMapper;
 using UnityEngine;
 using UniRx;
 using UniRx.Async.Triggers;
@@ -47,7 +46,7 @@ namespace Api
     /// <summary>
     /// Money and crystal are always sent, even when zero; the container ids may be an empty list.
     /// </summary>
-    public static Promise<Data.TradeShip> ChargeFuel(MstCityProduct cityProduct, int amount, List<int> exchangeContainerIds, int money, int crystal)
+    public static Promise<Data.TradeShip> ChargeFuel(Model.MstCityProduct cityProduct, int amount, List<int> exchangeContainerIds, int money, int crystal)
     {
       var param = new WWWForm();
       param.AddField("mst_city_product_id", cityProduct.Id);

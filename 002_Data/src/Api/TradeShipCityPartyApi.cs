@@ -1,6 +1,5 @@
 using Data;
 using Model;
-using ModelMapper;
 using UnityEngine;
 using UniRx;
 using UniRx.Async.Triggers;

@@ -39,7 +39,7 @@ namespace Api
 		/// Money and crystal are always sent, even when zero, while the costume colour is sent only
 		/// when it has a value.
 		/// </summary>
-		public static Promise<List<TradeShipProductContainer>> Exchange(MstCityProduct cityProduct, int amount, List<int> exchangeContainerIds, int money, int crystal, int? costumeColorId)
+		public static Promise<List<TradeShipProductContainer>> Exchange(Model.MstCityProduct cityProduct, int amount, List<int> exchangeContainerIds, int money, int crystal, int? costumeColorId)
 		{
 			WWWForm param = new WWWForm ();
 			param.AddField ("mst_city_product_id", cityProduct.Id);

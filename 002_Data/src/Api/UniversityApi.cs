@@ -67,7 +67,7 @@ namespace Api
 			// Uses a literal path equal to basePath + "/top_summary" rather than MakePath.
 			return Get<List<UniversityModel.UserUniversity>>("/api/universities/top_summary", param);
 		}
-		public static Promise<AvatarCollection> Tops(UserModel user, MstUniversity mstUniversity)
+		public static Promise<AvatarCollection> Tops(UserModel user, Model.MstUniversity mstUniversity)
 		{
 			WWWForm param = new WWWForm ();
 			param.AddField ("user_id", user.Id);

@@ -4,7 +4,7 @@ namespace Data
 
 	public class MstCityOrderRequest
 	{
-		public MstCityProduct.Category category;
+		public Model.MstCityProduct.Category category;
 		public int productId;
 		/// <summary>
 		/// Null when the product has no sub-variant.

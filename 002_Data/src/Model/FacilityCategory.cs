@@ -70,5 +70,6 @@ namespace Model
         NoodleFactory = 61,
         CoconutTrees = 62,
         RapeTrees = 63,
+        Unknown = -1,
     }
 }

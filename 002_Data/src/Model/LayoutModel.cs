@@ -2,7 +2,6 @@ using System.Linq;
 using System.Collections.Generic;
 using UniRx;
 using Api;
-using Mst = Game.Mst;
 
 namespace Model
 {

@@ -1,4 +1,3 @@
-using Mst = Game.Mst;
 
 namespace Model
 {
@@ -9,8 +8,8 @@ namespace Model
         public LetterModel( Data.Letter data )
         {
             this.data = data;
-            this.MstItem = Mst.Items.FindById( data.mstItemId );
-            this.MstDecoration = Mst.Facilities.FindById( data.mstDecorationFacilityId );
+            this.MstItem = Game.Mst.Items.FindById( data.mstItemId );
+            this.MstDecoration = Game.Mst.Facilities.FindById( data.mstDecorationFacilityId );
         }
 
         public int Id { get { return data.id; } }

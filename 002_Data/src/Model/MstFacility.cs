@@ -1,7 +1,6 @@
 using UnityEngine;
 using UniLinq;
 using System;
-using Skill;
 
 namespace Model
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UniLinq;
-using Data = PrimaryGameData;
 
 namespace Model
 {
