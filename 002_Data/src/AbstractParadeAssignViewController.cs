@@ -6,7 +6,6 @@ using UniLinq;
 using UniPromise;
 using Data = XlsxMasterData;
 using Model;
-using Modal;
 
 /// <summary>
 /// Base controller for choosing parade members. It tracks the members on the list, the current

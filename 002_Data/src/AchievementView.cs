@@ -1,4 +1,3 @@
-using Extensions.Task;
 using System.Collections.Generic;
 using UnityEngine;
 

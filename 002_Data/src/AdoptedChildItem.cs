@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using WebAPI;
 
 /// <summary>
 /// Card for a child offered for adoption, with stats and an adopt button.

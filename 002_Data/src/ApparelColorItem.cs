@@ -1,8 +1,4 @@
-using Extensions;
-using Monsters;
-using Modules.Background;
 using System;
-using UI;
 using UnityEngine;
 using Model = Carrot.MasterServerDataModel;
 

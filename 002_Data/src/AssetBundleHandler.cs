@@ -3,11 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using SpriteBundle = AssetBundler.AssetRequest<UnityEngine.Sprite>;
-using PuzzleBundle = AssetBundler.AssetRequest<PuzzleDB>;
 using PrefabBundle = AssetBundler.AssetRequest<UnityEngine.GameObject>;
 using BindBundle = AssetBundler.AssetRequest<BindAsset>;
-using TextBundle = AssetBundler.AssetRequest<LBTextAssetReferenceTable>;
-using JsonBundle = AssetBundler.AssetRequest<JSONAsset>;
 using AssetBundler;
 using UniPromise;
 

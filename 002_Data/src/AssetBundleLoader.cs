@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Collections;
 using AssetBundler;
-using FilenameBuilder = AssetBundler.FilenameBuilder;
 
 public class AssetBundleLoader : SingletonBehaviour<AssetBundleLoader>
 {

@@ -4,7 +4,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Model;
-using Extensions;
 
 /// <summary>
 /// Pages through bundle offers one per grid child; currentPage is 1-based while grid child indices

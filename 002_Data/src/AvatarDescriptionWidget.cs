@@ -1,8 +1,6 @@
 using UnityEngine;
-using Prelude;
 using System;
 using UniRx;
-using Sequence;
 using UniPromise;
 using Model;
 using Tutorial;

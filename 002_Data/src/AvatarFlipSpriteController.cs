@@ -1,5 +1,4 @@
 using UnityEngine;
-using Rewriters;
 
 /// <summary>
 /// Sprite反転コントローラー

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Network;
 
 /// <summary>
 /// One entry of the avatar list. A tap reports its avatar through OnSelect.

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Prelude;
-using Sequence;
 using UniRx;
 using UniPromise;
 using Model;

@@ -3,7 +3,6 @@ using MstCostume = Model.MstCostume;
 using MstItem = Model.MstItem;
 using MstItemRecipe = Model.MstItemRecipe;
 using MstCostumeColor = Model.MstCostumeColor;
-using UnityCommon;
 using UniPromise;
 using UnityEngine;
 using System;

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
-using Extensions;
 using UniRx;
 using UnityEngine;
-using Extensions.Threading;
 using UniPromise;
 
 /// <summary>

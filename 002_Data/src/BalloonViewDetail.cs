@@ -1,5 +1,4 @@
 using UnityEngine;
-using Extensions;
 using UniRx;
 
 /// <summary>

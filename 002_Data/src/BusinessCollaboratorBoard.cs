@@ -1,4 +1,3 @@
-using C = Model.BusinessModel.C;
 
 public class BusinessCollaboratorBoard : BusinessBase
 {

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using SelectPlayerHttpModel = FriendHttpModel.SelectPlayerHttpModel;
 
 /// <summary>
 /// Lists a friend's business requests, own-side ones first and friend ones after, and opens the

@@ -1,5 +1,4 @@
 using UnityEngine;
-using TeamFramework;
 using System;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using System;
-using TeamFramework;
 using UnityEngine;
 using UniRx;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UniLinq;
 
-using Selsavia;
 
 public class ButlerBringFriendView : BaseUI
 {

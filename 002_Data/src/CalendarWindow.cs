@@ -2,7 +2,6 @@ using UnityEngine;
 
 using UniRx;
 using UniPromise;
-using Store;
 using Model;
 
 /// <summary>

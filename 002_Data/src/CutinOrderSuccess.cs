@@ -2,7 +2,6 @@ using UnityEngine;
 using UniRx;
 using System;
 using System.Linq;
-using Model.TradeTypes;
 using Model;
 using System.Collections.Generic;
 using System.Collections;

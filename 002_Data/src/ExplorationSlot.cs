@@ -1,7 +1,6 @@
 using UnityEngine;
 using UniRx;
 using System;
-using SickScript;
 using Model;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UniRx;
-using Master;
 using Model;
 
 /// <summary>

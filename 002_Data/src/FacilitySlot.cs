@@ -3,7 +3,6 @@ using UniPromise;
 using UniRx;
 using System;
 using System.Collections.Generic;
-using SickScript;
 using Model;
 
 /// <summary>

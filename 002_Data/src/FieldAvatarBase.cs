@@ -1,5 +1,4 @@
 using UnityEngine;
-using ZaldeTia.Collections;
 using System;
 
 /// <summary>

@@ -4,8 +4,6 @@ using UnityEngine;
 using UniRx;
 using UniLinq;
 using UniPromise;
-using Modal;
-using Data = XlsxMasterData;
 
 /// <summary>
 /// Picks members for a friend's parade. Removing members and adding an OB cost crystals after a

@@ -1,9 +1,7 @@
 using Data;
 using UnityEngine;
-using UnityExtension;
 
 using UniRx;
-using Data.PendingExecution;
 using System;
 
 public class Game: System.IDisposable

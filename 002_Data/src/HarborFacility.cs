@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Model;
 using UnityEngine;
-using Widget;
 
 /// <summary>
 /// Harbor facility.

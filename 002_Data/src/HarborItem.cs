@@ -1,7 +1,6 @@
 using UnityEngine;
 using Model;
 using System;
-using IxmeNo.ClientCommon;
 
 public class HarborItem : MonoBehaviour
 {

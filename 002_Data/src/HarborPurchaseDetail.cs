@@ -1,5 +1,4 @@
 using UnityEngine;
-using ValraLix;
 
 public class HarborPurchaseDetail : MonoBehaviour
 {

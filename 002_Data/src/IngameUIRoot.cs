@@ -1,14 +1,10 @@
 using UnityEngine;
 using M4u;
-using Extensions.Live2D;
 using UniRx;
 using Model;
 
-using SubTutorialStep = TutorialStep<LoadTutorialSequence.SubFlow>;
 using Tutorial;
 using UnityEngine.SocialPlatforms.Impl;
-using UI.Rank;
-using Master;
 
 /// <summary>
 /// Root of the in-game overlay. It builds the reap UI, the shop and the trade panel at runtime and,

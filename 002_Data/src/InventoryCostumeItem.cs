@@ -1,6 +1,4 @@
 using UnityEngine;
-using Notification.Core;
-using Master;
 using Model;
 
 /// <summary>

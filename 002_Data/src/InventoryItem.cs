@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using Model;
-using Master;
 
 /// <summary>
 /// Item icon whose press or long press opens a detail tooltip on the nearest parent BaseUI.

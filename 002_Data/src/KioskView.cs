@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using i18n;
 using UnityEngine.UI;
 
 public class KioskView : BaseUI

@@ -1,5 +1,4 @@
 using UnityEngine;
-using i18n;
 
 public class LayoutAllPutbackWindow : WindowUI{
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using i18n;
 using UniRx;
 
 public class LayoutConfirmWindow : WindowUI

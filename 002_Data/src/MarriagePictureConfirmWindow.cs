@@ -1,6 +1,5 @@
 using UniRx;
 using UnityEngine;
-using SWorker;
 
 public class MarriagePictureConfirmWindow : WindowUI
 {

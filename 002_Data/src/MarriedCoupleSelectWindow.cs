@@ -1,8 +1,6 @@
-using Extensions;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using WebAPI;
 
 /// <summary>
 /// Lets the player choose one couple; the first couple is preselected.

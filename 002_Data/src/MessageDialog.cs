@@ -1,12 +1,8 @@
 using System;
 using System.Text.RegularExpressions;
-using Extensions;
-using Extensions.Enumerable;
 using UniRx;
 using UnityEngine;
-using LevelUp;
 
-using WebAPI;
 using Model;
 
 /// <summary>

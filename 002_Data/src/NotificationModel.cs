@@ -8,10 +8,6 @@ using UniRx.Triggers;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using UnityEngine.Networking;
-using Constant;
-using FormulaPower = Constant.Formula.Power;
-using SkillStatusPower = Constant.Formula.SkillEffect.Status.Power;
-using SkillRecoveryPower = Constant.Formula.SkillEffect.Recovery.Power;
 
 public class NotificationModel
 {

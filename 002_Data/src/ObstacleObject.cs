@@ -7,7 +7,6 @@ using UniRx.Triggers;
 using UniPromise;
 using LorleDexs;
 using PoolManagerExtention;
-using Extensions;
 
 /// <summary>
 /// 障害物

@@ -1,4 +1,3 @@
-using garvelor;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Extension;
 
 /// <summary>
 /// Previous and next page buttons with a page label, counting pages from 1.

@@ -1,4 +1,3 @@
-using Plugins.Localization;
 
 public class ParadeComparerDecorator
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Extension;
 
 [System.Serializable]
 public class AwakeSeType

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Extension;
 
 /// <summary>
 /// Shows floating messages at world or UI positions, replacing an identical message still on

@@ -1,5 +1,4 @@
 using rallaren;
-using Master;
 using System.Collections.Generic;
 
 public class PrimogenialCouple : Couple

@@ -1,5 +1,4 @@
 using UnityEngine;
-using MaintenanceModel = Data.MaintenanceModel;
 
 // プッシュ通知関連のシングルトンクラス
 public class PushNotification : SingletonBehaviour<PushNotification>

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using ZaldeTia.Common;
 using Prime31;
 
 public class PushNotificationAndroid : PushNotificationBinding

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ZaldeTia.Common;
 
 public abstract class PushNotificationBinding
 {

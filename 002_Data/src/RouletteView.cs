@@ -1,6 +1,4 @@
-using Extensions;
 using Model;
-using UI;
 using UnityEngine;
 using System;
 using System.Collections.Generic;

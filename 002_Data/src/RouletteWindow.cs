@@ -1,5 +1,4 @@
 using Model;
-using Extensions;
 using UnityEngine;
 
 public class RouletteWindow : WindowUI {

@@ -1,12 +1,9 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using GameEvent;
 using UnityEngine.UI;
 using Model;
 using UniPromise;
-using UniStateMachine;
-using GameStateMachine.Ingame;
 using ZaldeTia;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using System;
-using Extension;
 using Model;
 using UniRx;
 using UnityEngine;

@@ -2,7 +2,6 @@ using UniLinq;
 using UnityEngine;
 using UI2DSprite = UI2DSprite;
 using UILabel = UILabel;
-using LayerManager = LayerManager;
 
 /// <summary>
 /// Catalog tile: shows only the stock count and enables the icon from gift, sale and stock state.

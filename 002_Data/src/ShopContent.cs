@@ -1,7 +1,6 @@
 using UnityEngine;
 using UI2DSprite = UI2DSprite;
 using UILabel = UILabel;
-using LayerManager = LayerManager;
 
 /// <summary>
 /// Base for shop entries. Initialize must run before any other member, since it wires the icon

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 
 using UniLinq;
 
-using Extensions;
-using Plugins.Localization;
 using UnityEngine;
 
 public static class ShopDecorator

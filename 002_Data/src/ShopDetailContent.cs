@@ -2,7 +2,6 @@ using UniLinq;
 using UnityEngine;
 using UI2DSprite = UI2DSprite;
 using UILabel = UILabel;
-using LayerManager = LayerManager;
 
 /// <summary>
 /// Detail row: title, description, owned/allowed count, price or stock, limited-time label and

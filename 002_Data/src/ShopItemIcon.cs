@@ -1,7 +1,6 @@
 using UnityEngine;
 using UI2DSprite = UI2DSprite;
 using UILabel = UILabel;
-using LayerManager = LayerManager;
 
 /// <summary>
 /// Draggable shop icon. Dragging right past a threshold counts as a drop onto the field; dragging

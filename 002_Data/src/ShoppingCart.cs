@@ -2,7 +2,6 @@ using UnityEngine;
 using UniRx;
 using System;
 using Model;
-using Extensions;
 
 /// <summary>
 /// アバターが買い物に行く買い物カート

@@ -1,4 +1,3 @@
-using Plugins.Localization;
 
 using Model;
 

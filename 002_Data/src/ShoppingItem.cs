@@ -1,6 +1,5 @@
 using UnityEngine;
 using UI2DSprite = UI2DSprite;
-using LayerManager = LayerManager;
 
 /// <summary>
 /// Shopping list cell for either a normal item or a costume; Item and CostumeItem are never both

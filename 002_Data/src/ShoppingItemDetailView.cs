@@ -1,7 +1,6 @@
 using UnityEngine;
 using UI2DSprite = UI2DSprite;
 using UILabel = UILabel;
-using LayerManager = LayerManager;
 
 /// <summary>
 /// Amount, price and time panel for buying an item or costume through a character; the character's

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UniRx;
 using Con = UniRx.Observable;
-using C = Model.BusinessModel.C;
 using Data;
 
 public class Station : BusinessBase, ILayoutBehaviour

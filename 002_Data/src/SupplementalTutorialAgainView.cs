@@ -1,6 +1,5 @@
 #pragma warning disable 0649
 using Data;
-using Extensions;
 using UniLinq;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Modal;
 
 public class SupplementalTutorialModel
 {

@@ -3,7 +3,6 @@ using System.Collections;
 using UnityEngine;
 using UniRx;
 using ZaldeTia;
-using Utils;
 using UniPromise;
 
 public class TitleController : SceneController

@@ -1,6 +1,5 @@
 using UniRx;
 using UnityEngine;
-using Model.TradeTypes;
 
 
 /// <summary>

@@ -3,7 +3,6 @@ using System.Linq;
 
 using UniRx;
 using UnityEngine;
-using Model.TradeTypes;
 using Model;
 
 /// <summary>

@@ -1,6 +1,4 @@
 using System;
-using Common;
-using MasterDataSet;
 using Model;
 using UniLinq;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UniRx;
 using UniPromise;
-using Extensions;
 
 public class TradeShipChangeNameWindow : WindowUI {
 	[SerializeField]

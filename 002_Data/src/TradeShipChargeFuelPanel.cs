@@ -1,6 +1,4 @@
-using Extension;
 using Model;
-using PelvoNo.Localizations;
 using UniLinq;
 using UniRx;
 using UnityEngine;

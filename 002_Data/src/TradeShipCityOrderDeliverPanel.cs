@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using Extension;
 using Model;
-using PelvoNo.Localizations;
 using UniRx;
 using UnityEngine;
 

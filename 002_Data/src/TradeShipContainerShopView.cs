@@ -1,10 +1,8 @@
 using System;
-using Evolution;
 using UniLinq;
 using UniRx;
 using UnityEngine;
 
-using Sugar.Localization;
 
 /// <summary>
 /// 廃棄処理

@@ -2,7 +2,6 @@ using System;
 using Model;
 using System.Collections.Generic;
 using CatLib;
-using Log;
 using UniRx;
 using UnityEngine;
 using System.Linq;

@@ -1,7 +1,4 @@
-using Constant;
-using Extension;
 using Model;
-using PelvoNo.Localizations;
 using UniRx;
 using UnityEngine;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UniRx;
  using UniPromise;
- using Extensions;
 
 public class TradeShipEnhanceWindow : WindowUI
 {

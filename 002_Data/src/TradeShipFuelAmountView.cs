@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Constant;
 using Model;
-using PelvoNo.Localizations;
 using UnityEngine;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Model;
-using PelvoNo.Localizations;
 using UniRx;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using UniRx;
 using Data;
-using Guild.Quest;
 
 /// <summary>
 /// 交易船の積荷コンテナー変化分のModel.

@@ -3,7 +3,6 @@ using UniRx;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Extensions;
 
 public class TradeShipRepairWidget : MonoBehaviour {
 	/// <summary>

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UniLinq;
-using MasterDataSet;
 using Model;
 using UniRx;
 using UnityEngine;

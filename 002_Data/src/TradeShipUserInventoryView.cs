@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Data;
-using Extension;
-using Library.TradeShip;
 using UnityEngine;
 
 /// <summary>

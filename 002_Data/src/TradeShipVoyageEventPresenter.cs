@@ -1,5 +1,3 @@
-using Common;
-using Extensions;
 using Model;
 
 

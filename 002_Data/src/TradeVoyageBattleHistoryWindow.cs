@@ -1,6 +1,5 @@
 using UniRx;
 using UnityEngine;
-using Model.TradeTypes;
 using System.Collections.Generic;
 using System;
 using System.Text;

@@ -1,5 +1,3 @@
-using Torvorio.App.GameMain;
-using Torvorio.Extension;
 using UnityEngine;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using Extensions;
 using Model;
 using System;
 using UniLinq;

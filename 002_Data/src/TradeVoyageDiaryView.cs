@@ -1,4 +1,3 @@
-using Extensions;
 using Model;
 using UniLinq;
 using System.Collections.Generic;

@@ -4,7 +4,6 @@ using UniLinq;
 using UnityEngine;
 using UniRx;
 using UniPromise;
-using Extensions;
 
 public class TradeVoyageDiaryWindow : WindowUI
 {

@@ -1,9 +1,7 @@
 using UnityEngine;
 using UniRx;
 using Model;
-using Extensions;
 using System;
-using Common;
 
 
 /// <summary>

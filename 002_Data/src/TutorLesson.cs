@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Pocket;
-using Extensions;
 using UniRx;
 using UnityEngine;
 

@@ -1,10 +1,7 @@
 using System.Collections.Generic;
-using Pocket;
-using Extensions;
 using UniRx;
 using Api;
 using UniPromise;
-using Modal;
 
 public class TutorModel
 {

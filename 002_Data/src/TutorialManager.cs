@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Tutorial;
 using UniRx;
 using UnityEngine;
-using Extensions.Task;
 
 /// <summary>
 /// ゲーム内TutorialManager

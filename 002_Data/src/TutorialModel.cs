@@ -1,5 +1,4 @@
 using Api;
-using Modal;
 using UniPromise;
 using UniRx;
 

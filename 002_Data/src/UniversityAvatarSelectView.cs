@@ -3,7 +3,6 @@ using UnityEngine;
 using System.Linq;
 using System.Collections.Generic;
 using UniRx;
-using Model.Serialize;
 
 public class UniversityAvatarSelectView : BaseUI
 {

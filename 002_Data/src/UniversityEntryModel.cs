@@ -1,7 +1,6 @@
 using UniRx;
 using UniPromise;
 
-using Model.ItemsUseData;
 
 /// <summary>
 /// One avatar's entry in a university. New instances start dirty so the collection fetches their

@@ -2,7 +2,6 @@ using UniRx;
 using UniPromise;
 using System;
 using System.Collections.Generic;
-using Model.ItemsUseData;
 
 public class UniversityGiftModel : BaseModel
 {

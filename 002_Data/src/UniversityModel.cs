@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UniRx;
 using UniPromise;
 using Model;
-using Model.ItemsUseData;
 
 /// <summary>
 /// One university term. entries holds only this client's own avatars' entries, merged in place by
