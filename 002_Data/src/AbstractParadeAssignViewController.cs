@@ -4,7 +4,6 @@ using UnityEngine;
 using UniRx;
 using UniLinq;
 using UniPromise;
-using Data = XlsxMasterData;
 using Model;
 
 /// <summary>
@@ -432,7 +431,7 @@ public abstract class AbstractParadeAssignViewController
     {
         var promise = new Deferred<Unit>();
 
-        var window = Modal.AttentionConfirmWindow.GenerateYesNo(
+        var window = AttentionConfirmWindow.GenerateYesNo(
             Localization.Get("ParadeAssignView.RemoveOb.Message"),
             Localization.Get("ParadeAssignView.RemoveOb.SubMessage"),
             "AttentionSmallConfirmWindow"

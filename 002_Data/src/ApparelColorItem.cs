@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Model = Carrot.MasterServerDataModel;
 
 /// <summary>
 /// One entry of a costume color list; dragging it onto a CostumeStock starts production when the

@@ -23,14 +23,14 @@ public class ApparelCostumeItem : MonoBehaviour
 	
 	//アイテム
 	InventoryCostumeItem inventoryCostumeItem;
-	Carrot.MasterServerDataModel.MstCostume mstCostume;
+	Model.MstCostume mstCostume;
 	MstItemRecipe recipe;
 	Type type;
 
 	/// <summary>
 	/// 無人島衣装
 	/// </summary>
-	public Carrot.MasterServerDataModel.MstCostume MstCostume
+	public Model.MstCostume MstCostume
 	{
 		get
 		{
@@ -48,7 +48,7 @@ public class ApparelCostumeItem : MonoBehaviour
 	/// </summary>
 	/// <param name="mstCostume">衣装マスター情報</param>
 	/// <param name="amount">所持数</param>
-	public void Initialize(Carrot.MasterServerDataModel.MstCostume mstCostume, int amount)
+	public void Initialize(Model.MstCostume mstCostume, int amount)
 	{
 		this.mstCostume = mstCostume;
 		this.type = Type.Normal;

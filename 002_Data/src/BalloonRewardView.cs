@@ -1,7 +1,6 @@
 using System.Linq;
 using MstCostume = Model.MstCostume;
 using MstItem = Model.MstItem;
-using MstItemRecipe = Model.MstItemRecipe;
 using MstCostumeColor = Model.MstCostumeColor;
 using UniPromise;
 using UnityEngine;

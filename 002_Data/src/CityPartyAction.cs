@@ -2,7 +2,6 @@ using UniRx;
 using UniLinq;
 using Api;
 using System.Collections.Generic;
-using Data = PrimaryGameData;
 
 // 土地へ移動
 public class CityPartyAction

@@ -127,7 +127,7 @@ public class ConfirmVoyageView : NavigationUI {
 		// The captain's container is moved to the top, so the captain always appears first in the
 		// list.
 		containers.MoveToTop (c => {
-			var avatarContainer = c as Model.TradeShipAvatarContainerModel;
+			var avatarContainer = c as TradeShipAvatarContainerModel;
 			if (avatarContainer == null) {
 				return false;
 			}

@@ -24,7 +24,7 @@ public class CostumeItemCollection : List<CostumeItemModel>
     /// A costume that is missing gets an empty entry added, so lookups never return null but can
     /// grow the list.
     /// </summary>
-    public CostumeItemModel FindByMstCostume(MstCostume mstCostume)
+    public CostumeItemModel FindByMstCostume(Model.MstCostume mstCostume)
     {
         var model = Find(i => i.MstCostume == mstCostume);
         if (model == null)
@@ -35,7 +35,7 @@ public class CostumeItemCollection : List<CostumeItemModel>
         return model;
     }
 
-    public int AmountOfColor(Model.MstCostume costume, MstCostumeColor costumeColor)
+    public int AmountOfColor(Model.MstCostume costume, Model.MstCostumeColor costumeColor)
     {
         return FindByMstCostume(costume).AmountOfColor(costumeColor);
     }
@@ -60,13 +60,13 @@ public class CostumeItemCollection : List<CostumeItemModel>
         return TotalAmount + amount <= Game.User.Facilities.CostumeCabin.Capacity;
     }
 
-    public void IncreaseAmount(MstCostume mstCostume, MstCostumeColor mstColor, int amount)
+    public void IncreaseAmount(Model.MstCostume mstCostume, Model.MstCostumeColor mstColor, int amount)
     {
         var data = FindByMstCostume(mstCostume);
         data.IncreaseAmount(mstColor, amount);
     }
 
-    public void DecreaseAmount(MstCostume mstCostume, MstCostumeColor mstColor, int amount)
+    public void DecreaseAmount(Model.MstCostume mstCostume, Model.MstCostumeColor mstColor, int amount)
     {
         var data = FindByMstCostume(mstCostume);
         data.DecreaseAmount(mstColor, amount);
@@ -95,7 +95,7 @@ public class CostumeItemCollection : List<CostumeItemModel>
     /// On success the costume the avatar wore goes back to stock and the new one is taken out. The
     /// worn costume is read inside the callback.
     /// </summary>
-    public Promise<Unit> ChangeCostume(AvatarModel avatar, MstCostume mstCostume, MstCostumeColor mstColor)
+    public Promise<Unit> ChangeCostume(AvatarModel avatar, Model.MstCostume mstCostume, Model.MstCostumeColor mstColor)
     {
         return Api.CostumeApi.ChangeCostume(avatar, mstCostume, mstColor)
             .Done((_) => { IncreaseAmount(avatar.costume.Mst, avatar.costume.Color, 1); })

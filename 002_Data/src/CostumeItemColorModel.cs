@@ -16,7 +16,7 @@ public class CostumeItemColorModel
     /// <summary>
     /// Throws if the record's color id is not among the given colors.
     /// </summary>
-    public CostumeItemColorModel(CostumeItemColor data, List<MstCostumeColor> mstCostumeColors)
+    public CostumeItemColorModel(CostumeItemColor data, List<Model.MstCostumeColor> mstCostumeColors)
     {
         this.data = data;
         var mstCostumeColor = mstCostumeColors.Find(c => c.Id == data.mstCostumeColorId);
@@ -30,7 +30,7 @@ public class CostumeItemColorModel
         MstCostumeColor = mstCostumeColor;
     }
 
-    public MstCostumeColor MstCostumeColor { get; private set; }
+    public Model.MstCostumeColor MstCostumeColor { get; private set; }
 
     public int Amount { get { return data.amount; } }
 

@@ -47,7 +47,7 @@ public class FacilityModel : BaseModel
 	{
 	}
 
-	public FacilityModel(MstFacility mstFacility)
+	public FacilityModel(Model.MstFacility mstFacility)
 	{
 		MstFacility = mstFacility;
 		activated = mstFacility.Preactivated;
@@ -224,8 +224,8 @@ public class FacilityModel : BaseModel
 		}
 	}
 
-	MstFacility mstFacility;
-	public MstFacility MstFacility
+	Model.MstFacility mstFacility;
+	public Model.MstFacility MstFacility
 	{
 		get
 		{
@@ -242,24 +242,24 @@ public class FacilityModel : BaseModel
 		}
 	}
 
-	MstFacilityExpansion mstFacilityExpansion;
-	public MstFacilityExpansion NextExpansion
+	Model.MstFacilityExpansion mstFacilityExpansion;
+	public Model.MstFacilityExpansion NextExpansion
 	{
 		get
 		{
 			if (mstFacilityExpansion == null)
 			{
-				mstFacilityExpansion = MstFacilityExpansion.FindByID(mstFacilityExpansionId);
+				mstFacilityExpansion = Model.MstFacilityExpansion.FindByID(mstFacilityExpansionId);
 			}
 			return mstFacilityExpansion;
 		}
 	}
 
-	public MstFacilityDrop Drop
+	public Model.MstFacilityDrop Drop
 	{
 		get
 		{
-			return MstFacilityDrop.FindByID(mstFacilityDropId ?? 0);
+			return Model.MstFacilityDrop.FindByID(mstFacilityDropId ?? 0);
 		}
 	}
 
@@ -446,7 +446,7 @@ public class FacilityModel : BaseModel
 	public void UpdateNextExpansion()
 	{
 		var current = NextExpansion;
-		var next = MstFacilityExpansion.NextExpansion(current);
+		var next = Model.MstFacilityExpansion.NextExpansion(current);
 
 		// When the expansion chain runs out, or moves on to another facility's rows, no further
 		// expansion is offered.
@@ -558,7 +558,7 @@ public class FacilityModel : BaseModel
 		return Api.FacilityApi.StoredAndOnTerritory();
 	}
 
-	public static FacilityModel CreateDummyModel(MstFacility mstFacility, int facilityId, int u, int v, Direction direction)
+	public static FacilityModel CreateDummyModel(Model.MstFacility mstFacility, int facilityId, int u, int v, Direction direction)
 	{
 		var model = new FacilityModel(mstFacility);
 		model.id = facilityId;
@@ -567,7 +567,7 @@ public class FacilityModel : BaseModel
 		return model;
 	}
 
-	public static FacilityModel CreateDummyModel(MstFacility mstFacility, LayoutModel layout)
+	public static FacilityModel CreateDummyModel(Model.MstFacility mstFacility, LayoutModel layout)
 	{
 		var model = new FacilityModel(mstFacility);
 
@@ -906,7 +906,7 @@ public class FacilityModel : BaseModel
 		public GameTime returnAt;
 
 		MstItemRecipe mstItemRecipe;
-		MstFacilityDrop mstFacilityDrop;
+		Model.MstFacilityDrop mstFacilityDrop;
 
 
 		public static int ToolItemId(int mstFacilityId)
@@ -935,7 +935,7 @@ public class FacilityModel : BaseModel
 			}
 		}
 
-		public MstFacilityDrop Drop
+		public Model.MstFacilityDrop Drop
 		{
 			get
 			{
@@ -946,13 +946,13 @@ public class FacilityModel : BaseModel
 
 				if (mstFacilityDrop == null)
 				{
-					mstFacilityDrop = MstFacilityDrop.FindByID((int)mstFacilityDropId);
+					mstFacilityDrop = Model.MstFacilityDrop.FindByID((int)mstFacilityDropId);
 				}
 				return mstFacilityDrop;
 			}
 		}
 
-		public MstItem ObtainMstItem
+		public Model.MstItem ObtainMstItem
 		{
 			get
 			{
@@ -960,7 +960,7 @@ public class FacilityModel : BaseModel
 			}
 		}
 
-		public MstItem DropMstItem
+		public Model.MstItem DropMstItem
 		{
 			get {
 				if (Drop == null || Drop.MstItemId == null)
@@ -968,7 +968,7 @@ public class FacilityModel : BaseModel
 					return null;
 				}
 
-				return MstItem.FindById((int)Drop.MstItemId);
+				return Model.MstItem.FindById((int)Drop.MstItemId);
 			}
 		}
 

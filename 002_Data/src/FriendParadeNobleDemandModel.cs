@@ -25,9 +25,9 @@ public class FriendParadeNobleDemandModel
 	public int RankPoint (int amount) { return data.rankPoint * amount; }
 	public int Exp (int amount) { return data.exp * amount; }
 	public int Money (int amount) { return data.money * amount; }
-	public MstItem MstItem { get; private set; }
-	public MstCostume MstCostume { get; private set; }
-	public MstCostumeColor MstCostumeColor { get; private set; }
+	public Model.MstItem MstItem { get; private set; }
+	public Model.MstCostume MstCostume { get; private set; }
+	public Model.MstCostumeColor MstCostumeColor { get; private set; }
 	public int RequiredAmount { get { return data.requiredAmount; } }
 	public int DeliveredAmount { get { return data.deliveredAmount; } }
 	public ParadeUserModel User { get; private set; }

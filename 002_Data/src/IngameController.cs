@@ -355,7 +355,7 @@ public class IngameController : SceneController
     }
   }
 
-  public bool Achieve(MstAchievement.Categories category, int amount = 1, Int32? targetId = null)
+  public bool Achieve(Model.MstAchievement.Categories category, int amount = 1, Int32? targetId = null)
   {
     var ret = this.PlayUser.achievementTrackers.Achieve(category, amount, targetId);
     if (SceneContext.IsHome && ret)
@@ -376,7 +376,7 @@ public class IngameController : SceneController
     return icon;
   }
 
-  public HomingIcon ObtainItemWithHomingIcon(MstItem mstItem, int amount, Vector3 pos)
+  public HomingIcon ObtainItemWithHomingIcon(Model.MstItem mstItem, int amount, Vector3 pos)
   {
     var icon = SingletonBehaviour<IconLauncher>.Instance.CreateHomingProductIcon(pos, mstItem, amount);
     this.PlayUser.Items.ObtainItem(mstItem.Id, amount);
@@ -384,7 +384,7 @@ public class IngameController : SceneController
     return icon;
   }
 
-  public HomingIcon ObtainCostumePatternWithHomingIcon(MstItem mstItem, int amount, Vector3 pos)
+  public HomingIcon ObtainCostumePatternWithHomingIcon(Model.MstItem mstItem, int amount, Vector3 pos)
   {
     var icon = SingletonBehaviour<IconLauncher>.Instance.CreateHomingApparelIcon(pos, mstItem, amount);
     this.PlayUser.Items.ObtainItem(mstItem.Id, amount);
@@ -392,7 +392,7 @@ public class IngameController : SceneController
     return icon;
   }
 
-  public HomingIcon ObtainCostumeWithHomingIcon(MstCostume mstCostume, MstCostumeColor mstColor, int amount, Vector3 pos)
+  public HomingIcon ObtainCostumeWithHomingIcon(Model.MstCostume mstCostume, Model.MstCostumeColor mstColor, int amount, Vector3 pos)
   {
     var icon = SingletonBehaviour<IconLauncher>.Instance.CreateHomingCostumeIcon(pos, mstCostume, mstColor, amount);
     this.PlayUser.Costumes.IncreaseAmount(mstCostume, mstColor, amount);
@@ -577,7 +577,7 @@ public class IngameController : SceneController
 
     // The field effect plays only on ranks whose star value is 1, and never at rank 1. Otherwise
     // onFinish is called at once.
-    if (MstRank.CalcRankStarValue(rank) != 1 || rank == 1)
+    if (Model.MstRank.CalcRankStarValue(rank) != 1 || rank == 1)
     {
       if (onFinish != null)
       {
@@ -860,10 +860,10 @@ public class IngameController : SceneController
     // Roads, fences, flowers, trees, and plow fields while layout editing use the bulk-set
     // transfer UI. Every other facility uses the single move UI.
     if (mstShop != null && (
-           mstShop.SubCategory == MstShop.SubCategories.Road ||
-           mstShop.SubCategory == MstShop.SubCategories.Fence ||
-           mstShop.SubCategory == MstShop.SubCategories.Flower ||
-           mstShop.Category == MstShop.Categories.Tree ||
+           mstShop.SubCategory == Model.MstShop.SubCategories.Road ||
+           mstShop.SubCategory == Model.MstShop.SubCategories.Fence ||
+           mstShop.SubCategory == Model.MstShop.SubCategories.Flower ||
+           mstShop.Category == Model.MstShop.Categories.Tree ||
            (mstFacility.IsPlowField && isOnLayoutEditorMode == true)))
     {
       // 道路・耕す畑などの対象は施設移動UIを表示しない

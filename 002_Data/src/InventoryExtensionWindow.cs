@@ -164,7 +164,7 @@ public class InventoryExtensionWindow : WindowUI
 			var confirmWindow = ConfirmWindow.GenerateYesNo(Localization.Format("InventoryExtensionWindow.ConfirmWindow.Text", buildingMstName));
 			confirmWindow.onOK = (d) => {
 				// アイテム拡張アチーブメント発報
-				IngameController.Instance.Achieve(MstAchievement.Categories.ExpandFacility, 1, facility.mstFacilityId);
+				IngameController.Instance.Achieve(Model.MstAchievement.Categories.ExpandFacility, 1, facility.mstFacilityId);
 				// AddTo ties the promise to this window, so the callbacks do not run if the window
 				// is destroyed first.
 				this.facility.Expand(inventory).WithLock(UIManager.LockType.Normal).Done(_ =>
@@ -182,7 +182,7 @@ public class InventoryExtensionWindow : WindowUI
 	private void fnd(ConfirmWindow d)
 	{
 		// アイテム拡張アチーブメント発報
-		IngameController.Instance.Achieve(MstAchievement.Categories.ExpandFacility, 1, facility.mstFacilityId);
+		IngameController.Instance.Achieve(Model.MstAchievement.Categories.ExpandFacility, 1, facility.mstFacilityId);
 		this.facility.Expand(inventory).WithLock(UIManager.LockType.Normal).Done(_ =>
 		{
 			this.navigation.Back();

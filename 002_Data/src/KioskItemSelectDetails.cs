@@ -63,7 +63,7 @@ public class KioskItemSelectDetails : MonoBehaviour
 			iconLoad ();
 		}
 
-		SetMoneyEnable(product.KioskSellStyle == Constant.KioskSellStyle.Sellable);
+		SetMoneyEnable(product.KioskSellStyle == KioskSellStyle.Sellable);
 
 		UpdateTextView ();
 	}

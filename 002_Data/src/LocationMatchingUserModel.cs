@@ -31,7 +31,7 @@ public class LocationMatchingUserModel
 
     public string Nickname { get { return data.nickname; } }
 
-    public MstRank MstRank { get; protected set; }
+    public Model.MstRank MstRank { get; protected set; }
 
     public int Level { get { return data.level; } }
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using UniRx;
-using Game;
 using UniRx.Triggers;
 
 public class NeighborUserModel : UserModel

@@ -2,7 +2,7 @@ using System.Linq;
 using System;
 using System.Collections.Generic;
 
-using Game;
+using static Game;
 
 /// <summary>
 /// One NPC marriage-proposal slot and how it moves from waiting, to visible, to expired.

@@ -17,5 +17,5 @@ public class ParadeUserModel : IIdentifiedModel
 	public GameTime LastAccessedAt { get { return data.lastAccessedAt; } }
 	public int Level { get { return data.level; } }
 	public AvatarModel HeadAvatar { get { return data.headAvatar; } }
-	public MstRank MstRank { get; private set; }
+	public Model.MstRank MstRank { get; private set; }
 }

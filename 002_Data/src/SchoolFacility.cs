@@ -102,7 +102,7 @@ public class SchoolFacility : FacilityBase
 		var control = AppearAvatarControl(avatarModel, overrideAnime, restore, delaySeconds);
 		control.TileObject = this;
 		control.Assign(false);
-		avatarModel.Assign(global::Model.AvatarModel.AssignType.Work, false);
+		avatarModel.Assign(global::AvatarModel.AssignType.Work, false);
 		IngameController.Instance.IngameUIRoot.UpdateAvatarLabel();
 		return control;
 	}

@@ -19,7 +19,7 @@ public class SchoolFacilityStudentModel : BaseModel
 	public Promise<Unit> Graduate() { return Api.SchoolApi.Graduate(this); }
 	public Promise<Unit> ForceGraduate() { return Api.SchoolApi.ForceGraduate(this); }
 
-	public static Promise<SchoolFacilityStudentModel> Attend(AvatarModel avatar, MstSkillCurriculum skillCurriculum)
+	public static Promise<SchoolFacilityStudentModel> Attend(AvatarModel avatar, Model.MstSkillCurriculum skillCurriculum)
 	{
 		return Api.SchoolApi.Attend(avatar, skillCurriculum);
 	}
@@ -27,7 +27,7 @@ public class SchoolFacilityStudentModel : BaseModel
 	/// <summary>
 	/// Same as Attend, but the crystal variant of the API is called.
 	/// </summary>
-	public static Promise<SchoolFacilityStudentModel> AttendWithCrystal(AvatarModel avatar, MstSkillCurriculum skillCurriculum)
+	public static Promise<SchoolFacilityStudentModel> AttendWithCrystal(AvatarModel avatar, Model.MstSkillCurriculum skillCurriculum)
 	{
 		return Api.SchoolApi.AttendWithCrystal(avatar, skillCurriculum);
 	}

@@ -173,7 +173,7 @@ public class ShoppingCartFacility : FacilityBase
 		var asssignedControl = AppearAvatarControl(avatarModel, null, restore, delaySeconds);
 		asssignedControl.TileObject = this;
 		asssignedControl.Assign(true);
-		avatarModel.Assign(global::Model.AvatarModel.AssignType.Work, false);
+		avatarModel.Assign(global::AvatarModel.AssignType.Work, false);
 		if(restore)
 		{
 			asssignedControl.OverrideAnimation(overrideAnime);

@@ -18,7 +18,7 @@ public class ShortageItemDialog : UseDiamondWindow {
 	}
 
 	public static ShortageItemDialog GenerateYesNo(string noticeMessage, 
-		Modl.MstItemRecipe recipe, string detailText = "") {
+		MstItemRecipe recipe, string detailText = "") {
 		if (string.IsNullOrEmpty(detailText)) {
 			detailText = Localization.Get("ShortageItemDialog.Message");
 		}
@@ -61,7 +61,7 @@ public class ShortageItemDialog : UseDiamondWindow {
 	}
 
 	public static ShortageItemDialog Generate(string noticeMessage, string okString, string cancelString, 
-		Modl.MstItemRecipe recipe, string detailText = "") {		if (string.IsNullOrEmpty(detailText)) {
+		MstItemRecipe recipe, string detailText = "") {		if (string.IsNullOrEmpty(detailText)) {
 			detailText = Localization.Get("ShortageItemDialog.Message");
 		}
 		var d = ConfirmWindow.Generate<ShortageItemDialog>(detailText, okString, cancelString);
@@ -89,7 +89,7 @@ public class ShortageItemDialog : UseDiamondWindow {
 		return d;
 	}
 
-	void Initialize(string noticeMessage, Modl.MstItemRecipe recipe) {
+	void Initialize(string noticeMessage, MstItemRecipe recipe) {
 		var ingredients = recipe.Ingredients;
 		// Recipe path: only ingredients the player lacks get a row and a price; enough-held ones
 		// are skipped.

@@ -225,7 +225,7 @@ public class StockFarmFacility : UtilityFacilityBase
 					(SingletonBehaviour<TutorialManager>.Instance).LockAllFieldObject(this.facilitySlots[0].gameObject,
 																					  this.gameObject);
 					Tutorial.IndicatorFactory.GenerateForField(this.facilitySlots[0].gameObject,
-															   direction: Tutorial.Indicator.Direction.Down);
+															   direction: Indicator.Direction.Down);
 				}
 				break;
 			case "ShorteningOfTime":
@@ -238,7 +238,7 @@ public class StockFarmFacility : UtilityFacilityBase
 					{
 						(SingletonBehaviour<TutorialManager>.Instance).LockAllFieldObject(this.facilitySlots[0].gameObject);
 						Tutorial.IndicatorFactory.GenerateForField(this.facilitySlots[0].gameObject,
-																   direction: Tutorial.Indicator.Direction.Down);
+																   direction: Indicator.Direction.Down);
 					}
 				}
 				break;

@@ -166,6 +166,6 @@ public class SupplementalTutorialModel
 
 	public static void Complete(Categories category)
 	{
-		Api.SupplementalTutorialApi.Complete(category);
+		SupplementalTutorialApi.Complete(category);
 	}
 }

@@ -26,7 +26,7 @@ public class TradeCityController
 		return user.TradeShipCityAction.Enhance(mstEnhanceProductId, mstEnhanceToolId, withCrystal, amount).WithLock( UIManager.LockType.Transparent ).AddTo(TradeManager.Instance);
 	}
 	
-	public Promise<Unit> ChargeFuelByExchange(MstCityProduct cityProduct, int amount, List<TradeShipProductContainerModel> exchangeContainers, int money, int crystal)
+	public Promise<Unit> ChargeFuelByExchange(Model.MstCityProduct cityProduct, int amount, List<TradeShipProductContainerModel> exchangeContainers, int money, int crystal)
 	{
 		return user.TradeShipCityAction.ChargeFuel( cityProduct, amount, exchangeContainers, money, crystal ).WithLock( UIManager.LockType.Transparent ).AddTo(TradeManager.Instance);
 	}
@@ -48,7 +48,7 @@ public class TradeCityController
 		return user.CityPartyAction.ProposeWithCrystal(hashCode).AddTo(TradeManager.Instance).WithLock(UIManager.LockType.Transparent);
 	}
 	
-	public Promise<AvatarModel> ProposeWithRing(string hashCode, MstItem item)
+	public Promise<AvatarModel> ProposeWithRing(string hashCode, Model.MstItem item)
 	{
 		return user.CityPartyAction.ProposeWithRing(hashCode, item).AddTo(TradeManager.Instance).WithLock(UIManager.LockType.Transparent);
 	}

@@ -278,13 +278,13 @@ public static class TradeDecorator {
         return container.LocalPrice(city).ToString();
     }
 
-    public static string LocalPrice(MstCityProduct cityProduct, TradeShipCityModel city)
+    public static string LocalPrice(Model.MstCityProduct cityProduct, TradeShipCityModel city)
     {
         if (cityProduct.IsUnknown(city)) { return "?"; }
         return cityProduct.LocalPrice.ToString();
     }
 
-    public static string LocalPrices(MstCityProduct cityProduct, TradeShipCityModel city, int amount)
+    public static string LocalPrices(Model.MstCityProduct cityProduct, TradeShipCityModel city, int amount)
     {
         if (cityProduct.IsUnknown(city)) { return "?"; }
         return (cityProduct.LocalPrice * amount).ToString();
@@ -293,7 +293,7 @@ public static class TradeDecorator {
     /// <summary>
     /// コインショップの商品価格計算
     /// </summary>
-    public static int CalculateCoinShopPrice(MstCityProduct product)
+    public static int CalculateCoinShopPrice(Model.MstCityProduct product)
     {
         if (product == null) { return 0; }
 

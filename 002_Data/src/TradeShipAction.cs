@@ -25,7 +25,7 @@ public class TradeShipAction
         return TradeShipApi.ChangeName(name).Done(d => tradeShip.UpdateTradeShip(d)).AsUnit();
     }
 
-    public Promise<Unit> SelectDestination(MstCity mstCity)
+    public Promise<Unit> SelectDestination(Model.MstCity mstCity)
     {
         return TradeShipApi.SelectDestination(mstCity).Done(d => tradeShip.UpdateTradeShip(d)).AsUnit();
     }
@@ -100,7 +100,7 @@ public class TradeShipAction
     /// Adds requireAmount of the item locally; FindByMstID must find an entry, because its result
     /// is used without a null check.
     /// </summary>
-    public Promise<Unit> UpgradeItemVend(MstItem mstItem, int requireAmount)
+    public Promise<Unit> UpgradeItemVend(Model.MstItem mstItem, int requireAmount)
     {
         return TradeShipApi.UpgradeItemVend(mstItem.Id, requireAmount)
            .Done(_ => user.Items.FindByMstID(mstItem.Id).IncreaseAmount(requireAmount));
@@ -147,7 +147,7 @@ public class TradeShipAction
     /// Each item use is capped at what the player holds, so the local count never drops below zero
     /// even if it was already out of step with the server.
     /// </summary>
-    private void ConsumeUpgradeItem(MstTradeShipUpgrade nextUpgrade)
+    private void ConsumeUpgradeItem(Model.MstTradeShipUpgrade nextUpgrade)
     {
         foreach (var itemToAmount in nextUpgrade.GenerateMaterialItems())
         {

@@ -45,7 +45,7 @@ public class TradeShipCityAction
            .Select(data => new TradeEnhanceResultModel(data));
     }
 
-    public Promise<Unit> ChargeFuel(MstCityProduct cityProduct, int amount,
+    public Promise<Unit> ChargeFuel(Model.MstCityProduct cityProduct, int amount,
         List<TradeShipProductContainerModel> exchangeContainers, int money, int crystal)
     {
         var exchangeContainerIds = exchangeContainers.Select(c => c.Id).ToList();

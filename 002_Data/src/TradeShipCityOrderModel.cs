@@ -28,7 +28,7 @@ public class TradeShipCityOrderModel
 	/// <summary>
 	/// Master情報.
 	/// </summary>
-	public MstCityOrder MstCityOrder { get; private set; }
+	public Model.MstCityOrder MstCityOrder { get; private set; }
 
 	/// <summary>
 	/// オーダーの期限が切れる時刻
@@ -63,6 +63,6 @@ public class TradeShipCityOrderModel
 	public void Update(TradeShipCityOrder data)
 	{
 		this.data = data;
-		this.MstCityOrder = new MstCityOrder(data.mstCityOrder, Game.Mst.CityOrderSheets, Game.Mst.Cities);
+		this.MstCityOrder = new Model.MstCityOrder(data.mstCityOrder, Game.Mst.CityOrderSheets, Game.Mst.Cities);
 	}
 }

@@ -90,7 +90,7 @@ public class TradeShipContainerAction
            .AsUnit();
     }
 
-    public Promise<Unit> Exchange(MstCityProduct cityProduct, int amount, List<TradeShipProductContainerModel> exchangeContainers,
+    public Promise<Unit> Exchange(Model.MstCityProduct cityProduct, int amount, List<TradeShipProductContainerModel> exchangeContainers,
         int money, int crystal, int? costumeColorId = null)
     {
         var exchangeIds = exchangeContainers.Select(c => c.Id).ToList();
@@ -119,18 +119,18 @@ public class TradeShipContainerAction
     {
         switch (container.Category)
         {
-            case MstCityProduct.Category.Item:
+            case Model.MstCityProduct.Category.Item:
                 user.Items.ObtainItem(container.MstItem.Id, 1);
                 break;
-            case MstCityProduct.Category.Costume:
+            case Model.MstCityProduct.Category.Costume:
                 user.Costumes.IncreaseAmount(container.MstCostume, container.MstCostumeColor, 1);
                 break;
-            case MstCityProduct.Category.Facility:
-            case MstCityProduct.Category.TreeFacility:
-            case MstCityProduct.Category.DecorationFacility:
+            case Model.MstCityProduct.Category.Facility:
+            case Model.MstCityProduct.Category.TreeFacility:
+            case Model.MstCityProduct.Category.DecorationFacility:
                 user.StoredFacilities.IncreaseAmount(container.MstFacility.Id, 1);
                 break;
-            case MstCityProduct.Category.Animal:
+            case Model.MstCityProduct.Category.Animal:
                 throw new NotImplementedException("Container/Edit  Removeで Animal が未実装");
             default:
                 throw new Exception("remove containerのカテゴリが変:" + container.Category);
@@ -141,18 +141,18 @@ public class TradeShipContainerAction
     {
         switch (container.Category)
         {
-            case MstCityProduct.Category.Item:
+            case Model.MstCityProduct.Category.Item:
                 user.Items.UseItem(container.MstItem.Id, 1);
                 break;
-            case MstCityProduct.Category.Costume:
+            case Model.MstCityProduct.Category.Costume:
                 user.Costumes.DecreaseAmount(container.MstCostume, container.MstCostumeColor, 1);
                 break;
-            case MstCityProduct.Category.Facility:
-            case MstCityProduct.Category.TreeFacility:
-            case MstCityProduct.Category.DecorationFacility:
+            case Model.MstCityProduct.Category.Facility:
+            case Model.MstCityProduct.Category.TreeFacility:
+            case Model.MstCityProduct.Category.DecorationFacility:
                 user.StoredFacilities.DecreaseAmount(container.MstFacility.Id, 1);
                 break;
-            case MstCityProduct.Category.Animal:
+            case Model.MstCityProduct.Category.Animal:
                 throw new NotImplementedException("Container/Edit Add で Animal が未実装");
             default:
                 throw new Exception("remove containerのカテゴリが変:" + container.Category);

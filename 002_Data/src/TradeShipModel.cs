@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UniLinq;
 using Model;
 using System;
-using Shop;
 using UniRx;
 using UnityEngine;
 

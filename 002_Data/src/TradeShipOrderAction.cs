@@ -36,7 +36,7 @@ public class TradeShipOrderAction
         }).AsUnit();
     }
 
-    public Promise<Unit> Receive(MstCityOrder mstCityOrder)
+    public Promise<Unit> Receive(Model.MstCityOrder mstCityOrder)
     {
         return TradeShipCityOrderApi.Receive(mstCityOrder.Id).Done(d => tradeShip.UpdateTradeShip(d))
            .AsUnit();

@@ -526,7 +526,7 @@ public class TreeFacility : UtilityFacilityBase
 					OnNeighborChopDownSuccess();
 
 					IngameController.Instance.Achieve(
-						MstAchievement.Categories.NeighborTreeChopDown,
+						Model.MstAchievement.Categories.NeighborTreeChopDown,
 						1 );
 				},
 				OnNeighborChopDownConflict );
@@ -630,7 +630,7 @@ public class TreeFacility : UtilityFacilityBase
 
 	void RewardDropItem()
 	{
-		MstFacilityDrop drop = this.Model.Drop;
+		Model.MstFacilityDrop drop = this.Model.Drop;
 		Vector3         p    = SingletonBehaviour<IconLauncher>.Instance.WorldToUIPoint(this.transform);
 		// At most one reward is given, in this order: crystal, then money, then one item.
 		if ( drop != null )
@@ -648,7 +648,7 @@ public class TreeFacility : UtilityFacilityBase
 			else if ( drop.MstItemId != null )
 			{
 				const int amount  = 1;
-				MstItem   mstItem = MstItem.FindById(drop.MstItemId ?? 0);
+				Model.MstItem   mstItem = Model.MstItem.FindById(drop.MstItemId ?? 0);
 				IngameController.Instance.ObtainItemWithHomingIcon(mstItem, amount, p);
 			}
 		}

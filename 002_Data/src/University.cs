@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Game;
+using static Game;
 using Model;
 using UnityEngine;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UniRx;
 using UnityEngine;
 using UniLinq;
-using Data = PrimaryGameData;
 using Model;
 
 //ユーザー

@@ -1,5 +1,4 @@
 using UniRx;
-using Data = PrimaryGameData;
 using Model;
 
 //お出かけイベント関連
