@@ -28,7 +28,7 @@ public class AdoptedChildItem : MonoBehaviour {
 	public void Initialize(NpcAvatarModel avatar) {
 		this.avatarModel = avatar;
 		this.avatarNameLabel.text = avatar.name;
-		this.ageLabel.text = AvatarDecorator.AgeText(avatar, useMark: true);
+		this.ageLabel.text = AvatarDecorator.AgeText(avatar, postFix: true);
 		this.maleIcon.SetActive(avatar.IsMale);
 		this.femaleIcon.SetActive(avatar.IsFemale);
 		// Stat labels read the stored field, which was just set to the same avatar.

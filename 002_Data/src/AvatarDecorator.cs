@@ -10,7 +10,7 @@ public static class AvatarDecorator {
 	/// e.g. 100 or -1. With postFix false the bare number or unknown text is returned without the
 	/// age template.
 	/// </summary>
-	public static string AgeText(AvatarModel avatar, bool postFix = true) {
+	public static string AgeText(this AvatarModel avatar, bool postFix = true) {
 		string str = avatar.retired || avatar.Age < 0 || avatar.Age >= 100 ? Localization.Get("Common.Avatar.UnknownAgeText") : avatar.Age.ToString();
 		return !postFix ? str : Localization.Format("Common.Avatar.AgeText", str);
 	}
@@ -64,7 +64,7 @@ public static class AvatarDecorator {
 	/// Returns an empty string for any skill type not listed, so a new skill shows blank until a
 	/// case is added here.
 	/// </summary>
-	public static string SkillText(Skill.Type type) {
+	public static string SkillText(this Skill.Type type) {
 		switch (type) {
 		case Skill.Type.Farming:
 			return Localization.Get("Common.Avatar.Skill.Farming");

@@ -52,7 +52,7 @@ public class ChurchSearchParameter
 	{
 		get
 		{
-			return rankCategory.CategoryName();
+			return MstRankDecorator.CategoryName(rankCategory);
 		}
 	}
 

@@ -122,11 +122,11 @@ public class ChurchSearchResult : MonoBehaviour
 		if (avatar.user != null)
 		{
 			UserProfileModel userProfile = avatar.UserProfile;
-			playerNameLabel.text = userProfile.FamilyName();
+			playerNameLabel.text = UserDecorator.FamilyName(userProfile);
 			MstRank mstRank = userProfile.MstRank;
 			if (mstRank != null)
 			{
-				familyRankLabel.text = mstRank.RankText();
+				familyRankLabel.text = MstRankDecorator.RankText(mstRank);
 			}
 			int seconds = GameTimeHelper.SubtractSeconds(GameTime.Now, userProfile.LastAccessedAt);
 			lastAccessedAtLabel.text = GameTimeHelper.GetAboutTimeText(seconds);
@@ -140,11 +140,11 @@ public class ChurchSearchResult : MonoBehaviour
 				bothFriendRelationshipObject.SetActive(userProfile.IsBothFriend);
 				if (userProfile.IsBothFriend)
 				{
-					bothFriendRelationshipLabel.text = userProfile.ChurchResultFriendRelationshipText();
+					bothFriendRelationshipLabel.text = UserDecorator.ChurchResultFriendRelationshipText(userProfile);
 				}
 				else if (userProfile.IsFriend)
 				{
-					friendRelationshipLabel.text = userProfile.ChurchResultFriendRelationshipText();
+					friendRelationshipLabel.text = UserDecorator.ChurchResultFriendRelationshipText(userProfile);
 				}
 			}
 			else

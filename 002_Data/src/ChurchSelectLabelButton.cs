@@ -16,7 +16,7 @@ public class ChurchSelectLabelButton : MonoBehaviour
 	/// </summary>
 	public void Initialize(MstRank.Categories category)
 	{
-		label.text = category.CategoryName();
+		label.text = MstRankDecorator.CategoryName(category);
 	}
 
 	public void Initialize(Skill.Type type, int level)

@@ -231,7 +231,7 @@ public class FacilityModel : BaseModel
 		{
 			if (mstFacility == null)
 			{
-				mstFacility = MstFacility.FindByID(mstFacilityId);
+				mstFacility = Model.MstFacility.FindByID(mstFacilityId);
 			}
 			return mstFacility;
 		}
@@ -645,7 +645,7 @@ public class FacilityModel : BaseModel
 		// interval. For example, with a WorkLoad of 100, one builder at velocity 2 from t=0 and
 		// another at velocity 3 from t=10: the first interval gives 2*10=20 work, leaving 80; the
 		// next gives velocity 5, so the end is 10 + ceil(80/5) = 26.
-		var power = MstFacility.Construction.WorkLoad;
+		double power = MstFacility.Construction.WorkLoad;
 
 		var ts = new List<GameTime>();
 

@@ -70,7 +70,7 @@ public class NeighborHeadAvatarWindow : global::WindowUI
 
 		ballon.SetActive(true);
 
-		playerName.text = visitor.FamilyName();
+		playerName.text = UserDecorator.FamilyName(visitor);
 		generation.text = Localization.Format("NeighborHeadAvatarWindow.Generation", visitor.generationNumber);
 		var mstRank = visitor.Rank;
 		rankIcon.spriteName = MstRank.GetRankIconPath(mstRank.Level);

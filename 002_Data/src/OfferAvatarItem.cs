@@ -87,10 +87,10 @@ public class OfferAvatarItem : MonoBehaviour
 		if (avatarModel.user != null)
 		{
 			var userProfile = avatarModel.UserProfile;
-			userNameLabel.text = userProfile.FamilyName();
+			userNameLabel.text = UserDecorator.FamilyName(userProfile);
 			var mstRank = userProfile.MstRank;
 			if (mstRank != null)
-				familyRankLabel.text = mstRank.RankText();
+				familyRankLabel.text = MstRankDecorator.RankText(mstRank);
 		}
 
 		avatarNameLabel.text = avatarModel.name;

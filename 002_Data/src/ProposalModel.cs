@@ -168,7 +168,7 @@ public class ProposalModel : BaseModel
 	/// A rank level higher by 1 adds 3 points. Example: levels 5 vs 7 give 6, ages 20 vs 18 give 2,
 	/// charm gives 10, personality 40 vs favorite 30 gives -5. The total is 13.
 	/// </summary>
-	public static int AffinityPoint(AvatarModel fromAvatar, AvatarModel toAvatar, MstRank myRank, MstRank targetRank)
+	public static int AffinityPoint(AvatarModel fromAvatar, AvatarModel toAvatar, Model.MstRank myRank, Model.MstRank targetRank)
 	{
 		// Returns -1 when a rank is missing. This value can also come from a real result, so
 		// callers cannot always tell the two apart.

@@ -173,7 +173,7 @@ public static class TradeDecorator {
 		return Localization.Format("TradeShip.TradeShipStatusView.SpeedLabel", velocity / 10.0f);
 	}
 
-	public static string StatusDurability(TradeShipModel tradeShip, bool colorTag)
+	public static string StatusDurability(TradeShipModel tradeShip, bool colorTag = true)
 	{
 		var current = tradeShip.CurrentDurability.ToString();
 		var max = "/" + tradeShip.MaxDurability;
@@ -191,7 +191,7 @@ public static class TradeDecorator {
 		return current + max;
 	}
 
-	public static string StatusFuel(TradeShipModel tradeShip, bool colorTag)
+	public static string StatusFuel(TradeShipModel tradeShip, bool colorTag = true)
 	{
 		var text = GameTimeHelper.GetHourMiniteText(tradeShip.CurrentFuelSeconds, true);
 		if (colorTag) {
@@ -207,7 +207,7 @@ public static class TradeDecorator {
 		return text;
 	}
 
-	public static string StatusMaxFuel(TradeShipModel tradeShip, bool colorTag)
+	public static string StatusMaxFuel(TradeShipModel tradeShip, bool colorTag = true)
 	{
 		var text = GameTimeHelper.GetHourMiniteText(tradeShip.MaxFuelSeconds, true);
 		if (colorTag) {
@@ -325,7 +325,7 @@ public static class TradeDecorator {
         Worst,
     }
 
-    public static VoyageAppraisal RateToVoyageAppraisal(float rate)
+    public static VoyageAppraisal RateToVoyageAppraisal(this float rate)
     {
         // Thresholds: 1.0 and above Perfect, 0.8 Usualy, 0.4 Bad, below that Worst.
         if (rate >= 1.0f) { return VoyageAppraisal.Perfect; }
@@ -334,7 +334,7 @@ public static class TradeDecorator {
         return VoyageAppraisal.Worst;
     }
 
-    public static string CreateVoyageCompleteText(VoyageAppraisal appraisal, int random, TradeShipVoyageEventModel voyageEvent)
+    public static string CreateVoyageCompleteText(this VoyageAppraisal appraisal, int random, TradeShipVoyageEventModel voyageEvent)
     {
         // Picks one of three text variants; a negative random gives a remainder of -2..0, so
         // pattern would be -1..1 and can fail the range check.
@@ -362,7 +362,7 @@ public static class TradeDecorator {
     }
 
     /// <summary>航海終了画面のアバター表情</summary>
-    public static AnimationRequest ApparaisalToAvatarAnimation(VoyageAppraisal appraisal)
+    public static AnimationRequest ApparaisalToAvatarAnimation(this VoyageAppraisal appraisal)
     {
         switch (appraisal)
         {
@@ -441,7 +441,7 @@ public static class TradeDecorator {
         return Localization.Get("TradeShip.VoyageDiary.VoyageSkill.Failure");
     }
 
-    public static string AppraisalToSound(VoyageAppraisal appraisal)
+    public static string AppraisalToSound(this VoyageAppraisal appraisal)
     {
         switch (appraisal)
         {

@@ -89,7 +89,7 @@ public class TradeExchangeConfirmWindow : CrystalRequestConfirmWindow
         // The shown fuel after loading is capped at the ship's maximum; example: 80 current plus
         // 50 charged with max 100 shows 100.
         var chargedFuel = Mathf.Clamp(chargeFuel+tradeShip.CurrentFuel, 0, tradeShip.MaxFuel);
-        currentFuelLabel.text = TradeDecorator.StatusFuel(tradeShip, append:false);
+        currentFuelLabel.text = TradeDecorator.StatusFuel(tradeShip, colorTag:false);
         chargeFuelLabel.text = TradeDecorator.StatusFuel(chargedFuel);
         Initialize(city, targetProduct, targetProductAmount, cityCostumeColorId, containers, additionalMoney, crystalRequest);
     }

@@ -526,7 +526,7 @@ public class TreeFacility : UtilityFacilityBase
 					OnNeighborChopDownSuccess();
 
 					IngameController.Instance.Achieve(
-						Model.MstAchievement.Categories.NeighborTreeChopDown,
+						global::Model.MstAchievement.Categories.NeighborTreeChopDown,
 						1 );
 				},
 				OnNeighborChopDownConflict );
@@ -648,7 +648,7 @@ public class TreeFacility : UtilityFacilityBase
 			else if ( drop.MstItemId != null )
 			{
 				const int amount  = 1;
-				Model.MstItem   mstItem = Model.MstItem.FindById(drop.MstItemId ?? 0);
+				Model.MstItem   mstItem = global::Model.MstItem.FindById(drop.MstItemId ?? 0);
 				IngameController.Instance.ObtainItemWithHomingIcon(mstItem, amount, p);
 			}
 		}
