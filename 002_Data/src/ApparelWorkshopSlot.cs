@@ -107,8 +107,8 @@ public class ApparelWorkshopSlot : FacilitySlot
             return;
         }
 
-        slotModel = FacilitySlotModel.CreateTo(facility.Model, avatarModel: avatarModel,
-            mstItemRecipe: mstItemRecipe, mstCostumeColor: mstCostumeColor);
+        slotModel = FacilitySlotModel.CreateTo(facility.Model, avatar: avatarModel,
+            recipe: mstItemRecipe, mstCostumeColor: mstCostumeColor);
 
         // The request is queued before the items are used up locally, so the local inventory is
         // reduced without waiting for the server.

@@ -301,7 +301,7 @@ public class AvatarWidgetView : NavigationUI
         this.avatars = new List<AvatarModel>() { avatar };
 
         // The theme is picked from the avatar's sex before the widgets are instantiated.
-        theme = avatar.IsMale ? SharedPrefab.Find<UITheme>("MaleTheme") : SharedPrefab.Find<UITheme>("FemaleTheme");
+        Theme = avatar.IsMale ? SharedPrefab.Find<UITheme>("MaleTheme") : SharedPrefab.Find<UITheme>("FemaleTheme");
 
         InitializeWidgets();
 

@@ -56,7 +56,7 @@ public class ButlerMenuWindow : WindowUI
         }
         // NGUIControl is set on every path here, either from the collaboration call or the
         // fallback.
-        NGUIControl.SetDirection(isLeft: true, isRight: false);
+        NGUIControl.SetDirection(isFront: true, isLeft: true);
 
         //コラボ中はイベント中オブジェクトを有効化
         if (isCollaboEvent == true)

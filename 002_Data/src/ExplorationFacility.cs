@@ -71,7 +71,7 @@ public class ExplorationFacility : FacilityBase
                 // always gets an avatar.
                 e.Avatar = GetHandoffButler();
             }
-            LinkAvatar(e.Avatar, immediate: true, overrideAnimationName: OverrideAnimationName());
+            LinkAvatar(e.Avatar, restore: true, overrideAnime: OverrideAnimationName());
         }
         StartExploring();
     }
@@ -118,7 +118,7 @@ public class ExplorationFacility : FacilityBase
                 explorer.Avatar  = avatar;
 
             var slot = new ExplorationSlot();
-            slot.Initialize(this, explorer, onCollected: OnCollected);
+            slot.Initialize(this, explorer, onCollectItem: OnCollected);
             explorationSlots.Add(slot);
         }
     }
@@ -246,7 +246,7 @@ public class ExplorationFacility : FacilityBase
         {
             var explorer = tempExplorers[i];
             // Avatars walk off two seconds apart: the third one leaves after 4 seconds.
-            LinkAvatar(explorer.Avatar, immediate: false, overrideAnimationName: OverrideAnimationName(), delaySeconds: i * 2f);
+            LinkAvatar(explorer.Avatar, restore: false, overrideAnime: OverrideAnimationName(), delaySeconds: i * 2f);
         }
 
         var useCrystal =
@@ -291,8 +291,8 @@ public class ExplorationFacility : FacilityBase
         counter             = new ExplorationCounter(Model.explorers.Count);
         var gameTime        = explorer.returnAt;
         counter.Initialize(
-            returnTime      : gameTime,
-            durationSeconds : explorer.GoingDuration
+            endTime         : gameTime,
+            totalSeconds    : explorer.GoingDuration
         );
         counter.OnProgress  = Progress;
         counter.OnCompleted = Completed;

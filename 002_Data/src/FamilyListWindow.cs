@@ -37,11 +37,11 @@ public class FamilyListWindow : WindowUI
 
     void CollectFamily()
     {
-        father   = allFamily.FindFather( baseAvatar, includeDivideAvatar: false );
-        mother   = allFamily.FindMother( baseAvatar, includeDivideAvatar: false );
+        father   = allFamily.FindFather( baseAvatar, adoptedIsChild: false );
+        mother   = allFamily.FindMother( baseAvatar, adoptedIsChild: false );
         spouse   = allFamily.FindSpouse( baseAvatar );
-        children = allFamily.CollectChildren( baseAvatar, sorted: false, includeDivideAvatar: false );
-        siblings = allFamily.CollectSiblings( baseAvatar, sorted: false, includeDivideAvatar: false );
+        children = allFamily.CollectChildren( baseAvatar, adoptedIsChild: false );
+        siblings = allFamily.CollectSiblings( baseAvatar, adoptedIsChild: false );
     }
     
     void UpdateListView()

@@ -135,7 +135,7 @@ public class Indicator : BaseUI
     // 破壊時のナビゲーションからの削除処理
     if(popOnDestroy && (navigation != null)) {
       if(navigation.TopUI == this) {
-        navigation.PopUI(popDone: true);
+        navigation.PopUI(animation: true);
       } else {
         navigation.RemoveUI(this);
       }

@@ -32,7 +32,7 @@ public class LocationAvatarSelectItem : MonoBehaviour
 		// The option is set before Initialize so that the icons are drawn with it.
 		this.avatarPanel.Option = new AvatarPanel.IconOption() { head = true, marriageActivity = true };
 		this.avatarPanel.Initialize(this.avatar, flip: true,
-			motion: AnimationRequest.Avatar.Idle());
+			animRequest: AnimationRequest.Avatar.Idle());
 		this.avatarPanel.SetScale(1.1f);
 
 		// 名称、年齢描画

@@ -37,7 +37,7 @@ public class LocationAvatarSelectPlaceHolder : MonoBehaviour
 		this.ageLabel.gameObject.SetActive(false);
 		this.maleIcon.gameObject.SetActive(false);
 		this.femaleIcon.gameObject.SetActive(false);
-		this.rankLabel.text = MstRankDecorator.RankText(user.MstRank, withName: false);
+		this.rankLabel.text = MstRankDecorator.RankText(user.MstRank, isNewLine: false);
 		// 所属グループ
 		this.familyNameLabel.text = UserDecorator.FamilyName(user);
 	}
@@ -57,7 +57,7 @@ public class LocationAvatarSelectPlaceHolder : MonoBehaviour
 		this.ageLabel.gameObject.SetActive(false);
 		this.maleIcon.gameObject.SetActive(false);
 		this.femaleIcon.gameObject.SetActive(false);
-		this.rankLabel.text = MstRankDecorator.RankText(user.MstRank, withName: false);
+		this.rankLabel.text = MstRankDecorator.RankText(user.MstRank, isNewLine: false);
 		// 所属グループ
 		this.familyNameLabel.text = UserDecorator.FamilyName(user);
 	}
@@ -86,7 +86,7 @@ public class LocationAvatarSelectPlaceHolder : MonoBehaviour
 		this.avatarPanel.Option = new AvatarPanel.IconOption() { head = true, marriageActivity = true };
 		this.avatarPanel.Initialize(avatar,
 			flip: this.flip,
-			motion: animRequest
+			animRequest: animRequest
 			);
 		this.avatarPanel.SetScale(1.5f);
 		this.uiAvatarIcon.SetNGUIAvatar(this.avatarPanel.Control);

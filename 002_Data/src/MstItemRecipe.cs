@@ -245,7 +245,7 @@ public class MstItemRecipe : IIdentifiedModel
     /// </summary>
     /// <returns>製作時間（秒）</returns>
     /// <param name="avatar">アバター</param>
-    public double CompleteSeconds(AvatarModel avatar)
+    public double CompleteSeconds(AvatarModel avatar = null)
     {
         // Duration is divided by the avatar's work velocity, then floored; for example, 100
         // seconds at velocity 1.5 gives 66 seconds.

@@ -125,7 +125,7 @@ public class NGUIAvatarControl : NGUIAvatarBase
 		return "FacilityAction";
 	}
 
-	public void SwitchedToCutinAnimation(CutinType type, int assignNumber)
+	public void SwitchedToCutinAnimation(CutinType type, int assignNumber = 0)
 	{
 		animControl.ChangeCutinAnimation(type, assignNumber);
 	}

@@ -559,14 +559,14 @@ public class NurseryFacility : RankUpFacilityBase
             // here.
             npcMaidAvatar = AvatarManager.NpcAvatars.CallAvatar(DummyType.Maid, MaidPos, true);
             npcMaidAvatar.TileObject = null;
-            npcMaidAvatar.SetDirection(true);
+            npcMaidAvatar.SetDirection(true, npcMaidAvatar.IsLeft);
         }
         else if (targetUV != null)
         {
             npcMaidAvatar = AvatarManager.NpcAvatars.CallAvatar(DummyType.Maid, FarmRoot.Territory.Tiles.UVToWorld(targetUV.Value), false, FarmRoot.FixedObjects.FarmEntrance);
             npcMaidAvatar.onArrivedTarget = c =>
                                             {
-                c.SetDirection(true);
+                c.SetDirection(true, c.IsLeft);
                 if (onTargetArrived != null)
                 {
                     onTargetArrived();
@@ -579,7 +579,7 @@ public class NurseryFacility : RankUpFacilityBase
             npcMaidAvatar.SetComStatus(ComStatus.MaidWalk);
             npcMaidAvatar.onArrivedTarget = c =>
                                             {
-                c.SetDirection(true);
+                c.SetDirection(true, c.IsLeft);
                 // On arrival the maid is detached from this facility's tile.
                 c.TileObject = null;
                 if (onTargetArrived != null)
@@ -605,7 +605,7 @@ public class NurseryFacility : RankUpFacilityBase
         }
 
         npcMaidAvatar = AvatarManager.NpcAvatars.CallAvatar(DummyType.Maid, MaidPos, true);
-        npcMaidAvatar.SetDirection(true);
+        npcMaidAvatar.SetDirection(true, npcMaidAvatar.IsLeft);
     }
 
     void OnMaidTap(bool isHome, AvatarControl control)

@@ -55,7 +55,7 @@ public class OwnerInfoView : MonoBehaviour
         // The rank label keeps its prefab text when the owner has no rank.
         if (owner.MstRank != null)
         {
-            familyRankLabel.text = MstRankDecorator.RankText(owner.MstRank, hasIcon: false);
+            familyRankLabel.text = MstRankDecorator.RankText(owner.MstRank, isNewLine: false);
         }
         userNameLabel.text = UserDecorator.FamilyName(owner);
 

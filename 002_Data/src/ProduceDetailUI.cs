@@ -65,7 +65,7 @@ public class ProduceDetailUI : MonoBehaviour
     /// Rebuilds the panel for one recipe; it is called again on every press, so every label and
     /// child must be reset here.
     /// </summary>
-    public void Initialize(MstItemRecipe recipe, AvatarModel avatar)
+    public void Initialize(MstItemRecipe recipe, AvatarModel avatar = null)
     {
         var ingredients = recipe.Ingredients;
         var ingredientCount = ingredients.Count;

@@ -113,7 +113,7 @@ public class ProposalModel : BaseModel
 		return SentProposalApi.Create(fromAvatarId, toAvatarId, approach);
 	}
 
-	public Promise<Unit> Cancel(bool isUseCrystal)
+	public Promise<Unit> Cancel(bool isUseCrystal = false)
 	{
 		return SentProposalApi.Cancel(this, isUseCrystal);
 	}

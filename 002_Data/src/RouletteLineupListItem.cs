@@ -46,7 +46,7 @@ public class RouletteLineupListItem : MonoBehaviour
 
 	private void UpdateView()
 	{
-		banner.LoadImage(oprRoulette.bannerImagePath, dynamicResource: true);
+		banner.LoadImage(oprRoulette.bannerImagePath, enableLoadingIcon: true);
 		UpdateSaleView();
 		UpdateBonusView();
 		flavorTextLabel.text = oprRoulette.flavorText;

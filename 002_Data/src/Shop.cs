@@ -783,10 +783,10 @@ public class Shop : BaseUI
                 _currentCategoryMstShops = list.FindAll((m) => Model.MstShop.SubCategories.Road == m.SubCategory);
                 break;
             case DecoCategorySelector.Category.Crystal:
-                _currentCategoryMstShops = list.FindAll((m) => m.IsCrystalOnly());
+                _currentCategoryMstShops = list.FindAll((m) => m.IsCrystalOnly(Game.User.AmountOfHavingFacility(m.PurchasableId)));
                 break;
             case DecoCategorySelector.Category.Money:
-                _currentCategoryMstShops = list.FindAll((m) => m.Price() > 0);
+                _currentCategoryMstShops = list.FindAll((m) => m.Price(Game.User.AmountOfHavingFacility(m.PurchasableId)) > 0);
                 break;
             case DecoCategorySelector.Category.Action:
                 _currentCategoryMstShops = list.FindAll((m) => m.Playable);

@@ -80,7 +80,7 @@ public class ShopStorage : BaseSQLiteStorage<ShopRecord>
 		}
 		Transaction.Execute(delegate
 		{
-			List<int> ids = MstShop.FindAllByRequiredLevel(beforeLevel, afterLevel).ConvertAll<int>((MstShop s) => s.Id).ToArray<int>().ToList<int>();
+			List<int> ids = Game.Mst.Shops.FindAll((MstShop s) => s.Configs.Exists(c => beforeLevel < c.RequiredLevel && c.RequiredLevel <= afterLevel)).ConvertAll<int>((MstShop s) => s.Id).ToArray<int>().ToList<int>();
 			TableQuery<ShopRecord> deleteRecords = ShopRecord.Table().Where((ShopRecord r) => ids.Contains(r.itemId));
 			foreach (ShopRecord shopRecord in deleteRecords)
 			{

@@ -151,7 +151,7 @@ public class ShoppingCartItem : MonoBehaviour
             return;
         }
 
-        candidates.SortForWork();
+        candidates.SortForWork(null);
         avatarSelectWindow = SingletonBehaviour<UIManager>.Instance.PresentUI<AvatarSelectWindow>();
         // Exactly one avatar is picked, which is why OpenItemSelectMenu reads only
         // selectAvatars[0].

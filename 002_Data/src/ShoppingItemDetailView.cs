@@ -165,7 +165,7 @@ public class ShoppingItemDetailView : MonoBehaviour
 	{
 		if (avatar == null) { return; }
 		int timeSeconds = ShoppingCartModel.ShoppingTimeSec(this.avatar);
-		timeLabel.text = GameTimeHelper.GetTimeText(timeSeconds, withDay: false, abbreviation: false);
+		timeLabel.text = GameTimeHelper.GetTimeText(timeSeconds, false, false);
 	}
 
 	private void UpdateAvatarCount()

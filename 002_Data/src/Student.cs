@@ -181,7 +181,7 @@ public class Student : FieldObject
             if (path != null && path.Count > 2)
             {
                 Vector2 localSpace = school.transform.InverseTransformPoint(avatarControl.Position);
-                Vector2 np = Geometry.GetNearestPoint<Vector2>(new Segment2D(path[0], path[1]), localSpace);
+                Vector2 np = Geometry.GetNearestPoint(new Segment2D(path[0], path[1]), localSpace);
 
                 if ((np - localSpace).magnitude >= distEpsilon)
                 {

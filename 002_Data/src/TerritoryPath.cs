@@ -84,7 +84,7 @@ public class TerritoryPath
         /// <summary>
         /// 移動先の座標
         /// </summary>
-        public override List<Location> GetJoinLocation(Location targetLoc)
+        public List<Location> GetJoinLocation(Location targetLoc)
         {
             if (type == Type.Tile)
             {
@@ -99,7 +99,7 @@ public class TerritoryPath
         /// <summary>
         /// 目的地までのマンハッタン距離を求める
         /// </summary>
-        public override float CulculateHeuristic(Location targetLoc)
+        public float CulculateHeuristic(Location targetLoc)
         {
             // A non-SearchLocation target gets float.MaxValue, so it is never preferred.
             bool cond = targetLoc is SearchLocation;
@@ -146,7 +146,7 @@ public class TerritoryPath
             return heuristic;
         }
 
-        public override bool Equals(Location loc)
+        public bool Equals(Location loc)
         {
             bool cond = loc is SearchLocation;
             if (!cond) return false;

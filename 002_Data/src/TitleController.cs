@@ -38,12 +38,12 @@ public class TitleController : SceneController
 			// The white screen opens under the Attention screen, which becomes the transitioner.
 			// LoadSceneRoutine later transits the white screen with a fade.
 			this.whiteScreen = UIManager.Instance.GenerateUI<ScreenTransition>("WhiteScreen");
-			this.whiteScreen.Open(instant: false);
+			this.whiteScreen.Open(false);
 
 			// This replaces the default transitioner only until sawAttention is set, so later
 			// visits use base.InitTransition.
 			this.transitioner = UIManager.Instance.GenerateUI<ScreenTransition>("Attention");
-			this.transitioner.Open(instant: false);
+			this.transitioner.Open(false);
 		}
 		else
 		{
@@ -62,7 +62,7 @@ public class TitleController : SceneController
 		{
 			// These steps must run in order: fade, then hold the notice, then set the flag. If the
 			// flag were set earlier, a scene reload during the wait would skip the notice.
-			yield return StartCoroutine(this.whiteScreen.Transit(fade: true));
+			yield return StartCoroutine(this.whiteScreen.Transit(true));
 			yield return StartCoroutine(this.WaitTimeOrInput());
 			// The flag is static, so the notice appears once per app process, not once per title
 			// visit.
@@ -147,7 +147,7 @@ public class TitleController : SceneController
 		// The environment is refreshed again without a dialog. Input is locked with a transparent
 		// overlay until the scene moves.
 		Game
-			.UpdateAppEnvironment(showDialog: false)
+			.UpdateAppEnvironment(ignoreError: true)
 			.WithLock(UIManager.LockType.Transparent)
 			.Done(_ => this.MoveScene("Ingame"));
 	}

@@ -33,7 +33,7 @@ public class TradeCityRepairWindow : WindowUI
 		// accepts, so the shown crystal count drops on success alone.
 		var window = UseDiamondWindow.GenerateYesNo(Localization.Get("TradeShip.VoyageRepair.CrystalConfirm"), needCrystal, string.Empty);
 		window.onUseCrystal = apply => {
-			TradeManager.ShipController.CityRepair(useCrystal:true)
+			TradeManager.ShipController.CityRepair(withCrystal:true)
 				.Done(_ => {
 					apply(needCrystal, UnityEngine.Vector3.zero);
 					Close();
@@ -58,7 +58,7 @@ public class TradeCityRepairWindow : WindowUI
 
 			// On a conflict this window closes before the server message is shown, so the player
 			// never returns to a stale repair cost.
-			TradeManager.ShipController.CityRepair(useCrystal: false)
+			TradeManager.ShipController.CityRepair(withCrystal: false)
 				.WithLock(UIManager.LockType.Transparent)
 				.Done(__ => Close())
 				.Conflict(__ => Close())

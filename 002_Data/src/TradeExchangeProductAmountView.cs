@@ -104,7 +104,7 @@ public class TradeExchangeProductAmountView : BaseUI
     {
         // Leaving resets the amount so the next product starts from one.
         SetAmount(minAmount);
-        Suspend();
+        Suspend(true);
         onBack();
     }
 

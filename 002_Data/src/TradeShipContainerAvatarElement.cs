@@ -28,10 +28,10 @@ public class TradeShipContainerAvatarElement : TradeShipContainerAvatarBaseEleme
             avatarPanel.Option = AvatarPanel.IconOption.None;
         }
         avatarPanel.Initialize(
-            model: avatar, 
-            equipmentId: null, 
-            forEquipmentView: false,
-            request: null
+            avatar, 
+            null, 
+            false,
+            null
         );
         avaterIcon.SetNGUIAvatar(avatarPanel.Control);
 

@@ -403,7 +403,7 @@ public class TradeShipHarbor : TileObject, ILayoutBehaviour
 		if (IngameController.Layout.EditTarget == null)
 		{
 			//アバターの作業履歴を降ろされた建物IDに変更する
-			control.ModelData.RegisterWorkHistory();
+			control.ModelData.RegisterWorkHistory(null);
 		}
 
 		control.Unassign();

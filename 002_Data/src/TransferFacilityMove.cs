@@ -175,7 +175,7 @@ public class TransferShopPurchase : TransferFacilityMove
 	{
 		if(editTarget != null)
 		{
-			shop.RebirthFacility(isUseStock: true)
+			shop.RebirthFacility(editMode: true)
 				.Done(f => SingletonBehaviour<FacilityManager>.Instance.PutToField(f))
 				.Done(f => {
 					var stocks = editTarget.FindStocks(f.Model.mstFacilityId);
@@ -205,7 +205,7 @@ public class TransferShopPurchase : TransferFacilityMove
 		}
 		else
 		{
-			shop.RebirthFacility(isUseStock: false)
+			shop.RebirthFacility(editMode: false)
 				.Done(f => SingletonBehaviour<FacilityManager>.Instance.PutToField(f))
 				.Done(f => SingletonBehaviour<FacilityManager>.Instance.SetToCollection(f.Model))
 				.Done(f => f.Model.Set())
@@ -220,7 +220,7 @@ public class TransferShopPurchase : TransferFacilityMove
 	{
 		if(editTarget != null)
 		{
-			shop.BuyFacility(isUseStock: true)
+			shop.BuyFacility(editMode: true)
 				.Done(i => SingletonBehaviour<FacilityManager>.Instance.PutToField(i.facility))
 				.Then(i =>
 					i.facility.Model.Create(i.usedCrystal, true)
@@ -234,7 +234,7 @@ public class TransferShopPurchase : TransferFacilityMove
 		}
 		else
 		{
-			shop.BuyFacility(isUseStock: false)
+			shop.BuyFacility(editMode: false)
 				.Done(i => SingletonBehaviour<FacilityManager>.Instance.PutToField(i.facility))
 				.Done(i => SingletonBehaviour<FacilityManager>.Instance.AddToCollection(i.facility.Model))
 				.Done(i => i.facility.Model.Create(i.usedCrystal, false).AddTo(shop))

@@ -257,7 +257,7 @@ public class TreeFacility : UtilityFacilityBase
 			{
 				// Every slot restarts production with the tree's first recipe, and the latest end
 				// time drives the notification.
-				slot.Utilize(this.GetTreeItemRecipe());
+				slot.Utilize(this.GetTreeItemRecipe(), null, false);
 
 				if ( slot.SlotModel != null
 				&& endAt < slot.SlotModel.endAt )

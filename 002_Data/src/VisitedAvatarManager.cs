@@ -111,7 +111,7 @@ public class VisitedAvatarManager : ControlManagerBase
         }
         if (control == null)
         {
-            control = AvatarManager.NpcAvatars.CallAvatar(DummyType.Butler);
+            control = AvatarManager.NpcAvatars.CallAvatar(DummyType.Butler, ComStatus.VisitedNeighbor);
         }
         
         var teacher = FarmRoot.Instance.Instantiate<TeacherButler>(teacherButlerPrefab);
