@@ -81,7 +81,7 @@ public class AdjustHelper
 
     private static bool isProduction
     {
-        get { return AppEnvironment.Option.Release == AppConfig.Environment.Current; }
+        get { return AppEnvironment.Option.Production == AppConfig.Environment.Current; }
     }
 
     private static bool isStaging

@@ -168,7 +168,7 @@ public class AvatarControl : FieldAvatarBase {
         // 移動クラステーブルの制作
         this.moveStateTable = new Move2DBase[]{ 
             new Move2DStop(this.transform), 
-            new Move2DUniformLinear(this.transform, DefaultUniformSpeed, Move2DBase.Mode.Time),
+            new Move2DUniformLinear(this.transform, DefaultUniformSpeed, Move2DBase.Mode.World),
         };
 
         // 初期化
@@ -198,7 +198,7 @@ public class AvatarControl : FieldAvatarBase {
         this.partsRenderer = this.GetComponent<AvatarPartsRenderer>();
 
         // Replaces the moving entry with half the default speed (45 instead of 90).
-        this.moveStateTable[1] = new Move2DUniformLinear(this.transform, 45f, Move2DBase.Mode.Time);
+        this.moveStateTable[1] = new Move2DUniformLinear(this.transform, 45f, Move2DBase.Mode.World);
     }
 
     /// <summary>
@@ -849,12 +849,12 @@ public class AvatarControl : FieldAvatarBase {
             return;
         }
 
-        if (model.State == NurseryFacilityStudentModel.States.Normal) {
+        if (model.State == NurseryFacilityStudentModel.States.Pleasure) {
             return;
         }
 
         this.SetDirection(true, this.dirStatus.IsLeft);
-        // Angry sleeps and Expressionless overrides the animation. Normal returns earlier without
+        // Angry sleeps and Expressionless overrides the animation. Pleasure returns earlier without
         // changes.
         if (model.State == NurseryFacilityStudentModel.States.Angry) {
             this.SetActionStatus(ActionStatus.Sleep);
@@ -884,7 +884,7 @@ public class AvatarControl : FieldAvatarBase {
         if (model.State == NurseryFacilityStudentModel.States.Angry) {
             this.SetActionStatus(ActionStatus.Sleep);
         }
-        else if (model.State == NurseryFacilityStudentModel.States.Normal) {
+        else if (model.State == NurseryFacilityStudentModel.States.Pleasure) {
             this.SetActionStatus(ActionStatus.Happy);
         }
         else if (model.State == NurseryFacilityStudentModel.States.Expressionless) {
@@ -4895,8 +4895,8 @@ public class AvatarControl : FieldAvatarBase {
                 if ( this.pathTracer.IsEndPoint ) {
                     // 作業地点の指定に従って向きを変えて作業する
                     var property = this.GetVertexProperty(this.targetIndex);
-                    bool front = (property.vertical == VertexProperty.Vertical.None) ? this.avatar.IsFront : property.vertical == VertexProperty.Vertical.Down;
-                    bool left = (property.horizon == VertexProperty.Horizon.None) ? this.avatar.IsLeft : property.horizon == VertexProperty.Horizon.Left;
+                    bool front = (property.vertical == VertexProperty.Vertical.Keep) ? this.avatar.IsFront : property.vertical == VertexProperty.Vertical.Down;
+                    bool left = (property.horizon == VertexProperty.Horizon.Keep) ? this.avatar.IsLeft : property.horizon == VertexProperty.Horizon.Left;
                     this.avatar.SetDirection(front, left);
 
                     this.avatar.comControl.SetInput(AvatarControl.ComInput.Working);

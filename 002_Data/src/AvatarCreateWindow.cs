@@ -35,7 +35,7 @@ public class AvatarCreateWindow : BaseUI
         base.Awake();
 
         this.localNavigation =
-                new NavigationController(this, NavigationController.NavigationType.Local)
+                new NavigationController(this, NavigationController.NavigationType.Stack)
                 {
                     OnPushUI = this.OnPushUI,
                     OnPopUI = this.OnPopUI

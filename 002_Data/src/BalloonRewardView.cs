@@ -88,9 +88,9 @@ public class BalloonRewardView : BaseUI
 	public override void Awake()
 	{
 		base.Awake();
-		// Special navigation gives this screen its own controller for the tab views it adds as
+		// A stack navigation gives this screen its own controller for the tab views it adds as
 		// children.
-		this.localNavigation = new NavigationController(this, NavigationController.NavigationType.Special);
+		this.localNavigation = new NavigationController(this, NavigationController.NavigationType.Stack);
 	}
 
 	/// <summary>

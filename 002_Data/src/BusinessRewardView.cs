@@ -76,7 +76,7 @@ public class BusinessRewardView : BaseUI
     public override void Awake()
     {
         base.Awake();
-        this.localNavigation = new NavigationController(this, NavigationController.NavigationType.NavigationPopType);
+        this.localNavigation = new NavigationController(this, NavigationController.NavigationType.Stack);
     }
 
     private void Start()

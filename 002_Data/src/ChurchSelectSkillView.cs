@@ -25,7 +25,7 @@ public class ChurchSelectSkillView : ChurchSelectUI
 		// Numbers the buttons from 1 across every type and level, so the zero-padded prefix keeps
 		// them in creation order when the grid sorts by name.
 		int index = 1;
-		for (int i = (int)Skill.Type.Knight; i <= (int)Skill.Type.Writer; ++i)
+		for (int i = (int)Skill.Type.BeginType; i <= (int)Skill.Type.LastType; ++i)
 		{
 			for (int level = levelMin; level <= levelMax; ++level)
 			{

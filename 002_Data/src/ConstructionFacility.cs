@@ -174,7 +174,7 @@ public class ConstructionFacility : FacilityBase
         {
             switch (Model.ConstructionStatus)
             {
-                case FacilityModel.Construction.Status.Wait:
+                case FacilityModel.Construction.Status.Waiting:
                     OpenAvatarMenu();
                     break;
 

@@ -192,7 +192,7 @@ public class DNAManipulate : DNACommon
 	{
 		AvatarModel.Traits.Option op = AvatarModel.Traits.Option.None;
 		if (category == Model.MstAvatarTrait.Categories.Eye) {
-			if (eyeTab.CurrentDNAEyeTabType == DNAEyeTab.DNAEyeTabType.Left) {
+			if (eyeTab.CurrentDNAEyeTabType == DNAEyeTab.DNAEyeTabType.LeftEye) {
 				op = AvatarModel.Traits.Option.LeftEye;
 			}
 			else

@@ -152,7 +152,7 @@ public class DecorationFacility : FacilityBase
 		if (property.enabled == false) {
 			return;
 		}
-		if (property.Type == SwingTreeProperty.SwingType.Null) {
+		if (property.Type == SwingTreeProperty.SwingType.None) {
 			return;
 		}
 

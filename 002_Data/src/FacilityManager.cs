@@ -43,7 +43,7 @@ public class FacilityManager : SingletonBehaviour<FacilityManager> {
 
 	[Serializable]
 	class OverrideUVDirection {
-		public Model.FacilityCategory category = Model.FacilityCategory.Unknown;
+		public Model.FacilityCategory category = (Model.FacilityCategory)(-1);
 		public GridUV uv;
 		public FacilityModel.Direction direction;
 	}

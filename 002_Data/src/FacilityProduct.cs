@@ -119,7 +119,7 @@ public class FacilityProduct : FieldObject
         // made. Any grade not handled below keeps Diploma_00.
         var grade = university.PresumeReceiveReportGrade(degree);
         var path = "Icons/Item/Diploma_00";
-        if (grade == UniversityReportModel.Grade.Top)
+        if (grade == UniversityReportModel.Grade.Excellent)
         {
             if (degree.IsTop)
             {

@@ -139,7 +139,7 @@ public class Game: System.IDisposable
         return Api.GameApi.CheckVersionEndpoint(ignoreError).Select(appEnv => {
             // A "review" endpoint forces the production environment before the update is applied.
             if (appEnv.endpoint == "review") {
-                AppConfig.Environment.Current = AppEnvironment.Option.production;
+                AppConfig.Environment.Current = AppEnvironment.Option.Production;
             }
 
             AppConfig.Environment.Update(appEnv);

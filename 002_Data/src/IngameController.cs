@@ -1811,9 +1811,9 @@ public class IngameController : SceneController
         // 表示を終了しquitさせたら遷移する用のUIは、UIManager側でsetActive(false)を実行するので
         // gameObject付きで生存していることを確認
         // ※マスタ取得でも同じ事が言えるので、if文の中で切り替えの必要がある為ここでは汎用化しない
-        case BaseUI.CloseType.UI:
+        case BaseUI.CloseType.Destroy:
         {
-          // For CloseType.UI the wait uses Unity's overloaded null check, so it ends once the UI
+          // For CloseType.Destroy the wait uses Unity's overloaded null check, so it ends once the UI
           // object is destroyed.
           while (ui != null)
           {
@@ -1823,9 +1823,9 @@ public class IngameController : SceneController
           break;
         }
 
-        case BaseUI.CloseType.GameObject:
+        case BaseUI.CloseType.Disable:
         {
-          // For CloseType.GameObject the UI stays alive and is only deactivated, so the wait
+          // For CloseType.Disable the UI stays alive and is only deactivated, so the wait
           // watches activeSelf instead.
           while (ui.gameObject.activeSelf)
           {
@@ -1835,7 +1835,7 @@ public class IngameController : SceneController
           break;
         }
 
-        case BaseUI.CloseType.All:
+        case BaseUI.CloseType.None:
           break;
       }
     }

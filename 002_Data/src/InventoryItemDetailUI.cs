@@ -57,7 +57,7 @@ public class InventoryItemDetailUI : BaseUI
 
 		string skillName;
 		// A recipe with no skill type or a required level of 0 shows the "None" skill name.
-		if ((recipe.SkillType == Skill.Type.Unknown) || (recipe.RequiredSkillLevel == 0)) {
+		if ((recipe.SkillType == Skill.Type.None) || (recipe.RequiredSkillLevel == 0)) {
 			skillName = Localization.Get("SkillName.None");
 		} else {
 			skillName = AvatarDecorator.SkillText(recipe.SkillType);

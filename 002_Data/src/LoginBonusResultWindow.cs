@@ -35,8 +35,8 @@ public class LoginBonusResultWindow : WindowUI
     
     private void SetRibbonSprite(LoginBonusType bonusType)
     {
-        // Every type other than Normal gets the special ribbon.
-        if (bonusType == LoginBonusType.Normal)
+        // Every type other than NormalLoginBonus gets the special ribbon.
+        if (bonusType == LoginBonusType.NormalLoginBonus)
         {
             ribbonSprite.spriteName = normalRibbon;
         }

@@ -82,17 +82,17 @@ public class OffspringCouple : Couple
 	public FamilyRecord InstantiateBloodRelative(GameObject panel, GameObject prefab)
 	{
 		// A head keeps the Head relation even when it appears as a blood relative; everyone else
-		// in this slot is a Child.
-		FamilyTreeRelationEnum relation = (!this.data.bloodRelative.isHead) ? FamilyTreeRelationEnum.Child : FamilyTreeRelationEnum.Head;
+		// in this slot is Other.
+		FamilyTreeRelationEnum relation = (!this.data.bloodRelative.isHead) ? FamilyTreeRelationEnum.Other : FamilyTreeRelationEnum.Head;
 		this.bloodRelative = this.InstantiateFamilyRecord(panel, prefab, this.data.bloodRelative, relation);
 		return this.bloodRelative;
 	}
 
 	public FamilyRecord InstantiateSpouse(GameObject panel, GameObject prefab)
 	{
-		// A spouse who is also a head shows as Head rather than Married. Call only when HasSpouse
+		// A spouse who is also a head shows as Head rather than Spouse. Call only when HasSpouse
 		// is true, since data.spouse is read without a null check.
-		FamilyTreeRelationEnum relation = (!this.data.spouse.isHead) ? FamilyTreeRelationEnum.Married : FamilyTreeRelationEnum.Head;
+		FamilyTreeRelationEnum relation = (!this.data.spouse.isHead) ? FamilyTreeRelationEnum.Spouse : FamilyTreeRelationEnum.Head;
 		this.spouse = this.InstantiateFamilyRecord(panel, prefab, this.data.spouse, relation);
 		return this.spouse;
 	}

@@ -47,7 +47,7 @@ public class ParadeKnightControl : ParadeAvatarControl
 		pathTracer.SetPath((GameObject)null, path);
 
 		// Constant speed of 180 units per second along each segment.
-		var move2D = new Move2DUniformLinear(this.transform, UniformLinearSpeed, Move2DBase.Mode.Clamp);
+		var move2D = new Move2DUniformLinear(this.transform, UniformLinearSpeed, Move2DBase.Mode.World);
 		move2D.SetTarget(pathTracer.Point);
 		this.ChangeAnimation(AnimationRequest.Parade.MoveIdle(0));
 		// Continues until the last waypoint is the target and has been reached.

@@ -228,12 +228,12 @@ public class ParadeReceptionWindow : WindowUI
 			return false;
 		}
 
-		// At angry level 1, only a member with the Max aptitude grade is accepted.
+		// At angry level 1, only a member with the Best aptitude grade is accepted.
 		if (parade.CurrentNoble.CurrentAngryLevel == 1)
 		{
 			EvtParadeReception.AptitudeGrade grade = EvtParadeReception.GetAptitudeGrade(fulfillment);
 
-			if (grade != EvtParadeReception.AptitudeGrade.Max)
+			if (grade != EvtParadeReception.AptitudeGrade.Best)
 			{
 				return false;
 			}

@@ -277,7 +277,7 @@ public class ParadeTroops : FieldObject
     private IEnumerator MoveToFirstCheckPointRoutine(Action onArrived)
     {
         // 直線動作を作る
-        Move2DUniformLinear move2D = new Move2DUniformLinear(base.transform, this.speedToFirstPoint, Move2DBase.Mode.Normal);
+        Move2DUniformLinear move2D = new Move2DUniformLinear(base.transform, this.speedToFirstPoint, Move2DBase.Mode.World);
         // The target is read once; if the guide's end position changes later, this move does not
         // follow it.
         move2D.SetTarget(this.MoveTarget);
@@ -355,7 +355,7 @@ public class ParadeTroops : FieldObject
         }
 
         // 直線動作を作る
-        Move2DUniformLinear move2D = new Move2DUniformLinear(base.transform, speed, Move2DBase.Mode.Normal);
+        Move2DUniformLinear move2D = new Move2DUniformLinear(base.transform, speed, Move2DBase.Mode.World);
         move2D.SetTarget(this.MoveTarget);
 
         // 手前、後ろが通過確認できたか

@@ -270,9 +270,9 @@ public class RouletteLineupListView : BaseUI
 		RouletteLineupListWindow parent = navigation.BaseUI as RouletteLineupListWindow;
 		RouletteWindow rouletteWindow = SingletonBehaviour<UIManager>.Instance.PresentUI<RouletteWindow>();
 		rouletteWindow.InitializeForCrystal(roulette, parent);
-		// Marked as Presented before closing so it closes as a handoff to the roulette window, not
+		// Marked as Disable before closing so it stays alive as a handoff to the roulette window, not
 		// as a plain pop.
-		parent.closeAction = BaseUI.CloseType.Presented;
+		parent.closeAction = BaseUI.CloseType.Disable;
 		parent.Close();
 	}
 
@@ -295,7 +295,7 @@ public class RouletteLineupListView : BaseUI
 			RouletteLineupListWindow parent = navigation.BaseUI as RouletteLineupListWindow;
 			RouletteWindow rouletteWindow = SingletonBehaviour<UIManager>.Instance.PresentUI<RouletteWindow>();
 			rouletteWindow.InitializeForTicket(parent);
-			parent.closeAction = BaseUI.CloseType.Presented;
+			parent.closeAction = BaseUI.CloseType.Disable;
 			parent.Close();
 		}, true);
 	}

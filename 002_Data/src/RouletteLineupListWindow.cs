@@ -29,9 +29,9 @@ public class RouletteLineupListWindow : WindowUI
 
 	public override void OnCloseButtonClicked()
 	{
-		// The close button marks the close as Popped, unlike the Presented close used when a
+		// The close button marks the close as Destroy, unlike the Disable close used when a
 		// roulette opens.
-		this.closeAction = BaseUI.CloseType.Popped;
+		this.closeAction = BaseUI.CloseType.Destroy;
 		base.OnCloseButtonClicked();
 	}
 }

@@ -16,8 +16,8 @@ public class SettingView : BaseUI {
 		userCode.text = Game.User.UserCode;
 
 		foreach (var go in hideForReview) {
-			// The objects are hidden only in the PMRV_S environment.
-			go.SetActive (!(AppConfig.Environment.Current == AppEnvironment.Option.PMRV_S));
+			// The objects are hidden only in the Review environment.
+			go.SetActive (!(AppConfig.Environment.Current == AppEnvironment.Option.Review));
 		}
 
 		buttonGrid.Reposition();

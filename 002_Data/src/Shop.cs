@@ -1099,7 +1099,7 @@ public class Shop : BaseUI
         // that.
         if (this.localNavigation == null)
         {
-            this.localNavigation = new NavigationController(this, NavigationController.NavigationType.PriorityBackButton);
+            this.localNavigation = new NavigationController(this, NavigationController.NavigationType.Stack);
         }
         var sortWindow = SingletonBehaviour<UIManager>.Instance.GenerateUI<DecoSortWindow>();
         localNavigation.BaseUI.AddChild(sortWindow, true);

@@ -364,10 +364,10 @@ public class TradeShipHarbor : TileObject, ILayoutBehaviour
 	{
 		var control = base.LinkAvatar(avatar, restore, overrideAnime, delaySeconds);
 
-		// Avatars not in currentAvatars are treated as house (repair) assignments.
+		// Avatars not in currentAvatars are treated as work (repair) assignments.
 		bool isVoyuage = currentAvatars.ContainsKey(avatar) && currentAvatars[avatar];
 
-		AvatarModel.AssignType type = (isVoyuage) ? AvatarModel.AssignType.Voyage : AvatarModel.AssignType.House;
+		AvatarModel.AssignType type = (isVoyuage) ? AvatarModel.AssignType.TradeVoyage : AvatarModel.AssignType.Work;
 
 		control.ModelData.Assign(type);
 		control.Assign(!isVoyuage);

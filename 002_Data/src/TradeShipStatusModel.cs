@@ -84,12 +84,12 @@ public class TradeShipStatusModel
     /// </summary>
     public bool IsHome
     {
-        get { return Location == TradeShipModel.Location.CurrentCity && this.CurrentMstCity.IsHome == true; }
+        get { return Location == TradeShipModel.Location.InHarbor && this.CurrentMstCity.IsHome == true; }
     }
 
     public bool IsCity
     {
-        get { return Location == TradeShipModel.Location.CurrentCity && this.CurrentMstCity.IsHome == false; }
+        get { return Location == TradeShipModel.Location.InHarbor && this.CurrentMstCity.IsHome == false; }
     }
 
     /// <summary>

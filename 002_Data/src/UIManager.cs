@@ -27,7 +27,7 @@ public class UIManager : SingletonBehaviour<UIManager>
 	public override void SingleAwake()
 	{
 		uidb = SharedDB.Find<UIDB>();
-		navigationController = new NavigationController(null, NavigationController.NavigationType.Cross);
+		navigationController = new NavigationController(null, NavigationController.NavigationType.Stack);
 		navigationController.OnPushUI += OnPushUI;
 		navigationController.OnPopUI += OnPopUI;
 	}

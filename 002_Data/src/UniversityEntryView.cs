@@ -90,12 +90,12 @@ public class UniversityEntryView : BaseUI
     }
 
     /// <summary>
-    /// None grants 1 exp launched from the avatar position. Each named stat is raised by 1 on the
+    /// ExpPoint grants 1 exp launched from the avatar position. Each named stat is raised by 1 on the
     /// local model and shown with its effect.
     /// </summary>
     void ApplyParamUpOrIncreaseExp(UniversityEntryModel.GiftUpdate.IncreasedStatuses increasedStatus)
     {
-        if (increasedStatus == UniversityEntryModel.GiftUpdate.IncreasedStatuses.None)
+        if (increasedStatus == UniversityEntryModel.GiftUpdate.IncreasedStatuses.ExpPoint)
         {
             Vector3 origin = this.avatarTurnViewPosition.position;
             IngameController.Instance.AddExp(1, origin, IconLauncher.Type.Homing);
