@@ -32,7 +32,7 @@ public class ButlerMenuWindow : WindowUI
 
         //コラボ中はセリフやイベント開始表示をコラボ用に変更
         //コラボバトラー未実装の場合は存在チェック内で通常執事を指定
-        if (Game.Evt.IsCollaboration && Game.Evt.collaboration.category != EvtCollaboration.COLABORATION_TYPE.NONE)
+        if (Game.Evt.IsCollaboration && Game.Evt.collaboration.category != EvtCollaboration.Category.Butler)
         {
             isCollaboEvent = true;
             // This may return null. The normal butler below is then used, which replaces the

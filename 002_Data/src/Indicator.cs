@@ -26,6 +26,18 @@ public class Indicator : BaseUI
     Press,
   }
 
+  /// <summary>
+  /// Stack counts for IndicatorFactory.RemoveTo in the shop tutorial: the shop button hint lies
+  /// under the tab hint (Panel), which lies under the item hint (Obj), under the field hint
+  /// (Elements). RemoveTo(X) keeps only the hints below level X.
+  /// </summary>
+  public static class Depth
+  {
+    public const int Panel = 1;
+    public const int Obj = 2;
+    public const int Elements = 3;
+  }
+
   [SerializeField] GameObject up;
   [SerializeField] GameObject down;
   [SerializeField] UILabel upLabel;

@@ -77,4 +77,23 @@ public partial class ParadeAssignConditionItem : MonoBehaviour
 	{
 	  	UpdateView();
 	}
+
+	/// <summary>
+	/// Shows the noble's face, and on each label the avatar's aptitude mark for the reception type
+	/// at the same index of receptionTypeSequence; a type this noble lacks leaves its label empty.
+	/// </summary>
+	private void UpdateView()
+	{
+		if (receptions == null || receptions.Count == 0)
+		{
+			return;
+		}
+		faceIcon.Initialize(receptions[0].nobleType);
+
+		for (int i = 0; i < receptionTypeSequence.Count && i < reasonableLabels.Count; i++)
+		{
+			var reception = receptions.Find(r => r.receptionType == receptionTypeSequence[i]);
+			reasonableLabels[i].text = (reception != null && avatar != null) ? EvtParadeReceptionDecorator.AptitudeMark(reception, avatar) : string.Empty;
+		}
+	}
 }

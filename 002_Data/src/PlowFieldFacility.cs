@@ -215,7 +215,7 @@ public class PlowFieldFacility : UtilityFacilityBase
             else if (tradeShip.ProductContainers.Exists(pc =>
             {
                 return ((pc != null)
-                        && (pc.Category == TradeShipProductContainerModel.TradeShipProductCategory.Item)
+                        && (pc.Category == MstCityProduct.Category.Item)
                         && (pc.ProductId == ingredientId));
             }))
             {
