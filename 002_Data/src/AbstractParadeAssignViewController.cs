@@ -4,9 +4,7 @@ using UnityEngine;
 using UniRx;
 using UniLinq;
 using UniPromise;
-using Data = XlsxMasterData;
 using Model;
-using Modal;
 
 /// <summary>
 /// Base controller for choosing parade members. It tracks the members on the list, the current
@@ -433,7 +431,7 @@ public abstract class AbstractParadeAssignViewController
     {
         var promise = new Deferred<Unit>();
 
-        var window = Modal.AttentionConfirmWindow.GenerateYesNo(
+        var window = AttentionConfirmWindow.GenerateYesNo(
             Localization.Get("ParadeAssignView.RemoveOb.Message"),
             Localization.Get("ParadeAssignView.RemoveOb.SubMessage"),
             "AttentionSmallConfirmWindow"

@@ -1,9 +1,7 @@
 using System.Linq;
 using MstCostume = Model.MstCostume;
 using MstItem = Model.MstItem;
-using MstItemRecipe = Model.MstItemRecipe;
 using MstCostumeColor = Model.MstCostumeColor;
-using UnityCommon;
 using UniPromise;
 using UnityEngine;
 using System;
@@ -90,9 +88,9 @@ public class BalloonRewardView : BaseUI
 	public override void Awake()
 	{
 		base.Awake();
-		// Special navigation gives this screen its own controller for the tab views it adds as
+		// A stack navigation gives this screen its own controller for the tab views it adds as
 		// children.
-		this.localNavigation = new NavigationController(this, NavigationController.NavigationType.Special);
+		this.localNavigation = new NavigationController(this, NavigationController.NavigationType.Stack);
 	}
 
 	/// <summary>

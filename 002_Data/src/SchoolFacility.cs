@@ -1,12 +1,9 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using GameEvent;
 using UnityEngine.UI;
 using Model;
 using UniPromise;
-using UniStateMachine;
-using GameStateMachine.Ingame;
 using ZaldeTia;
 
 /// <summary>
@@ -105,7 +102,7 @@ public class SchoolFacility : FacilityBase
 		var control = AppearAvatarControl(avatarModel, overrideAnime, restore, delaySeconds);
 		control.TileObject = this;
 		control.Assign(false);
-		avatarModel.Assign(global::Model.AvatarModel.AssignType.Work, false);
+		avatarModel.Assign(global::AvatarModel.AssignType.Work, false);
 		IngameController.Instance.IngameUIRoot.UpdateAvatarLabel();
 		return control;
 	}

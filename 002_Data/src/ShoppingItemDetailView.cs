@@ -1,7 +1,6 @@
 using UnityEngine;
 using UI2DSprite = UI2DSprite;
 using UILabel = UILabel;
-using LayerManager = LayerManager;
 
 /// <summary>
 /// Amount, price and time panel for buying an item or costume through a character; the character's
@@ -166,7 +165,7 @@ public class ShoppingItemDetailView : MonoBehaviour
 	{
 		if (avatar == null) { return; }
 		int timeSeconds = ShoppingCartModel.ShoppingTimeSec(this.avatar);
-		timeLabel.text = GameTimeHelper.GetTimeText(timeSeconds, withDay: false, abbreviation: false);
+		timeLabel.text = GameTimeHelper.GetTimeText(timeSeconds, false, false);
 	}
 
 	private void UpdateAvatarCount()

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Modal;
 
 public class SupplementalTutorialModel
 {
@@ -167,6 +166,6 @@ public class SupplementalTutorialModel
 
 	public static void Complete(Categories category)
 	{
-		Api.SupplementalTutorialApi.Complete(category);
+		SupplementalTutorialApi.Complete(category);
 	}
 }
