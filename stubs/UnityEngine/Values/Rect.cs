@@ -1,9 +1,11 @@
 // Stands in for UnityEngine.Rect: a 2D rectangle from its x/y minimum and its size.
 using System;
+using System.Runtime.Serialization;
 
 namespace UnityEngine
 {
-	[Serializable]
+	// Written to JSON as x, y, width and height.
+	[Serializable, DataContract]
 	public struct Rect : IEquatable<Rect>
 	{
 		float m_XMin;
@@ -16,10 +18,10 @@ namespace UnityEngine
 
 		public static Rect zero { get { return new Rect(0f, 0f, 0f, 0f); } }
 
-		public float x { get { return m_XMin; } set { m_XMin = value; } }
-		public float y { get { return m_YMin; } set { m_YMin = value; } }
-		public float width { get { return m_Width; } set { m_Width = value; } }
-		public float height { get { return m_Height; } set { m_Height = value; } }
+		[DataMember] public float x { get { return m_XMin; } set { m_XMin = value; } }
+		[DataMember] public float y { get { return m_YMin; } set { m_YMin = value; } }
+		[DataMember] public float width { get { return m_Width; } set { m_Width = value; } }
+		[DataMember] public float height { get { return m_Height; } set { m_Height = value; } }
 
 		public Vector2 position { get { return new Vector2(m_XMin, m_YMin); } set { m_XMin = value.x; m_YMin = value.y; } }
 		public Vector2 size { get { return new Vector2(m_Width, m_Height); } set { m_Width = value.x; m_Height = value.y; } }

@@ -1,13 +1,15 @@
 // Stands in for UnityEngine.Vector2: a 2D vector with Unity's maths.
 using System;
+using System.Runtime.Serialization;
 
 namespace UnityEngine
 {
-	[Serializable]
+	// Written to JSON as its fields alone (its derived properties would recurse: normalized of normalized…).
+	[Serializable, DataContract]
 	public struct Vector2 : IEquatable<Vector2>
 	{
-		public float x;
-		public float y;
+		[DataMember] public float x;
+		[DataMember] public float y;
 
 		public Vector2(float x, float y) { this.x = x; this.y = y; }
 

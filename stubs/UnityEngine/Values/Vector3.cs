@@ -1,14 +1,16 @@
 // Stands in for UnityEngine.Vector3: a 3D vector with Unity's maths.
 using System;
+using System.Runtime.Serialization;
 
 namespace UnityEngine
 {
-	[Serializable]
+	// Written to JSON as its fields alone (its derived properties would recurse: normalized of normalized…).
+	[Serializable, DataContract]
 	public struct Vector3 : IEquatable<Vector3>
 	{
-		public float x;
-		public float y;
-		public float z;
+		[DataMember] public float x;
+		[DataMember] public float y;
+		[DataMember] public float z;
 
 		public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
 		public Vector3(float x, float y) { this.x = x; this.y = y; this.z = 0f; }
