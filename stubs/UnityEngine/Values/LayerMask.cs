@@ -35,23 +35,5 @@ namespace UnityEngine
 				return -1;
 			}
 		}
-
-		public static string LayerToName(int layer)
-		{
-			lock (layers) {
-				foreach (var pair in layers) if (pair.Value == layer) return pair.Key;
-			}
-			return "";
-		}
-
-		public static int GetMask(params string[] layerNames)
-		{
-			int mask = 0;
-			foreach (var name in layerNames) {
-				int layer = NameToLayer(name);
-				if (layer != -1) mask |= 1 << layer;
-			}
-			return mask;
-		}
 	}
 }

@@ -24,8 +24,6 @@ namespace UnityEngine
 			get { return new Matrix4x4(new Vector4(1f, 0f, 0f, 0f), new Vector4(0f, 1f, 0f, 0f), new Vector4(0f, 0f, 1f, 0f), new Vector4(0f, 0f, 0f, 1f)); }
 		}
 
-		public static Matrix4x4 zero { get { return new Matrix4x4(); } }
-
 		public float this[int row, int column]
 		{
 			get { return this[row + column * 4]; }
@@ -58,12 +56,6 @@ namespace UnityEngine
 		}
 
 		public Vector4 GetColumn(int index) { return new Vector4(this[0, index], this[1, index], this[2, index], this[3, index]); }
-		public Vector4 GetRow(int index) { return new Vector4(this[index, 0], this[index, 1], this[index, 2], this[index, 3]); }
-
-		public void SetColumn(int index, Vector4 column)
-		{
-			this[0, index] = column.x; this[1, index] = column.y; this[2, index] = column.z; this[3, index] = column.w;
-		}
 
 		public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
 		{
@@ -107,29 +99,7 @@ namespace UnityEngine
 				m20 * p.x + m21 * p.y + m22 * p.z + m23);
 		}
 
-		public Vector3 MultiplyVector(Vector3 v)
-		{
-			return new Vector3(
-				m00 * v.x + m01 * v.y + m02 * v.z,
-				m10 * v.x + m11 * v.y + m12 * v.z,
-				m20 * v.x + m21 * v.y + m22 * v.z);
-		}
-
-		public static Matrix4x4 Translate(Vector3 v)
-		{
-			var m = identity;
-			m.m03 = v.x; m.m13 = v.y; m.m23 = v.z;
-			return m;
-		}
-
-		public static Matrix4x4 Scale(Vector3 v)
-		{
-			var m = identity;
-			m.m00 = v.x; m.m11 = v.y; m.m22 = v.z;
-			return m;
-		}
-
-		public static Matrix4x4 Rotate(Quaternion q)
+		static Matrix4x4 Rotate(Quaternion q)
 		{
 			var m = identity;
 			Vector3 c0 = q * Vector3.right, c1 = q * Vector3.up, c2 = q * Vector3.forward;
@@ -150,8 +120,6 @@ namespace UnityEngine
 			return m;
 		}
 
-		public static Matrix4x4 Inverse(Matrix4x4 m) { return m.inverse; }
-
 		// Gauss-Jordan elimination with partial pivoting; a singular matrix gives zero.
 		public Matrix4x4 inverse
 		{
@@ -165,7 +133,7 @@ namespace UnityEngine
 				for (int c = 0; c < 4; c++) {
 					int p = c;
 					for (int r = c + 1; r < 4; r++) if (Math.Abs(a[r, c]) > Math.Abs(a[p, c])) p = r;
-					if (Math.Abs(a[p, c]) < 1e-12) return zero;
+					if (Math.Abs(a[p, c]) < 1e-12) return new Matrix4x4();
 					if (p != c) for (int j = 0; j < 8; j++) { double t = a[c, j]; a[c, j] = a[p, j]; a[p, j] = t; }
 					double d = a[c, c];
 					for (int j = 0; j < 8; j++) a[c, j] /= d;
@@ -178,16 +146,6 @@ namespace UnityEngine
 				var res = new Matrix4x4();
 				for (int i = 0; i < 4; i++) for (int j = 0; j < 4; j++) res[i, j] = (float)a[i, j + 4];
 				return res;
-			}
-		}
-
-		public Matrix4x4 transpose
-		{
-			get
-			{
-				var r = new Matrix4x4();
-				for (int i = 0; i < 4; i++) for (int j = 0; j < 4; j++) r[i, j] = this[j, i];
-				return r;
 			}
 		}
 

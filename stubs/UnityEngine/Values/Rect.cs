@@ -16,8 +16,6 @@ namespace UnityEngine
 		public Rect(float x, float y, float width, float height) { m_XMin = x; m_YMin = y; m_Width = width; m_Height = height; }
 		public Rect(Vector2 position, Vector2 size) { m_XMin = position.x; m_YMin = position.y; m_Width = size.x; m_Height = size.y; }
 
-		public static Rect zero { get { return new Rect(0f, 0f, 0f, 0f); } }
-
 		[DataMember] public float x { get { return m_XMin; } set { m_XMin = value; } }
 		[DataMember] public float y { get { return m_YMin; } set { m_YMin = value; } }
 		[DataMember] public float width { get { return m_Width; } set { m_Width = value; } }

@@ -16,7 +16,6 @@ namespace UnityEngine
 		public Vector4(float x, float y) { this.x = x; this.y = y; this.z = 0f; this.w = 0f; }
 
 		public static Vector4 zero { get { return new Vector4(0f, 0f, 0f, 0f); } }
-		public static Vector4 one { get { return new Vector4(1f, 1f, 1f, 1f); } }
 
 		public float this[int index]
 		{
