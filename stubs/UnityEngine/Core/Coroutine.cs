@@ -274,11 +274,6 @@ namespace UnityEngine
 			s_Entries.RemoveAll(e => ReferenceEquals(e.Owner, owner) && (method == null || e.Method == method));
 		}
 
-		internal static bool IsInvoking(MonoBehaviour owner, string method)
-		{
-			return s_Entries.Exists(e => ReferenceEquals(e.Owner, owner) && (method == null || e.Method == method));
-		}
-
 		internal static void Run()
 		{
 			foreach (var e in s_Entries.ToArray())

@@ -220,7 +220,7 @@ namespace UnityEngine
 			return c == null ? default(T) : (T)(object)c;
 		}
 
-		public Component[] GetComponentsInParent(Type type, bool includeInactive)
+		Component[] GetComponentsInParent(Type type, bool includeInactive)
 		{
 			var list = new List<Component>();
 			for (var t = m_Transform; t != null; t = t.m_Parent)
@@ -233,16 +233,6 @@ namespace UnityEngine
 						list.Add(c);
 			}
 			return list.ToArray();
-		}
-
-		public T[] GetComponentsInParent<T>()
-		{
-			return GetComponentsInParent<T>(false);
-		}
-
-		public T[] GetComponentsInParent<T>(bool includeInactive)
-		{
-			return GetComponentsInParent(typeof(T), includeInactive).Cast<T>().ToArray();
 		}
 
 		// ---- messages ----
@@ -266,18 +256,6 @@ namespace UnityEngine
 		{
 			if (!Engine.Send(this, methodName, value) && requireReceiver)
 				Engine.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-
-		public void BroadcastMessage(string methodName)
-		{
-			BroadcastMessage(methodName, null);
-		}
-
-		public void BroadcastMessage(string methodName, object parameter)
-		{
-			foreach (var t in m_Transform.SelfAndDescendants())
-				if (t.m_GameObject.activeInHierarchy)
-					Engine.Send(t.m_GameObject, methodName, parameter);
 		}
 
 		// ---- find ----

@@ -14,12 +14,7 @@ namespace UnityEngine
 
 		public Coroutine StartCoroutine(string methodName)
 		{
-			return StartCoroutine(methodName, null);
-		}
-
-		public Coroutine StartCoroutine(string methodName, object value)
-		{
-			var routine = Engine.CallByName(this, methodName, value, true) as IEnumerator;
+			var routine = Engine.CallByName(this, methodName, null, false) as IEnumerator;
 			if (routine == null)
 			{
 				Engine.LogError("Coroutine '" + methodName + "' couldn't be started!");
@@ -66,21 +61,6 @@ namespace UnityEngine
 		public void CancelInvoke(string methodName)
 		{
 			Invokes.Cancel(this, methodName);
-		}
-
-		public bool IsInvoking()
-		{
-			return Invokes.IsInvoking(this, null);
-		}
-
-		public bool IsInvoking(string methodName)
-		{
-			return Invokes.IsInvoking(this, methodName);
-		}
-
-		public static void print(object message)
-		{
-			Engine.Log(message);
 		}
 	}
 }

@@ -22,11 +22,6 @@ namespace UnityEngine
 
 		public HideFlags hideFlags { get; set; }
 
-		public int GetInstanceID()
-		{
-			return m_InstanceId;
-		}
-
 		internal void NewIdentity()
 		{
 			m_InstanceId = System.Threading.Interlocked.Increment(ref s_NextInstanceId);

@@ -11,10 +11,5 @@ namespace UnityEngine
 			Engine.InitScriptableObject(so);
 			return so;
 		}
-
-		public static T CreateInstance<T>() where T : ScriptableObject
-		{
-			return (T)CreateInstance(typeof(T));
-		}
 	}
 }

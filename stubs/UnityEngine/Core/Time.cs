@@ -9,7 +9,7 @@ namespace UnityEngine
 
 		public static float deltaTime { get; internal set; }
 
-		public static float unscaledTime { get; internal set; }
+		internal static float unscaledTime;
 
 		public static float unscaledDeltaTime { get; internal set; }
 

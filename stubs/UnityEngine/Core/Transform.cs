@@ -231,11 +231,6 @@ namespace UnityEngine
 				c.SetParent(null, true);
 		}
 
-		public int GetSiblingIndex()
-		{
-			return m_Parent == null ? 0 : m_Parent.m_Children.IndexOf(this);
-		}
-
 		public void SetSiblingIndex(int index)
 		{
 			if (m_Parent == null)
