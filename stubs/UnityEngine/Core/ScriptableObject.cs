@@ -11,5 +11,10 @@ namespace UnityEngine
 			Engine.InitScriptableObject(so);
 			return so;
 		}
+
+		public static T CreateInstance<T>() where T : ScriptableObject
+		{
+			return (T)CreateInstance(typeof(T));
+		}
 	}
 }
