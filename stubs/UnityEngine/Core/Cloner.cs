@@ -1,5 +1,4 @@
-// Stand-in for Unity's Instantiate: copies a GameObject with its children and components; references
-// to objects inside the copied hierarchy point into the copy.
+// Stand-in for Unity's Instantiate: copies a GameObject with children and components, references remapped into the copy.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -55,7 +54,7 @@ namespace UnityEngine
 			go.transform.CopyLocal(source.transform);
 			foreach (var c in source.m_Components)
 			{
-				if (c is Transform || !c.IsAlive)
+				if (c is Transform || !c.Exists)
 					continue;
 				map[c] = Engine.AttachCopy(go, c);
 			}

@@ -88,7 +88,7 @@ namespace UnityEngine
 		public static void Reset()
 		{
 			foreach (var go in s_GameObjects.ToArray())
-				if (go.IsAlive && go.transform.parent == null)
+				if (go.Exists && go.transform.parent == null)
 					DestroyNow(go);
 			s_GameObjects.Clear();
 			s_Behaviours.Clear();
@@ -119,7 +119,7 @@ namespace UnityEngine
 		// Live GameObjects that are in the scene (not prefab assets).
 		internal static IEnumerable<GameObject> SceneObjects()
 		{
-			return s_GameObjects.Where(go => go.IsAlive && !go.IsAssetTree).ToArray();
+			return s_GameObjects.Where(go => go.Exists && !go.IsAssetTree).ToArray();
 		}
 
 		internal static IEnumerable<GameObject> SceneRoots()
@@ -138,7 +138,7 @@ namespace UnityEngine
 					yield return go;
 				foreach (var c in go.m_Components.ToArray())
 				{
-					if (c.IsAlive && type.IsInstanceOfType(c))
+					if (c.Exists && type.IsInstanceOfType(c))
 						yield return c;
 				}
 			}
@@ -226,7 +226,7 @@ namespace UnityEngine
 			foreach (var c in go.m_Components.ToArray())
 			{
 				var mb = c as MonoBehaviour;
-				if (mb == null || !mb.IsAlive || !HasMethod(mb, name))
+				if (mb == null || !mb.Exists || !HasMethod(mb, name))
 					continue;
 				found = true;
 				CallByName(mb, name, value, true);
@@ -326,7 +326,7 @@ namespace UnityEngine
 		// Awake (once) and OnEnable for a component whose GameObject is active.
 		static void Activate(Component c)
 		{
-			if (!c.IsAlive)
+			if (!c.Exists)
 				return;
 			if (!c.m_Awoken)
 			{
@@ -334,7 +334,7 @@ namespace UnityEngine
 				Message(c, "Awake");
 			}
 			var b = c as Behaviour;
-			if (c.IsAlive && (b == null || b.m_Enabled) && !c.m_OnEnabled && c.gameObject.activeInHierarchy)
+			if (c.Exists && (b == null || b.m_Enabled) && !c.m_OnEnabled && c.gameObject.activeInHierarchy)
 			{
 				c.m_OnEnabled = true;
 				Message(c, "OnEnable");
@@ -374,7 +374,7 @@ namespace UnityEngine
 			foreach (var pair in before)
 			{
 				var g = pair.Key;
-				if (!g.IsAlive)
+				if (!g.Exists)
 					continue;
 				var now = g.activeInHierarchy;
 				if (now == pair.Value)
@@ -410,7 +410,7 @@ namespace UnityEngine
 		{
 			foreach (var mb in s_Behaviours.ToArray())
 			{
-				if (!mb.IsAlive || mb.m_Started || !mb.m_Awoken || !mb.isActiveAndEnabled)
+				if (!mb.Exists || mb.m_Started || !mb.m_Awoken || !mb.isActiveAndEnabled)
 					continue;
 				mb.m_Started = true;
 				Message(mb, "Start");
@@ -421,7 +421,7 @@ namespace UnityEngine
 		{
 			foreach (var mb in s_Behaviours.ToArray())
 			{
-				if (!mb.IsAlive || !mb.m_Started || !mb.isActiveAndEnabled || !HasMessage(mb, message))
+				if (!mb.Exists || !mb.m_Started || !mb.isActiveAndEnabled || !HasMessage(mb, message))
 					continue;
 				CallByName(mb, message, null, false);
 			}
@@ -438,7 +438,7 @@ namespace UnityEngine
 		internal static void Broadcast(string message, object value)
 		{
 			foreach (var mb in s_Behaviours.ToArray())
-				if (mb.IsAlive && mb.m_Awoken && mb.gameObject.activeInHierarchy && HasMethod(mb, message))
+				if (mb.Exists && mb.m_Awoken && mb.gameObject.activeInHierarchy && HasMethod(mb, message))
 					CallByName(mb, message, value, true);
 		}
 
@@ -468,7 +468,7 @@ namespace UnityEngine
 				if (p.Time > UnityEngine.Time.time)
 					continue;
 				s_PendingDestroys.Remove(p);
-				if (p.Target.IsAlive)
+				if (p.Target.Exists)
 					DestroyNow(p.Target);
 			}
 		}
@@ -493,7 +493,7 @@ namespace UnityEngine
 				c.m_GameObject.m_Components.Remove(c);
 				return;
 			}
-			if (obj is ScriptableObject && obj.IsAlive)
+			if (obj is ScriptableObject && obj.Exists)
 			{
 				CallByName(obj, "OnDisable", null, false);
 				CallByName(obj, "OnDestroy", null, false);
@@ -503,7 +503,7 @@ namespace UnityEngine
 
 		static void DestroyComponent(Component c)
 		{
-			if (!c.IsAlive)
+			if (!c.Exists)
 				return;
 			Deactivate(c);
 			if (c.m_Awoken)
@@ -520,7 +520,7 @@ namespace UnityEngine
 
 		static void DestroyGameObject(GameObject go)
 		{
-			if (!go.IsAlive)
+			if (!go.Exists)
 				return;
 			var all = go.transform.SelfAndDescendants().Select(t => t.gameObject).ToList();
 			foreach (var g in all)

@@ -115,7 +115,7 @@ namespace UnityEngine
 		public Component GetComponent(Type type)
 		{
 			foreach (var c in m_Components)
-				if (c.IsAlive && type.IsInstanceOfType(c))
+				if (c.Exists && type.IsInstanceOfType(c))
 					return c;
 			return null;
 		}
@@ -128,12 +128,12 @@ namespace UnityEngine
 
 		public Component[] GetComponents(Type type)
 		{
-			return m_Components.Where(c => c.IsAlive && type.IsInstanceOfType(c)).ToArray();
+			return m_Components.Where(c => c.Exists && type.IsInstanceOfType(c)).ToArray();
 		}
 
 		public T[] GetComponents<T>()
 		{
-			return m_Components.Where(c => c.IsAlive && c is T).Cast<T>().ToArray();
+			return m_Components.Where(c => c.Exists && c is T).Cast<T>().ToArray();
 		}
 
 		public void GetComponents<T>(List<T> results)
@@ -182,7 +182,7 @@ namespace UnityEngine
 			if (!includeInactive && !go.m_ActiveSelf)
 				return;
 			foreach (var c in go.m_Components)
-				if (c.IsAlive && type.IsInstanceOfType(c))
+				if (c.Exists && type.IsInstanceOfType(c))
 					list.Add(c);
 			foreach (var child in go.m_Transform.m_Children.ToArray())
 				CollectInChildren(child.m_GameObject, type, includeInactive, list);
@@ -229,7 +229,7 @@ namespace UnityEngine
 				if (!includeInactive && !go.activeInHierarchy && !go.IsAssetTree)
 					continue;
 				foreach (var c in go.m_Components)
-					if (c.IsAlive && type.IsInstanceOfType(c))
+					if (c.Exists && type.IsInstanceOfType(c))
 						list.Add(c);
 			}
 			return list.ToArray();

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Object: the base of everything the engine owns (name, instance id, destroy, instantiate, find).
+// Stand-in for UnityEngine.Object: the base of everything the engine owns (name, destroy, instantiate, find).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -29,7 +29,7 @@ namespace UnityEngine
 			m_DestroyPending = false;
 		}
 
-		internal bool IsAlive
+		internal bool Exists
 		{
 			get { return !m_Destroyed; }
 		}

@@ -1,5 +1,4 @@
-// Stand-in for Unity's deserialization of scene and prefab data, which the project does not have:
-// fills the serialized fields that are null, and copies them for Instantiate.
+// Stand-in for Unity's deserialization of scene and prefab data (not here): fills serialized fields that are null.
 using System;
 using System.Collections;
 using System.Collections.Generic;

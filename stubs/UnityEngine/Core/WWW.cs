@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.WWW: a real HTTP GET or POST (HttpClient), or a file read for file:// URLs.
+// Stand-in for UnityEngine.WWW: a real HTTP GET (HttpClient), or a file read for file:// URLs.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -19,25 +19,17 @@ namespace UnityEngine
 		AssetBundle m_AssetBundle;
 		Hash128? m_CacheHash;
 
-		public WWW(string url) : this(url, (byte[])null, null)
-		{
-		}
-
-		public WWW(string url, WWWForm form) : this(url, form.data, form.headers)
-		{
-		}
-
-		WWW(string url, byte[] postData, Dictionary<string, string> headers)
+		public WWW(string url)
 		{
 			m_Url = url;
-			Start(postData, headers);
+			Start();
 		}
 
 		WWW(string url, Hash128 hash)
 		{
 			m_Url = url;
 			m_CacheHash = hash;
-			Start(null, null);
+			Start();
 		}
 
 		public static WWW LoadFromCacheOrDownload(string url, Hash128 hash)
@@ -63,7 +55,7 @@ namespace UnityEngine
 			return sb.ToString();
 		}
 
-		void Start(byte[] postData, Dictionary<string, string> headers)
+		void Start()
 		{
 			Uri uri;
 			if (!Uri.TryCreate(m_Url, UriKind.Absolute, out uri))
@@ -83,25 +75,11 @@ namespace UnityEngine
 				}
 				return;
 			}
-			var request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, uri);
-			if (postData != null)
-				request.Content = new ByteArrayContent(postData);
-			if (headers != null)
-			{
-				foreach (var h in headers)
-				{
-					if (!request.Headers.TryAddWithoutValidation(h.Key, h.Value) && request.Content != null)
-					{
-						request.Content.Headers.Remove(h.Key);
-						request.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
-					}
-				}
-			}
 			Task.Run(async () =>
 			{
 				try
 				{
-					using (var response = await s_Client.SendAsync(request).ConfigureAwait(false))
+					using (var response = await s_Client.GetAsync(uri).ConfigureAwait(false))
 					{
 						var body = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
 						Done(body, response.IsSuccessStatusCode ? null : (int)response.StatusCode + " " + response.ReasonPhrase);
@@ -146,11 +124,6 @@ namespace UnityEngine
 		public byte[] bytes
 		{
 			get { return m_IsDone ? m_Bytes : new byte[0]; }
-		}
-
-		public string text
-		{
-			get { return m_IsDone ? Encoding.UTF8.GetString(m_Bytes) : ""; }
 		}
 
 		public AssetBundle assetBundle

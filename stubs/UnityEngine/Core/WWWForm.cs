@@ -18,11 +18,6 @@ namespace UnityEngine
 			AddField(fieldName, i.ToString(System.Globalization.CultureInfo.InvariantCulture));
 		}
 
-		public Dictionary<string, string> headers
-		{
-			get { return new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } }; }
-		}
-
 		// name=value pairs joined by '&', each part escaped as WWW.EscapeURL does.
 		public byte[] data
 		{
