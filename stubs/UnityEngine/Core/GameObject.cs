@@ -13,6 +13,8 @@ namespace UnityEngine
 		internal bool m_DontDestroyOnLoad;
 		// A prefab or loaded asset: it is not in any scene, runs no life cycle and is only cloned.
 		internal bool m_IsAsset;
+		// How many levels of blank children for serialized fields this object is below a real one.
+		internal int m_FillDepth;
 		Transform m_Transform;
 
 		public GameObject() : this("New Game Object")

@@ -9,11 +9,8 @@ namespace UnityEngine
 {
 	internal static class SerializedFields
 	{
-		// How deep blank children are made for fields of fields.
+		// Levels of blank children: the added component's fields get them, and their components' fields.
 		const int MaxDepth = 2;
-
-		[ThreadStatic]
-		static int s_Depth;
 
 		static readonly Dictionary<Type, FieldInfo[]> s_Fields = new Dictionary<Type, FieldInfo[]>();
 
@@ -62,23 +59,14 @@ namespace UnityEngine
 
 		internal static void Fill(Object target)
 		{
-			if (s_Depth > MaxDepth)
-				return;
-			s_Depth++;
-			try
-			{
-				FillObject(target, target, 0);
-			}
-			finally
-			{
-				s_Depth--;
-			}
+			FillObject(target, target, 0);
 		}
 
 		// owner: the component (or ScriptableObject) whose GameObject gets the blank children.
 		static void FillObject(object obj, Object owner, int nesting)
 		{
 			var component = owner as Component;
+			var children = component != null && component.gameObject.m_FillDepth < MaxDepth;
 			foreach (var f in Of(obj.GetType()))
 			{
 				if (IsStandIn(f.DeclaringType))
@@ -95,9 +83,9 @@ namespace UnityEngine
 						value = Array.CreateInstance(ft.GetElementType(), 0);
 					else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
 						value = Activator.CreateInstance(ft);
-					else if (component != null && ft == typeof(GameObject))
+					else if (children && ft == typeof(GameObject))
 						value = Child(component, f.Name).gameObject;
-					else if (component != null && typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && s_Depth <= MaxDepth)
+					else if (children && typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract)
 					{
 						var child = Child(component, f.Name);
 						value = ft == typeof(Transform) ? child : child.gameObject.AddComponent(ft);
@@ -120,6 +108,7 @@ namespace UnityEngine
 		static Transform Child(Component owner, string name)
 		{
 			var go = new GameObject(name);
+			go.m_FillDepth = owner.gameObject.m_FillDepth + 1;
 			go.layer = owner.gameObject.layer;
 			go.transform.SetParentNoNotify(owner.transform, false);
 			return go.transform;
