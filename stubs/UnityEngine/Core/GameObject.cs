@@ -13,6 +13,8 @@ namespace UnityEngine
 		internal bool m_DontDestroyOnLoad;
 		// A prefab or loaded asset: it is not in any scene, runs no life cycle and is only cloned.
 		internal bool m_IsAsset;
+		// How many levels of blank children for serialized fields this object is below a real one.
+		internal int m_FillDepth;
 		Transform m_Transform;
 
 		public GameObject() : this("New Game Object")
@@ -115,7 +117,7 @@ namespace UnityEngine
 		public Component GetComponent(Type type)
 		{
 			foreach (var c in m_Components)
-				if (c.IsAlive && type.IsInstanceOfType(c))
+				if (c.Exists && type.IsInstanceOfType(c))
 					return c;
 			return null;
 		}
@@ -128,12 +130,12 @@ namespace UnityEngine
 
 		public Component[] GetComponents(Type type)
 		{
-			return m_Components.Where(c => c.IsAlive && type.IsInstanceOfType(c)).ToArray();
+			return m_Components.Where(c => c.Exists && type.IsInstanceOfType(c)).ToArray();
 		}
 
 		public T[] GetComponents<T>()
 		{
-			return m_Components.Where(c => c.IsAlive && c is T).Cast<T>().ToArray();
+			return m_Components.Where(c => c.Exists && c is T).Cast<T>().ToArray();
 		}
 
 		public void GetComponents<T>(List<T> results)
@@ -182,7 +184,7 @@ namespace UnityEngine
 			if (!includeInactive && !go.m_ActiveSelf)
 				return;
 			foreach (var c in go.m_Components)
-				if (c.IsAlive && type.IsInstanceOfType(c))
+				if (c.Exists && type.IsInstanceOfType(c))
 					list.Add(c);
 			foreach (var child in go.m_Transform.m_Children.ToArray())
 				CollectInChildren(child.m_GameObject, type, includeInactive, list);
@@ -220,7 +222,7 @@ namespace UnityEngine
 			return c == null ? default(T) : (T)(object)c;
 		}
 
-		public Component[] GetComponentsInParent(Type type, bool includeInactive)
+		Component[] GetComponentsInParent(Type type, bool includeInactive)
 		{
 			var list = new List<Component>();
 			for (var t = m_Transform; t != null; t = t.m_Parent)
@@ -229,20 +231,10 @@ namespace UnityEngine
 				if (!includeInactive && !go.activeInHierarchy && !go.IsAssetTree)
 					continue;
 				foreach (var c in go.m_Components)
-					if (c.IsAlive && type.IsInstanceOfType(c))
+					if (c.Exists && type.IsInstanceOfType(c))
 						list.Add(c);
 			}
 			return list.ToArray();
-		}
-
-		public T[] GetComponentsInParent<T>()
-		{
-			return GetComponentsInParent<T>(false);
-		}
-
-		public T[] GetComponentsInParent<T>(bool includeInactive)
-		{
-			return GetComponentsInParent(typeof(T), includeInactive).Cast<T>().ToArray();
 		}
 
 		// ---- messages ----
@@ -266,18 +258,6 @@ namespace UnityEngine
 		{
 			if (!Engine.Send(this, methodName, value) && requireReceiver)
 				Engine.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-
-		public void BroadcastMessage(string methodName)
-		{
-			BroadcastMessage(methodName, null);
-		}
-
-		public void BroadcastMessage(string methodName, object parameter)
-		{
-			foreach (var t in m_Transform.SelfAndDescendants())
-				if (t.m_GameObject.activeInHierarchy)
-					Engine.Send(t.m_GameObject, methodName, parameter);
 		}
 
 		// ---- find ----
