@@ -1,4 +1,4 @@
-// Stand-in for NGUI's EventDelegate: a call to a delegate or to a named method of a behaviour, kept in lists that widgets run.
+// Stand-in for NGUI's EventDelegate: a call to a delegate or to a named method of a behaviour (with parameter values the caller fills), kept in lists that widgets run.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -8,9 +8,20 @@ public class EventDelegate
 {
 	public delegate void Callback();
 
+	/// <summary>
+	/// The value passed to one parameter of the named method.
+	/// </summary>
+	public class Parameter
+	{
+		public object value;
+		internal Type expectedType;
+	}
+
 	MonoBehaviour mTarget;
 	string mMethodName;
 	Callback mCallback;
+	MethodInfo mMethod;
+	Parameter[] mParameters;
 
 	public EventDelegate(Callback call)
 	{
@@ -24,8 +35,42 @@ public class EventDelegate
 	}
 
 	/// <summary>
-	/// Runs the delegate; a named method (public or not, without parameters) is looked up on the
-	/// target behaviour and its base classes.
+	/// One entry per parameter of the named method; null for a delegate or a method that is not found.
+	/// </summary>
+	public Parameter[] parameters
+	{
+		get
+		{
+			Resolve();
+			return mParameters;
+		}
+	}
+
+	/// <summary>
+	/// Finds the named method (public or not) on the target behaviour and its base classes.
+	/// </summary>
+	void Resolve()
+	{
+		if (mMethod != null || mTarget == null || string.IsNullOrEmpty(mMethodName)) return;
+		for (Type type = mTarget.GetType(); type != null && mMethod == null; type = type.BaseType)
+		{
+			foreach (var m in type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				if (m.Name == mMethodName && !m.IsGenericMethodDefinition)
+				{
+					mMethod = m;
+					break;
+				}
+			}
+		}
+		if (mMethod == null) return;
+		var infos = mMethod.GetParameters();
+		mParameters = new Parameter[infos.Length];
+		for (int i = 0; i < infos.Length; ++i) mParameters[i] = new Parameter { expectedType = infos[i].ParameterType };
+	}
+
+	/// <summary>
+	/// Runs the delegate, or the named method with the parameter values.
 	/// </summary>
 	public bool Execute()
 	{
@@ -34,27 +79,37 @@ public class EventDelegate
 			mCallback();
 			return true;
 		}
-		if (mTarget == null || string.IsNullOrEmpty(mMethodName)) return false;
-
-		MethodInfo method = null;
-		for (Type type = mTarget.GetType(); type != null && method == null; type = type.BaseType)
-		{
-			method = type.GetMethod(mMethodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
-		}
-		if (method == null)
+		// A destroyed target is skipped.
+		if (mTarget == null) return false;
+		Resolve();
+		if (mMethod == null)
 		{
 			Debug.LogError("Could not find method '" + mMethodName + "' on " + mTarget.GetType());
 			return false;
 		}
+
+		object[] args = null;
+		if (mParameters.Length > 0)
+		{
+			args = new object[mParameters.Length];
+			for (int i = 0; i < args.Length; ++i) args[i] = Convert(mParameters[i].value, mParameters[i].expectedType);
+		}
 		try
 		{
-			method.Invoke(mTarget, null);
+			mMethod.Invoke(mTarget, args);
 		}
 		catch (TargetInvocationException e)
 		{
 			throw e.InnerException;
 		}
 		return true;
+	}
+
+	static object Convert(object value, Type type)
+	{
+		if (value != null && type.IsInstanceOfType(value)) return value;
+		if (value is IConvertible && typeof(IConvertible).IsAssignableFrom(type)) return System.Convert.ChangeType(value, type);
+		return type.IsValueType ? Activator.CreateInstance(type) : null;
 	}
 
 	bool Matches(Callback call)
