@@ -5,7 +5,8 @@
 //   Engine.Frame()          runs exactly one frame: scene load if one is pending, Start, Update, invokes,
 //                           coroutines, LateUpdate, end-of-frame coroutines, then pending destroys.
 //   Engine.RunFrames(n)     runs up to n frames, stopping early when the game has quit; returns frames run.
-//   Engine.SceneBuilder     called with a scene's name to make its root objects (SceneManager.LoadScene).
+//   Engine.SceneBuilder     called with a scene's name to make its root objects (SceneManager.LoadScene);
+//                           Awake and OnEnable of what it makes run once it has returned, as for a scene file.
 //   Engine.HasQuit          true once the game called Application.Quit.
 //   Engine.DataRoot         the folder that holds Application.persistentDataPath, dataPath, PlayerPrefs, …
 //                           (default: env var GAME_DATA_ROOT, else ./UserData).
@@ -92,6 +93,7 @@ namespace UnityEngine
 			s_GameObjects.Clear();
 			s_Behaviours.Clear();
 			s_PendingDestroys.Clear();
+			s_Loading = false;
 			Coroutines.Reset();
 			Invokes.Reset();
 			Time.Reset();
@@ -125,7 +127,7 @@ namespace UnityEngine
 			return SceneObjects().Where(go => go.transform.parent == null);
 		}
 
-		// Active components of the given type in the scene (FindObjectOfType); GameObjects too.
+		// Components of the given type on active GameObjects in the scene (FindObjectOfType); GameObjects too.
 		internal static IEnumerable<Object> FindObjects(Type type)
 		{
 			foreach (var go in SceneObjects())
@@ -136,34 +138,10 @@ namespace UnityEngine
 					yield return go;
 				foreach (var c in go.m_Components.ToArray())
 				{
-					if (!c.IsAlive || !type.IsInstanceOfType(c))
-						continue;
-					var b = c as Behaviour;
-					if (b != null && !b.enabled)
-						continue;
-					yield return c;
+					if (c.IsAlive && type.IsInstanceOfType(c))
+						yield return c;
 				}
 			}
-		}
-
-		internal static Type FindType(string name)
-		{
-			foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
-			{
-				var t = asm.GetType(name, false);
-				if (t != null)
-					return t;
-			}
-			foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
-			{
-				Type[] types;
-				try { types = asm.GetTypes(); }
-				catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
-				var t = types.FirstOrDefault(x => x.Name == name);
-				if (t != null)
-					return t;
-			}
-			return null;
 		}
 
 		// ---- messages by name ----
@@ -193,30 +171,52 @@ namespace UnityEngine
 			return Methods(target.GetType(), name).Length > 0;
 		}
 
-		// Calls target.name() or target.name(value) as Unity does for messages; logs what the call throws.
+		// Whether the type has a parameterless method of that name (a life-cycle message).
+		static bool HasMessage(object target, string name)
+		{
+			var key = new KeyValuePair<Type, string>(target.GetType(), name);
+			bool has;
+			if (!s_HasMessage.TryGetValue(key, out has))
+				s_HasMessage[key] = has = Methods(key.Key, name).Any(m => m.GetParameters().Length == 0);
+			return has;
+		}
+
+		static readonly Dictionary<KeyValuePair<Type, string>, bool> s_HasMessage = new Dictionary<KeyValuePair<Type, string>, bool>();
+
+		// Calls target.name(value) or target.name() as Unity does for messages (withValue false: only
+		// name()); the most derived method wins. Logs what the call throws.
 		internal static object CallByName(object target, string name, object value, bool withValue)
 		{
+			MethodInfo chosen = null;
+			object[] args = null;
 			foreach (var m in Methods(target.GetType(), name))
 			{
 				var ps = m.GetParameters();
-				object[] args;
 				if (ps.Length == 0)
-					args = null;
-				else if (value == null ? !ps[0].ParameterType.IsValueType : ps[0].ParameterType.IsInstanceOfType(value))
-					args = new[] { value };
-				else
-					continue;
-				try
 				{
-					return m.Invoke(target, args);
+					if (chosen == null)
+						chosen = m;
+					if (!withValue)
+						break;
 				}
-				catch (TargetInvocationException e)
+				else if (withValue && (value == null ? !ps[0].ParameterType.IsValueType : ps[0].ParameterType.IsInstanceOfType(value)))
 				{
-					LogException(e.InnerException ?? e);
-					return null;
+					chosen = m;
+					args = new[] { value };
+					break;
 				}
 			}
-			return null;
+			if (chosen == null)
+				return null;
+			try
+			{
+				return chosen.Invoke(target, args);
+			}
+			catch (TargetInvocationException e)
+			{
+				LogException(e.InnerException ?? e);
+				return null;
+			}
 		}
 
 		// Sends a message to every MonoBehaviour on the GameObject; true if one had the method.
@@ -280,7 +280,7 @@ namespace UnityEngine
 					if (t != null && go.GetComponent(t) == null && !t.IsAbstract)
 						go.AddComponent(t);
 			SerializedFields.Fill(c);
-			if (go.activeInHierarchy)
+			if (go.activeInHierarchy && !s_Loading)
 				Activate(c);
 			return c;
 		}
@@ -298,6 +298,29 @@ namespace UnityEngine
 			if (mb != null)
 				s_Behaviours.Add(mb);
 			return c;
+		}
+
+		// While the scene builder makes a scene, Awake and OnEnable wait until the whole scene exists.
+		static bool s_Loading;
+
+		internal static void BuildScene(string name)
+		{
+			s_Loading = true;
+			try
+			{
+				if (SceneBuilder != null)
+					SceneBuilder(name);
+			}
+			catch (Exception e)
+			{
+				LogException(e);
+			}
+			finally
+			{
+				s_Loading = false;
+			}
+			foreach (var root in SceneRoots())
+				ActivateTree(root);
 		}
 
 		// Awake (once) and OnEnable for a component whose GameObject is active.
@@ -346,6 +369,8 @@ namespace UnityEngine
 
 		internal static void ApplyActivityChange(GameObject go, Dictionary<GameObject, bool> before)
 		{
+			if (s_Loading)
+				return;
 			foreach (var pair in before)
 			{
 				var g = pair.Key;
@@ -372,6 +397,8 @@ namespace UnityEngine
 		// Life cycle of the copies that Instantiate made, once the whole copy exists.
 		internal static void ActivateTree(GameObject root)
 		{
+			if (s_Loading)
+				return;
 			foreach (var t in root.transform.SelfAndDescendants())
 				if (t.gameObject.activeInHierarchy)
 					foreach (var c in t.gameObject.m_Components.ToArray())
@@ -394,7 +421,7 @@ namespace UnityEngine
 		{
 			foreach (var mb in s_Behaviours.ToArray())
 			{
-				if (!mb.IsAlive || !mb.m_Started || !mb.isActiveAndEnabled || !HasMethod(mb, message))
+				if (!mb.IsAlive || !mb.m_Started || !mb.isActiveAndEnabled || !HasMessage(mb, message))
 					continue;
 				CallByName(mb, message, null, false);
 			}

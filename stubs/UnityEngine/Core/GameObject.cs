@@ -126,22 +126,6 @@ namespace UnityEngine
 			return c == null ? default(T) : (T)(object)c;
 		}
 
-		public Component GetComponent(string type)
-		{
-			foreach (var c in m_Components)
-				if (c.IsAlive && HasTypeName(c.GetType(), type))
-					return c;
-			return null;
-		}
-
-		static bool HasTypeName(Type t, string name)
-		{
-			for (; t != null; t = t.BaseType)
-				if (t.Name == name || t.FullName == name)
-					return true;
-			return false;
-		}
-
 		public Component[] GetComponents(Type type)
 		{
 			return m_Components.Where(c => c.IsAlive && type.IsInstanceOfType(c)).ToArray();
@@ -236,7 +220,7 @@ namespace UnityEngine
 			return c == null ? default(T) : (T)(object)c;
 		}
 
-		public Component[] GetComponentsInParent(Type type, bool includeInactive)
+		Component[] GetComponentsInParent(Type type, bool includeInactive)
 		{
 			var list = new List<Component>();
 			for (var t = m_Transform; t != null; t = t.m_Parent)
@@ -249,16 +233,6 @@ namespace UnityEngine
 						list.Add(c);
 			}
 			return list.ToArray();
-		}
-
-		public T[] GetComponentsInParent<T>()
-		{
-			return GetComponentsInParent<T>(false);
-		}
-
-		public T[] GetComponentsInParent<T>(bool includeInactive)
-		{
-			return GetComponentsInParent(typeof(T), includeInactive).Cast<T>().ToArray();
 		}
 
 		// ---- messages ----
@@ -282,18 +256,6 @@ namespace UnityEngine
 		{
 			if (!Engine.Send(this, methodName, value) && requireReceiver)
 				Engine.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-
-		public void BroadcastMessage(string methodName)
-		{
-			BroadcastMessage(methodName, null);
-		}
-
-		public void BroadcastMessage(string methodName, object parameter)
-		{
-			foreach (var t in m_Transform.SelfAndDescendants())
-				if (t.m_GameObject.activeInHierarchy)
-					Engine.Send(t.m_GameObject, methodName, parameter);
 		}
 
 		// ---- find ----
@@ -330,11 +292,6 @@ namespace UnityEngine
 				return null;
 			}
 			return Engine.SceneObjects().FirstOrDefault(go => go.name == name && go.activeInHierarchy);
-		}
-
-		public static GameObject FindWithTag(string tag)
-		{
-			return Engine.SceneObjects().FirstOrDefault(go => go.tag == tag && go.activeInHierarchy);
 		}
 
 		internal override void OnDestroyInternal()
