@@ -4,6 +4,10 @@ using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
+/// <summary>
+/// Serializable as NGUI's is, so that a copied object's delegates point at the copy's behaviours.
+/// </summary>
+[Serializable]
 public class EventDelegate
 {
 	public delegate void Callback();
@@ -17,15 +21,22 @@ public class EventDelegate
 		internal Type expectedType;
 	}
 
-	MonoBehaviour mTarget;
-	string mMethodName;
+	[SerializeField] MonoBehaviour mTarget;
+	[SerializeField] string mMethodName;
 	Callback mCallback;
 	MethodInfo mMethod;
 	Parameter[] mParameters;
 
+	EventDelegate() { }
+
+	/// <summary>
+	/// A delegate to a method of a behaviour is also kept by name, so that a copy calls the copied behaviour.
+	/// </summary>
 	public EventDelegate(Callback call)
 	{
 		mCallback = call;
+		mTarget = call != null ? call.Target as MonoBehaviour : null;
+		if (mTarget != null) mMethodName = call.Method.Name;
 	}
 
 	public EventDelegate(MonoBehaviour target, string methodName)

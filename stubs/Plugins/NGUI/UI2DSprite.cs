@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class UI2DSprite : UIBasicSprite
 {
-	Sprite mSprite;
+	[SerializeField] Sprite mSprite;
 
 	public Sprite sprite2D
 	{

@@ -6,10 +6,10 @@ public class UIButton : MonoBehaviour
 {
 	public List<EventDelegate> onClick = new List<EventDelegate>();
 
-	Color mDefaultColor;
-	Color mDisabledColor = Color.grey;
-	string mNormalSprite;
-	bool mInitDone;
+	[SerializeField] Color mDefaultColor;
+	[SerializeField] Color mDisabledColor = Color.grey;
+	[SerializeField] string mNormalSprite;
+	[SerializeField] bool mInitDone;
 
 	/// <summary>
 	/// The widget the state shows on: the one on the button's own object.

@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class UIDragScrollView : MonoBehaviour
 {
-	UIScrollView mScroll;
+	[SerializeField] UIScrollView mScroll;
 
 	/// <summary>
 	/// The scroll view to drag: the closest one above this object unless one is given.

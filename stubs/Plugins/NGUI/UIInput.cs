@@ -7,9 +7,9 @@ public class UIInput : MonoBehaviour
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 	public List<EventDelegate> onSubmit = new List<EventDelegate>();
 
-	UILabel mLabel;
-	string mValue = "";
-	string mDefaultText;
+	[SerializeField] UILabel mLabel;
+	[SerializeField] string mValue = "";
+	[SerializeField] string mDefaultText;
 
 	/// <summary>
 	/// The label that shows the text: the one under the input, made when there is none.

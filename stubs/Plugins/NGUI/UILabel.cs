@@ -19,12 +19,12 @@ public class UILabel : UIWidget
 		ResizeHeight,
 	}
 
-	string mText = "";
-	Color mEffectColor = Color.black;
-	Effect mEffectStyle = Effect.None;
-	Overflow mOverflow = Overflow.ShrinkContent;
-	NGUIText.Alignment mAlignment = NGUIText.Alignment.Automatic;
-	UIFont mFont;
+	[SerializeField] string mText = "";
+	[SerializeField] Color mEffectColor = Color.black;
+	[SerializeField] Effect mEffectStyle = Effect.None;
+	[SerializeField] Overflow mOverflow = Overflow.ShrinkContent;
+	[SerializeField] NGUIText.Alignment mAlignment = NGUIText.Alignment.Automatic;
+	[SerializeField] UIFont mFont;
 
 	public string text
 	{

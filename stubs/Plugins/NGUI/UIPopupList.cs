@@ -4,11 +4,11 @@ using UnityEngine;
 
 public class UIPopupList : MonoBehaviour
 {
-	List<string> items = new List<string>();
-	List<object> itemData = new List<object>();
+	[SerializeField] List<string> items = new List<string>();
+	[SerializeField] List<object> itemData = new List<object>();
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 
-	string mSelectedItem;
+	[SerializeField] string mSelectedItem;
 
 	/// <summary>
 	/// Whether a drop-down list is open. Nothing draws or opens one here.

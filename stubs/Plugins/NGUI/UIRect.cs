@@ -6,15 +6,16 @@ public abstract class UIRect : MonoBehaviour
 	/// <summary>
 	/// One edge's anchor: the edge sits at the given fraction of the target's extent plus an offset.
 	/// </summary>
+	[System.Serializable]
 	public class AnchorPoint
 	{
-		public Transform target;
-		public float relative = 0f;
-		public int absolute = 0;
+		[SerializeField] internal Transform target;
+		[SerializeField] internal float relative = 0f;
+		[SerializeField] internal int absolute = 0;
 
-		public AnchorPoint() { }
+		AnchorPoint() { }
 
-		public AnchorPoint(float relative)
+		internal AnchorPoint(float relative)
 		{
 			this.relative = relative;
 		}

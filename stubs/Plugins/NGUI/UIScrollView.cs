@@ -24,7 +24,7 @@ public class UIScrollView : MonoBehaviour
 	protected Bounds mBounds;
 	protected bool mCalculatedBounds = false;
 
-	UIProgressBar mHorizontalScrollBar;
+	[SerializeField] UIProgressBar mHorizontalScrollBar;
 
 	protected virtual void Awake()
 	{

@@ -1,7 +1,9 @@
 // Stand-in for NGUI's UISprite: a widget that shows a named sprite of an atlas; it keeps the name and draws nothing.
+using UnityEngine;
+
 public class UISprite : UIBasicSprite
 {
-	string mSpriteName;
+	[SerializeField] string mSpriteName;
 
 	public string spriteName
 	{

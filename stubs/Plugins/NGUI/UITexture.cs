@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class UITexture : UIBasicSprite
 {
-	Texture mTexture;
+	[SerializeField] Texture mTexture;
 
 	public Texture mainTexture
 	{

@@ -16,10 +16,10 @@ public class UIWidget : UIRect
 		BottomRight,
 	}
 
-	Color mColor = Color.white;
-	int mWidth = 100;
-	int mHeight = 100;
-	int mDepth = 0;
+	[SerializeField] Color mColor = Color.white;
+	[SerializeField] int mWidth = 100;
+	[SerializeField] int mHeight = 100;
+	[SerializeField] int mDepth = 0;
 
 	/// <summary>
 	/// Nothing is drawn here, so a widget never gets a draw call.
