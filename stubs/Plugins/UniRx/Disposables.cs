@@ -41,20 +41,6 @@ namespace UniRx
 		List<IDisposable> disposables = new List<IDisposable>();
 		bool isDisposed;
 
-		public CompositeDisposable()
-		{
-		}
-
-		public CompositeDisposable(params IDisposable[] disposables)
-		{
-			this.disposables.AddRange(disposables);
-		}
-
-		public bool IsDisposed
-		{
-			get { return isDisposed; }
-		}
-
 		public int Count
 		{
 			get { lock (gate) return disposables.Count; }
@@ -166,11 +152,6 @@ namespace UniRx
 				if (dispose && value != null)
 					value.Dispose();
 			}
-		}
-
-		public bool IsDisposed
-		{
-			get { return isDisposed; }
 		}
 
 		public void Dispose()

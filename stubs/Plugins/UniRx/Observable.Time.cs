@@ -82,7 +82,11 @@ namespace UniRx
 					timer.Dispose();
 					observer.OnCompleted();
 				});
-				return new CompositeDisposable(timer, subscription);
+				return Disposable.Create(() =>
+				{
+					timer.Dispose();
+					subscription.Dispose();
+				});
 			});
 		}
 

@@ -134,7 +134,11 @@ namespace UniRx
 						observer.OnNext(latest);
 					observer.OnCompleted();
 				});
-				return new CompositeDisposable(timer, subscription);
+				return Disposable.Create(() =>
+				{
+					timer.Dispose();
+					subscription.Dispose();
+				});
 			});
 		}
 

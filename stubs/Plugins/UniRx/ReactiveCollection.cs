@@ -1,6 +1,5 @@
 // Stand-in for UniRx's ReactiveCollection<T>: a list that tells of items added and of being cleared.
 using System;
-using System.Collections.Generic;
 using System.Collections.ObjectModel;
 
 namespace UniRx
@@ -19,20 +18,10 @@ namespace UniRx
 	}
 
 	[Serializable]
-	public class ReactiveCollection<T> : Collection<T>, IDisposable
+	public class ReactiveCollection<T> : Collection<T>
 	{
 		[NonSerialized] Subject<CollectionAddEvent<T>> collectionAdd;
 		[NonSerialized] Subject<Unit> collectionReset;
-
-		public ReactiveCollection()
-		{
-		}
-
-		public ReactiveCollection(IEnumerable<T> collection)
-		{
-			foreach (var item in collection)
-				Items.Add(item);
-		}
 
 		protected override void InsertItem(int index, T item)
 		{
@@ -56,14 +45,6 @@ namespace UniRx
 		public IObservable<Unit> ObserveReset()
 		{
 			return collectionReset ?? (collectionReset = new Subject<Unit>());
-		}
-
-		public void Dispose()
-		{
-			if (collectionAdd != null)
-				collectionAdd.OnCompleted();
-			if (collectionReset != null)
-				collectionReset.OnCompleted();
 		}
 	}
 }

@@ -7,7 +7,6 @@ namespace UniRx
 	public interface IReadOnlyReactiveProperty<T> : IObservable<T>
 	{
 		T Value { get; }
-		bool HasValue { get; }
 	}
 
 	/// <summary>A value that tells its observers of each change, and a new observer of the value it has.</summary>
@@ -36,11 +35,6 @@ namespace UniRx
 					return;
 				SetValueAndForceNotify(value);
 			}
-		}
-
-		public bool HasValue
-		{
-			get { return true; }
 		}
 
 		public void SetValueAndForceNotify(T value)
@@ -91,11 +85,6 @@ namespace UniRx
 		public T Value
 		{
 			get { return value; }
-		}
-
-		public bool HasValue
-		{
-			get { return hasValue; }
 		}
 
 		public IDisposable Subscribe(IObserver<T> observer)

@@ -12,11 +12,6 @@ namespace UniRx
 		bool isDisposed;
 		Exception error;
 
-		public bool HasObservers
-		{
-			get { lock (gate) return observers.Count > 0; }
-		}
-
 		public void OnNext(T value)
 		{
 			foreach (var observer in Snapshot(false))

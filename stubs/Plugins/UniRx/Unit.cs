@@ -22,20 +22,5 @@ namespace UniRx
 		{
 			return 0;
 		}
-
-		public override string ToString()
-		{
-			return "()";
-		}
-
-		public static bool operator ==(Unit a, Unit b)
-		{
-			return true;
-		}
-
-		public static bool operator !=(Unit a, Unit b)
-		{
-			return false;
-		}
 	}
 }
