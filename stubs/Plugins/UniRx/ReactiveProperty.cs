@@ -37,6 +37,12 @@ namespace UniRx
 			}
 		}
 
+		/// <summary>False while the value is null (a selection that was cleared).</summary>
+		public bool HasValue
+		{
+			get { return value != null; }
+		}
+
 		public void SetValueAndForceNotify(T value)
 		{
 			this.value = value;
