@@ -92,13 +92,14 @@ namespace BestHTTP
 			}
 		}
 
+		// Stops what is in flight; its callback still runs, as for Abort.
 		public void Dispose()
 		{
 			var cts = Interlocked.Exchange(ref cancellation, null);
 			if (cts != null)
 			{
+				aborted = true;
 				cts.Cancel();
-				cts.Dispose();
 			}
 		}
 
