@@ -42,15 +42,15 @@ namespace Api
             return d;
         }
 
-        public static Promise<AppEnvironment> CheckVersionEndpoint(bool ignoreError = false)
+        public static Promise<Data.AppEnvironment> CheckVersionEndpoint(bool ignoreError = false)
         {
-            var d = new Deferred<AppEnvironment>();
+            var d = new Deferred<Data.AppEnvironment>();
             // Read the headers: client-mode defaults to "release" and cdn-url to AssetConfig.Host
             // when the server omits them.
             ServerApi.Request(path + "/check_version", HTTPMethods.Post, null, (res) =>
             {
                 var header = res.Headers;
-                var e = new AppEnvironment()
+                var e = new Data.AppEnvironment()
                 {
                     endpoint = header.ContainsKey("client-mode") ? header["client-mode"][0] : "release",
                     assetHost = header.ContainsKey("cdn-url") ? header["cdn-url"][0] : AssetConfig.Host

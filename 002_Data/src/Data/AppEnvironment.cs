@@ -1,0 +1,8 @@
+namespace Data
+{
+	public class AppEnvironment
+	{
+		public string endpoint;
+		public string assetHost;
+	}
+}

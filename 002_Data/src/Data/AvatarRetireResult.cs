@@ -1,0 +1,7 @@
+namespace Data
+{
+	public class AvatarRetireResult
+	{
+		public int increaseRankPoint;
+	}
+}

@@ -1,0 +1,8 @@
+namespace Data
+{
+	public class ChopDownConflict
+	{
+		public string nickname;
+		public string message;
+	}
+}

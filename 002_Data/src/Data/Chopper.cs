@@ -1,0 +1,8 @@
+namespace Data
+{
+	public class Chopper
+	{
+		public int facilityId;
+		public string chopperNickname;
+	}
+}

@@ -1,0 +1,7 @@
+namespace Data
+{
+	public class Contact
+	{
+		public string code;
+	}
+}
