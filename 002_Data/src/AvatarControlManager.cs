@@ -227,7 +227,7 @@ public class AvatarControlManager : ControlManagerBase {
 		var model = control.ModelData;
 		var parent = model.userId != Game.User.Id ? "Neighbor" : "Home";
 		var child = !model.IsBaby ? !model.IsChild ? string.Empty : "Child" : "Baby";
-		var sex = model.gender != AvatarGenderType.Male ? "Female" : "Male";
+		var sex = model.gender != AvatarModel.Gender.Male ? "Female" : "Male";
 		var id = model.id != null ? model.id.Value.ToString("D3") : string.Empty;
 		return string.Format("{0}{1}{2}{3}", parent, child, sex, id);
 	}

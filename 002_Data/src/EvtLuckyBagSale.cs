@@ -44,7 +44,7 @@ public class EvtLuckyBagSale
         EvtLuckyBagDisplayCostume femaleCostume;
         // Only the first entry's gender is checked, so two entries of the same gender would still
         // be split into male and female slots.
-        if (pairCostumes[0].mstCostume.Gender == Model.CostumeGender.Male)
+        if (pairCostumes[0].mstCostume.Gender == AvatarModel.Gender.Male)
         {
             maleCostume = pairCostumes[0];
             femaleCostume = pairCostumes[1];

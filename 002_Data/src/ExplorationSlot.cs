@@ -201,7 +201,7 @@ public class ExplorationSlot {
         if (!Game.User.Items.CanObtain(mstItem, amount))
         {
             string text;
-            if (mstItem.Stored == MstItem.StoredType.Barn)
+            if (mstItem.Stored == ItemStoreType.InBarn)
             {
                 text = Localization.Get("FieldMessage.BarnInventoryMax");
             }

@@ -327,7 +327,7 @@ public class FacilitySlot : FieldObject
         // A full barn or silo blocks collection and the product stays in place.
         if (!Game.User.Items.CanObtain(recipe.MstItem, recipe.ProducedAmount))
         {
-            if (recipe.MstItem.Stored == MstItem.StoredType.Barn)
+            if (recipe.MstItem.Stored == ItemStoreType.InBarn)
             {
                 SingletonBehaviour<PopupMessageNotifier>.Instance.NoticeMessage(Localization.Get("FacilitySlot.InventoryMax.Barn"), base.transform.position, SeType.Normal);
             }

@@ -124,7 +124,7 @@ public class NurseryChild : FieldObject
             ToWait();
         }
 
-        if (!SceneContext.IsHome && Game.User.Rank.Category == Rank.Categories.Tutorial)
+        if (!SceneContext.IsHome && Game.User.Rank.Category == global::Model.MstRank.Categories.Under)
         {
             // Names rank level 6 in the locked-facility message.
             var rankModel = global::Model.MstRank.FindByRankLevel(6);
@@ -217,7 +217,7 @@ public class NurseryChild : FieldObject
         }
 
         var ret = false;
-        if (!SceneContext.IsHome && IngameController.Instance.User.Rank.Category == Rank.Categories.Tutorial)
+        if (!SceneContext.IsHome && IngameController.Instance.User.Rank.Category == global::Model.MstRank.Categories.Under)
         {
             return false;
         }

@@ -462,7 +462,7 @@ public class NurseryFacility : RankUpFacilityBase
         }
 
         // 性格が無ければダメ
-        if (avatar.ability.personality == AbilityModel.TradeoffTrait.NONE)
+        if (avatar.ability.personality == 0)
         {
             return false;
         }

@@ -101,7 +101,7 @@ public class ParadeAngryNoblePanel : MonoBehaviour {
 
       completedSubMessage.SetActive(true);
     } else {
-      if (noble.Reason == ParadeNoble.Types.AngryReason.Spotted) {
+      if (noble.Reason == ParadeNobleModel.AngryReason.Change) {
         deliverStatusLabel.text = Localization.Get("ParadeAngryNoblePanel.Change.Text");
       } else {
         deliverStatusLabel.text = Localization.Get("ParadeAngryNoblePanel.Reduce.Text");
@@ -121,7 +121,7 @@ public class ParadeAngryNoblePanel : MonoBehaviour {
       descriptionView.SetActive(true);
       completedView.SetActive(false);
 
-      if (noble.Reason == ParadeNoble.Types.AngryReason.Spotted) {
+      if (noble.Reason == ParadeNobleModel.AngryReason.Change) {
         afeterTitleLabel.text = Localization.Get("ParadeAngryNoblePanel.Change.AfeterTitle");
       } else {
         afeterTitleLabel.text = Localization.Get("ParadeAngryNoblePanel.Reduce.AfeterTitle");

@@ -138,7 +138,7 @@ class RouletteCrystalContents : RouletteContentsBase
 		kingTrendBanner.gameObject.SetActive(oprRoulette.kingTrendFlg);
 		// The event banner loads only for non-Normal events, while the object is still shown
 		// whenever kingTrendFlg is set.
-		if (oprRoulette.kingTrendFlg && oprRoulette.relatedEvent.eventType != OprEventModel.Type.Normal)
+		if (oprRoulette.kingTrendFlg && oprRoulette.relatedEvent.eventType != OprRoulette.RelatedEventType.NoEvent)
 		{
 			kingTrendBanner.LoadImage(oprRoulette.relatedEvent.kingTrendBannerPath, false);
 		}

@@ -81,7 +81,7 @@ public class RouletteLineupListItem : MonoBehaviour
 	{
 		OprRoulette.RelatedEventType eventType = oprRoulette.relatedEvent.eventType;
 		// The bonus banner needs the trend flag and a linked event; either missing hides it.
-		if (oprRoulette.kingTrendFlg && eventType != OprRoulette.RelatedEventType.None)
+		if (oprRoulette.kingTrendFlg && eventType != OprRoulette.RelatedEventType.NoEvent)
 		{
 			bonus.gameObject.SetActive(true);
 			bonus.LoadImage(oprRoulette.relatedEvent.kingTrendBannerForListPath);

@@ -372,7 +372,7 @@ public class ShoppingCart : FieldObject {
 		// Capacity is checked against the whole amount; the message names the barn or silo the
 		// item is stored in.
 		if (! Game.User.Items.CanObtain(mstProduct.MstItem, model.amount)) {
-			if (mstProduct.MstItem.Stored == StoredType.BARN) {
+			if (mstProduct.MstItem.Stored == ItemStoreType.InBarn) {
 				NoticeFieldMessage(Localization.Get("FacilitySlot.InventoryMax.Barn"));
 			} else {
 				NoticeFieldMessage(Localization.Get("FacilitySlot.InventoryMax.Silo"));

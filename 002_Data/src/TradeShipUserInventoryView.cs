@@ -359,7 +359,7 @@ public class TradeShipUserInventoryView : MonoBehaviour
         switch (currentSelect.Category)
         {
             case Model.MstCityProduct.Category.Item:
-                if (currentSelect.MstItem.Stored == StoringCategory.Barn)
+                if (currentSelect.MstItem.Stored == Model.ItemStoreType.InBarn)
                 {
                     // The toggle is set before activating, so the tab buttons match the tab that
                     // ends up shown.
@@ -423,7 +423,7 @@ public class TradeShipUserInventoryView : MonoBehaviour
 
                 if (userItemsCopy.AmountOfItem(product.MstItem.Id) == 1)
                 {
-                    if (product.MstItem.Stored == StoringCategory.Barn)
+                    if (product.MstItem.Stored == Model.ItemStoreType.InBarn)
                     {
                         barnProducts = CreateItemProducts(userItemsCopy.BarnItems());
                         SetupProductScrollView(barnProducts);
@@ -484,7 +484,7 @@ public class TradeShipUserInventoryView : MonoBehaviour
 
                 if (userItemsCopy.AmountOfItem(product.MstItem.Id) == 0)
                 {
-                    if (product.MstItem.Stored == StoringCategory.Barn)
+                    if (product.MstItem.Stored == Model.ItemStoreType.InBarn)
                     {
                         barnProducts = CreateItemProducts(userItemsCopy.BarnItems());
                         SetupProductScrollView(barnProducts);

@@ -164,7 +164,7 @@ public class Train : FieldObject
     {
         // Helpers that were already received, have no trophy, or are already placed get no trophy.
         bool exists = mvpTrophies.Exists(r => r.Model.Equals(helper));
-        if (helper.received || helper.trophy == Character.Rarity.None || exists)
+        if (helper.received || helper.trophy == BusinessRequestHelperModel.Trophy.Nothing || exists)
         {
             return;
         }

@@ -105,7 +105,7 @@ public class VisitedAvatarManager : ControlManagerBase
         AvatarControl control = null;
 
         // A collaboration butler is tried first; if that gives null, the plain butler is used.
-        if (Game.Evt.IsCollaboration && Game.Evt.collaboration.category != CollaborationCategory.unknown)
+        if (Game.Evt.IsCollaboration && Game.Evt.collaboration.category != EvtCollaboration.Category.Butler)
         {
             control = AvatarManager.NpcAvatars.CallCollaborationButler(Game.Evt.collaboration.category);
         }
