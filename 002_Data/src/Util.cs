@@ -76,7 +76,7 @@ public static class Util
 		Normalize(child);
 	}
 
-	public static void Normalize(Transform transform)
+	public static void Normalize(this Transform transform)
 	{
 		transform.localPosition = Vector3.zero;
 		transform.localRotation = Quaternion.identity;
@@ -98,7 +98,7 @@ public static class Util
 	/// <summary>
 	/// Every T on root and below it, active or not.
 	/// </summary>
-	public static List<T> GetAllComponents<T>(GameObject root) where T : Component
+	public static List<T> GetAllComponents<T>(this GameObject root) where T : Component
 	{
 		var list = new List<T>();
 		ScanTree(root, g => list.AddRange(g.GetComponents<T>()));
