@@ -1,10 +1,5 @@
-using Extensions;
-using Monsters;
-using Modules.Background;
 using System;
-using UI;
 using UnityEngine;
-using Model = Carrot.MasterServerDataModel;
 
 /// <summary>
 /// One entry of a costume color list; dragging it onto a CostumeStock starts production when the

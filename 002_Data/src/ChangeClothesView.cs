@@ -2,11 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
-using Extensions;
-using Logics.FailureHandlings;
-using RO;
-using SelvivoUtils;
-using UniPromiseExtension;
 using UniRx;
 using UnityEngine;
 

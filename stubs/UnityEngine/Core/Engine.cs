@@ -5,7 +5,8 @@
 //   Engine.Frame()          runs exactly one frame: scene load if one is pending, Start, Update, invokes,
 //                           coroutines, LateUpdate, end-of-frame coroutines, then pending destroys.
 //   Engine.RunFrames(n)     runs up to n frames, stopping early when the game has quit; returns frames run.
-//   Engine.SceneBuilder     called with a scene's name to make its root objects (SceneManager.LoadScene).
+//   Engine.SceneBuilder     called with a scene's name to make its root objects (SceneManager.LoadScene);
+//                           Awake and OnEnable of what it makes run once it has returned, as for a scene file.
 //   Engine.HasQuit          true once the game called Application.Quit.
 //   Engine.DataRoot         the folder that holds Application.persistentDataPath, dataPath, PlayerPrefs, …
 //                           (default: env var GAME_DATA_ROOT, else ./UserData).
@@ -87,11 +88,12 @@ namespace UnityEngine
 		public static void Reset()
 		{
 			foreach (var go in s_GameObjects.ToArray())
-				if (go.IsAlive && go.transform.parent == null)
+				if (go.Exists && go.transform.parent == null)
 					DestroyNow(go);
 			s_GameObjects.Clear();
 			s_Behaviours.Clear();
 			s_PendingDestroys.Clear();
+			s_Loading = false;
 			Coroutines.Reset();
 			Invokes.Reset();
 			Time.Reset();
@@ -117,7 +119,7 @@ namespace UnityEngine
 		// Live GameObjects that are in the scene (not prefab assets).
 		internal static IEnumerable<GameObject> SceneObjects()
 		{
-			return s_GameObjects.Where(go => go.IsAlive && !go.IsAssetTree).ToArray();
+			return s_GameObjects.Where(go => go.Exists && !go.IsAssetTree).ToArray();
 		}
 
 		internal static IEnumerable<GameObject> SceneRoots()
@@ -136,30 +138,10 @@ namespace UnityEngine
 					yield return go;
 				foreach (var c in go.m_Components.ToArray())
 				{
-					if (c.IsAlive && type.IsInstanceOfType(c))
+					if (c.Exists && type.IsInstanceOfType(c))
 						yield return c;
 				}
 			}
-		}
-
-		internal static Type FindType(string name)
-		{
-			foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
-			{
-				var t = asm.GetType(name, false);
-				if (t != null)
-					return t;
-			}
-			foreach (var asm in AppDomain.CurrentDomain.GetAssemblies())
-			{
-				Type[] types;
-				try { types = asm.GetTypes(); }
-				catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
-				var t = types.FirstOrDefault(x => x.Name == name);
-				if (t != null)
-					return t;
-			}
-			return null;
 		}
 
 		// ---- messages by name ----
@@ -244,7 +226,7 @@ namespace UnityEngine
 			foreach (var c in go.m_Components.ToArray())
 			{
 				var mb = c as MonoBehaviour;
-				if (mb == null || !mb.IsAlive || !HasMethod(mb, name))
+				if (mb == null || !mb.Exists || !HasMethod(mb, name))
 					continue;
 				found = true;
 				CallByName(mb, name, value, true);
@@ -298,7 +280,7 @@ namespace UnityEngine
 					if (t != null && go.GetComponent(t) == null && !t.IsAbstract)
 						go.AddComponent(t);
 			SerializedFields.Fill(c);
-			if (go.activeInHierarchy)
+			if (go.activeInHierarchy && !s_Loading)
 				Activate(c);
 			return c;
 		}
@@ -318,10 +300,33 @@ namespace UnityEngine
 			return c;
 		}
 
+		// While the scene builder makes a scene, Awake and OnEnable wait until the whole scene exists.
+		static bool s_Loading;
+
+		internal static void BuildScene(string name)
+		{
+			s_Loading = true;
+			try
+			{
+				if (SceneBuilder != null)
+					SceneBuilder(name);
+			}
+			catch (Exception e)
+			{
+				LogException(e);
+			}
+			finally
+			{
+				s_Loading = false;
+			}
+			foreach (var root in SceneRoots())
+				ActivateTree(root);
+		}
+
 		// Awake (once) and OnEnable for a component whose GameObject is active.
 		static void Activate(Component c)
 		{
-			if (!c.IsAlive)
+			if (!c.Exists)
 				return;
 			if (!c.m_Awoken)
 			{
@@ -329,7 +334,7 @@ namespace UnityEngine
 				Message(c, "Awake");
 			}
 			var b = c as Behaviour;
-			if (c.IsAlive && (b == null || b.m_Enabled) && !c.m_OnEnabled && c.gameObject.activeInHierarchy)
+			if (c.Exists && (b == null || b.m_Enabled) && !c.m_OnEnabled && c.gameObject.activeInHierarchy)
 			{
 				c.m_OnEnabled = true;
 				Message(c, "OnEnable");
@@ -364,10 +369,12 @@ namespace UnityEngine
 
 		internal static void ApplyActivityChange(GameObject go, Dictionary<GameObject, bool> before)
 		{
+			if (s_Loading)
+				return;
 			foreach (var pair in before)
 			{
 				var g = pair.Key;
-				if (!g.IsAlive)
+				if (!g.Exists)
 					continue;
 				var now = g.activeInHierarchy;
 				if (now == pair.Value)
@@ -390,6 +397,8 @@ namespace UnityEngine
 		// Life cycle of the copies that Instantiate made, once the whole copy exists.
 		internal static void ActivateTree(GameObject root)
 		{
+			if (s_Loading)
+				return;
 			foreach (var t in root.transform.SelfAndDescendants())
 				if (t.gameObject.activeInHierarchy)
 					foreach (var c in t.gameObject.m_Components.ToArray())
@@ -401,7 +410,7 @@ namespace UnityEngine
 		{
 			foreach (var mb in s_Behaviours.ToArray())
 			{
-				if (!mb.IsAlive || mb.m_Started || !mb.m_Awoken || !mb.isActiveAndEnabled)
+				if (!mb.Exists || mb.m_Started || !mb.m_Awoken || !mb.isActiveAndEnabled)
 					continue;
 				mb.m_Started = true;
 				Message(mb, "Start");
@@ -412,7 +421,7 @@ namespace UnityEngine
 		{
 			foreach (var mb in s_Behaviours.ToArray())
 			{
-				if (!mb.IsAlive || !mb.m_Started || !mb.isActiveAndEnabled || !HasMessage(mb, message))
+				if (!mb.Exists || !mb.m_Started || !mb.isActiveAndEnabled || !HasMessage(mb, message))
 					continue;
 				CallByName(mb, message, null, false);
 			}
@@ -429,7 +438,7 @@ namespace UnityEngine
 		internal static void Broadcast(string message, object value)
 		{
 			foreach (var mb in s_Behaviours.ToArray())
-				if (mb.IsAlive && mb.m_Awoken && mb.gameObject.activeInHierarchy && HasMethod(mb, message))
+				if (mb.Exists && mb.m_Awoken && mb.gameObject.activeInHierarchy && HasMethod(mb, message))
 					CallByName(mb, message, value, true);
 		}
 
@@ -459,7 +468,7 @@ namespace UnityEngine
 				if (p.Time > UnityEngine.Time.time)
 					continue;
 				s_PendingDestroys.Remove(p);
-				if (p.Target.IsAlive)
+				if (p.Target.Exists)
 					DestroyNow(p.Target);
 			}
 		}
@@ -484,7 +493,7 @@ namespace UnityEngine
 				c.m_GameObject.m_Components.Remove(c);
 				return;
 			}
-			if (obj is ScriptableObject && obj.IsAlive)
+			if (obj is ScriptableObject && obj.Exists)
 			{
 				CallByName(obj, "OnDisable", null, false);
 				CallByName(obj, "OnDestroy", null, false);
@@ -494,7 +503,7 @@ namespace UnityEngine
 
 		static void DestroyComponent(Component c)
 		{
-			if (!c.IsAlive)
+			if (!c.Exists)
 				return;
 			Deactivate(c);
 			if (c.m_Awoken)
@@ -511,7 +520,7 @@ namespace UnityEngine
 
 		static void DestroyGameObject(GameObject go)
 		{
-			if (!go.IsAlive)
+			if (!go.Exists)
 				return;
 			var all = go.transform.SelfAndDescendants().Select(t => t.gameObject).ToList();
 			foreach (var g in all)

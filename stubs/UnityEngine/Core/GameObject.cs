@@ -115,7 +115,7 @@ namespace UnityEngine
 		public Component GetComponent(Type type)
 		{
 			foreach (var c in m_Components)
-				if (c.IsAlive && type.IsInstanceOfType(c))
+				if (c.Exists && type.IsInstanceOfType(c))
 					return c;
 			return null;
 		}
@@ -126,30 +126,14 @@ namespace UnityEngine
 			return c == null ? default(T) : (T)(object)c;
 		}
 
-		public Component GetComponent(string type)
-		{
-			foreach (var c in m_Components)
-				if (c.IsAlive && HasTypeName(c.GetType(), type))
-					return c;
-			return null;
-		}
-
-		static bool HasTypeName(Type t, string name)
-		{
-			for (; t != null; t = t.BaseType)
-				if (t.Name == name || t.FullName == name)
-					return true;
-			return false;
-		}
-
 		public Component[] GetComponents(Type type)
 		{
-			return m_Components.Where(c => c.IsAlive && type.IsInstanceOfType(c)).ToArray();
+			return m_Components.Where(c => c.Exists && type.IsInstanceOfType(c)).ToArray();
 		}
 
 		public T[] GetComponents<T>()
 		{
-			return m_Components.Where(c => c.IsAlive && c is T).Cast<T>().ToArray();
+			return m_Components.Where(c => c.Exists && c is T).Cast<T>().ToArray();
 		}
 
 		public void GetComponents<T>(List<T> results)
@@ -198,7 +182,7 @@ namespace UnityEngine
 			if (!includeInactive && !go.m_ActiveSelf)
 				return;
 			foreach (var c in go.m_Components)
-				if (c.IsAlive && type.IsInstanceOfType(c))
+				if (c.Exists && type.IsInstanceOfType(c))
 					list.Add(c);
 			foreach (var child in go.m_Transform.m_Children.ToArray())
 				CollectInChildren(child.m_GameObject, type, includeInactive, list);
@@ -236,7 +220,7 @@ namespace UnityEngine
 			return c == null ? default(T) : (T)(object)c;
 		}
 
-		public Component[] GetComponentsInParent(Type type, bool includeInactive)
+		Component[] GetComponentsInParent(Type type, bool includeInactive)
 		{
 			var list = new List<Component>();
 			for (var t = m_Transform; t != null; t = t.m_Parent)
@@ -245,20 +229,10 @@ namespace UnityEngine
 				if (!includeInactive && !go.activeInHierarchy && !go.IsAssetTree)
 					continue;
 				foreach (var c in go.m_Components)
-					if (c.IsAlive && type.IsInstanceOfType(c))
+					if (c.Exists && type.IsInstanceOfType(c))
 						list.Add(c);
 			}
 			return list.ToArray();
-		}
-
-		public T[] GetComponentsInParent<T>()
-		{
-			return GetComponentsInParent<T>(false);
-		}
-
-		public T[] GetComponentsInParent<T>(bool includeInactive)
-		{
-			return GetComponentsInParent(typeof(T), includeInactive).Cast<T>().ToArray();
 		}
 
 		// ---- messages ----
@@ -282,18 +256,6 @@ namespace UnityEngine
 		{
 			if (!Engine.Send(this, methodName, value) && requireReceiver)
 				Engine.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-
-		public void BroadcastMessage(string methodName)
-		{
-			BroadcastMessage(methodName, null);
-		}
-
-		public void BroadcastMessage(string methodName, object parameter)
-		{
-			foreach (var t in m_Transform.SelfAndDescendants())
-				if (t.m_GameObject.activeInHierarchy)
-					Engine.Send(t.m_GameObject, methodName, parameter);
 		}
 
 		// ---- find ----
@@ -330,11 +292,6 @@ namespace UnityEngine
 				return null;
 			}
 			return Engine.SceneObjects().FirstOrDefault(go => go.name == name && go.activeInHierarchy);
-		}
-
-		public static GameObject FindWithTag(string tag)
-		{
-			return Engine.SceneObjects().FirstOrDefault(go => go.tag == tag && go.activeInHierarchy);
 		}
 
 		internal override void OnDestroyInternal()
