@@ -32,11 +32,6 @@ namespace UnityEngine
 			set { m_GameObject.tag = value; }
 		}
 
-		public bool CompareTag(string tag)
-		{
-			return m_GameObject.CompareTag(tag);
-		}
-
 		public Component GetComponent(Type type)
 		{
 			return m_GameObject.GetComponent(type);
@@ -45,11 +40,6 @@ namespace UnityEngine
 		public T GetComponent<T>()
 		{
 			return m_GameObject.GetComponent<T>();
-		}
-
-		public Component GetComponent(string type)
-		{
-			return m_GameObject.GetComponent(type);
 		}
 
 		public Component[] GetComponents(Type type)
@@ -145,6 +135,11 @@ namespace UnityEngine
 		public void SendMessage(string methodName, object value)
 		{
 			m_GameObject.SendMessage(methodName, value);
+		}
+
+		public void SendMessage(string methodName, object value, SendMessageOptions options)
+		{
+			m_GameObject.SendMessage(methodName, value, options);
 		}
 
 		public void BroadcastMessage(string methodName)

@@ -18,6 +18,8 @@ namespace UnityEngine
 		internal object m_Wait;
 		internal float m_ResumeTime;
 		internal int m_LastStepFrame;
+		// The routine that yielded this one as a nested IEnumerator; stopping it stops this one too.
+		internal Coroutine m_Parent;
 
 		internal Coroutine()
 		{
@@ -35,10 +37,6 @@ namespace UnityEngine
 	}
 
 	public sealed class WaitForEndOfFrame : YieldInstruction
-	{
-	}
-
-	public sealed class WaitForFixedUpdate : YieldInstruction
 	{
 	}
 
@@ -76,41 +74,9 @@ namespace UnityEngine
 		}
 	}
 
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly System.Func<bool> m_Predicate;
-
-		public WaitWhile(System.Func<bool> predicate)
-		{
-			m_Predicate = predicate;
-		}
-
-		public override bool keepWaiting
-		{
-			get { return m_Predicate(); }
-		}
-	}
-
-	public class WaitForSecondsRealtime : CustomYieldInstruction
-	{
-		float m_WaitUntil;
-
-		public WaitForSecondsRealtime(float time)
-		{
-			m_WaitUntil = Time.realtimeSinceStartup + time;
-		}
-
-		public override bool keepWaiting
-		{
-			get { return Time.realtimeSinceStartup < m_WaitUntil; }
-		}
-	}
-
 	public class AsyncOperation : YieldInstruction
 	{
 		bool m_IsDone;
-		float m_Progress;
-		internal System.Action m_OnDone;
 
 		public bool isDone
 		{
@@ -119,27 +85,12 @@ namespace UnityEngine
 
 		public float progress
 		{
-			get { return m_IsDone ? 1f : m_Progress; }
-		}
-
-		public bool allowSceneActivation { get; set; } = true;
-
-		public int priority { get; set; }
-
-		public event System.Action<AsyncOperation> completed;
-
-		internal void SetProgress(float value)
-		{
-			m_Progress = value;
+			get { return m_IsDone ? 1f : 0f; }
 		}
 
 		internal void Finish()
 		{
-			if (m_IsDone)
-				return;
 			m_IsDone = true;
-			m_OnDone?.Invoke();
-			completed?.Invoke(this);
 		}
 	}
 
@@ -192,6 +143,10 @@ namespace UnityEngine
 			if (!more || co.m_Done)
 			{
 				Finish(co);
+				// A routine that waits on this one goes on at once, as in Unity.
+				foreach (var waiter in s_Running.ToArray())
+					if (waiter.m_Wait == co && !waiter.m_Done)
+						Step(waiter);
 				return;
 			}
 			var current = co.m_Routine.Current;
@@ -200,7 +155,12 @@ namespace UnityEngine
 				co.m_ResumeTime = Time.time + seconds.m_Seconds;
 			var nested = current as IEnumerator;
 			if (nested != null)
-				current = Start(co.m_Owner, nested, null);
+			{
+				var child = Start(co.m_Owner, nested, null);
+				if (child != null)
+					child.m_Parent = co;
+				current = child;
+			}
 			co.m_Wait = current;
 		}
 
@@ -208,6 +168,9 @@ namespace UnityEngine
 		{
 			co.m_Done = true;
 			s_Running.Remove(co);
+			foreach (var child in s_Running.ToArray())
+				if (child.m_Parent == co)
+					Finish(child);
 		}
 
 		static bool Ready(Coroutine co, bool endOfFrame)

@@ -49,14 +49,21 @@ namespace UnityEngine
 			get { return this; }
 		}
 
+		public SceneManagement.Scene scene
+		{
+			get
+			{
+				if (IsAssetTree)
+					return default(SceneManagement.Scene);
+				if (m_Transform.root.gameObject.m_DontDestroyOnLoad)
+					return new SceneManagement.Scene("DontDestroyOnLoad");
+				return SceneManagement.SceneManager.GetActiveScene();
+			}
+		}
+
 		public string tag { get; set; } = "Untagged";
 
 		public int layer { get; set; }
-
-		public bool CompareTag(string tag)
-		{
-			return this.tag == tag;
-		}
 
 		public bool activeSelf
 		{
@@ -117,22 +124,6 @@ namespace UnityEngine
 		{
 			var c = GetComponent(typeof(T));
 			return c == null ? default(T) : (T)(object)c;
-		}
-
-		public Component GetComponent(string type)
-		{
-			foreach (var c in m_Components)
-				if (c.IsAlive && HasTypeName(c.GetType(), type))
-					return c;
-			return null;
-		}
-
-		static bool HasTypeName(Type t, string name)
-		{
-			for (; t != null; t = t.BaseType)
-				if (t.Name == name || t.FullName == name)
-					return true;
-			return false;
 		}
 
 		public Component[] GetComponents(Type type)
@@ -266,6 +257,11 @@ namespace UnityEngine
 			SendMessage(methodName, value, true);
 		}
 
+		public void SendMessage(string methodName, object value, SendMessageOptions options)
+		{
+			SendMessage(methodName, value, options == SendMessageOptions.RequireReceiver);
+		}
+
 		internal void SendMessage(string methodName, object value, bool requireReceiver)
 		{
 			if (!Engine.Send(this, methodName, value) && requireReceiver)
@@ -318,21 +314,6 @@ namespace UnityEngine
 				return null;
 			}
 			return Engine.SceneObjects().FirstOrDefault(go => go.name == name && go.activeInHierarchy);
-		}
-
-		public static GameObject FindWithTag(string tag)
-		{
-			return FindGameObjectWithTag(tag);
-		}
-
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			return Engine.SceneObjects().FirstOrDefault(go => go.tag == tag && go.activeInHierarchy);
-		}
-
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			return Engine.SceneObjects().Where(go => go.tag == tag && go.activeInHierarchy).ToArray();
 		}
 
 		internal override void OnDestroyInternal()

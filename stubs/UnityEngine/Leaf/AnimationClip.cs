@@ -1,0 +1,7 @@
+// Stands in for UnityEngine.AnimationClip: a named clip; its curves are not here.
+namespace UnityEngine
+{
+	public class AnimationClip : Object
+	{
+	}
+}
