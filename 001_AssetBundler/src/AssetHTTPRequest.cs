@@ -2,7 +2,6 @@ using System;
 
 using UniRx;
 
-using BestHTTP;
 
 using ZaldeTia;
 

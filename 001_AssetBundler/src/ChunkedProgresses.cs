@@ -71,7 +71,7 @@ public class ChunkedProgresses : IProgressive
 		return indicator;
 	}
 
-	public UniRx.IObservable<float> AsObservable()
+	public IObservable<float> AsObservable()
 	{
 		// Polls Loaded every frame and emits only when it changes.
 		return this.ObserveEveryValueChanged(n => n.Loaded).AsObservable();
