@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using P31RestKit;
 
 public class DeviceMemory {
     static bool isLarge = false;

@@ -249,7 +249,7 @@ public class StyledText : MonoBehaviour
 	{
 		var go = new GameObject(name);
 		go.transform.parent = transform;
-		go.transform.Normalize();
+		Util.Normalize(go.transform);
 
 		go.layer = gameObject.layer;
 		go.transform.localPosition = pos;

@@ -1,7 +1,6 @@
 using UniRx;
 using UnityEngine;
 using UniPromise;
-using JetBrains.Annotations;
 
 namespace Api {
 	public class BusinessApi : ServerApi {

@@ -37,15 +37,15 @@ namespace Api
             param.AddField("category", category);
             return ServerApi.Post(path, param).Done((HTTPResponse res) =>
             {
-                if (res.StatusCode == 201)
+                if ((int)res.StatusCode == 201)
                 {
                     onCreated();
                 }
-                else if (res.StatusCode == 205)
+                else if ((int)res.StatusCode == 205)
                 {
                     onAccepted();
                 }
-                else if (res.StatusCode == 208)
+                else if ((int)res.StatusCode == 208)
                 {
                     onAlreadyReported();
                 }

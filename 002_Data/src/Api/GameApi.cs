@@ -88,7 +88,7 @@ namespace Api
                 {
                     // A 409 goes to onConflict with the server's message only when a handler was
                     // given; other errors fall to global handling.
-                    if (onConflict != null && res.StatusCode == 409)
+                    if (onConflict != null && res.StatusCode == HTTPStatusCodes.Conflict)
                     {
                         onConflict(res.ConflictMessage());
                     }
