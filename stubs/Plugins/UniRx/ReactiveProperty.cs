@@ -7,7 +7,6 @@ namespace UniRx
 	public interface IReadOnlyReactiveProperty<T> : IObservable<T>
 	{
 		T Value { get; }
-		bool HasValue { get; }
 	}
 
 	/// <summary>A value that tells its observers of each change, and a new observer of the value it has.</summary>
@@ -38,9 +37,10 @@ namespace UniRx
 			}
 		}
 
+		/// <summary>False while the value is null (a selection that was cleared).</summary>
 		public bool HasValue
 		{
-			get { return true; }
+			get { return value != null; }
 		}
 
 		public void SetValueAndForceNotify(T value)
@@ -91,11 +91,6 @@ namespace UniRx
 		public T Value
 		{
 			get { return value; }
-		}
-
-		public bool HasValue
-		{
-			get { return hasValue; }
 		}
 
 		public IDisposable Subscribe(IObserver<T> observer)
