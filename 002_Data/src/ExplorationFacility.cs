@@ -71,7 +71,7 @@ public class ExplorationFacility : FacilityBase
                 // always gets an avatar.
                 e.Avatar = GetHandoffButler();
             }
-            LinkAvatar(e.Avatar, restore: true, overrideAnime: OverrideAnimationName());
+            LinkAvatar(e.Avatar, restore: true, overrideAnime: OverrideAnimationName(), delaySeconds: 0f);
         }
         StartExploring();
     }

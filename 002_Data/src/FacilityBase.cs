@@ -215,7 +215,7 @@ public abstract class FacilityBase : TileObject
 		get
 		{
 			// World point at the far corner of the footprint, raised by half a tile height.
-			return this.FarmRoot.Territory.Tiles.UVToWorld(this.GetGridPoint() + this.GetGridSize()) + new Vector3(0f, this.FarmRoot.Territory.Tiles.TileHeight / 2f);
+			return FarmRoot.Territory.Tiles.UVToWorld(this.GetGridPoint() + this.GetGridSize()) + new Vector3(0f, FarmRoot.Territory.Tiles.TileHeight / 2f);
 		}
 	}
 
@@ -273,7 +273,7 @@ public abstract class FacilityBase : TileObject
 		// which changes with direction.
 		this.Direction = this.Model.direction;
 		GridUV at = new GridUV(this.Model.U, this.Model.V);
-		this.Position = this.FarmRoot.Territory.Tiles.UVToWorld(at);
+		this.Position = FarmRoot.Territory.Tiles.UVToWorld(at);
 	}
 
 	protected virtual AvatarModel GetHandoffButler()

@@ -42,7 +42,7 @@ public class ShoppingItem : MonoBehaviour
 	public void Initialize(CostumeItemModel costumeItem, Vector2 colliderSize)
 	{
 		// A costume cell clears the item view and its amount so only the costume shows.
-		this.inventoryItem.Initialize((Model.MstItem)null);
+		this.inventoryItem.Initialize((ItemModel)null);
 		this.inventoryItem.SetAmountLabelText(string.Empty);
 		this.Item = null;
 		this.CostumeItem = costumeItem;
@@ -53,7 +53,7 @@ public class ShoppingItem : MonoBehaviour
 
 	public void InitializePrincess(Vector2 colliderSize)
 	{
-		this.inventoryItem.Initialize((Model.MstItem)null);
+		this.inventoryItem.Initialize((ItemModel)null);
 		this.inventoryItem.SetAmountLabelText(string.Empty);
 		this.Item = null;
 		this.CostumeItem = null;
