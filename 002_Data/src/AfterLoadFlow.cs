@@ -255,7 +255,7 @@ public class AfterLoadFlow : MonoBehaviour
 			}
 		}
 
-		SingletonBehaviour<AvatarEventChecker>.Instance.CheckAllEvent(true);
+		SingletonBehaviour<AvatarEventChecker>.Instance.CheckAllEvent(true, true);
 		while (!SingletonBehaviour<SequenceManager>.Instance.Empty)
 		{
 			yield return null;
@@ -322,7 +322,7 @@ public class AfterLoadFlow : MonoBehaviour
 		}
 
 		var seq = SingletonBehaviour<SequenceManager>.Instance.Generate<SequenceCityParty>();
-		seq.Initialize();
+		seq.Initialize(null, false);
 		seq.onSequenceFinish = () => { ShowParty(deferred); };
 		SingletonBehaviour<SequenceManager>.Instance.StartSequence();
 		return deferred;

@@ -140,8 +140,8 @@ public class ApparelWorkshopSlot : FacilitySlot
         var needCrystal = shortageItemDialog.NeedCrystalAmount;
         shortageItemDialog.onUseCrystal = applyMethod =>
         {
-            slotModel = FacilitySlotModel.CreateTo(facility.Model, avatarModel: avatarModel,
-                mstItemRecipe: mstItemRecipe, mstCostumeColor: mstCostumeColor);
+            slotModel = FacilitySlotModel.CreateTo(facility.Model, avatar: avatarModel,
+                recipe: mstItemRecipe, mstCostumeColor: mstCostumeColor);
 
             slotModel.Alchemize().Done(_ =>
             {

@@ -250,7 +250,7 @@ public class AvatarControl : FieldAvatarBase {
                         view.InitializeForNeighbor(
                             IngameController.Instance.User as NeighborUserModel,
                             SceneContext.visitingAvatar,
-                            new AvatarCollection { this.modelData }
+                            new AvatarCollection { this.modelData }, 0
                         );
                     });
                 }
@@ -762,7 +762,7 @@ public class AvatarControl : FieldAvatarBase {
             if (attr.TileObj == this.TileObject || this.comStatus == ComStatus.LeaveFacility || this.comStatus == ComStatus.LeaveTutor) {
                 TileObject tileObj = attr.TileObj;
                 this.SetOrderInLayer(tileObj.OrderInLayer);
-                this.SetDepth(tileObj.CalculateZOrder(this.Position));
+                this.SetDepth(tileObj.CalculateZOrder(this.Position, false));
                 return;
             }
         }
@@ -770,7 +770,7 @@ public class AvatarControl : FieldAvatarBase {
         //! アクションデコレーション施設中のアバターのZを独自算出する。
         if ( this.Facility != null && this.comStatus == ComStatus.ActionDecoration ) {
             this.SetOrderInLayer(this.Facility.OrderInLayer);
-            this.SetDepth(this.Facility.CalculateZOrder(this.Position));
+            this.SetDepth(this.Facility.CalculateZOrder(this.Position, false));
         } else {
             base.UpdateOrders();
         }

@@ -116,7 +116,7 @@ public class AvatarListView : BaseUI {
 				{
 					// The view may be destroyed while events run, so UpdateView only runs if it
 					// still exists.
-					AvatarEventChecker.Instance.CheckAllEvent(checkCooking: false, checkiOS10Update: true, onAfterCheck: () => {
+					AvatarEventChecker.Instance.CheckAllEvent(false, true, () => {
 						if (this.AlreadyDestroyed() == false)
 							UpdateView();
 					});
@@ -176,7 +176,7 @@ public class AvatarListView : BaseUI {
 		childTab.Initialize(OnChildTabSelect);
 		OnAdultTabSelect();
 
-		LoadingIcon.InstantiateTo(loadingIcon, parent: false);
+		LoadingIcon.InstantiateTo(loadingIcon, false);
 
 		AvatarEventChecker.Instance.ReloadProposal ((ProposalCollection collection) => {
 			// The reload callback can arrive after the view is closed, so it stops here instead of

@@ -48,7 +48,7 @@ public class AvatarSortView : NavigationUI
     /// <summary>
     /// 外部アクセス用Subject
     /// </summary>
-    public UniRx.IObservable<SortConfig> OnSortObservable
+    public IObservable<SortConfig> OnSortObservable
     {
         get
         {

@@ -19,7 +19,7 @@ public class AvatarSortWindow : WindowUI
     /// <summary>
     /// 外部アクセス用Subject
     /// </summary>
-    public UniRx.IObservable<List<AvatarModel>> OnSortObservable
+    public IObservable<List<AvatarModel>> OnSortObservable
     {
         get
         {

@@ -52,7 +52,7 @@ public class ChurchView : BaseUI
 
 	void OpenProccess()
 	{
-		SingletonBehaviour<AvatarEventChecker>.Instance.CheckAllEvent(isTutorial: false, skipAvatarCompleted: true, onCompleted: delegate
+		SingletonBehaviour<AvatarEventChecker>.Instance.CheckAllEvent(false, true, delegate
 		{
 			// The callback can fire after the view is gone; touching its fields then would throw.
 			if (!AlreadyDestroyed())

@@ -149,7 +149,7 @@ public class InventoryExtensionWindow : WindowUI
 			// The achievement is reported before the crystal expansion request, so it is sent even
 			// if the request later fails.
 			window.onUseCrystal = (applyMethod) => {
-				IngameController.Instance.Achieve(MstAchievement.Categories.ExpandFacility, 1, facility.mstFacilityId);
+				IngameController.Instance.Achieve(Model.MstAchievement.Categories.ExpandFacility, 1, facility.mstFacilityId);
 				facility.ExpandWithCrystal (inventory).WithLock (UIManager.LockType.Normal).Done (_ => {
 					// Crystal cost is applied only after the server call succeeds, before closing
 					// this window.

@@ -1,7 +1,5 @@
 using UniLinq;
 using UnityEngine;
-using UI2DSprite = UI2DSprite;
-using UILabel = UILabel;
 
 /// <summary>
 /// Catalog tile: shows only the stock count and enables the icon from gift, sale and stock state.

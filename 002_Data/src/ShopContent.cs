@@ -1,6 +1,4 @@
 using UnityEngine;
-using UI2DSprite = UI2DSprite;
-using UILabel = UILabel;
 
 /// <summary>
 /// Base for shop entries. Initialize must run before any other member, since it wires the icon

@@ -1,7 +1,5 @@
 using UniLinq;
 using UnityEngine;
-using UI2DSprite = UI2DSprite;
-using UILabel = UILabel;
 
 /// <summary>
 /// Detail row: title, description, owned/allowed count, price or stock, limited-time label and

@@ -1,6 +1,4 @@
 using UnityEngine;
-using UI2DSprite = UI2DSprite;
-using UILabel = UILabel;
 
 /// <summary>
 /// Draggable shop icon. Dragging right past a threshold counts as a drop onto the field; dragging

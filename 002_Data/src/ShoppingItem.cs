@@ -1,5 +1,4 @@
 using UnityEngine;
-using UI2DSprite = UI2DSprite;
 
 /// <summary>
 /// Shopping list cell for either a normal item or a costume; Item and CostumeItem are never both

@@ -1,6 +1,4 @@
 using UnityEngine;
-using UI2DSprite = UI2DSprite;
-using UILabel = UILabel;
 
 /// <summary>
 /// Amount, price and time panel for buying an item or costume through a character; the character's

@@ -1,7 +1,5 @@
 using UniRx;
 using UnityEngine;
-using UI2DSprite = UI2DSprite;
-using UILabel = UILabel;
 
 /// <summary>
 /// Follows the finger while an animal slot is carried from the shop, then buys it into a matching

@@ -120,7 +120,7 @@ public class SoundManager : SingletonBehaviour<SoundManager>
 	/// <summary>
 	/// Bypasses the queue and priority, playing in the same call.
 	/// </summary>
-	public void PlaySoundImmediate(string clip, float volume, float pitch)
+	public void PlaySoundImmediate(string clip, float volume = 1f, float pitch = 1f)
 	{
 		AudioClip audioClip = Find(clip);
 		if (audioClip == null)

@@ -123,7 +123,7 @@ public class UntappedLandBlock : TileObject {
     /// DestroyOneself.
     /// </summary>
     void TappedLandAnimation() {
-        SingletonBehaviour<SoundManager>.Instance.PlaySound ("se_common_fief_up", playDelayTime:0);
+        SingletonBehaviour<SoundManager>.Instance.PlaySound ("se_common_fief_up");
         FarmRoot.UntappedLand.TapOkFlg = false;
 
         tapCollider.SetEnabled(false);
