@@ -61,8 +61,7 @@ namespace BestHTTP
 		public void SetFields(WWWForm wwwForm)
 		{
 			formData = wwwForm.data;
-			string type;
-			formContentType = wwwForm.headers.TryGetValue("Content-Type", out type) ? type : "application/x-www-form-urlencoded";
+			formContentType = "application/x-www-form-urlencoded";
 		}
 
 		public HTTPRequest Send()
