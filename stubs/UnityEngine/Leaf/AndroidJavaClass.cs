@@ -1,4 +1,5 @@
-// Stands in for UnityEngine.AndroidJavaClass: there is no Java here; it logs each call and returns the default.
+// Stands in for UnityEngine.AndroidJavaClass: there is no Java here; it logs each call and
+// returns what the stand-in device (AndroidDevice) answers, else the default.
 namespace UnityEngine
 {
 	public class AndroidJavaClass : AndroidJavaObject
@@ -11,14 +12,12 @@ namespace UnityEngine
 
 		public ReturnType CallStatic<ReturnType>(string methodName, params object[] args)
 		{
-			Report(methodName, args);
-			return default(ReturnType);
+			return Answer<ReturnType>(methodName, args);
 		}
 
 		public FieldType GetStatic<FieldType>(string fieldName)
 		{
-			Report(fieldName, null);
-			return default(FieldType);
+			return Answer<FieldType>(fieldName, null);
 		}
 	}
 }

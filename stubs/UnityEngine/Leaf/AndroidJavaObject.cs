@@ -1,4 +1,5 @@
-// Stands in for UnityEngine.AndroidJavaObject: there is no Java here; it logs each call and returns the default.
+// Stands in for UnityEngine.AndroidJavaObject: there is no Java here; it logs each call and
+// returns what the stand-in device (AndroidDevice) answers, else the default.
 using System;
 using System.Linq;
 
@@ -7,6 +8,7 @@ namespace UnityEngine
 	public class AndroidJavaObject : IDisposable
 	{
 		protected readonly string className;
+		internal string path;
 
 		public AndroidJavaObject(string className, params object[] args)
 		{
@@ -20,18 +22,23 @@ namespace UnityEngine
 			Debug.Log(string.Format("[AndroidJava] {0}.{1}({2}): no Java here", className, member, list));
 		}
 
+		protected T Answer<T>(string member, object[] args)
+		{
+			Report(member, args);
+			object answer = AndroidDevice.Answer(this, className, member, args);
+			return answer is T ? (T)answer : default(T);
+		}
+
 		public void Call(string methodName, params object[] args) { Report(methodName, args); }
 
 		public ReturnType Call<ReturnType>(string methodName, params object[] args)
 		{
-			Report(methodName, args);
-			return default(ReturnType);
+			return Answer<ReturnType>(methodName, args);
 		}
 
 		public FieldType Get<FieldType>(string fieldName)
 		{
-			Report(fieldName, null);
-			return default(FieldType);
+			return Answer<FieldType>(fieldName, null);
 		}
 
 		public void Dispose() { }

@@ -1,0 +1,59 @@
+using System;
+using System.IO;
+using UniPromise;
+using UnityEngine;
+
+/// <summary>
+/// What every test of a job needs: the engine anew, data paths in a fresh folder, the game pointed at
+/// this machine through its own Local environment, the game-server stand-in on that address, and frames
+/// run until a promise or a condition settles.
+/// </summary>
+public static class GameHarness
+{
+	static GameServer.Server server;
+
+	public static string ServerData
+	{
+		get { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data"); }
+	}
+
+	public static void Start()
+	{
+		Engine.Reset();
+		// UniRx makes its dispatcher on first use from the main thread; a test runs on a pool thread.
+		UniRx.MainThreadDispatcher.Initialize();
+		Engine.DataRoot = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(Engine.DataRoot);
+		AppConfig.Environment.MemoryOverride(AppEnvironment.Option.Local);
+		ServerApi.Clear();
+		if (server == null) {
+			server = new GameServer.Server("http://localhost:3000/", ServerData);
+			server.Start();
+		}
+	}
+
+	/// <summary>Runs frames until the promise settles; returns its value or throws its failure.</summary>
+	public static T Await<T>(Promise<T> promise, int maxFrames = 900)
+	{
+		var settled = false;
+		var value = default(T);
+		Exception failure = null;
+		promise.Done(v => { value = v; settled = true; })
+			.Fail(e => { failure = e; settled = true; })
+			.Disposed(() => { failure = new OperationCanceledException("promise disposed"); settled = true; });
+		RunUntil(() => settled, maxFrames);
+		if (failure != null) throw new Exception("promise failed", failure);
+		return value;
+	}
+
+	/// <summary>Runs frames until the condition holds; fails the test when it never does.</summary>
+	public static void RunUntil(Func<bool> condition, int maxFrames = 900)
+	{
+		for (var i = 0; i < maxFrames; i++) {
+			if (condition()) return;
+			Engine.Frame();
+			System.Threading.Thread.Sleep(1);
+		}
+		if (!condition()) throw new TimeoutException("condition not met after " + maxFrames + " frames");
+	}
+}
