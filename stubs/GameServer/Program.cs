@@ -5,14 +5,18 @@ using System.IO;
 using System.Net;
 using System.Text;
 using MessagePack;
+using System.Linq;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace GameServer
 {
 	/// <summary>
 	/// Serves `data/&lt;path&gt;.json` for a request to `/&lt;path&gt;` (or `data/&lt;path&gt;.&lt;METHOD&gt;.json` where
 	/// that exists); a path ending in `.mpac` gets the same JSON packed as MessagePack. `&lt;path&gt;.headers.json`
-	/// adds response headers; `&lt;path&gt;.status.json` (a number) sets the status. Other files under data are
+	/// adds response headers; `&lt;path&gt;.status.json` (a number) sets the status. The JSON objects in a folder
+	/// `&lt;path&gt;.d` are joined into the answer (lists under the same key put end to end), so that each part of
+	/// the game can bring its own rows of one answer (the master data, say). Other files under data are
 	/// served as they are. Sign-in answers 401 with a nonce first, as the real server's challenge does.
 	/// </summary>
 	public class Server
@@ -74,9 +78,10 @@ namespace GameServer
 			var name = packed ? path.Substring(0, path.Length - ".mpac".Length) : path;
 			if (name.EndsWith(".json")) name = name.Substring(0, name.Length - ".json".Length);
 			var file = Find(name + "." + request.HttpMethod.ToUpperInvariant() + ".json") ?? Find(name + ".json");
+			var parts = Path.Combine(dataPath, name + ".d");
 			byte[] body;
-			if (file != null) {
-				var json = File.ReadAllText(file);
+			if (file != null || Directory.Exists(parts)) {
+				var json = file != null ? File.ReadAllText(file) : Join(parts);
 				if (packed) {
 					body = MessagePackSerializer.ConvertFromJson(json);
 					response.ContentType = "application/msgpack";
@@ -104,6 +109,22 @@ namespace GameServer
 			}
 			response.ContentLength64 = body.Length;
 			response.OutputStream.Write(body, 0, body.Length);
+		}
+
+		static string Join(string folder)
+		{
+			var joined = new JObject();
+			foreach (var part in Directory.GetFiles(folder, "*.json").OrderBy(f => f, StringComparer.Ordinal)) {
+				foreach (var property in JObject.Parse(File.ReadAllText(part)).Properties()) {
+					var rows = joined[property.Name] as JArray;
+					if (rows != null && property.Value is JArray) {
+						foreach (var row in (JArray)property.Value) rows.Add(row);
+					} else {
+						joined[property.Name] = property.Value;
+					}
+				}
+			}
+			return joined.ToString(Formatting.None);
 		}
 
 		string Find(string relative)
