@@ -60,7 +60,7 @@ namespace UnityEngine
 		public override bool Equals(object other)
 		{
 			var o = other as Object;
-			if (o == null && other != null)
+			if (ReferenceEquals(o, null) && other != null)
 				return false;
 			return this == o;
 		}
@@ -91,11 +91,6 @@ namespace UnityEngine
 
 		public static void DestroyImmediate(Object obj)
 		{
-			DestroyImmediate(obj, false);
-		}
-
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
-		{
 			if (IsNull(obj))
 				return;
 			Engine.DestroyNow(obj);
@@ -123,24 +118,9 @@ namespace UnityEngine
 			return Cloner.Clone(original, null, false, null);
 		}
 
-		public static Object Instantiate(Object original, Transform parent)
-		{
-			return Cloner.Clone(original, parent, false, null);
-		}
-
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
-		{
-			return Cloner.Clone(original, parent, instantiateInWorldSpace, null);
-		}
-
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
 		{
 			return Cloner.Clone(original, null, false, t => { t.position = position; t.rotation = rotation; });
-		}
-
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-		{
-			return Cloner.Clone(original, parent, false, t => { t.position = position; t.rotation = rotation; });
 		}
 
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
@@ -148,24 +128,9 @@ namespace UnityEngine
 			return (T)Instantiate((Object)original, position, rotation);
 		}
 
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-		{
-			return (T)Instantiate((Object)original, position, rotation, parent);
-		}
-
 		public static T Instantiate<T>(T original) where T : Object
 		{
 			return (T)Cloner.Clone(original, null, false, null);
-		}
-
-		public static T Instantiate<T>(T original, Transform parent) where T : Object
-		{
-			return (T)Cloner.Clone(original, parent, false, null);
-		}
-
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-		{
-			return (T)Cloner.Clone(original, parent, worldPositionStays, null);
 		}
 
 		// ---- find ----
@@ -175,14 +140,13 @@ namespace UnityEngine
 			return Engine.FindObjects(type).FirstOrDefault();
 		}
 
-		public static T FindObjectOfType<T>() where T : Object
-		{
-			return (T)Engine.FindObjects(typeof(T)).FirstOrDefault();
-		}
-
+		// An array of the type asked for, as Unity gives.
 		public static Object[] FindObjectsOfType(Type type)
 		{
-			return Engine.FindObjects(type).ToArray();
+			var found = Engine.FindObjects(type).ToArray();
+			var array = (Object[])Array.CreateInstance(type, found.Length);
+			Array.Copy(found, array, found.Length);
+			return array;
 		}
 
 		public static T[] FindObjectsOfType<T>() where T : Object
