@@ -1,7 +1,5 @@
 // Stand-in for UnityEngine.AssetBundle and its requests: a loaded bundle gives blank placeholder assets.
 using System;
-using System.Collections.Generic;
-using System.IO;
 
 namespace UnityEngine
 {
@@ -44,8 +42,6 @@ namespace UnityEngine
 		{
 			if (!this)
 				return null;
-			if (type == typeof(AssetBundleManifest))
-				return m_Assets.Load(name, type) ?? new AssetBundleManifest();
 			return m_Assets.Load(name, type);
 		}
 
@@ -106,6 +102,10 @@ namespace UnityEngine
 	// A bundle manifest that lists nothing: no dependencies and no known hashes.
 	public class AssetBundleManifest : Object
 	{
+		AssetBundleManifest()
+		{
+		}
+
 		public string[] GetAllDependencies(string assetBundleName)
 		{
 			return new string[0];
