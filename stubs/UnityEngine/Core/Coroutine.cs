@@ -110,7 +110,7 @@ namespace UnityEngine
 				return null;
 			if (owner == null || !owner.gameObject.activeInHierarchy)
 			{
-				Engine.LogError("Coroutine couldn't be started because the the game object '" + (owner == null ? "" : owner.name) + "' is inactive!");
+				Engine.LogError("Coroutine couldn't be started because the game object '" + (owner == null ? "" : owner.name) + "' is inactive!");
 				return null;
 			}
 			var co = new Coroutine { m_Owner = owner, m_Routine = routine, m_MethodName = methodName };
