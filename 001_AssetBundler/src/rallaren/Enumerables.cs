@@ -40,6 +40,11 @@ namespace rallaren
       return source.SelectMany(items => (IEnumerable<T>)items);
     }
 
+    public static List<T> ToList<T>( this IEnumerable<T> source )
+    {
+      return new List<T>(source);
+    }
+
     public static IEnumerable<TTo> Cast<TFrom, TTo>( this IEnumerable<TFrom> source ) where TFrom : TTo
     {
       return source.Select(item => (TTo)item);
