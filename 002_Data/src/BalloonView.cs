@@ -164,7 +164,7 @@ public class BalloonView : BaseUI
 				InitializeView();
 
 			})
-			.Conflict<string>(message =>
+			.Conflict(message =>
 			{
 				ShowMessageAndClose(message);
 			})
@@ -191,7 +191,7 @@ public class BalloonView : BaseUI
 				InitializeView();
 
 			})
-			.Conflict<string>(message =>
+			.Conflict(message =>
 			{
 				ShowMessageAndClose(message);
 			})
@@ -428,7 +428,7 @@ public class BalloonView : BaseUI
 					{
 						Initialize(this.onflightBalloon);
 					})
-						.Conflict<string>(messageStr =>
+						.Conflict(messageStr =>
 					{
 						ShowMessageAndClose(messageStr);
 					});
@@ -652,7 +652,7 @@ public class BalloonView : BaseUI
 					this.navigation.BaseUI.Close();
 					BalloonManager.Instance.SlideOutSummaryPanel();
 					BalloonManager.Instance.RefreshBalloonModel();
-				}).Conflict<string>(str =>
+				}).Conflict(str =>
 				{
 					ShowMessageAndClose(str);
 				});

@@ -122,7 +122,7 @@ public class BringFriendView : BaseUI
         for(int i = 0; i < npcAvatars.Count; i++)
         {
             NpcAvatarModel avatar = npcAvatars[i];
-            BringFriendItem item = contentsGrid.gameObject.InstantiateTo(bringFriendItemPrefab);
+            BringFriendItem item = contentsGrid.gameObject.InstantiateTo<BringFriendItem>(bringFriendItemPrefab);
             // A zero-padded prefix such as "0003" makes name-based ordering of the children follow
             // the list order, even past ten items.
             item.gameObject.name = i.ToString("D4") + item.gameObject.name;

@@ -371,7 +371,7 @@ public class BusinessAppointmentView : BaseUI
           var cutin=SingletonBehaviour<UIManager>.Instance.PresentUI<CutinAvatarWindow>("CutinOb");
           // The cut-in reads requestModel.Avatar after the server call, when it holds the OB
           // avatar.
-          cutin.Initialize(Const.Cutin.CutinType.AssignOB,requestModel.Avatar);
+          cutin.Initialize(CutinType.AssignOB,requestModel.Avatar);
           // The local assignment waits until the cut-in closes. Passing null as the previous
           // avatar means nothing is unassigned here.
           cutin.onWindowClose=delegate {

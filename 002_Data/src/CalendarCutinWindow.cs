@@ -147,7 +147,7 @@ public class CalendarCutinWindow : WindowUI
 			SingletonBehaviour<SoundManager>.Instance.PlaySound (cutinSe);
 			return;
 		}
-		var asset = SingletonBehaviour<AssetManager>.Instance.Get<Sprite> (path, sprite => {
+		SingletonBehaviour<AssetManager>.Instance.Get<Sprite> (path, sprite => {
 			// The window may be destroyed before the sprite loads.
 			if (itemIcon != null) {
 				itemIcon.sprite2D = sprite;

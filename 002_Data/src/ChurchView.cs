@@ -268,7 +268,7 @@ public class ChurchView : BaseUI
 		Animator animator = proposalCountLabel.GetComponent<Animator>();
 		ResetExpandingAnimator(animator);
 
-		popup.onUseCrystal = (Action<Action<int, Vector3>> applyMethod) =>
+		popup.onUseCrystal = (Action<int, Vector3> applyMethod) =>
 		{
 			OnCrystalChargesOK(needCrystal.Value, applyMethod);
 			Effect effect = proposalCountLabel.GetComponent<Effect>();
@@ -338,7 +338,7 @@ public class ChurchView : BaseUI
 		var dialog = SingletonBehaviour<UIManager>.Instance.PresentUI<ChurchSelectRingWindow>("ChurchSelectRingWindow");
 		dialog.Initialize(needCrystal);
 		dialog.onRing = () => ConfirmRetry(avatar, needCrystal, null);
-		dialog.onExpensiveRing = (Action<Action<int, Vector3>> applyMethod)
+		dialog.onExpensiveRing = (Action<int, Vector3> applyMethod)
 			=> ConfirmRetry(avatar, needCrystal, applyMethod);
 	}
 
@@ -382,7 +382,7 @@ public class ChurchView : BaseUI
 	void RetrySuccess(AvatarModel avatar, ProposalModel proposal)
 	{
 		var sequence = SingletonBehaviour<SequenceManager>.Instance
-			.Generate<SequenceProposalMarriageSuccess>(isAdvanceChapterReviews:false, isTutorialEnabled:false);
+			.Generate<SequenceProposalMarriageSuccess>(false, false);
 		sequence.Initialize(avatar, proposal);
 		sequence.onSequenceFinish = delegate
 		{
@@ -398,7 +398,7 @@ public class ChurchView : BaseUI
 	{
 		var toAvatar = proposal.toAvatar;
 		var sequence = SingletonBehaviour<SequenceManager>.Instance
-			.Generate<SequenceProposalMarriageFail>(isAdvanceChapterReviews:false, isTutorialEnabled:false);
+			.Generate<SequenceProposalMarriageFail>(false, false);
 		sequence.Initialize(avatar, toAvatar);
 		// The row becomes heartbroken only after the fail sequence ends.
 		sequence.onSequenceFinish = () => ChangeRejected(avatar, proposal);

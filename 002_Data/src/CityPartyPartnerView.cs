@@ -285,7 +285,7 @@ public class CityPartyPartnerView : BaseUI {
             {
                 this.OnMarryRequestFail(avatar);
             }
-        }).Conflict(OnMarryRequestConflict);
+        }).Conflict(message => OnMarryRequestConflict(message));
     }
 
     private void OnMarryRequestSuccsess(AvatarModel spouse)

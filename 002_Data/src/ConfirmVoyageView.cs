@@ -133,7 +133,7 @@ public class ConfirmVoyageView : NavigationUI {
 			}
 			return avatarContainer.IsCaptain;
 		});
-		scrollView.Initialize (containers.Count, containerElementPrefab.gameObject, DisplayCount, InitForItemAtIndex);
+		scrollView.Initialize<TradeShipContainerCompatibleElement> (containers.Count, containerElementPrefab.gameObject, DisplayCount, InitForItemAtIndex);
 	}
 
 	void InitForItemAtIndex (int index, TradeShipContainerCompatibleElement element)

@@ -58,7 +58,7 @@ public class ConstructingView : ToolTipUI
 	{
 		base.Initialize(
 			target: target,
-			positionDiff: new Vector3(0,0,0)
+			offset: new Vector3(0,0,0)
 		);
 
 		InitializeRemainingTime (model,

@@ -531,7 +531,7 @@ public class FacilitiesDragLineGenerator
 
                 // 屋上配置係数を加算する
                 SingletonBehaviour<FacilityManager>.Instance.PutToField(f);
-            }, usePosition: false, isStock: false);
+            });
             shopSetted = true;
         }
 
@@ -730,7 +730,7 @@ public class FacilitiesDragLineGenerator
                     f.facility.MoveEnd();
 
                     // 土地の中身だけ戻す
-                    f.facility.Restore(isContentsOnly:true);
+                    f.facility.Restore(layoutEdit:true);
                 }
             })
             .AsUnit()

@@ -122,7 +122,7 @@ public abstract class FacilityBase : TileObject
 	{
 		if (this.facilityTapSE != string.Empty)
 		{
-			SingletonBehaviour<SoundManager>.Instance.PlaySound(this.facilityTapSE, 0f);
+			SingletonBehaviour<SoundManager>.Instance.PlaySound(this.facilityTapSE);
 		}
 	}
 

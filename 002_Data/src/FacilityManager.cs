@@ -538,7 +538,7 @@ public class FacilityManager : SingletonBehaviour<FacilityManager> {
 	FacilityShopMockup InstantiateMockup(Vector3 position, FacilityModel model) {
 		FacilityShopMockup fsm = null;
 
-		GameObject prefab = null;
+		Prefab prefab = null;
 		int size_u = model.MstFacility.SizeU;
 		int size_v = model.MstFacility.SizeV;
 
@@ -564,7 +564,7 @@ public class FacilityManager : SingletonBehaviour<FacilityManager> {
 			prefab = shopMock1x1;
 		}
 
-		fsm = GenerateFacility(prefab) as FacilityShopMockup;
+		fsm = GenerateFacility(prefab.gameObject) as FacilityShopMockup;
 		fsm.Model = model;
 		fsm.Position = position;
 		return fsm;
@@ -709,7 +709,7 @@ public class FacilityManager : SingletonBehaviour<FacilityManager> {
 			// 施設の建設中バージョンを差し込む
 
 			// NOTE: 代役建築物のカテゴリで建築物の叩く処理を変えています
-			GameObject asset = null;
+			Prefab asset = null;
 			switch (mstFacility.Category) {
 				case Model.FacilityCategory.Workshop:
 					asset = apparelBreak;
@@ -732,7 +732,7 @@ public class FacilityManager : SingletonBehaviour<FacilityManager> {
 					break;
 			}
 
-			onSuccess(asset);
+			onSuccess(asset.gameObject);
 
 			return;
 		}

@@ -6,6 +6,7 @@ using Model;
 using UniRx;
 using UniPromise;
 using Mathf = UnityEngine.Mathf;
+using Debug = UnityEngine.Debug;
 using Newtonsoft.Json;
 using UniPromise.UniRxBridge;
 

@@ -91,7 +91,7 @@ public class FieldAvatarBase : FieldObject
         set
         {
             alpha = value;
-            foreach (var sr in this.gameObject.GetAllComponents<SpriteRenderer>())
+            foreach (var sr in Util.GetAllComponents<SpriteRenderer>(this.gameObject))
             {
                 SetAlpha(sr, alpha);
             }

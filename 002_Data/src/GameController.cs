@@ -231,7 +231,7 @@ public class GameController : SingletonBehaviour<GameController>
 	/// With enough crystal the caller gets ApplyConsumeCrystal to deduct; otherwise one charge
 	/// window opens and later calls do nothing until it closes.
 	/// </summary>
-	public void TryConsumeCrystal(int needCrystal, Action<Action<int, Vector3>> onConsumed, System.Action onCharged)
+	public void TryConsumeCrystal(int needCrystal, Action<Action<int, Vector3>> onConsumed, System.Action onCharged = null)
 	{
 		if (Game.User.Crystal >= needCrystal)
 		{

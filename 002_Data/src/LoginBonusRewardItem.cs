@@ -155,7 +155,7 @@ public class LoginBonusRewardItem : MonoBehaviour
     {
         // The sprite arrives through the callback, possibly later; both looks take the same
         // sprite.
-        var asset = SingletonBehaviour<AssetManager>.Instance.Get<UnityEngine.Sprite>(path
+        SingletonBehaviour<AssetManager>.Instance.Get<UnityEngine.Sprite>(path
                 , sprite =>
                 {
                     itemIcon.sprite2D = sprite;

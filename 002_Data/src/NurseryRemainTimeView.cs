@@ -29,7 +29,7 @@ public class NurseryRemainTimeView : ToolTipUI
 
 		base.Initialize (
 			target: child.transform,
-			positionDiff: child.ToolTipPosition()
+			offset: child.ToolTipPosition()
 		);
 	}
 

@@ -1,6 +1,7 @@
 using rallaren;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public class OffspringCouple : Couple

@@ -117,7 +117,7 @@ public class ScreenCapturer : SingletonBehaviour<ScreenCapturer>
 		var camObj = new GameObject (targetCamera.gameObject.name);
 		// Parenting under this object lets DeleteAllChildren remove every copy afterwards.
 		camObj.transform.parent = this.transform;
-		camObj.transform.Normalize ();
+		Util.Normalize (camObj.transform);
 		var cam = camObj.AddComponent<Camera> ();
 		cam.CopyFrom (targetCamera);
 

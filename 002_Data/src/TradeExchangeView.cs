@@ -175,7 +175,7 @@ public class TradeExchangeView : NavigationUI
         var halftone = SingletonBehaviour<UIManager>.Instance.GenerateUI<Halftone>("Halftone");
 
         halftone.transform.parent = costumeColorPicker.transform;
-        halftone.transform.Normalize();
+        Util.Normalize(halftone.transform);
         // One below the picker's top depth so the halftone sits under the picker but above the
         // rest of the screen.
         halftone.BaseDepth = costumeColorPicker.MaxDepth - 1;

@@ -143,7 +143,7 @@ public abstract class UtilityFacilityBase : FacilityBase
 	{
 		if (this.slotSe != string.Empty && !alchemizeFlg)
 		{
-			SingletonBehaviour<SoundManager>.Instance.PlaySound(this.slotSe, 0f);
+			SingletonBehaviour<SoundManager>.Instance.PlaySound(this.slotSe);
 		}
 		this.LinkAvatar(avatarModel, false, this.OverrideAnimeName, 0f);
 	}
@@ -184,7 +184,7 @@ public abstract class UtilityFacilityBase : FacilityBase
 	{
 		if (this.collectionSe != string.Empty)
 		{
-			SingletonBehaviour<SoundManager>.Instance.PlaySound(this.collectionSe, 0f);
+			SingletonBehaviour<SoundManager>.Instance.PlaySound(this.collectionSe);
 		}
 	}
 

@@ -117,7 +117,7 @@ public class WindowUI : BaseUI
         BaseRenderQueue = BaseRenderQueue + 1;
 		GenerateHalftone();
 		halftone.transform.parent = this.transform;
-		halftone.transform.Normalize();
+		Util.Normalize(halftone.transform);
 		halftone.BaseDepth = BaseDepth - 1;
         halftone.BaseRenderQueue = BaseRenderQueue - 1;
 		halftone.OnClicked = () =>
