@@ -86,7 +86,7 @@ public class FriendDispatcherView : BaseUI
 		{
 			BusinessModel.FriendDispatchers(dispatcherModel.businessRequest.businessId).WithLock().Done(m =>
 			{
-				dispatcherWindow = SingletonBehaviour<UIManager>.Instance.PresentUI<BusinessWindow>(onComplete: null);
+				dispatcherWindow = SingletonBehaviour<UIManager>.Instance.PresentUI<BusinessWindow>();
 				dispatcherWindow.InitializeFriendDispatcher(dispatcherModel.UserProfile, m, () =>
 				{
 					if (onComplete != null) { onComplete(); }

@@ -1207,7 +1207,7 @@ public class IngameController : SceneController
       {
         amount += bonus;
 
-        SingletonBehaviour<GameController>.Instance.SendLtv(purchase);
+        SingletonBehaviour<GameController>.Instance.SendLtv(purchase, null);
 
         if (this.PlayUser != null)
         {

@@ -112,12 +112,12 @@ public class IngameMenuWidget : MonoBehaviour
 
 	public void OnLocationMatchingButtonClicked()
 	{
-		// Only Normal status opens the window; maintenance and every other code show a message.
+		// Only Available status opens the window; maintenance and every other code show a message.
 		Api.LocationMatchingApi
 		   .SocketServerStatus()
 		   .WithLock()
 		   .Done(status => {
-			   if (status.code == SocketServerStatus.Code.Normal) {
+			   if (status.code == SocketServerStatus.Code.Available) {
 				   SingletonBehaviour<UIManager>.Instance.PresentUI<LocationMatchingWindow>();
 			   }
 			   else if (status.code == SocketServerStatus.Code.UnderMaintenance) {
@@ -140,6 +140,6 @@ public class IngameMenuWidget : MonoBehaviour
 	public void OnAnnouncementButtonClicked()
 	{
 		var announcement = SingletonBehaviour<UIManager>.Instance.PresentUI<AnnouncementWindow>();
-		announcement.Initialize();
+		announcement.Initialize(null);
 	}
 }

@@ -115,7 +115,7 @@ public class LoginBonusItem : MonoBehaviour
                 {
                     detailUI = SingletonBehaviour<UIManager>.Instance.GenerateUI<ParamUpItemDetailUI>();
                     detailRootUI.AddChild(detailUI, true);
-                    ((ParamUpItemDetailUI)detailUI).Initialize(item, detailPos);
+                    ((ParamUpItemDetailUI)detailUI).Initialize(item, detailPos, Vector3.zero);
                     // Sorting order 10 puts the popup above the calendar.
                     detailUI.MainPanel.sortingOrder = 10;
                     detailUI.Open();
@@ -124,7 +124,7 @@ public class LoginBonusItem : MonoBehaviour
                 {
                     detailUI = SingletonBehaviour<UIManager>.Instance.GenerateUI<InventoryItemDetailUI>();
                     detailRootUI.AddChild(detailUI, true);
-                    ((InventoryItemDetailUI)detailUI).Initialize(item, detailPos);
+                    ((InventoryItemDetailUI)detailUI).Initialize(item, detailPos, Vector3.zero);
                     detailUI.MainPanel.sortingOrder = 10;
                     detailUI.Open();
                 }

@@ -1,5 +1,6 @@
 using UniRx;
 using UnityEngine;
+using SWorker;
 
 public class MarriagePictureConfirmWindow : WindowUI
 {

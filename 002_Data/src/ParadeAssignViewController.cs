@@ -24,7 +24,7 @@ public class ParadeAssignViewController : AbstractParadeAssignViewController
 			isPrince2: parade.IsPrince2,
 			maxAvailableAvatarCount: maxAvailableAvatarCount,
 			currentNobleType: parade.CurrentNoble.NobleType,
-			members: parade.Members
+			currentMembers: parade.Members
 		);
 
 		var navigationBar = view.NavigationBar as UITitleNavigationBar;

@@ -49,7 +49,7 @@ public class TappedLandWindow : WindowUI {
             var itemView = Util.InstantiateTo<ExtensionInventoryItem>(grid.gameObject, extensionInventoryItemPrefab);
             // Zero-padding the name to four digits makes each row name sort by item id.
             itemView.gameObject.name = string.Format("{0:0000}", item.mstItemId);
-            itemView.Initialize(item, mstUntappedLand.ExpansionIngredientAmount(ingredient.Amount));
+            itemView.Initialize(item, mstUntappedLand.ExpansionIngredientAmount(ingredient.Amount), null);
         });
         grid.Reposition();
     }

@@ -82,7 +82,7 @@ public class TradeCityFriendshipView : MonoBehaviour
                     // label move to the next level.
                     count++;
                     this.stepSlider.InitializeWithTween(oldCity.FriendshipLevel + count);
-                    this.pointRateLabel.text = TradeDecorator.FriendshipPointRateText(oldCity, oldCity.FriendshipLevel + count);
+                    this.pointRateLabel.text = TradeDecorator.FriendshipPointRateText(oldCity, oldCity.FriendshipLevel + count, 0);
                 }).AddTo(this);
 
             valueSlider.GaugeUpdateObservable

@@ -184,7 +184,7 @@ public class TradeShipAvatarSelectView : NavigationUI {
                 SingletonBehaviour<PopupMessageNotifier>.Instance
                     .NoticeMessageOnUI(
                         message: Localization.Get("TradeShip.ContainerView.CapacityOver"), 
-                        screenPosition: messagePosition
+                        position: messagePosition
                     );
                 return false;
             }
@@ -199,15 +199,15 @@ public class TradeShipAvatarSelectView : NavigationUI {
     {
         var detailWindow = SingletonBehaviour<UIManager>.Instance.PresentUI<TradeShipAvatarSelectDetailWindow>("TradeShipAvatarSelectDetailWindow");
         detailWindow.Initialize(
-            containers: availableContainers, 
-            index: availableContainers.FindIndex(c => c.AvatarId == element.Container.AvatarId),
-            forEdit: true
+            avatarContainers: availableContainers, 
+            initIndex: availableContainers.FindIndex(c => c.AvatarId == element.Container.AvatarId),
+            isShowDecideButton: true
         );
         detailWindow.UpdateSelection(
             selection: selectedContainers.Exists(c => c.AvatarId == element.Container.AvatarId)
         );
         detailWindow.UpdateCountLabel(
-            usedCount: selectedContainers.Count, 
+            containerCount: selectedContainers.Count, 
             emptyCount: GetEmptyCount()
         );
         detailWindow
@@ -222,7 +222,7 @@ public class TradeShipAvatarSelectView : NavigationUI {
                 UpdateCapacityLabel();
                 UpdateDecideButton();
                 detailWindow.UpdateCountLabel(
-                    usedCount: selectedContainers.Count, 
+                    containerCount: selectedContainers.Count, 
                     emptyCount: GetEmptyCount()
                 );
             })

@@ -266,7 +266,7 @@ public class TradeShipBehaviour : MonoBehaviour {
 
 		if (immediate) {
 			string stateName = departure ? AnimatorStateDeparture : AnimatorStateIdle;
-			AnimationUtil.SkipToLastKeyFrame(this.rootAnimator, state:stateName);
+			AnimationUtil.SkipToLastKeyFrame(this.rootAnimator, stateName: stateName);
 			yield return null; // なんか動かないので一旦yieldしてごまかしてみる
 			this.PlayIdleAnimation();
 			if (onExit != null) {

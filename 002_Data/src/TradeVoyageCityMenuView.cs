@@ -76,7 +76,7 @@ public class TradeVoyageCityMenuView : NavigationUI
 		if (IsAnimating) return;
 		var ui = SingletonBehaviour<UIManager>.Instance.GenerateUI<TradeCityDetailView>();
 		ui.Initialize(currentCity);
-		navigation.BaseUI.AddChild(ui, dontDestroyOnLoad: true);
+		navigation.BaseUI.AddChild(ui, reparent: true);
 		navigation.PushUI(ui);
 	}
 
@@ -97,7 +97,7 @@ public class TradeVoyageCityMenuView : NavigationUI
 			{
 				var ui = SingletonBehaviour<UIManager>.Instance.GenerateUI<TradeExchangeView>();
 				ui.Initialize(currentCity);
-				navigation.BaseUI.AddChild(ui, dontDestroyOnLoad: true);
+				navigation.BaseUI.AddChild(ui, reparent: true);
 				navigation.PushUI(ui);
 			});
 		}
@@ -107,7 +107,7 @@ public class TradeVoyageCityMenuView : NavigationUI
 			{
 				var ui = SingletonBehaviour<UIManager>.Instance.GenerateUI<TradeShipCoinShopView>();
 				ui.Initialize();
-				navigation.BaseUI.AddChild(ui, dontDestroyOnLoad: true);
+				navigation.BaseUI.AddChild(ui, reparent: true);
 				navigation.PushUI(ui);
 			});
 		}
@@ -126,7 +126,7 @@ public class TradeVoyageCityMenuView : NavigationUI
 		{
 			var ui = SingletonBehaviour<UIManager>.Instance.GenerateUI<CityProductEnhanceView>();
 			ui.Initialize(currentCity);
-			navigation.BaseUI.AddChild(ui, dontDestroyOnLoad: true);
+			navigation.BaseUI.AddChild(ui, reparent: true);
 			navigation.PushUI(ui);
 		});
 	}
@@ -137,7 +137,7 @@ public class TradeVoyageCityMenuView : NavigationUI
 		// Unlike the other buttons this one has no dress code check or tutorial, and Initialize
 		// runs after the screen is pushed.
 		var ui = SingletonBehaviour<UIManager>.Instance.GenerateUI<TradeShipView>();
-		navigation.BaseUI.AddChild(ui, dontDestroyOnLoad: true);
+		navigation.BaseUI.AddChild(ui, reparent: true);
 		navigation.PushUI(ui);
 		ui.Initialize();
 	}
@@ -165,7 +165,7 @@ public class TradeVoyageCityMenuView : NavigationUI
 			var cityUI = SingletonBehaviour<UIManager>.Instance.GenerateUI<TradeShipSouvenirShopView>();
 			// This reads the current city from the user model instead of the cached currentCity.
 			cityUI.Initialize(Game.User.TradeShip.CurrentCity);
-			navigation.BaseUI.AddChild(cityUI, dontDestroyOnLoad: true);
+			navigation.BaseUI.AddChild(cityUI, reparent: true);
 			navigation.PushUI(cityUI);
 		});
 	}

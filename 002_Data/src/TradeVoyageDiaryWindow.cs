@@ -97,7 +97,7 @@ public class TradeVoyageDiaryWindow : WindowUI
 		lostContainerConfirmButton.isEnabled = false;
 		battleLogButton.isEnabled = false;
 
-		LoadingIcon.InstantiateTo(loadingIconRoot, IsCloud: false, type: LoadingIcon.Type.Default);
+		LoadingIcon.InstantiateTo(loadingIconRoot, isMini: false, type: LoadingIcon.Type.Default);
 
 		// 日記イベントの受け取り
 		TradeManager.VoyageController.ReceiveDiaries()

@@ -82,7 +82,7 @@ public class TreeFacility : UtilityFacilityBase
 							return false;
 						});
 					},
-					forceMandatory: true );
+					extraTerm: true );
 			}
 			else
 			{

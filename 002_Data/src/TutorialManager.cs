@@ -540,7 +540,7 @@ public class TutorialManager : SingletonBehaviour<TutorialManager>
 		LockAllFieldObject(new GameObject[] { unlockObj });
 	}
 
-	public void LockAllFieldObject(GameObject[] unlockObjArray)
+	public void LockAllFieldObject(params GameObject[] unlockObjArray)
 	{
 		if (!SingletonBehaviour<FarmRoot>.Exist) {
 			return;
