@@ -1,9 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// Transform helpers called as extension methods.
+/// Transform search called as an extension method, beside TransformExtension.
 /// </summary>
-public static class TransformExtension
+public static class TransformFindExtension
 {
 	/// <summary>
 	/// Searches the whole hierarchy below the transform, depth first, for a child with the name;
