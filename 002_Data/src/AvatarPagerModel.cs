@@ -3,7 +3,6 @@ using UnityEngine;
 using UniRx;
 using UniLinq;
 using UnityEngine.UI;
-using Boomlagoon.JSON;
 
 /// <summary>
 /// Page model over a server pager; paging numbers are read live from the wrapped data, while

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UniRx;
 using UnityEngine.UI;
-using Boomlagoon.JSON;
 
 /// <summary>
 /// アバターのパレード行儀の値を格納する``AvatarParadeManneriModel``を定義します。

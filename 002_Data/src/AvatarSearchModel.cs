@@ -1,7 +1,6 @@
 using UnityEngine;
 using UniRx;
 using UnityEngine.UI;
-using Boomlagoon.JSON;
 
 /// <summary>
 /// Search result avatar that carries the friend record the server sent with it.

@@ -3,7 +3,6 @@ using UnityEngine;
 using UniRx;
 using UniLinq;
 using UnityEngine.UI;
-using Boomlagoon.JSON;
 
 /// <summary>
 /// Same shape as AvatarPagerModel, but over search entries that carry friend data.

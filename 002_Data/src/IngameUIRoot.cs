@@ -1,5 +1,4 @@
 using UnityEngine;
-using M4u;
 using UniRx;
 using Model;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using UniRx;
-using Battlehub.Utils;
 
 public class NGUIAvatarControl : NGUIAvatarBase
 {

@@ -1,7 +1,6 @@
 using rallaren;
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 
 public class OffspringCouple : Couple

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UniRx;
 using UnityEngine.UI;
-using Boomlagoon.JSON;
 using Data;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using Model;
 using System.Collections.Generic;
-using CatLib;
 using UniRx;
 using UnityEngine;
 using System.Linq;
