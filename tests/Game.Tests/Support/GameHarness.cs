@@ -27,8 +27,35 @@ public static class GameHarness
 		AppConfig.Environment.MemoryOverride(AppEnvironment.Option.Local);
 		ServerApi.Clear();
 		if (server == null) {
-			server = new GameServer.Server("http://localhost:3000/", ServerData);
-			server.Start();
+			StartServer();
+		}
+	}
+
+	// The game's Local environment names port 3000, so test runs on one machine take turns: a second local port
+	// held for the life of the test process, then port 3000 once whoever else holds it lets go.
+	static System.Net.Sockets.TcpListener turn;
+
+	static void StartServer()
+	{
+		for (var waited = 0; turn == null; waited++) {
+			try {
+				turn = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 39999);
+				turn.Start();
+			} catch (System.Net.Sockets.SocketException) {
+				turn = null;
+				if (waited > 900) throw;
+				System.Threading.Thread.Sleep(1000);
+			}
+		}
+		for (var waited = 0; ; waited++) {
+			try {
+				server = new GameServer.Server("http://localhost:3000/", ServerData);
+				server.Start();
+				return;
+			} catch (System.Net.Sockets.SocketException) {
+				if (waited > 120) throw;
+				System.Threading.Thread.Sleep(1000);
+			}
 		}
 	}
 
