@@ -167,6 +167,11 @@ public class UIScrollView : MonoBehaviour
 	/// <summary>
 	/// Sets the scroll bar to how far the view is scrolled.
 	/// </summary>
+	public void UpdateScrollbars(bool recalculateBounds)
+	{
+		UpdateScrollbars();
+	}
+
 	public void UpdateScrollbars()
 	{
 		var amount = GetDragAmount();

@@ -14,7 +14,17 @@ namespace UnityEngine
 
 		public Coroutine StartCoroutine(string methodName)
 		{
-			var routine = Engine.CallByName(this, methodName, null, false) as IEnumerator;
+			return StartCoroutine(methodName, null, false);
+		}
+
+		public Coroutine StartCoroutine(string methodName, object value)
+		{
+			return StartCoroutine(methodName, value, true);
+		}
+
+		Coroutine StartCoroutine(string methodName, object value, bool withValue)
+		{
+			var routine = Engine.CallByName(this, methodName, value, withValue) as IEnumerator;
 			if (routine == null)
 			{
 				Engine.LogError("Coroutine '" + methodName + "' couldn't be started!");
