@@ -1,21 +1,21 @@
 // Stands in for UnityEngine.Vector2: a 2D vector with Unity's maths.
 using System;
+using System.Runtime.Serialization;
 
 namespace UnityEngine
 {
-	[Serializable]
+	// Written to JSON as its fields alone (its derived properties would recurse: normalized of normalized…).
+	[Serializable, DataContract]
 	public struct Vector2 : IEquatable<Vector2>
 	{
-		public float x;
-		public float y;
+		[DataMember] public float x;
+		[DataMember] public float y;
 
 		public Vector2(float x, float y) { this.x = x; this.y = y; }
 
 		public static Vector2 zero { get { return new Vector2(0f, 0f); } }
 		public static Vector2 one { get { return new Vector2(1f, 1f); } }
 		public static Vector2 up { get { return new Vector2(0f, 1f); } }
-		public static Vector2 down { get { return new Vector2(0f, -1f); } }
-		public static Vector2 left { get { return new Vector2(-1f, 0f); } }
 		public static Vector2 right { get { return new Vector2(1f, 0f); } }
 
 		public float this[int index]
