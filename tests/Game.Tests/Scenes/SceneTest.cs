@@ -1,0 +1,49 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// A test that starts a scene of the game as the Player does, with the game-server stand-in on this machine
+/// (port 3000, the Local environment's), and runs frames until what it waits for has happened.
+/// </summary>
+public abstract class SceneTest : IDisposable
+{
+	static readonly string DataRoot = Path.Combine(Path.GetTempPath(), "game-tests-" + Process.GetCurrentProcess().Id);
+
+	readonly GameServer.Server server;
+
+	protected SceneTest()
+	{
+		Engine.Reset();
+		Engine.DataRoot = DataRoot;
+		server = new GameServer.Server("http://localhost:3000/", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data"));
+		server.Start();
+	}
+
+	public void Dispose()
+	{
+		Engine.Reset();
+		server.Stop();
+	}
+
+	protected static void StartScene(string scene)
+	{
+		Player.SceneBuilder.Start(scene);
+	}
+
+	/// <summary>Runs frames until done is true; fails once the seconds have passed (the server answers in real time).</summary>
+	protected static void RunUntil(Func<bool> done, string what, double seconds = 20)
+	{
+		var clock = Stopwatch.StartNew();
+		while (!done())
+		{
+			Assert.False(Engine.HasQuit, "The game quit before " + what);
+			Assert.True(clock.Elapsed.TotalSeconds < seconds, "Not within " + seconds + " s: " + what);
+			Engine.Frame();
+			Thread.Sleep(1);
+		}
+	}
+}
