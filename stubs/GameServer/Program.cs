@@ -1,9 +1,11 @@
 // Stand-in for the game's server: answers the paths the client calls from JSON data files, holds no game rules.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Text;
+using System.Text.RegularExpressions;
 using MessagePack;
 using System.Linq;
 using Newtonsoft.Json;
@@ -17,7 +19,10 @@ namespace GameServer
 	/// adds response headers; `&lt;path&gt;.status.json` (a number) sets the status. The JSON objects in a folder
 	/// `&lt;path&gt;.d` are joined into the answer (lists under the same key put end to end), so that each part of
 	/// the game can bring its own rows of one answer (the master data, say). Other files under data are
-	/// served as they are. Sign-in answers 401 with a nonce first, as the real server's challenge does.
+	/// served as they are. Sign-in answers 401 with a nonce first, as the real server's challenge does, and
+	/// a request that carries another token than the one sign-in hands out gets 401, as an expired session
+	/// does. A time in the JSON may be written relative to the server's clock: "{now}", "{now-32d}",
+	/// "{now+1h30m}" (units d, h, m, s).
 	/// </summary>
 	public class Server
 	{
@@ -73,6 +78,11 @@ namespace GameServer
 				response.AddHeader("WWW-Authenticate", "Digest realm=\"game\", nonce=\"" + Guid.NewGuid().ToString("N") + "\"");
 				return;
 			}
+			var token = request.Headers["Authorization"];
+			if (token != null && token.StartsWith("Token ") && !token.Contains("\"" + Token() + "\"")) {
+				response.StatusCode = 401;
+				return;
+			}
 
 			var packed = path.EndsWith(".mpac");
 			var name = packed ? path.Substring(0, path.Length - ".mpac".Length) : path;
@@ -81,7 +91,7 @@ namespace GameServer
 			var parts = Path.Combine(dataPath, name + ".d");
 			byte[] body;
 			if (file != null || Directory.Exists(parts)) {
-				var json = file != null ? File.ReadAllText(file) : Join(parts);
+				var json = Times(file != null ? File.ReadAllText(file) : Join(parts));
 				if (packed) {
 					body = MessagePackSerializer.ConvertFromJson(json);
 					response.ContentType = "application/msgpack";
@@ -125,6 +135,35 @@ namespace GameServer
 				}
 			}
 			return joined.ToString(Formatting.None);
+		}
+
+		/// <summary>The token that sign-in hands out.</summary>
+		string Token()
+		{
+			var signIn = Find("authenticator/sign_in.json");
+			return signIn == null ? null : (string)JObject.Parse(File.ReadAllText(signIn))["access_token"];
+		}
+
+		static readonly Regex TimePattern = new Regex(@"""\{now((?:[+-]\d+[dhms])*)\}""");
+		static readonly Regex ShiftPattern = new Regex(@"([+-]\d+)([dhms])");
+
+		/// <summary>Writes out each time given relative to now, as "yyyy-MM-dd HH:mm:ss zzz".</summary>
+		static string Times(string json)
+		{
+			var now = DateTimeOffset.Now;
+			return TimePattern.Replace(json, m => {
+				var time = now;
+				foreach (Match shift in ShiftPattern.Matches(m.Groups[1].Value)) {
+					var n = int.Parse(shift.Groups[1].Value);
+					switch (shift.Groups[2].Value) {
+						case "d": time = time.AddDays(n); break;
+						case "h": time = time.AddHours(n); break;
+						case "m": time = time.AddMinutes(n); break;
+						default: time = time.AddSeconds(n); break;
+					}
+				}
+				return "\"" + time.ToString("yyyy-MM-dd HH:mm:ss zzz", CultureInfo.InvariantCulture) + "\"";
+			});
 		}
 
 		string Find(string relative)
