@@ -18,11 +18,12 @@ namespace GameServer
 	/// that exists); a path ending in `.mpac` gets the same JSON packed as MessagePack. `&lt;path&gt;.headers.json`
 	/// adds response headers; `&lt;path&gt;.status.json` (a number) sets the status. The JSON objects in a folder
 	/// `&lt;path&gt;.d` are joined into the answer (lists under the same key put end to end), so that each part of
-	/// the game can bring its own rows of one answer (the master data, say). Other files under data are
-	/// served as they are. Sign-in answers 401 with a nonce first, as the real server's challenge does, and
-	/// a request that carries another token than the one sign-in hands out gets 401, as an expired session
-	/// does. A time in the JSON may be written relative to the server's clock: "{now}", "{now-32d}",
-	/// "{now+1h30m}" (units d, h, m, s).
+	/// the game can bring its own rows of one answer (the master data, say). A time in the JSON may be written
+	/// relative to the server's clock: "{now}", "{now-32d}", "{now+1h30m}" (units d, h, m, s). Other files
+	/// under data are served as they are; a path with no file of its own gets the `_default` file of the
+	/// nearest folder above it (the asset host's bundles, all blank placeholders). Sign-in answers 401 with a
+	/// nonce first, as the real server's challenge does, and a request that carries another token than the
+	/// one sign-in hands out gets 401, as an expired session does.
 	/// </summary>
 	public class Server
 	{
@@ -99,7 +100,7 @@ namespace GameServer
 					body = Encoding.UTF8.GetBytes(json);
 					response.ContentType = "application/json; charset=utf-8";
 				}
-			} else if ((file = Find(path)) != null) {
+			} else if ((file = Find(path) ?? Default(path)) != null) {
 				body = File.ReadAllBytes(file);
 				response.ContentType = "application/octet-stream";
 			} else {
@@ -135,6 +136,16 @@ namespace GameServer
 				}
 			}
 			return joined.ToString(Formatting.None);
+		}
+
+		/// <summary>The `_default` file of the nearest folder above a path that has no file of its own.</summary>
+		string Default(string path)
+		{
+			for (var folder = Path.GetDirectoryName(path); !string.IsNullOrEmpty(folder); folder = Path.GetDirectoryName(folder)) {
+				var file = Find(folder + "/_default");
+				if (file != null) return file;
+			}
+			return null;
 		}
 
 		/// <summary>The token that sign-in hands out.</summary>
