@@ -1,9 +1,11 @@
 // Stand-in for the game's server: answers the paths the client calls from JSON data files, holds no game rules.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Text;
+using System.Text.RegularExpressions;
 using MessagePack;
 using System.Linq;
 using Newtonsoft.Json;
@@ -16,8 +18,12 @@ namespace GameServer
 	/// that exists); a path ending in `.mpac` gets the same JSON packed as MessagePack. `&lt;path&gt;.headers.json`
 	/// adds response headers; `&lt;path&gt;.status.json` (a number) sets the status. The JSON objects in a folder
 	/// `&lt;path&gt;.d` are joined into the answer (lists under the same key put end to end), so that each part of
-	/// the game can bring its own rows of one answer (the master data, say). Other files under data are
-	/// served as they are. Sign-in answers 401 with a nonce first, as the real server's challenge does.
+	/// the game can bring its own rows of one answer (the master data, say). A time in the JSON may be written
+	/// relative to the server's clock: "{now}", "{now-32d}", "{now+1h30m}" (units d, h, m, s). Other files
+	/// under data are served as they are; a path with no file of its own gets the `_default` file of the
+	/// nearest folder above it (the asset host's bundles, all blank placeholders). Sign-in answers 401 with a
+	/// nonce first, as the real server's challenge does, and a request that carries another token than the
+	/// one sign-in hands out gets 401, as an expired session does.
 	/// </summary>
 	public class Server
 	{
@@ -73,6 +79,11 @@ namespace GameServer
 				response.AddHeader("WWW-Authenticate", "Digest realm=\"game\", nonce=\"" + Guid.NewGuid().ToString("N") + "\"");
 				return;
 			}
+			var token = request.Headers["Authorization"];
+			if (token != null && token.StartsWith("Token ") && !token.Contains("\"" + Token() + "\"")) {
+				response.StatusCode = 401;
+				return;
+			}
 
 			var packed = path.EndsWith(".mpac");
 			var name = packed ? path.Substring(0, path.Length - ".mpac".Length) : path;
@@ -81,7 +92,7 @@ namespace GameServer
 			var parts = Path.Combine(dataPath, name + ".d");
 			byte[] body;
 			if (file != null || Directory.Exists(parts)) {
-				var json = file != null ? File.ReadAllText(file) : Join(parts);
+				var json = Times(file != null ? File.ReadAllText(file) : Join(parts));
 				if (packed) {
 					body = MessagePackSerializer.ConvertFromJson(json);
 					response.ContentType = "application/msgpack";
@@ -89,7 +100,7 @@ namespace GameServer
 					body = Encoding.UTF8.GetBytes(json);
 					response.ContentType = "application/json; charset=utf-8";
 				}
-			} else if ((file = Find(path)) != null) {
+			} else if ((file = Find(path) ?? Default(path)) != null) {
 				body = File.ReadAllBytes(file);
 				response.ContentType = "application/octet-stream";
 			} else {
@@ -125,6 +136,45 @@ namespace GameServer
 				}
 			}
 			return joined.ToString(Formatting.None);
+		}
+
+		/// <summary>The `_default` file of the nearest folder above a path that has no file of its own.</summary>
+		string Default(string path)
+		{
+			for (var folder = Path.GetDirectoryName(path); !string.IsNullOrEmpty(folder); folder = Path.GetDirectoryName(folder)) {
+				var file = Find(folder + "/_default");
+				if (file != null) return file;
+			}
+			return null;
+		}
+
+		/// <summary>The token that sign-in hands out.</summary>
+		string Token()
+		{
+			var signIn = Find("authenticator/sign_in.json");
+			return signIn == null ? null : (string)JObject.Parse(File.ReadAllText(signIn))["access_token"];
+		}
+
+		static readonly Regex TimePattern = new Regex(@"""\{now((?:[+-]\d+[dhms])*)\}""");
+		static readonly Regex ShiftPattern = new Regex(@"([+-]\d+)([dhms])");
+
+		/// <summary>Writes out each time given relative to now, as "yyyy-MM-dd HH:mm:ss zzz".</summary>
+		static string Times(string json)
+		{
+			var now = DateTimeOffset.Now;
+			return TimePattern.Replace(json, m => {
+				var time = now;
+				foreach (Match shift in ShiftPattern.Matches(m.Groups[1].Value)) {
+					var n = int.Parse(shift.Groups[1].Value);
+					switch (shift.Groups[2].Value) {
+						case "d": time = time.AddDays(n); break;
+						case "h": time = time.AddHours(n); break;
+						case "m": time = time.AddMinutes(n); break;
+						default: time = time.AddSeconds(n); break;
+					}
+				}
+				return "\"" + time.ToString("yyyy-MM-dd HH:mm:ss zzz", CultureInfo.InvariantCulture) + "\"";
+			});
 		}
 
 		string Find(string relative)
