@@ -252,7 +252,7 @@ public class TradeShipUserInventoryView : MonoBehaviour
                 continue;
             }
 
-            if (mstShop.IsCrystalOnly(Model.MstShop.PriceKind.Point))
+            if (mstShop.IsCrystalOnly(Game.User.AmountOfHavingFacility(mstShop.PurchasableId)))
             {
                 continue;
             }

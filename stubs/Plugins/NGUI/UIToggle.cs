@@ -71,6 +71,14 @@ public class UIToggle : MonoBehaviour
 	/// </summary>
 	public void Set(bool state)
 	{
+		Set(state, true);
+	}
+
+	/// <summary>
+	/// As Set(state); onChange runs only when notify is true.
+	/// </summary>
+	public void Set(bool state, bool notify)
+	{
 		if (!mStarted)
 		{
 			startsActive = state;
@@ -82,10 +90,11 @@ public class UIToggle : MonoBehaviour
 		{
 			foreach (var other in mList.ToArray())
 			{
-				if (other != this && other.group == group) other.Set(false);
+				if (other != this && other.group == group) other.Set(false, notify);
 			}
 		}
 		mIsActive = state;
+		if (!notify) return;
 
 		var saved = current;
 		current = this;
