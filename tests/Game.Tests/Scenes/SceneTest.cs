@@ -11,22 +11,14 @@ using Xunit;
 /// </summary>
 public abstract class SceneTest : IDisposable
 {
-	static readonly string DataRoot = Path.Combine(Path.GetTempPath(), "game-tests-" + Process.GetCurrentProcess().Id);
-
-	readonly GameServer.Server server;
-
 	protected SceneTest()
 	{
-		Engine.Reset();
-		Engine.DataRoot = DataRoot;
-		server = new GameServer.Server("http://localhost:3000/", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data"));
-		server.Start();
+		GameHarness.Start();
 	}
 
 	public void Dispose()
 	{
 		Engine.Reset();
-		server.Stop();
 	}
 
 	protected static void StartScene(string scene)
