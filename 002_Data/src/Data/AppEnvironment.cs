@@ -1,6 +1,6 @@
 namespace Data
 {
-	public class AppEnvironment
+	public struct AppEnvironment
 	{
 		public string endpoint;
 		public string assetHost;
