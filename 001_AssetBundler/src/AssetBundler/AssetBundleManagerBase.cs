@@ -625,6 +625,12 @@ namespace AssetBundler
                 throw new Exception("asset bundle load is already disposed : " + loadReference.Name);
             }
 
+            // The bundle can be taken only once its bytes are there.
+            while (!loadReference.Content.IsPreDone)
+            {
+                yield return null;
+            }
+
             AssetBundle assetBundle = null;
             System.Exception e = null;
 

@@ -1,0 +1,22 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>Job 5, asset bundles: the manifest and then a bundle come from the asset host and are kept in the cache.</summary>
+public class AssetBundleTests
+{
+	[Fact]
+	public void TheManifestThenABundleComeFromTheAssetHostAndAreCached()
+	{
+		GameHarness.Start();
+		AppConfig.Environment.Update(GameHarness.Await(Api.GameApi.CheckVersionEndpoint(), 5000));
+		var loader = SingletonBehaviour<AssetBundleLoader>.Instance;
+
+		var manifest = loader.Initialize();
+		GameHarness.RunUntil(() => manifest.IsDone, 5000);
+		var loaded = false;
+		loader.Load<Object>("Icons/Item", asset => loaded = asset != null);
+		GameHarness.RunUntil(() => loaded, 5000);
+
+		Assert.True(loader.IsCacheExists("Icons/Item"));
+	}
+}
