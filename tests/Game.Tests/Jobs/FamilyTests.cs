@@ -1,0 +1,247 @@
+using System.Linq;
+using Xunit;
+
+/// <summary>
+/// Jobs of the family: members, clothes, proposals and marriage, children, school, and the family scenes.
+/// </summary>
+public class FamilyTests
+{
+	// The game's own boot: environment, sign-in, master and user data, then the user model.
+	static void Load()
+	{
+		GameHarness.Start();
+		Game.Load();
+		GameHarness.RunUntil(() => Game.IsReady, 5000);
+	}
+
+	[Fact]
+	public void MemberIsRenamedAndAPowerUpItemRaisesItsStat()
+	{
+		Load();
+		var avatar = Game.User.Avatars.FindByID(1);
+		var tonic = Game.User.Items.FindByMstID(300);
+		var vitality = avatar.ability.vitality;
+
+		GameHarness.Await(avatar.UpdateName("Arthur II"));
+		GameHarness.Await(avatar.PowerUp(tonic));
+
+		Assert.Equal("Arthur II", avatar.name);
+		Assert.Equal(vitality + 3, avatar.ability.vitality);
+		Assert.Equal(1, tonic.amount);
+	}
+
+	[Fact]
+	public void MemberChangesIntoStockedClothesAndDonatesSome()
+	{
+		Load();
+		var avatar = Game.User.Avatars.FindByID(1);
+		var costumes = Game.User.Costumes;
+		var worn = avatar.costume.Mst;
+		var workClothes = Game.Mst.Costumes.FetchById(3);
+		var plain = Game.Mst.CostumeColors.FetchById(1);
+
+		GameHarness.Await(costumes.Reload());
+		GameHarness.Await(costumes.ChangeCostume(avatar, workClothes, plain));
+		var donation = GameHarness.Await(CostumeDonationModel.Donate(workClothes.Id, plain.Id, 1));
+
+		Assert.Equal(1, costumes.AmountOfColor(workClothes, plain));
+		Assert.Equal(2, costumes.AmountOfColor(worn, plain));
+		Assert.NotNull(donation.id);
+	}
+
+	[Fact]
+	public void SingleMemberProposesAtChurchToASuggestedAvatar()
+	{
+		Load();
+		var daphne = Game.User.Avatars.FindByID(301);
+		Assert.True(daphne.CanMarry);
+
+		var suggested = GameHarness.Await(Api.AvatarSearchApi.Suggest(daphne, AvatarModel.Gender.Male));
+		var target = suggested.First();
+		Assert.True(ProposalModel.AffinityPoint(daphne, target, Game.User.Rank, target.UserProfile.MstRank) >= 0);
+		var proposal = GameHarness.Await(ProposalModel.Create(daphne.id.Value, target.id.Value, ProposalModel.Approach.Arranged));
+
+		Assert.True(proposal.IsSent && proposal.Pending);
+		Assert.Equal(target.id, proposal.toAvatarId);
+	}
+
+	[Fact]
+	public void HesitantProposalAskedAgainEndsInAWedding()
+	{
+		Load();
+		var proposal = Game.User.Proposals.Sent.Single(p => p.fromAvatarId == 301);
+		Assert.True(proposal.Hesitant);
+
+		Assert.True(GameHarness.Await(proposal.Retry(false)));
+		GameHarness.Await(proposal.Wedded());
+	}
+
+	[Fact]
+	public void OfferIsAcceptedAndTheMarriageLinkIssued()
+	{
+		Load();
+		var daphne = Game.User.Avatars.FindByID(301);
+		var offer = Game.User.Proposals.FindReceived(daphne);
+
+		GameHarness.Await(offer.Accept());
+		GameHarness.Await(daphne.ToggleMarriageActivity());
+		var url = GameHarness.Await(daphne.MarriageUrl());
+		// Who opens the link looks the avatar up by the code at its end.
+		var found = GameHarness.Await(Api.AvatarSearchApi.CodeSearch(url.Substring(url.LastIndexOf('/') + 1)));
+
+		Assert.Equal(ProposalModel.State.Accepted, offer.state);
+		Assert.True(daphne.marriageActivity);
+		Assert.Equal(daphne.id, found.id);
+	}
+
+	[Fact]
+	public void ButlerBringsAFianceAndExpandsTheHouse()
+	{
+		Load();
+		var daphne = Game.User.Avatars.FindByID(301);
+
+		var candidates = GameHarness.Await(Api.AvatarFianceApi.Candidates(daphne));
+		var spouse = GameHarness.Await(Api.AvatarFianceApi.Propose(candidates.First()));
+		var option = Game.Config.HouseBonusExpansion.options.First();
+		GameHarness.Await(Game.User.HouseBonusExpand(option.category, false));
+
+		Assert.Equal(daphne.id, spouse.spouseId);
+		Assert.True(Game.User.IsHouseExpanded);
+	}
+
+	[Fact]
+	public void FriendBroughtOnScheduleMarriesTheMember()
+	{
+		Load();
+		var daphne = Game.User.Avatars.FindByID(301);
+		// The schedule the boot brought for her, come due.
+		var schedule = new NpcSpouseScheduleModel(new Data.NpcSpouseSchedule { id = 301, avatarId = 301, visibleAt = GameTime.Now });
+		Game.User.NpcSpouseSchedules.Add(schedule);
+
+		var next = GameHarness.Await(schedule.VisibleAndGetNext());
+		var candidates = GameHarness.Await(schedule.Candidates());
+		var spouse = GameHarness.Await(schedule.Propose(candidates.First()));
+
+		Assert.True(schedule.IsVisible && schedule.IsCompleted);
+		Assert.Equal(daphne.id, next.AvatarId);
+		Assert.Equal(daphne.id, spouse.spouseId);
+	}
+
+	[Fact]
+	public void CoupleHasABaby()
+	{
+		Load();
+		var couple = Game.User.Avatars.CollectCouples().First(c => c.husband.id == 1);
+
+		var price = GameHarness.Await(couple.wife.CheckCrystalsRequiredForImpregnate());
+		var baby = GameHarness.Await(couple.wife.Impregnate(price));
+
+		Assert.Equal(couple.husband.id, baby.fatherId);
+		Assert.Equal(couple.wife.id, baby.motherId);
+	}
+
+	[Fact]
+	public void HeadRetiresAnHeirInheritsAndAChildIsAdopted()
+	{
+		Load();
+		var head = Game.User.Avatars.FamilyHead;
+		Assert.True(head.CanRetire);
+
+		var retirePoints = GameHarness.Await(head.Retire());
+		var heir = Game.User.Avatars.CollectInheritable().First(a => a.id == 301);
+		var inheritPoints = GameHarness.Await(heir.Inherit());
+		var candidates = GameHarness.Await(Api.AvatarAdoptableApi.Candidates());
+		var adopted = GameHarness.Await(Game.User.AdoptAvatar(candidates.First()));
+
+		Assert.True(retirePoints > 0 && inheritPoints > 0);
+		Assert.Equal(AvatarModel.Origin.Adopted, adopted.origin);
+		Assert.True(Game.User.LastAdoptedAt > GameTime.Now.AddSeconds(-60));
+	}
+
+	[Fact]
+	public void ChildPlaysAtTheNurseryATutorReportsAndPraiseIsRewarded()
+	{
+		Load();
+		var cedric = Game.User.Avatars.FindByID(3);
+		var student = new NurseryFacilityStudentModel();
+
+		GameHarness.Await(student.Play(cedric));
+		var tutor = GameHarness.Await(TutorModel.Create(1, Model.MstTutor.Categories.Intelligence));
+		var reports = GameHarness.Await(tutor.Leave());
+		GameHarness.Await(reports.First().Receive());
+		var praise = GameHarness.Await(NurseryPraiseSummaryModel.Index(false, 1));
+		var reward = GameHarness.Await(NurseryPraiseSummaryModel.ReceiveReward(praise.SummaryIds));
+
+		Assert.Equal(cedric.id, student.avatarId);
+		Assert.True(student.returnAt > GameTime.Now);
+		Assert.Equal(cedric.id, reports.First().avatarId);
+		Assert.Equal(praise.Entries.First().ExpPoint, reward.ExpPoint);
+	}
+
+	[Fact]
+	public void ChildAttendsSchoolAndAnAdultPassesUniversity()
+	{
+		Load();
+		var cedric = Game.User.Avatars.FindByID(3);
+		var daphne = Game.User.Avatars.FindByID(301);
+		// This term of the town's university, as the boot lists it.
+		var university = new UniversityModel { id = 301, mstUniversityId = 301 };
+
+		var student = GameHarness.Await(SchoolFacilityStudentModel.Attend(cedric, Game.Mst.SkillCurriculums.First()));
+		GameHarness.Await(student.Graduate());
+		var entry = GameHarness.Await(university.Entry(daphne));
+		var result = GameHarness.Await(entry.Confirm());
+		// The judgement hands the degree to the avatar that passed.
+		daphne.universityDegree = result.universityDegree;
+		var report = GameHarness.Await(university.Receive(daphne));
+
+		Assert.Equal(cedric.id, student.avatarId);
+		Assert.Contains(entry, university.entries);
+		Assert.Equal(report.afterIntelligence, daphne.ability.intelligence);
+		Assert.Equal(UniversityDegreeModel.State.Received, daphne.universityDegree.state);
+	}
+
+	[Fact]
+	public void FamilyTreeIsBuiltFromTheServersRecords()
+	{
+		Load();
+
+		// FamilyTreeController's load routine: FamilyTree.Initialize builds the couples before laying them out.
+		var tree = new PrimogenialCouple(GameHarness.Await(Api.FamilyTreeApi.Index(Game.User.Id)));
+		new CoupleTreeBuilder().Build(tree);
+
+		var founders = tree.Children.Single();
+		Assert.Equal(1, founders.Generation);
+		Assert.Equal(2, founders.Children.Count);
+		Assert.All(founders.Children, c => Assert.Equal(2, c.Generation));
+	}
+
+	[Fact]
+	public void GeneReferenceListsTheTraitsFound()
+	{
+		Load();
+
+		// DNAReference's load routine (DNACommon.LoadDNA) asks for the traits this user has found.
+		var found = GameHarness.Await(Api.AvatarTraitApi.UniqueTraits());
+
+		Assert.NotEmpty(found.mstAvatarTraitIds);
+		Assert.All(found.mstAvatarTraitIds, id => Assert.NotNull(Game.Mst.AvatarTraits.FetchById(id)));
+	}
+
+	[Fact]
+	public void EditedGenesAreChargedAndSaved()
+	{
+		Load();
+		var cedric = Game.User.Avatars.FindByID(3);
+		var found = GameHarness.Await(Api.AvatarTraitApi.UniqueTraits());
+
+		// As DNAManipulate does: edit a clone, price the change against the original, save the clone under the avatar's id.
+		var edited = cedric.Clone();
+		var before = edited.Clone();
+		edited.traits.UpdateTrait(before, Game.Mst.AvatarTraits.FetchById(2), found.mstAvatarTraitIds);
+		GameHarness.Await(edited.SaveManipulatedTrait());
+
+		Assert.True(edited.traits.DNAChangeSumCrystal(before) > 0);
+		Assert.Equal(2, edited.trait[(int)AvatarModel.Traits.Protocol.Face]);
+	}
+}
