@@ -84,6 +84,7 @@ public class FamilyTests
 		var offer = Game.User.Proposals.FindReceived(daphne);
 
 		GameHarness.Await(offer.Accept());
+		GameHarness.Await(Api.ProposalBlockUserApi.Block(offer.fromAvatar.user.id));
 		GameHarness.Await(daphne.ToggleMarriageActivity());
 		var url = GameHarness.Await(daphne.MarriageUrl());
 		// Who opens the link looks the avatar up by the code at its end.
@@ -118,7 +119,11 @@ public class FamilyTests
 		var schedule = new NpcSpouseScheduleModel(new Data.NpcSpouseSchedule { id = 301, avatarId = 301, visibleAt = GameTime.Now });
 		Game.User.NpcSpouseSchedules.Add(schedule);
 
-		var next = GameHarness.Await(schedule.VisibleAndGetNext());
+		// The scheduler shows a schedule once it comes due and queues the next one the server gives.
+		new UnityEngine.GameObject("NpcSpouseScheduler").AddComponent<NpcSpouseScheduler>();
+		NpcSpouseScheduler.Activate();
+		GameHarness.RunUntil(() => Game.User.NpcSpouseSchedules.Count == 2);
+		var next = Game.User.NpcSpouseSchedules.Last();
 		var candidates = GameHarness.Await(schedule.Candidates());
 		var spouse = GameHarness.Await(schedule.Propose(candidates.First()));
 
