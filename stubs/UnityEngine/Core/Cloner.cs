@@ -135,9 +135,10 @@ namespace UnityEngine
 				result = list;
 				return true;
 			}
-			if (SerializedFields.IsSerializableClass(vt))
+			// Unity's serializer copies a [Serializable] class without calling a constructor when it has no parameterless one.
+			if (SerializedFields.IsSerializableClass(vt) || vt.IsClass && vt.IsDefined(typeof(SerializableAttribute), false) && !(value is Delegate))
 			{
-				var copy = Activator.CreateInstance(vt, true);
+				var copy = SerializedFields.IsSerializableClass(vt) ? Activator.CreateInstance(vt, true) : System.Runtime.Serialization.FormatterServices.GetUninitializedObject(vt);
 				foreach (var f in SerializedFields.Of(vt))
 				{
 					object e;
