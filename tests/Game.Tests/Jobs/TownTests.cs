@@ -75,17 +75,23 @@ public class TownTests
 	}
 
 	[Fact]
-	public void SownFieldIsCompletedAndCollected()
+	public void SownFieldIsSentInABatchRipenedEarlyAndHarvested()
 	{
 		LoadGame();
+		new UnityEngine.GameObject("SlotRequestQueue").AddComponent<SlotRequestQueue>();
 		var field = Game.User.Facilities.First(f => f.Id == 12);
-		var farmer = Game.User.Avatars.First();
-		var slot = FacilitySlotModel.CreateTo(field, farmer, MstItemRecipe.FindById(1));
+		var slot = FacilitySlotModel.CreateTo(field, Game.User.Avatars.First(), MstItemRecipe.FindById(1));
 		Assert.Equal(1201, slot.id);
-		GameHarness.Await(FacilitySlotModel.Utilize(new List<FacilitySlotModel> { slot }));
+		var sown = false;
+		SlotRequestQueue.Utilize(slot, () => sown = true);
+		GameHarness.RunUntil(() => sown);
+
 		GameHarness.Await(slot.ChopTime());
 		Assert.True(slot.IsCompleted);
-		GameHarness.Await(FacilitySlotModel.Collect(new List<FacilitySlotModel> { slot }));
+		var harvested = false;
+		SlotRequestQueue.Collect(slot, () => harvested = true);
+		GameHarness.RunUntil(() => harvested);
+		Assert.Equal(0, SlotRequestQueue.RequestCount);
 	}
 
 	[Fact]
