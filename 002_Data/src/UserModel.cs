@@ -548,7 +548,7 @@ public class UserModel : IIdentifiedModel
     /// </summary>
     public UniPromise.Promise<Unit> Overwrite(FacilitiesAndStoredFacilities facilitiesAndStoredFacilities)
     {
-        Facilities.RemoveAll(f => !facilitiesAndStoredFacilities.facilities.Exists(nf => nf.Id == f.Id));
+        Facilities.FindAll(f => !facilitiesAndStoredFacilities.facilities.Exists(nf => nf.Id == f.Id)).ForEach(Facilities.Remove);
         foreach (var newFacility in facilitiesAndStoredFacilities.facilities)
         {
             var f = Facilities.Find(fa => fa.Id == newFacility.Id);

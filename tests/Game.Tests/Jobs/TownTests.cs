@@ -140,6 +140,7 @@ public class TownTests
 		GameHarness.Await(FacilityModel.StoredAndOnTerritory().Then(Game.User.Overwrite));
 		Assert.DoesNotContain(Game.User.Facilities, f => f.Id == 14);
 		Assert.Equal(1, Game.User.StoredFacilities.AmountOfFacility(151));
+		Assert.Equal(1, Game.User.AmountOfHavingFacility(151));
 	}
 
 	[Fact]
