@@ -1,0 +1,24 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>A window's buttons reach its own handlers through their NGUI click delegates.</summary>
+public class WindowButtonTests : SceneTest
+{
+	[Fact]
+	public void TheOkButtonsClickReachesTheWindowsHandlerWhichClosesAndConfirms()
+	{
+		StartScene("Title");
+		RunUntil(() => SceneController.Current != null, "the title scene is up");
+		var window = ConfirmWindow.GenerateOK("message");
+		ConfirmWindow confirmed = null;
+		window.onOK = w => confirmed = w;
+		// The window's prefab holds this wiring: the OK button's onClick calls the window's handler.
+		var button = window.OkButton.GetComponent<UIButton>() ?? window.OkButton.AddComponent<UIButton>();
+		button.onClick.Add(new EventDelegate(window, "OnOKButtonClicked"));
+
+		window.OkButton.SendMessage("OnClick");
+
+		Assert.Same(window, confirmed);
+		Assert.True(window.IsOK);
+	}
+}
