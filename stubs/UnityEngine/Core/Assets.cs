@@ -60,7 +60,11 @@ namespace UnityEngine
 					return asset;
 				asset = Placeholder(type, path);
 				if (asset != null)
+				{
 					m_Assets[key] = asset;
+					if (Engine.AssetBuilder != null)
+						Engine.AssetBuilder(asset, path);
+				}
 				return asset;
 			}
 

@@ -7,6 +7,8 @@
 //   Engine.RunFrames(n)     runs up to n frames, stopping early when the game has quit; returns frames run.
 //   Engine.SceneBuilder     called with a scene's name to make its root objects (SceneManager.LoadScene);
 //                           Awake and OnEnable of what it makes run once it has returned, as for a scene file.
+//   Engine.AssetBuilder     called with each placeholder asset (Resources, asset bundles) and its path, to give it
+//                           what the asset's file held (a prefab's scripts); what it leaves stays blank.
 //   Engine.HasQuit          true once the game called Application.Quit.
 //   Engine.DataRoot         the folder that holds Application.persistentDataPath, dataPath, PlayerPrefs, …
 //                           (default: env var GAME_DATA_ROOT, else ./UserData).
@@ -27,6 +29,8 @@ namespace UnityEngine
 		public static float FrameStep = 1f / 30f;
 
 		public static Action<string> SceneBuilder;
+
+		public static Action<Object, string> AssetBuilder;
 
 		public static bool HasQuit { get; internal set; }
 
