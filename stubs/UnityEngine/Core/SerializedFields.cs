@@ -10,7 +10,7 @@ namespace UnityEngine
 	internal static class SerializedFields
 	{
 		// Levels of blank children: the added component's fields get them, and their components' fields.
-		const int MaxDepth = 2;
+		const int MaxDepth = 3;
 
 		static readonly Dictionary<Type, FieldInfo[]> s_Fields = new Dictionary<Type, FieldInfo[]>();
 
