@@ -11,6 +11,7 @@ public class AreaEntrance : MonoBehaviour
 	[SerializeField]
 	private GridUV[] localTiles = new GridUV[0];
 
+	[SerializeField]
 	private List<Path2D> localPathes = new List<Path2D>();
 
 	public GridUV[] LocalTiles {

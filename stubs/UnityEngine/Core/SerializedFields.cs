@@ -10,7 +10,7 @@ namespace UnityEngine
 	internal static class SerializedFields
 	{
 		// Levels of blank children: the added component's fields get them, and their components' fields.
-		const int MaxDepth = 3;
+		const int MaxDepth = 4;
 
 		static readonly Dictionary<Type, FieldInfo[]> s_Fields = new Dictionary<Type, FieldInfo[]>();
 
@@ -71,9 +71,14 @@ namespace UnityEngine
 			{
 				if (IsStandIn(f.DeclaringType))
 					continue;
-				if (f.GetValue(obj) != null)
-					continue;
 				var ft = f.FieldType;
+				var set = f.GetValue(obj);
+				if (set != null)
+				{
+					if (nesting < MaxDepth)
+						FillNested(set, ft, owner, nesting);
+					continue;
+				}
 				try
 				{
 					object value = null;
@@ -102,6 +107,33 @@ namespace UnityEngine
 				{
 					Engine.LogException(e);
 				}
+			}
+		}
+
+		// A [Serializable] value that its declaration created, a class or an array of classes or structs: its own
+		// null fields are filled too.
+		static void FillNested(object value, Type ft, Object owner, int nesting)
+		{
+			if (IsSerializableClass(ft))
+			{
+				FillObject(value, owner, nesting + 1);
+				return;
+			}
+			var array = value as Array;
+			if (array == null || array.Rank != 1)
+				return;
+			var et = ft.GetElementType();
+			var serializable = !IsStandIn(et) && et.IsDefined(typeof(SerializableAttribute), false)
+				&& (IsSerializableClass(et) || et.IsValueType && !et.IsPrimitive && !et.IsEnum);
+			if (!serializable)
+				return;
+			for (var i = 0; i < array.Length; i++)
+			{
+				var element = array.GetValue(i);
+				if (element == null)
+					continue;
+				FillObject(element, owner, nesting + 1);
+				array.SetValue(element, i);
 			}
 		}
 
