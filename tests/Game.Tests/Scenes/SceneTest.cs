@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
@@ -7,18 +8,29 @@ using Xunit;
 
 /// <summary>
 /// A test that starts a scene of the game as the Player does, with the game-server stand-in on this machine
-/// (port 3000, the Local environment's), and runs frames until what it waits for has happened.
+/// (port 3000, the Local environment's), and runs frames until what it waits for has happened. The exceptions
+/// that reach the log are kept: a scene that works logs none.
 /// </summary>
 public abstract class SceneTest : IDisposable
 {
+	protected readonly List<string> Exceptions = new List<string>();
+
 	protected SceneTest()
 	{
 		GameHarness.Start();
+		Application.logMessageReceived += OnLog;
 	}
 
 	public void Dispose()
 	{
+		Application.logMessageReceived -= OnLog;
 		Engine.Reset();
+	}
+
+	void OnLog(string condition, string stackTrace, LogType type)
+	{
+		if (type == LogType.Exception)
+			Exceptions.Add(condition + "\n" + stackTrace);
 	}
 
 	protected static void StartScene(string scene)
