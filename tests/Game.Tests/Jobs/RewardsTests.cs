@@ -1,0 +1,96 @@
+using System.Linq;
+using Xunit;
+
+/// <summary>Jobs 51-55: login bonus, achievements, mailbox, video-ad reward, slot machine and lucky bag.</summary>
+public class RewardsTests
+{
+	static void LoadGame()
+	{
+		GameHarness.Start();
+		Game.Load();
+		GameHarness.RunUntil(() => Game.IsReady, 5000);
+	}
+
+	[Fact]
+	public void DailyLoginBonusIsReceived()
+	{
+		LoadGame();
+		var bonus = Game.User.loginBonus;
+		var count = bonus.normalLoginBonusHistories.Count;
+
+		var history = GameHarness.Await(bonus.AttendNormalLogin());
+
+		Assert.True(bonus.normalReceived);
+		Assert.Equal(count + 1, bonus.normalLoginBonusHistories.Count);
+		Assert.Equal(4, history.oprLoginBonusRewardId);
+	}
+
+	[Fact]
+	public void AchievedGradeRewardIsReceived()
+	{
+		LoadGame();
+		var trackers = Game.User.achievementTrackers;
+		trackers.CreateAll(Game.Mst.Achievements);
+		Assert.True(trackers.Achieve(Model.MstAchievement.Categories.RemoveWeed, 5));
+		var tracker = trackers.First(t => t.IsAchieved);
+
+		GameHarness.Await(tracker.ReceiveReward());
+
+		Assert.Equal(2, tracker.grade);
+		Assert.False(trackers.ExistsAchieved());
+	}
+
+	[Fact]
+	public void LetterGiftIsReceived()
+	{
+		LoadGame();
+		var letters = GameHarness.Await(Model.LetterModel.Load());
+		var letter = letters.First(l => !l.AlreadyReceived);
+
+		var received = GameHarness.Await(letter.Receive());
+
+		Assert.True(letter.AlreadyReceived);
+		Assert.Equal(500, received.Money);
+		Assert.Equal("Nail", received.MstItem.Name);
+	}
+
+	[Fact]
+	public void VideoRewardIsCompletedAndReceived()
+	{
+		LoadGame();
+		var reward = GameHarness.Await(Game.User.PrepareVideoReward());
+		Assert.Same(reward, Game.User.VideoReward);
+
+		GameHarness.Await(reward.Complete());
+		GameHarness.Await(reward.Receive());
+
+		Assert.True(reward.IsReceived);
+		Assert.True(reward.IsCrystalReward);
+		Assert.Equal(2, reward.CrystalAmount);
+	}
+
+	[Fact]
+	public void SlotMachinePlayTakesAPrize()
+	{
+		LoadGame();
+		var slot = GameHarness.Await(SlotMachineModel.Current());
+		Assert.Same(Game.Evt.slotMachine, slot.Evt);
+
+		var prizeId = GameHarness.Await(slot.Play());
+
+		Assert.DoesNotContain(prizeId, slot.RemainPrizeIds);
+		Assert.True(slot.ExistsPrize);
+	}
+
+	[Fact]
+	public void LuckyBagDrawsCostumes()
+	{
+		LoadGame();
+		var bag = Game.Evt.luckyBagSale.luckyBags.First();
+
+		var result = GameHarness.Await(Model.LuckyBagResultModel.Draw(bag));
+
+		Assert.Equal(bag.amount, result.Count);
+		Assert.Equal("Work clothes", result[0].MstCostume.Name);
+	}
+}
