@@ -22,7 +22,7 @@ public class RewardsTests
 
 		Assert.True(bonus.normalReceived);
 		Assert.Equal(count + 1, bonus.normalLoginBonusHistories.Count);
-		Assert.Equal(4, history.oprLoginBonusRewardId);
+		Assert.Equal(4, Game.Opr.normalLoginBonus.rewards.Find(r => r.id == history.oprLoginBonusRewardId).day);
 	}
 
 	[Fact]

@@ -91,17 +91,22 @@ public class ShopsTests
 	}
 
 	[Fact]
-	public void CrystalPurchaseLeftUnpaidIsCanceled()
+	public void CrystalPurchaseLeftUnpaidCreditsNothing()
 	{
 		LoadGame();
+		// The title scene brings the game controller and the UI manager that the purchase locks.
+		Player.SceneBuilder.Start("Title");
+		GameHarness.RunUntil(() => SceneController.Current is TitleController);
 		InAppPurchase.Initialize((purchase, amount, bonus) => { });
+		var crystal = Game.User.Crystal;
 		var product = new InAppProduct(new GoogleSkuInfo { productId = "com.example.game.crystal10", title = "10 Crystals (Game)", price = "$0.99", priceCurrencyCode = "USD" });
 		var canceled = false;
 		var paid = false;
 
-		InAppPurchase.Purchase(product, (purchase, amount, bonus) => paid = true, res => { }, () => canceled = true);
+		GameController.Instance.BeginPurchase(product, (purchase, amount) => paid = true, () => canceled = true, () => { });
 		GameHarness.RunUntil(() => canceled);
 
 		Assert.False(paid);
+		Assert.Equal(crystal, Game.User.Crystal);
 	}
 }
