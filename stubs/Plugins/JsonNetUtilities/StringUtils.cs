@@ -3,7 +3,7 @@ using System;
 
 namespace Newtonsoft.Json.Utilities
 {
-  internal static class StringUtils
+  public static class StringUtils
   {
     public static string FormatWith( this string format, IFormatProvider provider, params object[] args )
     {

@@ -3,7 +3,7 @@ using System;
 
 namespace Newtonsoft.Json.Utilities
 {
-  internal static class ReflectionUtils
+  public static class ReflectionUtils
   {
     public static bool IsNullableType( Type t )
     {

@@ -3,7 +3,7 @@ using System;
 
 namespace Newtonsoft.Json.Utilities
 {
-  internal static class ValidationUtils
+  public static class ValidationUtils
   {
     public static void ArgumentNotNull( object value, string parameterName )
     {
