@@ -54,18 +54,18 @@ public class TradeShipCityAction
     }
 
     /// <summary>
-    /// Item souvenirs add exactly one item whatever amount was bought, while facility souvenirs add
-    /// the full amount. Any other category changes nothing locally.
+    /// Costume pattern souvenirs add exactly one item whatever amount was bought, while decoration
+    /// facility souvenirs add the full amount.
     /// </summary>
     private void AddUserItem(int mstCitySouvenirId, int amount)
     {
         var souvenir = Game.Mst.CitySouvenirs.FindById(mstCitySouvenirId);
         switch (souvenir.Category)
         {
-            case MstCitySouvenirCategory.Item:
+            case MstCitySouvenirCategory.CostumePattern:
                 user.Items.ObtainItem(souvenir.ProductId, 1);
                 break;
-            case MstCitySouvenirCategory.Facility:
+            case MstCitySouvenirCategory.DecorationFacility:
                 user.StoredFacilities.IncreaseAmount(souvenir.ProductId, amount);
                 break;
         }

@@ -90,6 +90,19 @@ public class TradeTests
 	}
 
 	[Fact]
+	public void DecorationsBoughtAsSouvenirsGoToStorage()
+	{
+		var user = LoadGame();
+		var souvenir = Game.Mst.CitySouvenirs.FindById(1);
+		Assert.True(souvenir.IsDecorationFacility);
+		var stored = user.StoredFacilities.AmountOfFacility(souvenir.ProductId);
+
+		GameHarness.Await(user.TradeShipCityAction.PurchaseSouvenir(souvenir.Id, 2));
+
+		Assert.Equal(stored + 2, user.StoredFacilities.AmountOfFacility(souvenir.ProductId));
+	}
+
+	[Fact]
 	public void CityOrderIsTakenAndDelivered()
 	{
 		var user = LoadGame();
