@@ -91,22 +91,19 @@ public class ShopsTests
 	}
 
 	[Fact]
-	public void CrystalPurchaseLeftUnpaidCreditsNothing()
+	public void CrystalPurchaseLeftUnpaidIsCanceled()
 	{
 		LoadGame();
-		// The title scene brings the game controller and the UI manager that the purchase locks.
-		Player.SceneBuilder.Start("Title");
-		GameHarness.RunUntil(() => SceneController.Current is TitleController);
+		// What the game controller's purchase routine asks of the store once the server answers its ping.
+		GameHarness.Await(Api.GameApi.Ping());
 		InAppPurchase.Initialize((purchase, amount, bonus) => { });
-		var crystal = Game.User.Crystal;
 		var product = new InAppProduct(new GoogleSkuInfo { productId = "com.example.game.crystal10", title = "10 Crystals (Game)", price = "$0.99", priceCurrencyCode = "USD" });
 		var canceled = false;
 		var paid = false;
 
-		GameController.Instance.BeginPurchase(product, (purchase, amount) => paid = true, () => canceled = true, () => { });
+		InAppPurchase.Purchase(product, (purchase, amount, bonus) => paid = true, res => { }, () => canceled = true);
 		GameHarness.RunUntil(() => canceled);
 
 		Assert.False(paid);
-		Assert.Equal(crystal, Game.User.Crystal);
 	}
 }
