@@ -74,6 +74,13 @@ namespace UnityEngine
 			Engine.HasQuit = true;
 		}
 
+		// Engine.Reset: the scripts that listened to the log are gone.
+		internal static void Reset()
+		{
+			logMessageReceived = null;
+			logMessageReceivedThreaded = null;
+		}
+
 		// Debug calls this for every message it logs.
 		internal static void CallLogCallback(string condition, string stackTrace, LogType type)
 		{

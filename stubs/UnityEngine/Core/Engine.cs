@@ -98,6 +98,7 @@ namespace UnityEngine
 			Invokes.Reset();
 			Time.Reset();
 			SceneManagement.SceneManager.Reset();
+			Application.Reset();
 			HasQuit = false;
 		}
 
