@@ -96,7 +96,7 @@ public class ShopsTests
 		LoadGame();
 		// The title scene brings the game controller and the UI manager that the purchase locks.
 		Player.SceneBuilder.Start("Title");
-		GameHarness.RunUntil(() => SceneController.Current is TitleController);
+		GameHarness.RunUntil(() => SceneController.Current != null && SceneController.Current is TitleController);
 		InAppPurchase.Initialize((purchase, amount, bonus) => { });
 		var crystal = Game.User.Crystal;
 		var product = new InAppProduct(new GoogleSkuInfo { productId = "com.example.game.crystal10", title = "10 Crystals (Game)", price = "$0.99", priceCurrencyCode = "USD" });
