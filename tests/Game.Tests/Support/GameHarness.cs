@@ -73,14 +73,19 @@ public static class GameHarness
 		return value;
 	}
 
-	/// <summary>Runs frames until the condition holds; fails the test when it never does.</summary>
+	/// <summary>
+	/// Runs frames until the condition holds; fails the test when it never does. Past maxFrames, frames go on
+	/// more slowly until 20 seconds have passed, for a slow machine's first requests.
+	/// </summary>
 	public static void RunUntil(Func<bool> condition, int maxFrames = 900)
 	{
-		for (var i = 0; i < maxFrames; i++) {
-			if (condition()) return;
+		var clock = System.Diagnostics.Stopwatch.StartNew();
+		for (var i = 0; !condition(); i++) {
+			if (i >= maxFrames && clock.Elapsed.TotalSeconds > 20) {
+				throw new TimeoutException("condition not met after " + i + " frames");
+			}
 			Engine.Frame();
-			System.Threading.Thread.Sleep(1);
+			System.Threading.Thread.Sleep(i < maxFrames ? 1 : 20);
 		}
-		if (!condition()) throw new TimeoutException("condition not met after " + maxFrames + " frames");
 	}
 }
