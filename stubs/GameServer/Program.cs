@@ -17,7 +17,7 @@ namespace GameServer
 	/// Serves `data/&lt;path&gt;.json` for a request to `/&lt;path&gt;` (or `data/&lt;path&gt;.&lt;METHOD&gt;.json` where
 	/// that exists); a path ending in `.mpac` gets the same JSON packed as MessagePack. `&lt;path&gt;.headers.json`
 	/// adds response headers; `&lt;path&gt;.status.json` (a number) sets the status. The JSON objects in a folder
-	/// `&lt;path&gt;.d` are joined into the answer (lists under the same key put end to end), so that each part of
+	/// `&lt;path&gt;.d` are joined into the answer, after `&lt;path&gt;.json` where both stand (lists under the same key put end to end), so that each part of
 	/// the game can bring its own rows of one answer (the master data, say). A time in the JSON may be written
 	/// relative to the server's clock: "{now}", "{now-32d}", "{now+1h30m}" (units d, h, m, s). Other files
 	/// under data are served as they are; a path with no file of its own gets the `_default` file of the
@@ -92,7 +92,7 @@ namespace GameServer
 			var parts = Path.Combine(dataPath, name + ".d");
 			byte[] body;
 			if (file != null || Directory.Exists(parts)) {
-				var json = Times(file != null ? File.ReadAllText(file) : Join(parts));
+				var json = Times(Directory.Exists(parts) ? Join(file, parts) : File.ReadAllText(file));
 				if (packed) {
 					body = MessagePackSerializer.ConvertFromJson(json);
 					response.ContentType = "application/msgpack";
@@ -122,10 +122,11 @@ namespace GameServer
 			response.OutputStream.Write(body, 0, body.Length);
 		}
 
-		static string Join(string folder)
+		static string Join(string file, string folder)
 		{
 			var joined = new JObject();
-			foreach (var part in Directory.GetFiles(folder, "*.json").OrderBy(f => f, StringComparer.Ordinal)) {
+			var files = Directory.GetFiles(folder, "*.json").OrderBy(f => f, StringComparer.Ordinal);
+			foreach (var part in file == null ? files : new[] { file }.Concat(files)) {
 				foreach (var property in JObject.Parse(File.ReadAllText(part)).Properties()) {
 					var rows = joined[property.Name] as JArray;
 					if (rows != null && property.Value is JArray) {
