@@ -24,6 +24,8 @@ public static class GameHarness
 		UniRx.MainThreadDispatcher.Initialize();
 		Engine.DataRoot = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(Engine.DataRoot);
+		// As the Player does: a build for this machine (Game.UpdateAppEnvironment drops back to the default).
+		AppConfig.Environment.Default = AppEnvironment.Option.Local;
 		AppConfig.Environment.MemoryOverride(AppEnvironment.Option.Local);
 		ServerApi.Clear();
 		if (server == null) {
