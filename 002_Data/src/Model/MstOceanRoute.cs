@@ -21,11 +21,7 @@ namespace Model
 		// NOTE: isReverse of TradeShip
 		public bool Reverse { get { return data.reverse; } }
 		public int RewardTalkingPoint { get { return data.rewardTalkingPoint; } }
-		/// <summary>
-		/// Reads rewardTalkingPoint, the same field as RewardTalkingPoint, so both properties
-		/// always return the same value.
-		/// </summary>
-		public int RewardVoyagingPoint { get { return data.rewardTalkingPoint; } }
+		public int RewardVoyagingPoint { get { return data.rewardVoyagingPoint; } }
 		/// <summary>
 		/// A route counts as available only when both end cities are activated.
 		/// </summary>

@@ -1,0 +1,93 @@
+using System.Collections.Generic;
+using Xunit;
+
+/// <summary>Rules of the trade ship's models: route rewards, fuel, durability and upgrades (jobs 56-62).</summary>
+public class ModelsTradeTests
+{
+	static UserModel LoadGame()
+	{
+		GameHarness.Start();
+		Game.Load();
+		GameHarness.RunUntil(() => Game.IsReady, 5000);
+		return Game.User;
+	}
+
+	static Data.TradeShipStatus Status(TradeShipModel.Location location, int fuel, int durability)
+	{
+		return new Data.TradeShipStatus {
+			name = "Lark", grade = 1, capacityLevel = 1, durabilityLevel = 1, velocityLevel = 1, fuelLevel = 1,
+			fuel = fuel, durability = durability, currentMstCityId = 1, destinationMstCityId = 2, location = location,
+		};
+	}
+
+	[Fact]
+	public void RouteRewardsTalkingAndVoyagingEachFromItsOwnValue()
+	{
+		LoadGame();
+		var route = new Model.MstOceanRoute(new Data.MstOceanRoute {
+			id = 6001, fromMstCityId = 1, toMstCityId = 2, distance = 120, rewardTalkingPoint = 2, rewardVoyagingPoint = 5,
+		}, Game.Mst.Cities);
+
+		Assert.Equal(2, route.RewardTalkingPoint);
+		Assert.Equal(5, route.RewardVoyagingPoint);
+	}
+
+	[Fact]
+	public void DestinationIsReachableOnlyWithAFuelUnitForEveryMinuteOfTheRoute()
+	{
+		var ship = LoadGame().TradeShip;
+		// Route 1 is 120 long and the ship's first speed level sails 1 a minute.
+		ship.UpdateStatus(Status(TradeShipModel.Location.InHarbor, 119, 100));
+		Assert.Equal(120, ship.SelectedOceanRoute.RequiredFuel(ship));
+		Assert.False(ship.IsDestinationReachableByCurrentFuel());
+
+		ship.UpdateStatus(Status(TradeShipModel.Location.InHarbor, 120, 100));
+		Assert.True(ship.IsDestinationReachableByCurrentFuel());
+	}
+
+	[Fact]
+	public void FuelBurnsWithTheDistanceSailedAndIsEmptyOnArrival()
+	{
+		var ship = LoadGame().TradeShip;
+		var voyage = new Data.TradeShipVoyage {
+			fromMstCityId = 1, toMstCityId = 2, startedFuel = 100, startedSpeedPerMinute = 1,
+			startedAt = GameTime.Now.AddMinutes(-60), estimatedArrivalAt = GameTime.Now.AddMinutes(60),
+			arrivalAt = GameTime.Now.AddMinutes(60), voyageEvents = new List<Data.TradeShipVoyageEvent>(),
+		};
+		ship.UpdateStatus(Status(TradeShipModel.Location.InOcean, 100, 100));
+		ship.UpdateVoyage(voyage);
+		// Half of the 120 sailed: 100 - 60, the part of a unit begun counted whole.
+		Assert.Equal(40, ship.CurrentFuel);
+		Assert.False(ship.IsFuelEmpty);
+
+		voyage.arrivalAt = GameTime.Now.AddSeconds(-1);
+		ship.UpdateVoyage(voyage);
+		Assert.Equal(0, ship.CurrentFuel);
+		Assert.True(ship.IsFuelEmpty);
+	}
+
+	[Fact]
+	public void ShipMaySailFromHomeOnlyWithFourFifthsOfItsDurabilityLeft()
+	{
+		var ship = LoadGame().TradeShip;
+		ship.UpdateStatus(Status(TradeShipModel.Location.InHarbor, 100, 79));
+		Assert.False(ship.IsVoyagableDurability);
+		Assert.True(ship.CanBeginReapir);
+
+		ship.UpdateStatus(Status(TradeShipModel.Location.InHarbor, 100, 80));
+		Assert.True(ship.IsVoyagableDurability);
+	}
+
+	[Fact]
+	public void UpgradeNeedsEveryMaterialOfTheNextLevelAndEndsAtTheLastLevel()
+	{
+		var user = LoadGame();
+		var ship = user.TradeShip;
+		// Velocity level 2 takes one nail; the user holds one.
+		Assert.True(ship.IsEnoughMaterialForUpgrade(UpgradeCategory.Velocity));
+		user.Items.UseItem(10, 1);
+		Assert.False(ship.IsEnoughMaterialForUpgrade(UpgradeCategory.Velocity));
+
+		Assert.False(ship.IsExistNextUpgrade(UpgradeCategory.Fuel));
+	}
+}
