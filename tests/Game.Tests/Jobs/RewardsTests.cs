@@ -1,7 +1,8 @@
 using System.Linq;
+using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 51-55: login bonus, achievements, mailbox, video-ad reward, slot machine and lucky bag.</summary>
+/// <summary>Jobs 51-55: login bonus, achievements, social missions, mailbox, video-ad reward, roulette, slot machine and lucky bag.</summary>
 public class RewardsTests
 {
 	static void LoadGame()
@@ -41,6 +42,32 @@ public class RewardsTests
 	}
 
 	[Fact]
+	public void OpenSocialMissionIsCompletedAndLeadsToItsPage()
+	{
+		LoadGame();
+		// The title scene brings the UI manager that makes the views.
+		Player.SceneBuilder.Start("Title");
+		GameHarness.RunUntil(() => SceneController.Current != null && SceneController.Current is TitleController);
+		string opened = null;
+		Application.LogCallback onLog = (message, stackTrace, type) => {
+			if (message.StartsWith("Application.OpenURL: ")) opened = message.Substring("Application.OpenURL: ".Length);
+		};
+		Application.logMessageReceived += onLog;
+
+		var completed = GameHarness.Await(SocialMissionsApi.CompletedMission()).completedSocialMissions;
+		var mission = Game.Mst.SocialMissions.Single(m => !completed.Contains(m.Id));
+		var item = SingletonBehaviour<UIManager>.Instance.PresentUI<SocialMissionScrollItem>();
+		item.Initialize(mission, false);
+		item.OnPushedMissionButton();
+		Object.FindObjectsOfType<ConfirmWindow>().Single().OnOKButtonClicked();
+		GameHarness.RunUntil(() => opened != null);
+		Application.logMessageReceived -= onLog;
+
+		Assert.Equal("Share your town", mission.Title);
+		Assert.Equal("https://example.com/town/share", opened);
+	}
+
+	[Fact]
 	public void LetterGiftIsReceived()
 	{
 		LoadGame();
@@ -67,6 +94,22 @@ public class RewardsTests
 		Assert.True(reward.IsReceived);
 		Assert.True(reward.IsCrystalReward);
 		Assert.Equal(2, reward.CrystalAmount);
+	}
+
+	[Fact]
+	public void RoulettePlayLandsOnAPrizeAndUsesUpTheSale()
+	{
+		LoadGame();
+		var roulette = OprRoulette.ActiveCrystalRoulettes.Single();
+		Assert.Equal(10, Game.User.GetRoulettePrice(roulette));
+
+		var results = GameHarness.Await(roulette.Play());
+		// The roulette's view marks the sale played once it takes the fee (RouletteView.ConsumeFee).
+		Game.User.PlayRouletteSale(roulette);
+
+		var prize = roulette.roulettePrizes.Single(p => p.wheelIndex == results.Single().wheelIndex);
+		Assert.Equal("Plank", prize.MstItem.Name);
+		Assert.Equal(30, Game.User.GetRoulettePrice(roulette));
 	}
 
 	[Fact]

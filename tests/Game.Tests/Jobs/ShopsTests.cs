@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 27-32: order board, own kiosk, a neighbour's kiosk, shopping cart, costume harbor, crystals.</summary>
+/// <summary>Jobs 27-32: order board, own kiosk, a neighbour's kiosk, shopping cart, costume harbor, crystals and their history.</summary>
 public class ShopsTests
 {
 	static void LoadGame()
@@ -88,6 +88,46 @@ public class ShopsTests
 
 		Assert.True(lineup.soldout);
 		Assert.Equal(operationalAt, harbor.OperationalAt);
+	}
+
+	[Fact]
+	public void PurchaseHistoryShowsPaidAndFreeCrystals()
+	{
+		LoadGame();
+		// The title scene brings the UI manager that makes the views.
+		Player.SceneBuilder.Start("Title");
+		GameHarness.RunUntil(() => SceneController.Current != null && SceneController.Current is TitleController);
+		// The string tables are not in the sources: this entry stands for the game's own.
+		Localization.dictionary["PurchaseHistoryView.CrystalAmount"] = new[] { "{0} crystals" };
+		SingletonBehaviour<UIManager>.Instance.PresentUI<SettingWindow>("SettingWindow");
+		GameHarness.RunUntil(() => Object.FindObjectsOfType<SettingView>().Length == 1);
+
+		Object.FindObjectsOfType<SettingView>().Single().OnPurchaseHistoryButtonClicked();
+		var history = Object.FindObjectsOfType<PurchaseHistoryView>().Single();
+		var paid = history.transform.Find("purchaseCrystalLabel").GetComponent<UILabel>();
+		var free = history.transform.Find("freeCrystalLabel").GetComponent<UILabel>();
+		GameHarness.RunUntil(() => paid.text != "");
+		Localization.dictionary.Remove("PurchaseHistoryView.CrystalAmount");
+
+		Assert.Equal("10 crystals", paid.text);
+		Assert.Equal("20 crystals", free.text);
+	}
+
+	[Fact]
+	public void YoungBuyersAgeCheckBringsThisMonthsSpending()
+	{
+		LoadGame();
+		Player.SceneBuilder.Start("Title");
+		GameHarness.RunUntil(() => SceneController.Current != null && SceneController.Current is TitleController);
+		var verification = SingletonBehaviour<UIManager>.Instance.GenerateUI<AgeVerificationView>();
+		var spent = -1;
+		verification.OnVerified = (age, monthTotalPrice) => spent = monthTotalPrice;
+
+		verification.OnUnder16ButtonClicked();
+		Object.FindObjectsOfType<ConfirmWindow>().Single().OnOKButtonClicked();
+		GameHarness.RunUntil(() => spent >= 0);
+
+		Assert.Equal(1200, spent);
 	}
 
 	[Fact]

@@ -108,13 +108,41 @@ public class TownTests
 	}
 
 	[Fact]
-	public void MissingExpansionIngredientIsBoughtWithCrystals()
+	public void MissingExpansionIngredientIsBoughtWithCrystalsAndTheSiloExpanded()
 	{
 		LoadGame();
-		var barn = Game.User.Facilities.First(f => f.Id == 2);
-		var nails = Game.User.Items.FindByMstID(10);
-		GameHarness.Await(nails.Vend(1, barn.mstFacilityId));
-		Assert.Equal(2, nails.amount);
+		var silo = Game.User.Facilities.First(f => f.Id == 7001);
+		var planks = Game.User.Items.FindByMstID(11);
+		GameHarness.Await(planks.Vend(1, silo.mstFacilityId));
+		Assert.Equal(1, planks.amount);
+
+		GameHarness.Await(silo.Expand(Game.User.Items));
+
+		Assert.Equal(75, silo.Capacity);
+		Assert.Equal(0, planks.amount);
+		Assert.Equal(0, Game.User.Items.FindByMstID(10).amount);
+		Assert.Equal(5, silo.NextExpansion.Id);
+	}
+
+	[Fact]
+	public void GrownWeedsArePulledAndGrowAgainLater()
+	{
+		LoadGame();
+		var weeds = GameHarness.Await(new UserDataDownloader(1).Weeds());
+		// Each weed takes a tile when its time comes (ObstacleController.CreateWeed).
+		weeds[0].SetPosition(28, 30);
+		weeds[1].SetPosition(29, 32);
+		GameHarness.Await(WeedModel.Grow(weeds));
+
+		var regrown = GameHarness.Await(weeds[0].Remove());
+		var cleared = GameHarness.Await(WeedModel.BulkRemove(new List<int> { weeds[1].Id }));
+
+		Assert.Equal("Nail", weeds[0].MstObstacleDrop.MstItem.Name);
+		Assert.Equal(weeds[0].Id, regrown.Id);
+		Assert.Null(regrown.U);
+		Assert.True(GameTime.Parse(regrown.GrowAt) > GameTime.Now);
+		Assert.Equal(weeds[1].Id, cleared.Single().Id);
+		Assert.Null(cleared.Single().U);
 	}
 
 	[Fact]
