@@ -12,6 +12,13 @@ public class ShopsTests
 		GameHarness.RunUntil(() => Game.IsReady, 5000);
 	}
 
+	// The title scene brings the game controller and the UI manager that the views and the purchase use.
+	static void StartTitleScene()
+	{
+		Player.SceneBuilder.Start("Title");
+		GameHarness.RunUntil(() => SceneController.Current != null && SceneController.Current is TitleController);
+	}
+
 	[Fact]
 	public void OrderBoardShipsAnOrderAndTakesTheNextOne()
 	{
@@ -94,9 +101,7 @@ public class ShopsTests
 	public void PurchaseHistoryShowsPaidAndFreeCrystals()
 	{
 		LoadGame();
-		// The title scene brings the UI manager that makes the views.
-		Player.SceneBuilder.Start("Title");
-		GameHarness.RunUntil(() => SceneController.Current != null && SceneController.Current is TitleController);
+		StartTitleScene();
 		// The string tables are not in the sources: this entry stands for the game's own.
 		Localization.dictionary["PurchaseHistoryView.CrystalAmount"] = new[] { "{0} crystals" };
 		SingletonBehaviour<UIManager>.Instance.PresentUI<SettingWindow>("SettingWindow");
@@ -117,8 +122,7 @@ public class ShopsTests
 	public void YoungBuyersAgeCheckBringsThisMonthsSpending()
 	{
 		LoadGame();
-		Player.SceneBuilder.Start("Title");
-		GameHarness.RunUntil(() => SceneController.Current != null && SceneController.Current is TitleController);
+		StartTitleScene();
 		var verification = SingletonBehaviour<UIManager>.Instance.GenerateUI<AgeVerificationView>();
 		var spent = -1;
 		verification.OnVerified = (age, monthTotalPrice) => spent = monthTotalPrice;
@@ -134,9 +138,7 @@ public class ShopsTests
 	public void CrystalPurchaseLeftUnpaidCreditsNothing()
 	{
 		LoadGame();
-		// The title scene brings the game controller and the UI manager that the purchase locks.
-		Player.SceneBuilder.Start("Title");
-		GameHarness.RunUntil(() => SceneController.Current != null && SceneController.Current is TitleController);
+		StartTitleScene();
 		InAppPurchase.Initialize((purchase, amount, bonus) => { });
 		var crystal = Game.User.Crystal;
 		var product = new InAppProduct(new GoogleSkuInfo { productId = "com.example.game.crystal10", title = "10 Crystals (Game)", price = "$0.99", priceCurrencyCode = "USD" });
