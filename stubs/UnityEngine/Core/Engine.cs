@@ -102,6 +102,7 @@ namespace UnityEngine
 			Invokes.Reset();
 			Time.Reset();
 			SceneManagement.SceneManager.Reset();
+			Application.Reset();
 			HasQuit = false;
 		}
 
