@@ -1,4 +1,3 @@
-using System.Reflection;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -12,10 +11,10 @@ public class TitleSceneTests : SceneTest
 
 		((TitleController)SceneController.Current).OnStartButtonClicked();
 
-		// OnSceneLoaded runs once the scene is loaded; its after-load flow ends in StartIngame, which starts the polling.
-		var polling = typeof(PollingController).GetField("isActive", BindingFlags.Instance | BindingFlags.NonPublic);
+		// OnSceneLoaded's after-load flow ends in StartIngame, which starts the polling; its first answer counts the
+		// visitor that the stand-in's polling data holds.
 		RunUntil(() => SceneController.Current is IngameController && SceneController.Current.Loaded
-			&& (bool)polling.GetValue(UnityEngine.Object.FindObjectOfType(typeof(PollingController))), "the Ingame scene is ready", 60);
+			&& Game.User.popularity.visitorCount == 1, "the Ingame scene is ready and polls", 60);
 		Assert.Equal("Ingame", SceneManager.GetActiveScene().name);
 		Assert.Empty(Exceptions);
 	}
