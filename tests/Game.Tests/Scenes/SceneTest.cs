@@ -15,9 +15,14 @@ public abstract class SceneTest : IDisposable
 {
 	protected readonly List<string> Exceptions = new List<string>();
 
+	// The game's caches of assets that outlive scenes, as on a device; a test's engine starts without those assets.
+	static readonly Type[] AssetCaches = { typeof(AssetPool), typeof(TradeShipResources) };
+
 	protected SceneTest()
 	{
 		GameHarness.Start();
+		foreach (var cache in AssetCaches)
+			cache.GetField("instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
 		Application.logMessageReceived += OnLog;
 	}
 
