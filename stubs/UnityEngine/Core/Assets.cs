@@ -53,7 +53,7 @@ namespace UnityEngine
 			internal Object Load(string path, Type type)
 			{
 				if (type == null || type == typeof(Object))
-					type = typeof(GameObject);
+					type = (Engine.AssetType != null ? Engine.AssetType(path) : null) ?? typeof(GameObject);
 				var key = type.FullName + "|" + path;
 				Object asset;
 				if (m_Assets.TryGetValue(key, out asset) && asset)

@@ -9,6 +9,8 @@
 //                           Awake and OnEnable of what it makes run once it has returned, as for a scene file.
 //   Engine.AssetBuilder     called with each placeholder asset (Resources, asset bundles) and its path, to give it
 //                           what the asset's file held (a prefab's scripts); what it leaves stays blank.
+//   Engine.AssetType        the class of the asset at a path where the code asks for any Object (a ScriptableObject
+//                           that the file held); null: a GameObject.
 //   Engine.HasQuit          true once the game called Application.Quit.
 //   Engine.DataRoot         the folder that holds Application.persistentDataPath, dataPath, PlayerPrefs, …
 //                           (default: env var GAME_DATA_ROOT, else ./UserData).
@@ -31,6 +33,8 @@ namespace UnityEngine
 		public static Action<string> SceneBuilder;
 
 		public static Action<Object, string> AssetBuilder;
+
+		public static Func<string, Type> AssetType;
 
 		public static bool HasQuit { get; internal set; }
 

@@ -3,16 +3,6 @@ using Xunit;
 
 public class IngameSceneTests : SceneTest
 {
-	// The Ingame scene, ready: loaded, and the first polling answered (it counts the stand-in's one visitor), so
-	// that no request is on its way when the scene moves on.
-	static IngameController ReadyIngame()
-	{
-		StartScene("Ingame");
-		RunUntil(() => IngameController.Instance != null && IngameController.Instance.Loaded && Game.User.popularity.visitorCount == 1,
-			"the Ingame scene is ready", 60);
-		return IngameController.Instance;
-	}
-
 	[Fact]
 	public void FamilyTreeShowsTheTree()
 	{
@@ -23,6 +13,19 @@ public class IngameSceneTests : SceneTest
 		// The head, Arthur, and his wife from another player's town.
 		Assert.Contains(records, r => r.PlayerNameLabelText == "Arthur");
 		Assert.Contains(records, r => r.PlayerNameLabelText == "Hollis");
+		Assert.Empty(Exceptions);
+	}
+
+	[Fact]
+	public void DNAReferenceListsTheTraits()
+	{
+		ReadyIngame().MoveDNAReference();
+
+		RunUntil(() => SceneController.Current is DNAReferenceController && SceneController.Current.Loaded, "the DNAReference scene is loaded", 30);
+		// It opens on the face tab.
+		var traits = UnityEngine.Object.FindObjectsOfType<DNATrait>();
+		Assert.NotEmpty(traits);
+		Assert.All(traits, t => Assert.Equal(Model.MstAvatarTrait.Categories.Face, t.MstData.Category));
 		Assert.Empty(Exceptions);
 	}
 }

@@ -43,6 +43,18 @@ public abstract class SceneTest : IDisposable
 		Player.SceneBuilder.Start(scene);
 	}
 
+	/// <summary>
+	/// The Ingame scene, ready: loaded, and the first polling answered (it counts the stand-in's one visitor), so
+	/// that no request is on its way when the scene moves on.
+	/// </summary>
+	protected static IngameController ReadyIngame()
+	{
+		StartScene("Ingame");
+		RunUntil(() => IngameController.Instance != null && IngameController.Instance.Loaded && Game.User.popularity.visitorCount == 1,
+			"the Ingame scene is ready", 60);
+		return IngameController.Instance;
+	}
+
 	/// <summary>Runs frames until done is true; fails once the seconds have passed (the server answers in real time).</summary>
 	protected static void RunUntil(Func<bool> done, string what, double seconds = 20)
 	{
