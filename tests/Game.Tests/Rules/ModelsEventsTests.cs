@@ -5,7 +5,7 @@ using Xunit;
 /// <summary>
 /// Rules of the limited-time events' models (jobs 63-67): the parade's member order, a guest's aptitude
 /// for a reception, when a parade may start and end, the balloon's trips, a cargo packed by another, and
-/// the business's rewards.
+/// the business's rewards and how well a member fits a request.
 /// </summary>
 public class ModelsEventsTests
 {
@@ -149,5 +149,38 @@ public class ModelsEventsTests
 		Assert.Equal(3, business.RemainStartCount);
 		business.state = BusinessModel.State.Dispatched;
 		Assert.Equal(2, business.RemainStartCount);
+	}
+
+	static EvtBusiness.EvtBusinessRequest.Condition Condition(EvtBusiness.EvtBusinessRequest.Condition.Requirement requirement, EvtBusiness.EvtBusinessRequest.Condition.Sign sign, int value)
+	{
+		return new EvtBusiness.EvtBusinessRequest.Condition { requirement = requirement, sign = sign, value = value, star = 1 };
+	}
+
+	[Fact]
+	public void RequestFitAveragesTheAbilityScoresLessTwentyPerMissingSkillLevelAndIsNeverBelowOne()
+	{
+		LoadGame();
+		var upper = EvtBusiness.EvtBusinessRequest.Condition.Sign.Upper;
+		var lower = EvtBusiness.EvtBusinessRequest.Condition.Sign.Lower;
+		Game.Evt.business.requests.Add(new EvtBusiness.EvtBusinessRequest { id = 6001, conditions = new List<EvtBusiness.EvtBusinessRequest.Condition> {
+			Condition(EvtBusiness.EvtBusinessRequest.Condition.Requirement.Vitality, upper, 60),
+			Condition(EvtBusiness.EvtBusinessRequest.Condition.Requirement.Charm, lower, 30),
+			Condition(EvtBusiness.EvtBusinessRequest.Condition.Requirement.Farming, upper, 5),
+			Condition(EvtBusiness.EvtBusinessRequest.Condition.Requirement.Age, upper, 20),
+		} });
+		var request = new BusinessRequestModel { mstBusinessRequestId = 6001, star = 1 };
+		var worker = new AvatarModel { fixedAge = 25 };
+		worker.ability.vitality = 45;
+		worker.ability.charm = 40;
+		worker.skill.FarmingLevel = 3;
+
+		// Vitality 45 of 60 scores 75, charm 40 against "under 30" 29/40 = 72; their mean 73, less 2 levels missing.
+		Assert.Equal(73 - 40, request.GetAvatarReasonable(worker));
+		worker.skill.FarmingLevel = 0;
+		Assert.Equal(1, request.GetAvatarReasonable(worker));
+		// Two years short of 20 cost 20 each, as two missing levels do.
+		worker.skill.FarmingLevel = 5;
+		worker.fixedAge = 18;
+		Assert.Equal(73 - 40, request.GetAvatarReasonable(worker));
 	}
 }

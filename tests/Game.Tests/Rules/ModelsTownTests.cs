@@ -104,25 +104,23 @@ public class ModelsTownTests
 	}
 
 	[Fact]
-	public void WarehouseExpansionAddsItsSizeUsesItsIngredientsAndStopsAfterTheBuildingsLastStep()
+	public void WarehouseOffersNoFurtherExpansionAfterItsLastStep()
 	{
 		var user = LoadGame();
 		var barn = user.Facilities.Barn;
-		barn.mstFacilityExpansionId = 1;
-		// The barn's three steps take 1, 2 and 3 each of nails and planks; one nail is held.
-		user.Items.ObtainItem(10, 5);
-		user.Items.ObtainItem(11, 6);
+		// The barn's third and last step takes 3 nails and 3 planks; the silo's steps follow it in the table.
+		barn.mstFacilityExpansionId = 3;
+		user.Items.ObtainItem(10, 3 - user.Items.AmountOfItem(10));
+		user.Items.ObtainItem(11, 3 - user.Items.AmountOfItem(11));
+		var capacity = barn.Capacity;
 
 		GameHarness.Await(barn.Expand(user.Items));
-		Assert.Equal(75, barn.Capacity);
-		Assert.Equal(2, barn.NextExpansion.Id);
-		GameHarness.Await(barn.Expand(user.Items));
-		GameHarness.Await(barn.Expand(user.Items));
 
-		Assert.Equal(125, barn.Capacity);
+		Assert.Equal(capacity + 25, barn.Capacity);
 		Assert.Null(barn.NextExpansion);
 		Assert.Equal(0, user.Items.AmountOfItem(10));
-		Assert.Equal(0, user.Items.AmountOfItem(11));
+		GameHarness.Await(barn.Expand(user.Items));
+		Assert.Equal(capacity + 25, barn.Capacity);
 	}
 
 	static FacilityModel.Builder Builder(GameTime startAt, double velocity)

@@ -90,4 +90,42 @@ public class ModelsTradeTests
 
 		Assert.False(ship.IsExistNextUpgrade(UpgradeCategory.Fuel));
 	}
+
+	static TradeShipProductContainerModel Cargo(int mstItemId)
+	{
+		return new TradeShipProductContainerModel(new Data.TradeShipProductContainer { category = Model.MstCityProduct.Category.Item, productId = mstItemId });
+	}
+
+	[Fact]
+	public void GoodsWithoutACityPriceSellForTheRootOfAQuarterOfTheirKioskPriceSiloGoodsOfASixteenth()
+	{
+		var ship = LoadGame().TradeShip;
+		var home = ship.Cities.Find(c => c.MstCity.Id == 1);
+		var hilminer = ship.Cities.Find(c => c.MstCity.Id == 2);
+
+		// Saffron (silo) and perfume (barn) both go for 1600 at a kiosk.
+		Assert.Equal(10, Cargo(6001).LocalPrice(home));
+		Assert.Equal(20, Cargo(6002).LocalPrice(home));
+		// Bread has its own price in Hilminer; at home its kiosk price of 10 makes 1.
+		Assert.Equal(20, Cargo(4).LocalPrice(hilminer));
+		Assert.Equal(1, Cargo(4).LocalPrice(home));
+	}
+
+	[Fact]
+	public void CityFriendshipPointsStopAtTheCitysCapAndItsLevelNeverFalls()
+	{
+		var hilminer = LoadGame().TradeShip.Cities.Find(c => c.MstCity.Id == 2);
+
+		hilminer.FriendshipPoint = 150;
+		Assert.Equal(2, hilminer.FriendshipLevel);
+		Assert.Equal(2, hilminer.FriendshipDiscountValue);
+		hilminer.FriendshipPoint = 5000;
+		Assert.Equal(299, hilminer.FriendshipPoint);
+		Assert.Equal(3, hilminer.FriendshipLevel);
+		Assert.True(hilminer.IsMaxFriendshipLevel);
+		Assert.False(hilminer.IsExistNextLevel);
+
+		hilminer.FriendshipPoint = 0;
+		Assert.Equal(3, hilminer.FriendshipLevel);
+	}
 }
