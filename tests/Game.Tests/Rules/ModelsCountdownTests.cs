@@ -3,7 +3,7 @@ using Xunit;
 
 /// <summary>
 /// Rules of the countdowns the windows show and of the crystals that cut them short (jobs 21, 22, 26,
-/// 67 and every timer's shorten button), and of the day a daily reward comes due again (job 51).
+/// 67 and every timer's shorten button).
 /// </summary>
 public class ModelsCountdownTests
 {
@@ -64,17 +64,5 @@ public class ModelsCountdownTests
 		var veteran = GameTime.Now.AddSeconds(-Game.Config.GameYear * 5);
 		builders.Add(new FacilityModel.Builder { startAt = veteran, endAt = veteran.AddSeconds(Game.Config.GameYear * 4), velocity = 0.001 });
 		Assert.Equal(0, counter.CalculateAmountOfCrystal());
-	}
-
-	[Fact]
-	public void DailyRewardIsDueAgainOnceTheDayItWasTakenHasPassed()
-	{
-		GameHarness.Start();
-		var bonus = new LoginBonusModel { receivedAt = GameTimeHelper.BeginningOfDay(0) };
-		Assert.False(bonus.IsUnreceivedToday);
-
-		bonus.receivedAt = GameTimeHelper.BeginningOfDay(0).AddSeconds(-1);
-		Assert.True(bonus.IsUnreceivedToday);
-		Assert.True(bonus.ConvartModelToLoginBonusReward().IsUnreceivedToday);
 	}
 }

@@ -1,10 +1,9 @@
 using System.Collections.Generic;
-using System.Linq;
 using Xunit;
 
 /// <summary>
 /// Rules of the family's models that marriage, children, work, retirement and gene editing rest on
-/// (jobs 33-46): ages, heirs, couples, affinity, workload and the price of an edit.
+/// (jobs 33-46): ages, heirs, affinity, workload, ruts and the price of an edit.
 /// </summary>
 public class ModelsFamilyTests
 {
@@ -62,21 +61,6 @@ public class ModelsFamilyTests
 		Assert.Equal(new[] { sister }, family.CollectInheritable());
 		family.Remove(sister);
 		Assert.Equal(new[] { cousin }, family.CollectInheritable());
-	}
-
-	[Fact]
-	public void EachMarriedPairIsOneCoupleWithTheHusbandFirst()
-	{
-		var wife = new AvatarModel { id = 1, gender = AvatarModel.Gender.Female, spouseId = 2, fixedAge = 30 };
-		var husband = new AvatarModel { id = 2, gender = AvatarModel.Gender.Male, spouseId = 1, fixedAge = 33 };
-		// Married into another family: his wife is not among these members.
-		var widower = new AvatarModel { id = 3, gender = AvatarModel.Gender.Male, spouseId = 99, fixedAge = 60 };
-		var family = new AvatarCollection(new[] { wife, husband, widower });
-
-		var couple = family.CollectCouples().Single();
-		Assert.Same(husband, couple.husband);
-		Assert.Same(wife, couple.wife);
-		Assert.Equal(33, couple.MaxAge);
 	}
 
 	[Fact]

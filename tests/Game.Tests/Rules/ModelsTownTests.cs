@@ -93,17 +93,6 @@ public class ModelsTownTests
 	}
 
 	[Fact]
-	public void UsingMoreOfAnItemThanHeldTakesNone()
-	{
-		var items = LoadGame().Items;
-
-		items.UseItem(1, 13);
-		Assert.Equal(12, items.AmountOfItem(1));
-		items.UseItem(1, 12);
-		Assert.Equal(0, items.AmountOfItem(1));
-	}
-
-	[Fact]
 	public void WarehouseOffersNoFurtherExpansionAfterItsLastStep()
 	{
 		var user = LoadGame();

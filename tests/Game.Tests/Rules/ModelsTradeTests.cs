@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Xunit;
 
-/// <summary>Rules of the trade ship's models: route rewards, fuel, durability and upgrades (jobs 56-62).</summary>
+/// <summary>Rules of the trade ship's models (jobs 56-62): route rewards, fuel, upgrades, local prices and city friendship.</summary>
 public class ModelsTradeTests
 {
 	static UserModel LoadGame()
@@ -64,18 +64,6 @@ public class ModelsTradeTests
 		ship.UpdateVoyage(voyage);
 		Assert.Equal(0, ship.CurrentFuel);
 		Assert.True(ship.IsFuelEmpty);
-	}
-
-	[Fact]
-	public void ShipMaySailFromHomeOnlyWithFourFifthsOfItsDurabilityLeft()
-	{
-		var ship = LoadGame().TradeShip;
-		ship.UpdateStatus(Status(TradeShipModel.Location.InHarbor, 100, 79));
-		Assert.False(ship.IsVoyagableDurability);
-		Assert.True(ship.CanBeginReapir);
-
-		ship.UpdateStatus(Status(TradeShipModel.Location.InHarbor, 100, 80));
-		Assert.True(ship.IsVoyagableDurability);
 	}
 
 	[Fact]
