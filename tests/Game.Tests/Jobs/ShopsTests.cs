@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 27-32: order board, own kiosk, a neighbour's kiosk, shopping cart, costume harbor, crystals.</summary>
+/// <summary>Jobs 27-32: order board, own kiosk, a neighbour's kiosk, shopping cart, costume harbor, crystals and their history.</summary>
 public class ShopsTests
 {
 	static void LoadGame()
@@ -10,6 +10,13 @@ public class ShopsTests
 		GameHarness.Start();
 		Game.Load();
 		GameHarness.RunUntil(() => Game.IsReady, 5000);
+	}
+
+	// The title scene brings the game controller and the UI manager that the views and the purchase use.
+	static void StartTitleScene()
+	{
+		Player.SceneBuilder.Start("Title");
+		GameHarness.RunUntil(() => SceneController.Current != null && SceneController.Current is TitleController);
 	}
 
 	[Fact]
@@ -91,12 +98,47 @@ public class ShopsTests
 	}
 
 	[Fact]
+	public void PurchaseHistoryShowsPaidAndFreeCrystals()
+	{
+		LoadGame();
+		StartTitleScene();
+		// The string tables are not in the sources: this entry stands for the game's own.
+		Localization.dictionary["PurchaseHistoryView.CrystalAmount"] = new[] { "{0} crystals" };
+		SingletonBehaviour<UIManager>.Instance.PresentUI<SettingWindow>("SettingWindow");
+		GameHarness.RunUntil(() => Object.FindObjectsOfType<SettingView>().Length == 1);
+
+		Object.FindObjectsOfType<SettingView>().Single().OnPurchaseHistoryButtonClicked();
+		var history = Object.FindObjectsOfType<PurchaseHistoryView>().Single();
+		var paid = history.transform.Find("purchaseCrystalLabel").GetComponent<UILabel>();
+		var free = history.transform.Find("freeCrystalLabel").GetComponent<UILabel>();
+		GameHarness.RunUntil(() => paid.text != "");
+		Localization.dictionary.Remove("PurchaseHistoryView.CrystalAmount");
+
+		Assert.Equal("10 crystals", paid.text);
+		Assert.Equal("20 crystals", free.text);
+	}
+
+	[Fact]
+	public void YoungBuyersAgeCheckBringsThisMonthsSpending()
+	{
+		LoadGame();
+		StartTitleScene();
+		var verification = SingletonBehaviour<UIManager>.Instance.GenerateUI<AgeVerificationView>();
+		var spent = -1;
+		verification.OnVerified = (age, monthTotalPrice) => spent = monthTotalPrice;
+
+		verification.OnUnder16ButtonClicked();
+		Object.FindObjectsOfType<ConfirmWindow>().Single().OnOKButtonClicked();
+		GameHarness.RunUntil(() => spent >= 0);
+
+		Assert.Equal(1200, spent);
+	}
+
+	[Fact]
 	public void CrystalPurchaseLeftUnpaidCreditsNothing()
 	{
 		LoadGame();
-		// The title scene brings the game controller and the UI manager that the purchase locks.
-		Player.SceneBuilder.Start("Title");
-		GameHarness.RunUntil(() => SceneController.Current != null && SceneController.Current is TitleController);
+		StartTitleScene();
 		InAppPurchase.Initialize((purchase, amount, bonus) => { });
 		var crystal = Game.User.Crystal;
 		var product = new InAppProduct(new GoogleSkuInfo { productId = "com.example.game.crystal10", title = "10 Crystals (Game)", price = "$0.99", priceCurrencyCode = "USD" });

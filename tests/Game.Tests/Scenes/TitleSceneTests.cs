@@ -4,14 +4,18 @@ using Xunit;
 public class TitleSceneTests : SceneTest
 {
 	[Fact]
-	public void TheStartButtonMovesOnToIngame()
+	public void TheStartButtonMovesOnToAReadyIngame()
 	{
 		StartScene("Title");
 		RunUntil(() => SceneController.Current is TitleController && SceneController.Current.Loaded, "the title scene is loaded");
 
 		((TitleController)SceneController.Current).OnStartButtonClicked();
 
-		RunUntil(() => SceneController.Current is IngameController, "the Ingame scene is loaded");
+		// OnSceneLoaded's after-load flow ends in StartIngame, which starts the polling; its first answer counts the
+		// visitor that the stand-in's polling data holds.
+		RunUntil(() => SceneController.Current is IngameController && SceneController.Current.Loaded
+			&& Game.User.popularity.visitorCount == 1, "the Ingame scene is ready and polls", 60);
 		Assert.Equal("Ingame", SceneManager.GetActiveScene().name);
+		Assert.Empty(Exceptions);
 	}
 }
