@@ -10,7 +10,9 @@ using Xunit;
 public class InfrastructureGameTimeTests : IDisposable
 {
 	static readonly TimeSpan Server = TimeSpan.FromHours(9);
-	readonly DateTimeOffset baseTime = GameTime.BaseTime;
+	// The clock as it was (an unset base time has offset 0 and no gap), put back afterwards.
+	readonly TimeSpan gap = GameTime.BaseTimeGap, offset = GameTime.BaseTime.Offset;
+	readonly Dictionary<string, string[]> shownBefore = new Dictionary<string, string[]>();
 	readonly Dictionary<string, string[]> texts = new Dictionary<string, string[]> {
 		{ "GameTime.Day", new[] { "{0}d" } },
 		{ "GameTime.Hour", new[] { "{0}h" } },
@@ -24,13 +26,18 @@ public class InfrastructureGameTimeTests : IDisposable
 	public InfrastructureGameTimeTests()
 	{
 		GameTime.BaseTime = DateTimeOffset.UtcNow.ToOffset(Server);
-		foreach (var text in texts) Localization.dictionary[text.Key] = text.Value;
+		foreach (var text in texts) {
+			string[] before;
+			if (Localization.dictionary.TryGetValue(text.Key, out before)) shownBefore[text.Key] = before;
+			Localization.dictionary[text.Key] = text.Value;
+		}
 	}
 
 	public void Dispose()
 	{
-		GameTime.BaseTime = baseTime;
+		GameTime.BaseTime = DateTimeOffset.UtcNow.Add(gap).ToOffset(offset);
 		foreach (var text in texts) Localization.dictionary.Remove(text.Key);
+		foreach (var text in shownBefore) Localization.dictionary[text.Key] = text.Value;
 	}
 
 	[Fact]
