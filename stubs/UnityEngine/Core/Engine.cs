@@ -15,7 +15,7 @@
 //   Engine.CreatePrefab(n)  a GameObject that is an asset (a prefab): in no scene, no life cycle; Instantiate
 //                           makes live copies of it.
 //   Engine.Pause(paused)    tells every script OnApplicationPause(paused), as when the app goes to the background.
-//   Engine.Reset()          destroys everything and starts time and scenes anew (for tests).
+//   Engine.Reset()          destroys every scene object (assets stay) and starts time and scenes anew (for tests).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -91,10 +91,11 @@ namespace UnityEngine
 
 		public static void Reset()
 		{
+			// Assets (prefabs) are not scene objects: they stay, as the game's caches of them do.
 			foreach (var go in s_GameObjects.ToArray())
-				if (go.Exists && go.transform.parent == null)
+				if (go.Exists && go.transform.parent == null && !go.IsAssetTree)
 					DestroyNow(go);
-			s_GameObjects.Clear();
+			s_GameObjects.RemoveAll(go => !go.Exists || !go.IsAssetTree);
 			s_Behaviours.Clear();
 			s_PendingDestroys.Clear();
 			s_Loading = false;
