@@ -15,9 +15,14 @@ public abstract class SceneTest : IDisposable
 {
 	protected readonly List<string> Exceptions = new List<string>();
 
+	// The game's caches of assets that outlive scenes, as on a device; a test's engine starts without those assets.
+	static readonly Type[] AssetCaches = { typeof(AssetPool), typeof(TradeShipResources) };
+
 	protected SceneTest()
 	{
 		GameHarness.Start();
+		foreach (var cache in AssetCaches)
+			cache.GetField("instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
 		Application.logMessageReceived += OnLog;
 	}
 
@@ -36,6 +41,18 @@ public abstract class SceneTest : IDisposable
 	protected static void StartScene(string scene)
 	{
 		Player.SceneBuilder.Start(scene);
+	}
+
+	/// <summary>
+	/// The Ingame scene, ready: loaded, and the first polling answered (it counts the stand-in's one visitor), so
+	/// that no request is on its way when the scene moves on.
+	/// </summary>
+	protected static IngameController ReadyIngame()
+	{
+		StartScene("Ingame");
+		RunUntil(() => IngameController.Instance != null && IngameController.Instance.Loaded && Game.User.popularity.visitorCount == 1,
+			"the Ingame scene is ready", 60);
+		return IngameController.Instance;
 	}
 
 	/// <summary>Runs frames until done is true; fails once the seconds have passed (the server answers in real time).</summary>
