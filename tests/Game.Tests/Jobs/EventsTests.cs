@@ -7,9 +7,7 @@ public class EventsTests
 {
 	static UserModel LoadGame()
 	{
-		GameHarness.Start();
-		Game.Load();
-		GameHarness.RunUntil(() => Game.IsReady, 5000);
+		GameHarness.LoadGame();
 		LocalStorage.Initialize();
 		return Game.User;
 	}

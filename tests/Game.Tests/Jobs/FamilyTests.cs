@@ -7,17 +7,10 @@ using Xunit;
 public class FamilyTests
 {
 	// The game's own boot: environment, sign-in, master and user data, then the user model.
-	static void Load()
-	{
-		GameHarness.Start();
-		Game.Load();
-		GameHarness.RunUntil(() => Game.IsReady, 5000);
-	}
-
 	[Fact]
 	public void MemberIsRenamedAndAPowerUpItemRaisesItsStat()
 	{
-		Load();
+		GameHarness.LoadGame();
 		var avatar = Game.User.Avatars.FindByID(1);
 		var tonic = Game.User.Items.FindByMstID(300);
 		var vitality = avatar.ability.vitality;
@@ -33,7 +26,7 @@ public class FamilyTests
 	[Fact]
 	public void MemberChangesIntoStockedClothesAndDonatesSome()
 	{
-		Load();
+		GameHarness.LoadGame();
 		var avatar = Game.User.Avatars.FindByID(1);
 		var costumes = Game.User.Costumes;
 		var worn = avatar.costume.Mst;
@@ -52,7 +45,7 @@ public class FamilyTests
 	[Fact]
 	public void SingleMemberProposesAtChurchToASuggestedAvatar()
 	{
-		Load();
+		GameHarness.LoadGame();
 		var daphne = Game.User.Avatars.FindByID(301);
 		Assert.True(daphne.CanMarry);
 
@@ -68,7 +61,7 @@ public class FamilyTests
 	[Fact]
 	public void HesitantProposalAskedAgainEndsInAWedding()
 	{
-		Load();
+		GameHarness.LoadGame();
 		var proposal = Game.User.Proposals.Sent.Single(p => p.fromAvatarId == 301);
 		Assert.True(proposal.Hesitant);
 
@@ -79,7 +72,7 @@ public class FamilyTests
 	[Fact]
 	public void OfferIsAcceptedAndTheMarriageLinkIssued()
 	{
-		Load();
+		GameHarness.LoadGame();
 		var daphne = Game.User.Avatars.FindByID(301);
 		var offer = Game.User.Proposals.FindReceived(daphne);
 
@@ -98,7 +91,7 @@ public class FamilyTests
 	[Fact]
 	public void ButlerBringsAFianceAndExpandsTheHouse()
 	{
-		Load();
+		GameHarness.LoadGame();
 		var daphne = Game.User.Avatars.FindByID(301);
 
 		var candidates = GameHarness.Await(Api.AvatarFianceApi.Candidates(daphne));
@@ -113,7 +106,7 @@ public class FamilyTests
 	[Fact]
 	public void FriendBroughtOnScheduleMarriesTheMember()
 	{
-		Load();
+		GameHarness.LoadGame();
 		var daphne = Game.User.Avatars.FindByID(301);
 		// The schedule the boot brought for her, come due.
 		var schedule = new NpcSpouseScheduleModel(new Data.NpcSpouseSchedule { id = 301, avatarId = 301, visibleAt = GameTime.Now });
@@ -135,7 +128,7 @@ public class FamilyTests
 	[Fact]
 	public void CoupleHasABaby()
 	{
-		Load();
+		GameHarness.LoadGame();
 		var couple = Game.User.Avatars.CollectCouples().First(c => c.husband.id == 1);
 
 		var price = GameHarness.Await(couple.wife.CheckCrystalsRequiredForImpregnate());
@@ -148,7 +141,7 @@ public class FamilyTests
 	[Fact]
 	public void HeadRetiresAnHeirInheritsAndAChildIsAdopted()
 	{
-		Load();
+		GameHarness.LoadGame();
 		var head = Game.User.Avatars.FamilyHead;
 		Assert.True(head.CanRetire);
 
@@ -166,7 +159,7 @@ public class FamilyTests
 	[Fact]
 	public void ChildPlaysAtTheNurseryATutorReportsAndPraiseIsRewarded()
 	{
-		Load();
+		GameHarness.LoadGame();
 		var cedric = Game.User.Avatars.FindByID(3);
 		var student = new NurseryFacilityStudentModel();
 
@@ -186,7 +179,7 @@ public class FamilyTests
 	[Fact]
 	public void ChildAttendsSchoolAndAnAdultPassesUniversity()
 	{
-		Load();
+		GameHarness.LoadGame();
 		var cedric = Game.User.Avatars.FindByID(3);
 		var daphne = Game.User.Avatars.FindByID(301);
 		// This term of the town's university, as the boot lists it.
@@ -209,7 +202,7 @@ public class FamilyTests
 	[Fact]
 	public void FamilyTreeIsBuiltFromTheServersRecords()
 	{
-		Load();
+		GameHarness.LoadGame();
 
 		// FamilyTreeController's load routine: FamilyTree.Initialize builds the couples before laying them out.
 		var tree = new PrimogenialCouple(GameHarness.Await(Api.FamilyTreeApi.Index(Game.User.Id)));
@@ -224,7 +217,7 @@ public class FamilyTests
 	[Fact]
 	public void GeneReferenceListsTheTraitsFound()
 	{
-		Load();
+		GameHarness.LoadGame();
 
 		// DNAReference's load routine (DNACommon.LoadDNA) asks for the traits this user has found.
 		var found = GameHarness.Await(Api.AvatarTraitApi.UniqueTraits());
@@ -236,7 +229,7 @@ public class FamilyTests
 	[Fact]
 	public void EditedGenesAreChargedAndSaved()
 	{
-		Load();
+		GameHarness.LoadGame();
 		var cedric = Game.User.Avatars.FindByID(3);
 		var found = GameHarness.Await(Api.AvatarTraitApi.UniqueTraits());
 

@@ -5,17 +5,10 @@ using Xunit;
 /// <summary>Jobs 47-50: friends and requests, visiting a town, nearby matching, rankings.</summary>
 public class FriendsTests
 {
-	static void LoadGame()
-	{
-		GameHarness.Start();
-		Game.Load();
-		GameHarness.RunUntil(() => Game.IsReady, 5000);
-	}
-
 	[Fact]
 	public void FriendRequestIsSentToAUserFoundByCode()
 	{
-		LoadGame();
+		GameHarness.LoadGame();
 		var user = GameHarness.Await(FriendModel.Search("CD3R1C9X"));
 		var created = false;
 		var accepted = false;
@@ -30,7 +23,7 @@ public class FriendsTests
 	[Fact]
 	public void ReceivedFriendRequestIsAccepted()
 	{
-		LoadGame();
+		GameHarness.LoadGame();
 		var received = GameHarness.Await(FriendRequestModel.Received(1));
 		var request = received.Entries.First(r => r.IsReceived);
 
@@ -43,7 +36,7 @@ public class FriendsTests
 	[Fact]
 	public void VisitedTownIsLoadedAndBookmarked()
 	{
-		LoadGame();
+		GameHarness.LoadGame();
 		var bundle = GameHarness.Await(Api.NeighborApi.Visit(2, SceneContext.Type.Friend, true).Select(d => new Model.NeighborBundle(d, Game.Mst)));
 		var neighbor = bundle.User;
 		Assert.Equal("Beatrice", neighbor.Nickname);
@@ -58,7 +51,7 @@ public class FriendsTests
 	[Fact]
 	public void NearbyMatchingFindsAPlayer()
 	{
-		LoadGame();
+		GameHarness.LoadGame();
 		var status = GameHarness.Await(Api.LocationMatchingApi.SocketServerStatus());
 		Assert.Equal(SocketServerStatus.Code.Available, status.code);
 		var matching = new LocationMatchingUserSelectAsSenderModel(Game.User, NetworkManager.CreateSailsInstance(Game.User));
@@ -73,7 +66,7 @@ public class FriendsTests
 	[Fact]
 	public void RankingsListTheTopAndTheUsersOwnRank()
 	{
-		LoadGame();
+		GameHarness.LoadGame();
 		var rankings = GameHarness.Await(RankingModel.LoadRankings(RankingModel.Genre.Global, RankingModel.Category.Level, 1));
 		var own = GameHarness.Await(RankingModel.LoadOwnRanking(RankingModel.Genre.Global, RankingModel.Category.Level));
 

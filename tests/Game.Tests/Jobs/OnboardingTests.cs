@@ -6,17 +6,10 @@ using Xunit;
 /// </summary>
 public class OnboardingTests
 {
-	static void LoadGame()
-	{
-		GameHarness.Start();
-		Game.Load();
-		GameHarness.RunUntil(() => Game.IsReady, 5000);
-	}
-
 	[Fact]
 	public void AgreeingToTheTermsIsKeptOnTheUser()
 	{
-		LoadGame();
+		GameHarness.LoadGame();
 		GameHarness.Await(Game.User.AgreeToTerms());
 		Assert.True(Game.User.AgreedToTerms);
 	}
@@ -24,14 +17,14 @@ public class OnboardingTests
 	[Fact]
 	public void PrologueEndTellsTheServerTheNextState()
 	{
-		LoadGame();
+		GameHarness.LoadGame();
 		GameHarness.Await(TutorialModel.NextState());
 	}
 
 	[Fact]
 	public void CreatingTheFamilyHeadGivesTheChosenCandidateTheUsersName()
 	{
-		LoadGame();
+		GameHarness.LoadGame();
 		GameHarness.Await(TutorialModel.CheckNickname("Edmund"));
 		var candidates = GameHarness.Await(TutorialModel.HeadAvatarCandidates(AvatarModel.Gender.Male));
 		var family = GameHarness.Await(TutorialModel.CreateAvatars(0, "Edmund"));
@@ -42,7 +35,7 @@ public class OnboardingTests
 	[Fact]
 	public void TutorialMarriageShowsCandidatesAtRankEightAndCreatesTheSpouse()
 	{
-		LoadGame();
+		GameHarness.LoadGame();
 		var candidates = GameHarness.Await(TutorialModel.SpouseAvatarCandidates());
 		Assert.All(candidates, c => Assert.Equal(8, c.rankLevel));
 		var spouse = GameHarness.Await(TutorialModel.CreateSpouseAvatars(1));
@@ -53,7 +46,7 @@ public class OnboardingTests
 	[Fact]
 	public void DeviceTransferLinksWithTheCodesTheOldDeviceShowed()
 	{
-		LoadGame();
+		GameHarness.LoadGame();
 		GameHarness.Await(SettingModel.LinkingCode());
 		var linked = false;
 		string conflict = null;

@@ -5,17 +5,10 @@ using Xunit;
 /// <summary>Jobs 51-55: login bonus, achievements, social missions, mailbox, video-ad reward, roulette, slot machine and lucky bag.</summary>
 public class RewardsTests
 {
-	static void LoadGame()
-	{
-		GameHarness.Start();
-		Game.Load();
-		GameHarness.RunUntil(() => Game.IsReady, 5000);
-	}
-
 	[Fact]
 	public void DailyLoginBonusIsReceived()
 	{
-		LoadGame();
+		GameHarness.LoadGame();
 		var bonus = Game.User.loginBonus;
 		var count = bonus.normalLoginBonusHistories.Count;
 
@@ -29,7 +22,7 @@ public class RewardsTests
 	[Fact]
 	public void AchievedGradeRewardIsReceived()
 	{
-		LoadGame();
+		GameHarness.LoadGame();
 		var trackers = Game.User.achievementTrackers;
 		trackers.CreateAll(Game.Mst.Achievements);
 		Assert.True(trackers.Achieve(Model.MstAchievement.Categories.RemoveWeed, 5));
@@ -44,7 +37,7 @@ public class RewardsTests
 	[Fact]
 	public void OpenSocialMissionIsCompletedAndLeadsToItsPage()
 	{
-		LoadGame();
+		GameHarness.LoadGame();
 		// The title scene brings the UI manager that makes the views.
 		Player.SceneBuilder.Start("Title");
 		GameHarness.RunUntil(() => SceneController.Current != null && SceneController.Current is TitleController);
@@ -70,7 +63,7 @@ public class RewardsTests
 	[Fact]
 	public void LetterGiftIsReceived()
 	{
-		LoadGame();
+		GameHarness.LoadGame();
 		var letters = GameHarness.Await(Model.LetterModel.Load());
 		var letter = letters.First(l => !l.AlreadyReceived);
 
@@ -84,7 +77,7 @@ public class RewardsTests
 	[Fact]
 	public void VideoRewardIsCompletedAndReceived()
 	{
-		LoadGame();
+		GameHarness.LoadGame();
 		var reward = GameHarness.Await(Game.User.PrepareVideoReward());
 		Assert.Same(reward, Game.User.VideoReward);
 
@@ -99,7 +92,7 @@ public class RewardsTests
 	[Fact]
 	public void RoulettePlayLandsOnAPrizeAndUsesUpTheSale()
 	{
-		LoadGame();
+		GameHarness.LoadGame();
 		var roulette = OprRoulette.ActiveCrystalRoulettes.Single();
 		Assert.Equal(10, Game.User.GetRoulettePrice(roulette));
 
@@ -115,7 +108,7 @@ public class RewardsTests
 	[Fact]
 	public void SlotMachinePlayTakesAPrize()
 	{
-		LoadGame();
+		GameHarness.LoadGame();
 		var slot = GameHarness.Await(SlotMachineModel.Current());
 		Assert.Same(Game.Evt.slotMachine, slot.Evt);
 
@@ -128,7 +121,7 @@ public class RewardsTests
 	[Fact]
 	public void LuckyBagDrawsCostumes()
 	{
-		LoadGame();
+		GameHarness.LoadGame();
 		var bag = Game.Evt.luckyBagSale.luckyBags.First();
 
 		var result = GameHarness.Await(Model.LuckyBagResultModel.Draw(bag));

@@ -5,13 +5,6 @@ using Xunit;
 /// <summary>Jobs 27-32: order board, own kiosk, a neighbour's kiosk, shopping cart, costume harbor, crystals and their history.</summary>
 public class ShopsTests
 {
-	static void LoadGame()
-	{
-		GameHarness.Start();
-		Game.Load();
-		GameHarness.RunUntil(() => Game.IsReady, 5000);
-	}
-
 	// The title scene brings the game controller and the UI manager that the views and the purchase use.
 	static void StartTitleScene()
 	{
@@ -22,7 +15,7 @@ public class ShopsTests
 	[Fact]
 	public void OrderBoardShipsAnOrderAndTakesTheNextOne()
 	{
-		LoadGame();
+		GameHarness.LoadGame();
 		var orders = GameHarness.Await(OrderModel.Bundle(Game.User));
 		var order = orders.First(o => o.Id == 1);
 		Assert.True(order.IsPossible(Game.User.Items));
@@ -37,7 +30,7 @@ public class ShopsTests
 	[Fact]
 	public void OwnKioskListsGoodsFromTheBarn()
 	{
-		LoadGame();
+		GameHarness.LoadGame();
 		var products = GameHarness.Await(KioskProductModel.Index(Game.User.Id));
 		var basket = new GameObject("KioskBasket").AddComponent<KioskBasket>();
 		basket.Initialize(products.First(p => !p.IsExhibit), true);
@@ -56,7 +49,7 @@ public class ShopsTests
 	[Fact]
 	public void NeighboursKioskSellsAProduct()
 	{
-		LoadGame();
+		GameHarness.LoadGame();
 		var kiosk = GameHarness.Await(NeighberKioskProductModel.NeigherKioskProducts(2));
 		var product = kiosk.KioskProducts.First(p => p.IsExhibit && !p.IsSold);
 
@@ -69,7 +62,7 @@ public class ShopsTests
 	[Fact]
 	public void ShoppingCartIsRentedAndSentShopping()
 	{
-		LoadGame();
+		GameHarness.LoadGame();
 		var cart = GameHarness.Await(Api.ShoppingCartApi.Index()).First(c => c.IsFreeCart);
 		Assert.True(cart.IsRentableFree);
 		GameHarness.Await(cart.FreeRental(new RentalCartCourse(cart, Game.Mst.ShoppingCart, 0)));
@@ -85,7 +78,7 @@ public class ShopsTests
 	[Fact]
 	public void HarborTradesACostumePattern()
 	{
-		LoadGame();
+		GameHarness.LoadGame();
 		var facility = Game.User.Facilities.First(f => f.MstFacility.Category == Model.FacilityCategory.Harbor);
 		var harbor = GameHarness.Await(new Model.HarborModel(facility, Game.Evt.costumePatternLineup).Update());
 		var lineup = harbor.Lineups.First(l => !l.soldout);
@@ -100,7 +93,7 @@ public class ShopsTests
 	[Fact]
 	public void PurchaseHistoryShowsPaidAndFreeCrystals()
 	{
-		LoadGame();
+		GameHarness.LoadGame();
 		StartTitleScene();
 		// The string tables are not in the sources: this entry stands for the game's own.
 		Localization.dictionary["PurchaseHistoryView.CrystalAmount"] = new[] { "{0} crystals" };
@@ -121,7 +114,7 @@ public class ShopsTests
 	[Fact]
 	public void YoungBuyersAgeCheckBringsThisMonthsSpending()
 	{
-		LoadGame();
+		GameHarness.LoadGame();
 		StartTitleScene();
 		var verification = SingletonBehaviour<UIManager>.Instance.GenerateUI<AgeVerificationView>();
 		var spent = -1;
@@ -137,7 +130,7 @@ public class ShopsTests
 	[Fact]
 	public void CrystalPurchaseLeftUnpaidCreditsNothing()
 	{
-		LoadGame();
+		GameHarness.LoadGame();
 		StartTitleScene();
 		InAppPurchase.Initialize((purchase, amount, bonus) => { });
 		var crystal = Game.User.Crystal;

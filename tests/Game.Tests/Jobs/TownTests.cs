@@ -8,13 +8,6 @@ using Xunit;
 /// </summary>
 public class TownTests
 {
-	static void LoadGame()
-	{
-		GameHarness.Start();
-		Game.Load();
-		GameHarness.RunUntil(() => Game.IsReady, 5000);
-	}
-
 	static FacilityModel Buy(int mstFacilityId, int u, int v)
 	{
 		var facility = new FacilityModel(Model.MstFacility.FindByID(mstFacilityId));
@@ -27,7 +20,7 @@ public class TownTests
 	[Fact]
 	public void BoughtFacilityGetsItsIdAndJoinsTheTown()
 	{
-		LoadGame();
+		GameHarness.LoadGame();
 		var poultry = Buy(112, 30, 30);
 		Assert.Equal(201, poultry.Id);
 		Assert.Equal(1, poultry.mstFacilityDropId);
@@ -37,7 +30,7 @@ public class TownTests
 	[Fact]
 	public void MovedFacilityCanBeStoredAndSetAgain()
 	{
-		LoadGame();
+		GameHarness.LoadGame();
 		var facilities = SingletonBehaviour<FacilityManager>.Instance;
 		var bed = Game.User.Facilities.First(f => f.Id == 14);
 		bed.SetTransform(21, 25, FacilityModel.Direction.Back);
@@ -58,7 +51,7 @@ public class TownTests
 	[Fact]
 	public void BuildersFinishTheConstructionAndItIsActivated()
 	{
-		LoadGame();
+		GameHarness.LoadGame();
 		var poultry = Buy(112, 30, 30);
 		Assert.Equal(FacilityModel.Construction.Status.Waiting, poultry.ConstructionStatus);
 
@@ -77,7 +70,7 @@ public class TownTests
 	[Fact]
 	public void SownFieldIsSentInABatchRipenedEarlyAndHarvested()
 	{
-		LoadGame();
+		GameHarness.LoadGame();
 		new UnityEngine.GameObject("SlotRequestQueue").AddComponent<SlotRequestQueue>();
 		var field = Game.User.Facilities.First(f => f.Id == 12);
 		var slot = FacilitySlotModel.CreateTo(field, Game.User.Avatars.First(), MstItemRecipe.FindById(1));
@@ -97,7 +90,7 @@ public class TownTests
 	[Fact]
 	public void RemovedObstacleReportsItsDropAndTappedLandIsKept()
 	{
-		LoadGame();
+		GameHarness.LoadGame();
 		var tree = Game.Mst.Obstacles.First(o => o.Id == 1);
 		var removed = GameHarness.Await(Model.RemovedObstacle.Remove(tree));
 		Assert.Equal(1, removed.MstObstacleId);
@@ -110,7 +103,7 @@ public class TownTests
 	[Fact]
 	public void MissingExpansionIngredientIsBoughtWithCrystalsAndTheSiloExpanded()
 	{
-		LoadGame();
+		GameHarness.LoadGame();
 		var silo = Game.User.Facilities.First(f => f.Id == 7001);
 		var planks = Game.User.Items.FindByMstID(11);
 		GameHarness.Await(planks.Vend(1, silo.mstFacilityId));
@@ -127,7 +120,7 @@ public class TownTests
 	[Fact]
 	public void GrownWeedsArePulledAndGrowAgainLater()
 	{
-		LoadGame();
+		GameHarness.LoadGame();
 		var weeds = GameHarness.Await(new UserDataDownloader(1).Weeds());
 		// Each weed takes a tile when its time comes (ObstacleController.CreateWeed).
 		weeds[0].SetPosition(28, 30);
@@ -148,7 +141,7 @@ public class TownTests
 	[Fact]
 	public void AddedLayoutIsCopiedRenamedAndActivatedAndTheTownFollowsIt()
 	{
-		LoadGame();
+		GameHarness.LoadGame();
 		var layouts = new UnityEngine.GameObject("Layout").AddComponent<LayoutManager>();
 		layouts.Initialize();
 		GameHarness.Await(layouts.LoadLayouts());
@@ -174,7 +167,7 @@ public class TownTests
 	[Fact]
 	public void ExplorersReturnEarlyWithTheirLoot()
 	{
-		LoadGame();
+		GameHarness.LoadGame();
 		var mountain = Buy(113, 40, 40);
 		var explorer = new FacilityModel.Explorer { facilityId = mountain.Id, Avatar = Game.User.Avatars.First(a => a.id == 3) };
 		mountain.explorers = new List<FacilityModel.Explorer> { explorer };

@@ -7,13 +7,6 @@ using Xunit;
 /// </summary>
 public class ModelsFamilyTests
 {
-	static void LoadGame()
-	{
-		GameHarness.Start();
-		Game.Load();
-		GameHarness.RunUntil(() => Game.IsReady, 5000);
-	}
-
 	static AvatarModel Aged(int age)
 	{
 		return new AvatarModel { fixedAge = age };
@@ -66,7 +59,7 @@ public class ModelsFamilyTests
 	[Fact]
 	public void AffinityAddsRankAgeCharmAndTasteAndLiftsANegativeScoreByTheSendersModesty()
 	{
-		LoadGame();
+		GameHarness.LoadGame();
 		var from = new AvatarModel { fixedAge = 20 };
 		from.ability.favorite = 30;
 		from.ability.personality = 30;
@@ -105,7 +98,7 @@ public class ModelsFamilyTests
 	[Fact]
 	public void WorkerFallsIntoARutAtAFacilityWorkedInARowUnlessSkilledEnough()
 	{
-		LoadGame();
+		GameHarness.LoadGame();
 		var field = Model.MstFacility.FindByID(111);
 		var worker = new AvatarModel();
 		worker.ability.personality = 80;
@@ -125,7 +118,7 @@ public class ModelsFamilyTests
 	[Fact]
 	public void GeneEditChargesEachChangedPartOnceAMatchingEyePairAsOneAndASetHairstyleAsTwo()
 	{
-		LoadGame();
+		GameHarness.LoadGame();
 		var before = new AvatarModel { trait = new List<int> { 1, 11, 21, 31, 41, 51, 61, 1, 11, 11, 21, 31 } };
 		var edited = before.Clone();
 		var price = Game.Config.Price.manipulateTrait;

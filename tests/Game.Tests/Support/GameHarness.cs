@@ -61,6 +61,15 @@ public static class GameHarness
 		}
 	}
 
+	/// <summary>Starts anew and loads the game's data as the boot does (sign-in, master, operation, event data, the user).</summary>
+	public static UserModel LoadGame()
+	{
+		Start();
+		Game.Load();
+		RunUntil(() => Game.IsReady, 5000);
+		return Game.User;
+	}
+
 	/// <summary>Runs frames until the promise settles; returns its value or throws its failure.</summary>
 	public static T Await<T>(Promise<T> promise, int maxFrames = 900)
 	{
