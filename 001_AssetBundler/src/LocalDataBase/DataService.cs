@@ -231,8 +231,9 @@ namespace LocalDataBase {
 		public void CloseConnection()
 		{
 			this.connection.Dispose();
-			// Clears the singleton so the next access reopens.
-			instance = null;
+			// Clears the singleton so the next access reopens; a replaced instance's finalizer
+			// leaves its successor alone.
+			if (instance == this) instance = null;
 		}
 
 		~DataService()

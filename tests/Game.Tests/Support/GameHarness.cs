@@ -22,6 +22,8 @@ public static class GameHarness
 		Engine.Reset();
 		// UniRx makes its dispatcher on first use from the main thread; a test runs on a pool thread.
 		UniRx.MainThreadDispatcher.Initialize();
+		// The game's one SQLite connection would stay open on the last test's file.
+		LocalDataBase.DataService.ClearDBFile();
 		Engine.DataRoot = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(Engine.DataRoot);
 		// As the Player does: a build for this machine (Game.UpdateAppEnvironment drops back to the default).
