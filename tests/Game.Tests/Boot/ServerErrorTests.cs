@@ -1,23 +1,25 @@
-using UnityEngine;
 using Xunit;
 
 /// <summary>Job 12, errors: an error answer reaches ServerErrorHandler, whose dialog restarts the scene on OK.</summary>
-public class ServerErrorTests
+public class ServerErrorTests : SceneTest
 {
-	[Fact(Skip = "Waits for the avatar base prefab: ErrorWindow shows the butler, whose NGUI avatar fails to build, so the dialog never closes")]
+	[Fact]
 	public void AnErrorAnswerOpensTheErrorDialogAndItsOkRestartsTheScene()
 	{
-		GameHarness.Start();
-		Player.SceneBuilder.Start("Title");
-		GameHarness.RunUntil(() => SceneController.Current != null && SceneController.Current is TitleController, 5000);
+		StartScene("Title");
+		RunUntil(() => SceneController.Current is TitleController && SceneController.Current.Loaded, "the title scene is loaded");
+		var title = SceneController.Current;
 
 		// The server holds no avatar 999, so it answers 404.
 		Api.AvatarApi.Show(999);
-		GameHarness.RunUntil(() => ErrorHandler.Showing, 5000);
-		var dialog = (ErrorWindow)Object.FindObjectOfType(typeof(ErrorWindow));
+		RunUntil(() => ErrorHandler.Showing, "the error dialog shows");
+		var dialog = (ErrorWindow)UnityEngine.Object.FindObjectOfType(typeof(ErrorWindow));
 		dialog.OnOKButton();
-		GameHarness.RunUntil(() => !ErrorHandler.Showing, 5000);
 
+		RunUntil(() => SceneController.Current != title && SceneController.Current is TitleController && SceneController.Current.Loaded,
+			"the title scene has started again");
+		Assert.False(ErrorHandler.Showing);
 		Assert.False(dialog);
+		Assert.Empty(Exceptions);
 	}
 }
