@@ -1,32 +1,71 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Jobs 8, 9 and 11: what the home town does once its data is in.</summary>
-public class TownStartTests
+/// <summary>Jobs 8, 9 and 11: what the home town does once its data is in, read from the game's own log.</summary>
+public class TownStartTests : SceneTest, System.IDisposable
 {
-	[Fact(Skip = "Waits for the Ingame scene to load: its prefabs (FacilityManager's shop mock-ups, the facilities' assets with their FacilityBase, the avatar base prefab, AtlasManager, the obstacle SpawnPool, TerritoryController's tile data) are not built yet")]
-	public void TheAfterLoadFlowEndsAndPollingStarts()
-	{
-		Town.Start();
-		GameHarness.RunUntil(() => Town.Requests.Contains("GET /api/polling"), 5000);
+	// The requests the game sent (HTTPLogger's "=> Get http://host/api/polling?…" as "GET /api/polling"), the answers it
+	// got ("<= 200 OK http://host/api/polling" as "200 /api/polling") and the calls on the Android stand-in.
+	readonly List<string> sent = new List<string>();
+	readonly List<string> answered = new List<string>();
+	readonly List<string> javaCalls = new List<string>();
 
-		Assert.Null(Object.FindObjectOfType(typeof(AfterLoadFlow)));
-		Assert.True(Town.Requests.IndexOf("POST /api/user/modernize") < Town.Requests.IndexOf("GET /api/nursery"));
+	public TownStartTests()
+	{
+		Application.logMessageReceived += Record;
 	}
 
-	[Fact(Skip = "Waits for the Ingame scene to load: its prefabs (FacilityManager's shop mock-ups, the facilities' assets with their FacilityBase, the avatar base prefab, AtlasManager, the obstacle SpawnPool, TerritoryController's tile data) are not built yet")]
-	public void BreadInTheOvenIsAnnouncedByALocalNotification()
+	void System.IDisposable.Dispose()
 	{
-		var notices = new System.Collections.Generic.List<string>();
-		Application.LogCallback listen = (message, trace, type) => { if (message.Contains("sendNotification")) notices.Add(message); };
-		Application.logMessageReceived += listen;
-		try {
-			Town.Start();
-		} finally {
-			Application.logMessageReceived -= listen;
-		}
+		Application.logMessageReceived -= Record;
+		Dispose();
+	}
 
-		Assert.Contains(notices, n => n.Contains(", 9002, "));
+	void Record(string message, string stackTrace, LogType type)
+	{
+		var request = Regex.Match(message, @"^=> (\w+) \w+://[^/]+(/[^?\s]*)");
+		if (request.Success)
+			sent.Add(request.Groups[1].Value.ToUpperInvariant() + " " + request.Groups[2].Value);
+		var answer = Regex.Match(message, @"^<= (\d+) .*?\w+://[^/]+(/[^?\s]*)");
+		if (answer.Success)
+			answered.Add(answer.Groups[1].Value + " " + answer.Groups[2].Value);
+		if (message.StartsWith("[AndroidJava] "))
+			javaCalls.Add(message);
+	}
+
+	[Fact]
+	public void TheAfterLoadFlowEndsAndThePollingGoesOn()
+	{
+		var town = ReadyIngame();
+
+		// No news or bonus is due, so the flow ends at once: its object is gone and the town is in its normal state
+		// (the camera no longer fixed), after the user's data, the home data and then the polling.
+		Assert.Null(Object.FindObjectOfType(typeof(AfterLoadFlow)));
+		Assert.Equal(IngameController.SceneState.State.Normal, town.ReactiveState.Value);
+		Assert.True(sent.IndexOf("POST /api/user/modernize") < sent.IndexOf("GET /api/nursery"));
+		Assert.True(sent.IndexOf("GET /api/nursery") < sent.IndexOf("GET /api/polling"));
+		// The polling asks again every PollingInterval (60 s of game time).
+		RunUntil(() => answered.Count(a => a == "200 /api/polling") == 2, "the second polling is answered", 30);
+		Assert.Equal(2, sent.Count(r => r == "GET /api/polling"));
+		Assert.Empty(Exceptions);
+	}
+
+	[Fact]
+	public void BreadInTheOvenIsAnnouncedAndThePushTokenRegistered()
+	{
+		ReadyIngame();
+
+		// The bakery's slot 2 bakes until 20 minutes after the user's data was served: the device is told to announce
+		// it then, under the workshop's id 9000 + the slot's.
+		var notice = javaCalls.FirstOrDefault(c => c.Contains(".sendNotification(") && c.Contains(", 9002, "));
+		Assert.NotNull(notice);
+		Assert.InRange(int.Parse(Regex.Match(notice, @"sendNotification\((\d+),").Groups[1].Value), 19 * 60, 20 * 60);
+		// Outside the tutorial the boot registers the device for push notices and sends the token to the server.
+		Assert.True(SingletonBehaviour<PushNotification>.Instance.IsRegistered);
+		Assert.Contains("POST /api/user/register_push_token", sent);
+		Assert.Empty(Exceptions);
 	}
 }
