@@ -9,6 +9,8 @@ namespace UniRx.Triggers
 	public class ObservableDestroyTrigger : MonoBehaviour
 	{
 		bool destroyed;
+		bool awoken;
+		bool watched;
 		Subject<Unit> onDestroy;
 		readonly List<IDisposable> disposables = new List<IDisposable>();
 
@@ -26,6 +28,26 @@ namespace UniRx.Triggers
 				disposable.Dispose();
 			else
 				disposables.Add(disposable);
+			// The engine tells OnDestroy only to a component that woke: on a GameObject that is inactive, the trigger
+			// looks at the end of each frame whether it has been destroyed meanwhile.
+			if (!destroyed && !awoken && !watched && !gameObject.activeInHierarchy)
+			{
+				watched = true;
+				MainThreadDispatcher.OnFrame(FrameCountType.EndOfFrame, Time.frameCount, () =>
+				{
+					if (awoken)
+						return false;
+					if (this != null)
+						return true;
+					OnDestroy();
+					return false;
+				});
+			}
+		}
+
+		void Awake()
+		{
+			awoken = true;
 		}
 
 		void OnDestroy()

@@ -1,20 +1,24 @@
 using System;
+using UnityEngine;
 using Xunit;
 
 /// <summary>Job 10, resume check: coming back from the background asks for the environment and reloads the town when the game clock is off.</summary>
-public class ResumeTests
+public class ResumeTests : SceneTest
 {
-	[Fact(Skip = "Waits for the Ingame scene to load: its prefabs (FacilityManager's shop mock-ups, the facilities' assets with their FacilityBase, the avatar base prefab, AtlasManager, the obstacle SpawnPool, TerritoryController's tile data) are not built yet")]
+	[Fact]
 	public void AResumeWithTheClockOffReloadsTheTown()
 	{
-		Town.Start();
-		var town = IngameController.Instance;
+		var town = ReadyIngame();
+		var user = Game.User;
 
-		UnityEngine.Engine.Pause(true);
+		// In the background the game clock goes an hour ahead of the server's (SuspendTimeChecker allows 15 s).
+		Engine.Pause(true);
 		GameTime.BaseTime = GameTime.BaseTime + TimeSpan.FromHours(1);
-		UnityEngine.Engine.Pause(false);
-		GameHarness.RunUntil(() => IngameController.Instance != town && Town.IsNormal, 20000);
+		Engine.Pause(false);
 
-		Assert.Equal(2, Town.Requests.FindAll(r => r == "POST /api/user/modernize").Count);
+		RunUntil(() => IngameController.Instance != null && IngameController.Instance != town && IngameController.Instance.Loaded,
+			"the town is loaded anew", 60);
+		Assert.NotSame(user, Game.User);
+		Assert.Empty(Exceptions);
 	}
 }
