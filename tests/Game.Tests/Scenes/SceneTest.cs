@@ -28,28 +28,14 @@ public abstract class SceneTest : IDisposable
 		Application.logMessageReceived += OnLog;
 	}
 
-	// Requests that the game's HTTPLogger logged as sent ("=> …") and not yet as answered ("<= …").
-	int inFlight;
-
 	public void Dispose()
 	{
-		// A request still on its way would answer into the next test's engine.
-		var clock = Stopwatch.StartNew();
-		while (inFlight > 0 && clock.Elapsed.TotalSeconds < 10)
-		{
-			Engine.Frame();
-			Thread.Sleep(1);
-		}
 		Application.logMessageReceived -= OnLog;
 		Engine.Reset();
 	}
 
 	void OnLog(string condition, string stackTrace, LogType type)
 	{
-		if (condition.StartsWith("=> "))
-			inFlight++;
-		else if (condition.StartsWith("<= "))
-			inFlight--;
 		if (type == LogType.Exception)
 			Exceptions.Add(condition + "\n" + stackTrace);
 	}
