@@ -68,24 +68,27 @@ public class GameController : SingletonBehaviour<GameController>
 
 		AssetBundler.CustomCaching.Initialize(ZaldeTia.UnityDataPath.DataPath.InternalCachePath);
 
+		// The controller and its managers outlive scene loads: another scene's controller gives way to
+		// this one (SingletonBehaviour.Awake) and its scene reads what the managers hold.
+		DontDestroyOnLoad(gameObject);
 		// The shared prefabs are created first; later managers and LocalNotificationManager rely
 		// on earlier instances existing.
-		sharedPrefab.Instantiate();
-		sharedMaterial.Instantiate();
-		sharedDB.Instantiate();
-		fingerGesturesPrefab.Instantiate();
-		assetBundleLoaderPrefab.Instantiate();
-		uiManagerPrefab.Instantiate();
-		avatarManagerPrefab.Instantiate();
-		avatarIconManagerPrefab.Instantiate();
-		soundManagerPrefab.Instantiate();
-		bgmManagerPrefab.Instantiate();
-		tutorialManagerPrefab.Instantiate();
-		assetManagerPrefab.Instantiate();
-		pushNotificationPrefab.Instantiate();
-		intervalLoggerPrefab.Instantiate();
-		screenCapturerPrefab.Instantiate();
-		localNotificationManagerPrefab.Instantiate();
+		DontDestroyOnLoad(sharedPrefab.Instantiate());
+		DontDestroyOnLoad(sharedMaterial.Instantiate());
+		DontDestroyOnLoad(sharedDB.Instantiate());
+		DontDestroyOnLoad(fingerGesturesPrefab.Instantiate());
+		DontDestroyOnLoad(assetBundleLoaderPrefab.Instantiate());
+		DontDestroyOnLoad(uiManagerPrefab.Instantiate());
+		DontDestroyOnLoad(avatarManagerPrefab.Instantiate());
+		DontDestroyOnLoad(avatarIconManagerPrefab.Instantiate());
+		DontDestroyOnLoad(soundManagerPrefab.Instantiate());
+		DontDestroyOnLoad(bgmManagerPrefab.Instantiate());
+		DontDestroyOnLoad(tutorialManagerPrefab.Instantiate());
+		DontDestroyOnLoad(assetManagerPrefab.Instantiate());
+		DontDestroyOnLoad(pushNotificationPrefab.Instantiate());
+		DontDestroyOnLoad(intervalLoggerPrefab.Instantiate());
+		DontDestroyOnLoad(screenCapturerPrefab.Instantiate());
+		DontDestroyOnLoad(localNotificationManagerPrefab.Instantiate());
 		localizeSdk.Initialize();
 		LocalNotificationManager.Instance.Initialize(Localization.Get("AppName"));
 	}

@@ -261,12 +261,16 @@ namespace AssetBundler
                     if((abRefe = FindAssetBundleReference(assetbundleName)) != null)
                     {
                         // すでにバンドルがある
+                        abRefe.Retain();
                         abRefeList.Add(abRefe);
                     }
                     else
                     {
                         // 新しくロードを行う
                         var load = FindOrCreateLoadReference(assetbundleName);
+                        // Each operation holds what it loads, as a download does, until its
+                        // ReleaseBundleReferences; another request's release leaves it loaded.
+                        load.Retain();
                         loadingRefList.Add(load);
                     }
                 }
@@ -371,6 +375,12 @@ namespace AssetBundler
                     }
 
                     // 結果のコールバック
+                    // The request's own hold on the bundle and its dependencies, that its
+                    // UnloadAssetBundle gives back.
+                    foreach (var refe in abRefeList)
+                    {
+                        refe.Retain();
+                    }
 
                     Sprite spriteContent = content as Sprite;
                     if (spriteContent != null)

@@ -14,6 +14,9 @@ namespace LorleDexs
 		// The prefabs this pool spawns, found by their names.
 		public List<Transform> prefabs = new List<Transform>();
 
+		// Kept with its instances across scene loads.
+		public bool dontDestroyOnLoad;
+
 		readonly List<Transform> spawned = new List<Transform>();
 		readonly List<Transform> despawned = new List<Transform>();
 		readonly Dictionary<Transform, string> prefabNames = new Dictionary<Transform, string>();
@@ -25,6 +28,10 @@ namespace LorleDexs
 				poolName = gameObject.name.Replace("(Clone)", "");
 			}
 			SpawnPoolsDict.Register(this);
+			if (dontDestroyOnLoad)
+			{
+				DontDestroyOnLoad(gameObject);
+			}
 		}
 
 		void OnDestroy()

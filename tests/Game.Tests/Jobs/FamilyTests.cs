@@ -225,21 +225,4 @@ public class FamilyTests
 		Assert.NotEmpty(found.mstAvatarTraitIds);
 		Assert.All(found.mstAvatarTraitIds, id => Assert.NotNull(Game.Mst.AvatarTraits.FetchById(id)));
 	}
-
-	[Fact]
-	public void EditedGenesAreChargedAndSaved()
-	{
-		GameHarness.LoadGame();
-		var cedric = Game.User.Avatars.FindByID(3);
-		var found = GameHarness.Await(Api.AvatarTraitApi.UniqueTraits());
-
-		// As DNAManipulate does: edit a clone, price the change against the original, save the clone under the avatar's id.
-		var edited = cedric.Clone();
-		var before = edited.Clone();
-		edited.traits.UpdateTrait(before, Game.Mst.AvatarTraits.FetchById(2), found.mstAvatarTraitIds);
-		GameHarness.Await(edited.SaveManipulatedTrait());
-
-		Assert.True(edited.traits.DNAChangeSumCrystal(before) > 0);
-		Assert.Equal(2, edited.trait[(int)AvatarModel.Traits.Protocol.Face]);
-	}
 }

@@ -1,0 +1,38 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class DNAManipulateSceneTests : SceneTest
+{
+	[Fact]
+	public void ABabysEditedFaceIsSavedAndCharged()
+	{
+		var ingame = ReadyIngame();
+		// The future button of the baby, Flora, names her (AvatarOperationMyHouseWidget.ShowFuture); its popup moves on.
+		SingletonBehaviour<AvatarManager>.Instance.DNAManipulateAvatarId = 501;
+		ingame.MoveDNAManipulate();
+		RunUntil(() => SceneController.Current is DNAManipulateController && SceneController.Current.Loaded, "the DNAManipulate scene is loaded", 30);
+
+		// She has face 1; the user picks face 2, decides, and pays.
+		var face = Object.FindObjectsOfType<DNATrait>().Single(t => t.MstData.Id == 2);
+		face.OnClicked();
+		((DNAManipulate)SingletonBehaviour<DNACommon>.Instance).OnDecidedButton();
+		string saved = null;
+		Application.LogCallback request = (message, trace, type) =>
+		{
+			if (message.StartsWith("=> Patch http://localhost:3000/api/avatars/501/traits/manipulate"))
+				saved = message;
+		};
+		Application.logMessageReceived += request;
+		var crystal = Game.User.Crystal;
+		((DNAManipulateConfirmWindow)Object.FindObjectOfType(typeof(DNAManipulateConfirmWindow))).OnOKButtonClicked();
+
+		// The save sends her traits with face 2 first; once it is answered, the crystal is charged.
+		RunUntil(() => Game.User.Crystal < crystal, "the edit is saved and charged");
+		Application.logMessageReceived -= request;
+		Assert.StartsWith("trait[]=2&", saved.Split('?')[1]);
+		// One part edited: one edit's price.
+		Assert.Equal(crystal - CrystalCalculator.ManipulateTrait, Game.User.Crystal);
+		Assert.Empty(Exceptions);
+	}
+}
