@@ -1,6 +1,14 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Text;
 using Xunit;
+using ZaldeTia;
 
-/// <summary>Job 12, errors: an error answer reaches ServerErrorHandler, whose dialog restarts the scene on OK.</summary>
+/// <summary>
+/// Job 12, errors: an error answer reaches ServerErrorHandler, whose dialog restarts the scene on OK; a queued request
+/// that times out reaches NetworkTimeoutHandler, whose retry dialog sends it again and closes once it is answered.
+/// </summary>
 public class ServerErrorTests : SceneTest
 {
 	[Fact]
@@ -21,5 +29,73 @@ public class ServerErrorTests : SceneTest
 		Assert.False(ErrorHandler.Showing);
 		Assert.False(dialog);
 		Assert.Empty(Exceptions);
+	}
+
+	[Fact]
+	public void AQueuedRequestThatTimesOutOpensTheRetryDialog_WhichSendsItAgainAndTheQueueMovesOn()
+	{
+		StartScene("Title");
+		RunUntil(() => SceneController.Current is TitleController && SceneController.Current.Loaded, "the title scene is loaded");
+
+		using (var network = new LostFirstAnswer()) {
+			// The write waits in the queue behind the ping, so its timeout is set before it is sent.
+			bool pinged = false, written = false, next = false;
+			Api.GameApi.Ping().Done(_ => pinged = true);
+			ServerApi.Request(LostFirstAnswer.Path, HTTPMethods.Post, onSuccess: _ => written = true).SetTimeout(TimeSpan.FromSeconds(1));
+			Api.GameApi.Ping().Done(_ => next = true);
+
+			RunUntil(() => UnityEngine.Object.FindObjectOfType(typeof(RetryWindow)), "the retry dialog shows");
+			Assert.True(pinged);
+			Assert.False(written || next);
+
+			RunUntil(() => written && next && !UnityEngine.Object.FindObjectOfType(typeof(RetryWindow)),
+				"the retry is answered, the dialog closes and the queue moves on");
+			Assert.Equal(2, network.RequestIds.Count);
+			Assert.NotEmpty(network.RequestIds[0]);
+			Assert.Equal(network.RequestIds[0], network.RequestIds[1]);
+			Assert.Empty(Exceptions);
+		}
+	}
+
+	/// <summary>
+	/// Answers Path beside the server stand-in on its port, noting each request's Request-Id; the first answer is lost
+	/// on the way (never sent), the others are {}.
+	/// </summary>
+	sealed class LostFirstAnswer : IDisposable
+	{
+		public const string Path = "/tests/lost_first_answer/";
+		readonly HttpListener listener = new HttpListener();
+		public readonly List<string> RequestIds = new List<string>();
+
+		public LostFirstAnswer()
+		{
+			listener.Prefixes.Add("http://localhost:3000" + Path);
+			listener.Start();
+			listener.BeginGetContext(OnContext, null);
+		}
+
+		void OnContext(IAsyncResult ar)
+		{
+			HttpListenerContext context;
+			try {
+				context = listener.EndGetContext(ar);
+				listener.BeginGetContext(OnContext, null);
+			} catch (Exception) {
+				return;
+			}
+			lock (RequestIds) {
+				RequestIds.Add(context.Request.Headers["Request-Id"]);
+				if (RequestIds.Count == 1) return;
+			}
+			var body = Encoding.UTF8.GetBytes("{}");
+			context.Response.ContentType = "application/json";
+			context.Response.OutputStream.Write(body, 0, body.Length);
+			context.Response.Close();
+		}
+
+		public void Dispose()
+		{
+			listener.Close();
+		}
 	}
 }
