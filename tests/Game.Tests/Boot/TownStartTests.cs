@@ -50,6 +50,11 @@ public class TownStartTests : SceneTest, System.IDisposable
 		// The polling asks again every PollingInterval (60 s of game time).
 		RunUntil(() => answered.Count(a => a == "200 /api/polling") == 2, "the second polling is answered", 30);
 		Assert.Equal(2, sent.Count(r => r == "GET /api/polling"));
+		// Its answer flags new proposals: the town reloads them, and Daphne has Gideon's offer besides Felix's.
+		var daphne = Game.User.Avatars.FindByID(301);
+		RunUntil(() => Game.User.Proposals.SelectOfferedModels(daphne).Count == 2, "the proposals are reloaded", 10);
+		Assert.Contains("200 /api/avatars/proposals", answered);
+		Assert.Equal(new[] { "Felix", "Gideon" }, Game.User.Proposals.Received.Select(p => p.fromAvatar.name));
 		Assert.Empty(Exceptions);
 	}
 
