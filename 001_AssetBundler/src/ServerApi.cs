@@ -47,6 +47,14 @@ public class ServerApi {
   }
 
   /// <summary>
+  /// Drops the queued requests alone: a request that HTTPConnectionPool.ClearConnections disposed never completes, so
+  /// the requests queued after it would never be sent.
+  /// </summary>
+  public static void ClearQueue() {
+    requestQueue.Clear();
+  }
+
+  /// <summary>
   /// Joins path parts with "/", e.g. MakePath("users", 5, "items") gives "users/5/items"; no
   /// leading slash is added.
   /// </summary>

@@ -209,6 +209,8 @@ public abstract class SceneController : MonoBehaviour
 		// Clears the filter so it no longer points at this destroyed controller.
 		FingerGestures.GlobalTouchFilter = null;
 		HTTPConnectionPool.ClearConnections();
+		// The next scene's requests must not wait in the queue behind the disposed ones.
+		ServerApi.ClearQueue();
 	}
 
 	public virtual void OnError()

@@ -55,6 +55,12 @@ public class TownStartTests : SceneTest, System.IDisposable
 		RunUntil(() => Game.User.Proposals.SelectOfferedModels(daphne).Count == 2, "the proposals are reloaded", 10);
 		Assert.Contains("200 /api/avatars/proposals", answered);
 		Assert.Equal(new[] { "Felix", "Gideon" }, Game.User.Proposals.Received.Select(p => p.fromAvatar.name));
+		// It counts the friend request that Cedric sent: the menu button shows it on its badge.
+		var menu = town.IngameUIRoot.IngamePanel.Menu.GetComponentsInChildren<Transform>(true).ToDictionary(t => t.name);
+		Assert.True(menu["menuButtonRequestCountBadge"].gameObject.activeSelf);
+		Assert.Equal("1", menu["menuButtonRequestCountLabel"].GetComponent<UILabel>().text);
+		// And it flags a felled tree: the town asks who felled its trees (none here, the town has no tree).
+		Assert.Contains("200 /api/choppers", answered);
 		Assert.Empty(Exceptions);
 	}
 
