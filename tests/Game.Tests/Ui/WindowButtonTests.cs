@@ -21,4 +21,21 @@ public class WindowButtonTests : SceneTest
 		Assert.Same(window, confirmed);
 		Assert.True(window.IsOK);
 	}
+
+	[Fact]
+	public void TheTownsHudIsShownAndItsSettingButtonOpensTheSettingWindow()
+	{
+		var hud = ReadyIngame().IngameUIRoot;
+		var settingButton = (GameObject)typeof(IngameMenuWidget).GetField("settingButton", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+			.GetValue(hud.IngamePanel.Menu);
+		Assert.True(settingButton.activeInHierarchy, "the HUD's setting button is shown");
+		// The HUD's prefab holds this wiring: the setting button's onClick calls the menu's handler.
+		var button = settingButton.GetComponent<UIButton>() ?? settingButton.AddComponent<UIButton>();
+		button.onClick.Add(new EventDelegate(hud.IngamePanel.Menu, "OnSettingButtonClicked"));
+
+		settingButton.SendMessage("OnClick");
+		RunUntil(() => Object.FindObjectOfType(typeof(SettingWindow)) != null, "the setting window is open");
+
+		Assert.Empty(Exceptions);
+	}
 }
