@@ -7,10 +7,21 @@ public class DNAManipulateSceneTests : SceneTest
 	[Fact]
 	public void ABabysEditedFaceIsSavedAndCharged()
 	{
-		var ingame = ReadyIngame();
-		// The future button of the baby, Flora, names her (AvatarOperationMyHouseWidget.ShowFuture); its popup moves on.
-		SingletonBehaviour<AvatarManager>.Instance.DNAManipulateAvatarId = 501;
-		ingame.MoveDNAManipulate();
+		ReadyIngame();
+		// The user taps the house, closes the tips of its first visit, and picks the baby, Flora, from its list.
+		SingletonBehaviour<FacilityManager>.Instance.MyHouse.OnTap(true);
+		AvatarListItem flora = null;
+		RunUntil(() =>
+		{
+			foreach (var tip in Object.FindObjectsOfType<SupplementTutorialWindow>().Where(w => w.IsOpen && !w.IsAnimating))
+				tip.OnCloseButtonClicked();
+			flora = Object.FindObjectsOfType<AvatarListItem>().FirstOrDefault(i => i.GetComponentsInChildren<UILabel>().Any(l => l.text == "Flora"));
+			return flora != null;
+		}, "the house lists Flora");
+		flora.AvatarListItemsTap();
+		// Her view's future button opens a popup that moves on to the DNAManipulate scene.
+		((AvatarOperationMyHouseWidget)Object.FindObjectOfType(typeof(AvatarOperationMyHouseWidget))).OnFutureButtonClick();
+		((DNAManipulateConfirm)Object.FindObjectOfType(typeof(DNAManipulateConfirm))).OnManipulate();
 		RunUntil(() => SceneController.Current is DNAManipulateController && SceneController.Current.Loaded, "the DNAManipulate scene is loaded", 30);
 
 		// She has face 1; the user picks face 2, decides, and pays.
