@@ -2,12 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Text;
+using UnityEngine;
 using Xunit;
 using ZaldeTia;
 
 /// <summary>
 /// Job 12, errors: an error answer reaches ServerErrorHandler, whose dialog restarts the scene on OK; a queued request
 /// that times out reaches NetworkTimeoutHandler, whose retry dialog sends it again and closes once it is answered.
+/// An exception in the log reaches ClientErrorHandler, which posts one report and opens the error dialog.
 /// </summary>
 public class ServerErrorTests : SceneTest
 {
@@ -55,6 +57,36 @@ public class ServerErrorTests : SceneTest
 			Assert.Equal(network.RequestIds[0], network.RequestIds[1]);
 			Assert.Empty(Exceptions);
 		}
+	}
+
+	[Fact]
+	public void AnExceptionInAFrameIsReportedToTheServerAndOpensTheErrorDialog()
+	{
+		StartScene("Title");
+		RunUntil(() => SceneController.Current is TitleController && SceneController.Current.Loaded, "the title scene is loaded");
+		var log = new List<string>();
+		Application.LogCallback onLog = (message, trace, type) => { lock (log) log.Add(message); };
+		Application.logMessageReceivedThreaded += onLog;
+
+		// A script's coroutine fails; the engine logs the exception and GameController.OnLogCallback hands it on.
+		SceneController.Current.StartCoroutine(Fail());
+		RunUntil(() => { lock (log) return log.Exists(m => m.StartsWith("<= 200 ") && m.Contains("/api/game/client_error_report")); },
+			"the error report is answered");
+		Application.logMessageReceivedThreaded -= onLog;
+		Assert.Single(log, m => m.StartsWith("=> Post http://localhost:3000/api/game/client_error_report?message=InvalidOperationException:+a+script+failed&"));
+		Assert.Single(Exceptions);
+
+		Assert.True(ErrorHandler.Showing);
+		var dialog = (ErrorWindow)UnityEngine.Object.FindObjectOfType(typeof(ErrorWindow));
+		dialog.OnOKButton();
+		RunUntil(() => !dialog, "the error dialog closes");
+		Assert.False(ErrorHandler.Showing);
+	}
+
+	static System.Collections.IEnumerator Fail()
+	{
+		yield return null;
+		throw new InvalidOperationException("a script failed");
 	}
 
 	/// <summary>
