@@ -57,6 +57,12 @@ namespace UnityEngine
 				&& t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
 		}
 
+		// A [Serializable] struct of the game's (its boxed copy is filled and set back).
+		static bool IsSerializableStruct(Type t)
+		{
+			return t.IsValueType && !t.IsPrimitive && !t.IsEnum && !IsStandIn(t) && t.IsDefined(typeof(SerializableAttribute), false);
+		}
+
 		internal static void Fill(Object target)
 		{
 			FillObject(target, target, 0);
@@ -77,6 +83,8 @@ namespace UnityEngine
 				{
 					if (nesting < MaxDepth)
 						FillNested(set, ft, owner, nesting);
+					if (IsSerializableStruct(ft))
+						f.SetValue(obj, set);
 					continue;
 				}
 				try
@@ -110,11 +118,11 @@ namespace UnityEngine
 			}
 		}
 
-		// A [Serializable] value that its declaration created, a class or an array of classes or structs: its own
+		// A [Serializable] value that its declaration created, a class, a struct or an array of classes or structs: its own
 		// null fields are filled too.
 		static void FillNested(object value, Type ft, Object owner, int nesting)
 		{
-			if (IsSerializableClass(ft))
+			if (IsSerializableClass(ft) || IsSerializableStruct(ft))
 			{
 				FillObject(value, owner, nesting + 1);
 				return;

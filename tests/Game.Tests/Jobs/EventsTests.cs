@@ -1,8 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
+using UnityEngine;
 using Xunit;
 
-/// <summary>Limited-time event jobs (parade, balloon, business), each through the models their windows call, against the server stand-in.</summary>
+/// <summary>Limited-time event jobs (parade, balloon), each through the models their windows call, against the server stand-in.</summary>
 public class EventsTests
 {
 	static UserModel LoadGame()
@@ -79,18 +80,32 @@ public class EventsTests
 		Assert.True(balloon.shipping);
 		Assert.Equal(6, reward.balloonPoint);
 	}
+}
 
+/// <summary>The business event at the town's station (job 67): a request staffed, the train sent off, the polling answered.</summary>
+public class BusinessStationTests : SceneTest
+{
 	[Fact]
-	public void BusinessRequestIsStaffedAndStarted()
+	public void BusinessRequestIsStaffedAndTheTrainLeaves()
 	{
-		var user = LoadGame();
-		var business = GameHarness.Await(BusinessModel.LoadOrCreate(user, true));
-		var request = business.businessRequests[0];
+		var town = ReadyIngame();
+		var business = town.Business;
+		var started = false;
+		town.BusinessAssign(business, business.businessRequests[0], Game.User.Avatars.Find(a => a.id == 1));
+		RunUntil(() => business.IsDispatchable, "the request is staffed");
 
-		GameHarness.Await(request.Assign(business, user.Avatars.Find(a => a.id == 1)));
-		Assert.True(business.IsDispatchable);
-		var started = GameHarness.Await(business.Start());
+		// The station's window, its start button's steps: the business started, then the window's departure.
+		FarmRoot.FixedObjects.GetStation().OpenBusinessWindow();
+		var view = Object.FindObjectsOfType<BusinessView>().Single();
+		town.StartBusiness().Done(_ => { started = true; view.onStart(); });
+		var train = FarmRoot.FixedObjects.GetTrain();
+		RunUntil(() => started && !train.IsIdling && !train.IsWaitStaring, "the train leaves");
+		var dispatched = town.Business;
+		Assert.True(dispatched.IsDispatching);
+		Assert.True(town.IngameUIRoot.IngamePanel.BusinessSummary.IsActive);
 
-		Assert.True(started.IsDispatching);
+		// The station's polling (each minute) finds the end time moved and reloads the business.
+		RunUntil(() => town.Business != dispatched, "the polling is answered", 60);
+		Assert.Empty(Exceptions);
 	}
 }
