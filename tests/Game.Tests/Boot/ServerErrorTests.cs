@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Net;
-using System.Text;
 using UnityEngine;
 using Xunit;
 using ZaldeTia;
@@ -39,11 +37,11 @@ public class ServerErrorTests : SceneTest
 		StartScene("Title");
 		RunUntil(() => SceneController.Current is TitleController && SceneController.Current.Loaded, "the title scene is loaded");
 
-		using (var network = new LostFirstAnswer()) {
+		using (var network = new Wire { Answer = n => n == 0 ? 0 : 200 }) {
 			// The write waits in the queue behind the ping, so its timeout is set before it is sent.
 			bool pinged = false, written = false, next = false;
 			Api.GameApi.Ping().Done(_ => pinged = true);
-			ServerApi.Request(LostFirstAnswer.Path, HTTPMethods.Post, onSuccess: _ => written = true).SetTimeout(TimeSpan.FromSeconds(1));
+			ServerApi.Request(Wire.Path + "write", HTTPMethods.Post, onSuccess: _ => written = true).SetTimeout(TimeSpan.FromSeconds(1));
 			Api.GameApi.Ping().Done(_ => next = true);
 
 			RunUntil(() => UnityEngine.Object.FindObjectOfType(typeof(RetryWindow)), "the retry dialog shows");
@@ -87,47 +85,5 @@ public class ServerErrorTests : SceneTest
 	{
 		yield return null;
 		throw new InvalidOperationException("a script failed");
-	}
-
-	/// <summary>
-	/// Answers Path beside the server stand-in on its port, noting each request's Request-Id; the first answer is lost
-	/// on the way (never sent), the others are {}.
-	/// </summary>
-	sealed class LostFirstAnswer : IDisposable
-	{
-		public const string Path = "/tests/lost_first_answer/";
-		readonly HttpListener listener = new HttpListener();
-		public readonly List<string> RequestIds = new List<string>();
-
-		public LostFirstAnswer()
-		{
-			listener.Prefixes.Add("http://localhost:3000" + Path);
-			listener.Start();
-			listener.BeginGetContext(OnContext, null);
-		}
-
-		void OnContext(IAsyncResult ar)
-		{
-			HttpListenerContext context;
-			try {
-				context = listener.EndGetContext(ar);
-				listener.BeginGetContext(OnContext, null);
-			} catch (Exception) {
-				return;
-			}
-			lock (RequestIds) {
-				RequestIds.Add(context.Request.Headers["Request-Id"]);
-				if (RequestIds.Count == 1) return;
-			}
-			var body = Encoding.UTF8.GetBytes("{}");
-			context.Response.ContentType = "application/json";
-			context.Response.OutputStream.Write(body, 0, body.Length);
-			context.Response.Close();
-		}
-
-		public void Dispose()
-		{
-			listener.Close();
-		}
 	}
 }
