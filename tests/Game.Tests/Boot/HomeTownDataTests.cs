@@ -13,9 +13,7 @@ public class HomeTownDataTests
 	[Fact]
 	public void TheTownsDataArrivesInFullAndTheProgressCompletes()
 	{
-		GameHarness.Start();
-		Game.Load();
-		GameHarness.RunUntil(() => Game.IsReady, 5000);
+		GameHarness.LoadGame();
 		var news = new FirstNewsDownloader(4);
 		var loader = new UserDataDownloader(12);
 		List<OrderModel> orders = null;

@@ -8,9 +8,7 @@ public class LocalStorageTests
 	[Fact]
 	public void AFirstStartMakesTheTablesAndRestoresTheUsersRows()
 	{
-		GameHarness.Start();
-		Game.Load();
-		GameHarness.RunUntil(() => Game.IsReady, 5000);
+		GameHarness.LoadGame();
 
 		LocalStorage.Initialize();
 

@@ -6,9 +6,7 @@ public class SettingsTests
 	[Fact]
 	public void NicknameAndNotificationHoursAreSaved()
 	{
-		GameHarness.Start();
-		Game.Load();
-		GameHarness.RunUntil(() => Game.IsReady, 5000);
+		GameHarness.LoadGame();
 		var notification = new NotificationModel(Game.User.notification);
 		notification.SilentFlg = true;
 		notification.SilentStartHour = 22;

@@ -48,9 +48,7 @@ public class ModelsCountdownTests
 	[Fact]
 	public void ShorteningABuildCostsTheShareOfWorkLeftTimesTheFacilitysMultiplierAndNothingOnceDone()
 	{
-		GameHarness.Start();
-		Game.Load();
-		GameHarness.RunUntil(() => Game.IsReady, 5000);
+		GameHarness.LoadGame();
 		var construction = new Model.MstFacilityConstruction(new Data.MstFacilityConstruction { mstFacilityId = 112, workLoad = 600, crystalMultiplier = 10 });
 		var start = GameTime.Now.AddSeconds(-150);
 		var builders = new List<FacilityModel.Builder> {

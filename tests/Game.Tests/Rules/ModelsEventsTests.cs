@@ -9,14 +9,6 @@ using Xunit;
 /// </summary>
 public class ModelsEventsTests
 {
-	static UserModel LoadGame()
-	{
-		GameHarness.Start();
-		Game.Load();
-		GameHarness.RunUntil(() => Game.IsReady, 5000);
-		return Game.User;
-	}
-
 	static AvatarModel Charming(int id, int charm)
 	{
 		var avatar = new AvatarModel { id = id };
@@ -74,7 +66,7 @@ public class ModelsEventsTests
 	[Fact]
 	public void ParadeStartsOnlyWithEveryMandatorySeatFilledAndEndsNoLaterThanTheEvent()
 	{
-		LoadGame();
+		GameHarness.LoadGame();
 		var members = new List<Data.ParadeMember> {
 			new Data.ParadeMember { id = 1, avatarId = 1, ordinality = ParadeMemberModel.Ordinality.Mandatory },
 			new Data.ParadeMember { id = 2, avatarId = 2, ordinality = ParadeMemberModel.Ordinality.Optional },
@@ -96,7 +88,7 @@ public class ModelsEventsTests
 	[Fact]
 	public void BalloonTripsLeftCountTheOneInFlightAndARestartedDayGivesAllBack()
 	{
-		LoadGame();
+		GameHarness.LoadGame();
 		// Three trips a day.
 		var balloon = new BalloonModel { shippingCount = 1, shipping = true, createdAt = GameTime.Now };
 		Assert.Equal(1, balloon.GetRemainShipCount(true));
@@ -115,7 +107,7 @@ public class ModelsEventsTests
 	[Fact]
 	public void CargoAnotherHasPackedTakesTheirNameHelpAndPointsFromTheConflict()
 	{
-		LoadGame();
+		GameHarness.LoadGame();
 		var cargo = new BalloonCargoModel { id = 6001, balloonId = 1, mstProductId = 1, amount = 2 };
 		BalloonCargoModel.Conflict? conflict = null;
 		var packed = false;
@@ -132,7 +124,7 @@ public class ModelsEventsTests
 	[Fact]
 	public void BusinessRewardsAreTheAveragesTimesTheMembersSentAndTodaysStartsAreCounted()
 	{
-		LoadGame();
+		GameHarness.LoadGame();
 		var business = new BusinessModel { id = 1, state = BusinessModel.State.Ready, startCount = 1, createdAt = GameTime.Now };
 		business.avgReward = new BusinessModel.Point { avgMoney = 100, avgExpPoint = 5 };
 		business.businessRequests.Add(new BusinessRequestModel { id = 1 });
@@ -159,7 +151,7 @@ public class ModelsEventsTests
 	[Fact]
 	public void RequestFitAveragesTheAbilityScoresLessTwentyPerMissingSkillLevelAndIsNeverBelowOne()
 	{
-		LoadGame();
+		GameHarness.LoadGame();
 		var upper = EvtBusiness.EvtBusinessRequest.Condition.Sign.Upper;
 		var lower = EvtBusiness.EvtBusinessRequest.Condition.Sign.Lower;
 		Game.Evt.business.requests.Add(new EvtBusiness.EvtBusinessRequest { id = 6001, conditions = new List<EvtBusiness.EvtBusinessRequest.Condition> {

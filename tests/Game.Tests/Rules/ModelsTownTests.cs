@@ -8,14 +8,6 @@ using Xunit;
 /// </summary>
 public class ModelsTownTests
 {
-	static UserModel LoadGame()
-	{
-		GameHarness.Start();
-		Game.Load();
-		GameHarness.RunUntil(() => Game.IsReady, 5000);
-		return Game.User;
-	}
-
 	static Model.MstShop Shop(params Data.MstShopConfig[] configs)
 	{
 		return new Model.MstShop(new Data.MstShop { id = 6001, purchasableId = 111, category = Model.MstShop.Categories.Farm, configs = configs });
@@ -57,7 +49,7 @@ public class ModelsTownTests
 	[Fact]
 	public void ExperienceRaisesTheLevelUpToTheRanksLimitAndARankUpLiftsTheLimit()
 	{
-		var user = LoadGame();
+		var user = GameHarness.LoadGame();
 		// The first rank's limit is level 10; the level table gives each level's threshold less one.
 		user.ExpPoint = 460;
 		Assert.Equal(9, user.Level);
@@ -77,7 +69,7 @@ public class ModelsTownTests
 	[Fact]
 	public void ItemFitsOnlyWhileItsOwnBuildingHasRoomForEveryUnitHeld()
 	{
-		var user = LoadGame();
+		var user = GameHarness.LoadGame();
 		var items = user.Items;
 		var wheat = Game.Mst.Items.FetchById(1);
 		var bread = Game.Mst.Items.FetchById(4);
@@ -95,7 +87,7 @@ public class ModelsTownTests
 	[Fact]
 	public void WarehouseOffersNoFurtherExpansionAfterItsLastStep()
 	{
-		var user = LoadGame();
+		var user = GameHarness.LoadGame();
 		var barn = user.Facilities.Barn;
 		// The barn's third and last step takes 3 nails and 3 planks; the silo's steps follow it in the table.
 		barn.mstFacilityExpansionId = 3;
@@ -120,7 +112,7 @@ public class ModelsTownTests
 	[Fact]
 	public void BuildEndsWhenTheBuildersSummedWorkCoversTheWorkload()
 	{
-		LoadGame();
+		GameHarness.LoadGame();
 		// The poultry house takes 600 work: 2 a second alone for 100 s, then 5 a second together for 80 s.
 		var poultry = new FacilityModel(Model.MstFacility.FindByID(112)) { id = 201 };
 		var start = GameTime.Now.AddSeconds(-1000);
@@ -135,7 +127,7 @@ public class ModelsTownTests
 	[Fact]
 	public void BuildersWhoLeftBeforeTheWorkWasDoneLeaveTheBuildWaiting()
 	{
-		LoadGame();
+		GameHarness.LoadGame();
 		var poultry = new FacilityModel(Model.MstFacility.FindByID(112)) { id = 201 };
 		// Four game years at 0.001 a second is far short of 600.
 		poultry.builders.Add(Builder(GameTime.Now.AddSeconds(-Game.Config.GameYear * 5), 0.001));
@@ -201,7 +193,7 @@ public class ModelsTownTests
 	[Fact]
 	public void OrderListsOnlyTheItemsShortAndIsPossibleOnceAllAreHeld()
 	{
-		var items = LoadGame().Items;
+		var items = GameHarness.LoadGame().Items;
 		var order = new OrderModel(new Data.Order { id = 1, number = 1, mstOrder = new Data.MstOrder {
 			id = 6001, requiredItems = new[] { new Data.MstOrderItem { mstItemId = 1, amount = 10 }, new Data.MstOrderItem { mstItemId = 2, amount = 8 } },
 		} });

@@ -4,14 +4,6 @@ using Xunit;
 /// <summary>Rules of the trade ship's models (jobs 56-62): route rewards, fuel, upgrades, local prices and city friendship.</summary>
 public class ModelsTradeTests
 {
-	static UserModel LoadGame()
-	{
-		GameHarness.Start();
-		Game.Load();
-		GameHarness.RunUntil(() => Game.IsReady, 5000);
-		return Game.User;
-	}
-
 	static Data.TradeShipStatus Status(TradeShipModel.Location location, int fuel, int durability)
 	{
 		return new Data.TradeShipStatus {
@@ -23,7 +15,7 @@ public class ModelsTradeTests
 	[Fact]
 	public void RouteRewardsTalkingAndVoyagingEachFromItsOwnValue()
 	{
-		LoadGame();
+		GameHarness.LoadGame();
 		var route = new Model.MstOceanRoute(new Data.MstOceanRoute {
 			id = 6001, fromMstCityId = 1, toMstCityId = 2, distance = 120, rewardTalkingPoint = 2, rewardVoyagingPoint = 5,
 		}, Game.Mst.Cities);
@@ -35,7 +27,7 @@ public class ModelsTradeTests
 	[Fact]
 	public void DestinationIsReachableOnlyWithAFuelUnitForEveryMinuteOfTheRoute()
 	{
-		var ship = LoadGame().TradeShip;
+		var ship = GameHarness.LoadGame().TradeShip;
 		// Route 1 is 120 long and the ship's first speed level sails 1 a minute.
 		ship.UpdateStatus(Status(TradeShipModel.Location.InHarbor, 119, 100));
 		Assert.Equal(120, ship.SelectedOceanRoute.RequiredFuel(ship));
@@ -48,7 +40,7 @@ public class ModelsTradeTests
 	[Fact]
 	public void FuelBurnsWithTheDistanceSailedAndIsEmptyOnArrival()
 	{
-		var ship = LoadGame().TradeShip;
+		var ship = GameHarness.LoadGame().TradeShip;
 		var voyage = new Data.TradeShipVoyage {
 			fromMstCityId = 1, toMstCityId = 2, startedFuel = 100, startedSpeedPerMinute = 1,
 			startedAt = GameTime.Now.AddMinutes(-60), estimatedArrivalAt = GameTime.Now.AddMinutes(60),
@@ -69,7 +61,7 @@ public class ModelsTradeTests
 	[Fact]
 	public void UpgradeNeedsEveryMaterialOfTheNextLevelAndEndsAtTheLastLevel()
 	{
-		var user = LoadGame();
+		var user = GameHarness.LoadGame();
 		var ship = user.TradeShip;
 		// Velocity level 2 takes one nail; the user holds one.
 		Assert.True(ship.IsEnoughMaterialForUpgrade(UpgradeCategory.Velocity));
@@ -87,7 +79,7 @@ public class ModelsTradeTests
 	[Fact]
 	public void GoodsWithoutACityPriceSellForTheRootOfAQuarterOfTheirKioskPriceSiloGoodsOfASixteenth()
 	{
-		var ship = LoadGame().TradeShip;
+		var ship = GameHarness.LoadGame().TradeShip;
 		var home = ship.Cities.Find(c => c.MstCity.Id == 1);
 		var hilminer = ship.Cities.Find(c => c.MstCity.Id == 2);
 
@@ -102,7 +94,7 @@ public class ModelsTradeTests
 	[Fact]
 	public void CityFriendshipPointsStopAtTheCitysCapAndItsLevelNeverFalls()
 	{
-		var hilminer = LoadGame().TradeShip.Cities.Find(c => c.MstCity.Id == 2);
+		var hilminer = GameHarness.LoadGame().TradeShip.Cities.Find(c => c.MstCity.Id == 2);
 
 		hilminer.FriendshipPoint = 150;
 		Assert.Equal(2, hilminer.FriendshipLevel);
