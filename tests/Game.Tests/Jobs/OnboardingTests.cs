@@ -1,10 +1,9 @@
+using System.Linq;
+using UnityEngine;
 using Xunit;
 
-/// <summary>
-/// Onboarding and title jobs: terms, prologue, head avatar, tutorial, device transfer, title settings.
-/// Each starts the game's own load (sign-in, master and user data) and goes on from the step its window calls.
-/// </summary>
-public class OnboardingTests
+/// <summary>Title jobs: device transfer, title settings (the new player's scenes: TutorialSceneTests).</summary>
+public class OnboardingTests : SceneTest
 {
 	[Fact]
 	public void AgreeingToTheTermsIsKeptOnTheUser()
@@ -57,21 +56,42 @@ public class OnboardingTests
 	}
 
 	[Fact]
-	public void TitleSettingsClearTheBundleCacheAndTheAdminGestureIsLetIn()
+	public void TitleSettingsClearTheCachesAndTheAdminGestureOpensTheEnvironmentSwitch()
 	{
-		GameHarness.Start();
-		AppConfig.Environment.Default = AppEnvironment.Option.Local;
+		StartScene("Title");
+		RunUntil(() => SceneController.Current is TitleController && SceneController.Current.Loaded, "the title scene is loaded");
+		// A bundle that an earlier session cached (from the asset host that the environment names).
 		GameHarness.Await(Game.UpdateAppEnvironment());
 		var loader = SingletonBehaviour<AssetBundleLoader>.Instance;
 		var progress = loader.Initialize();
-		GameHarness.RunUntil(() => progress.IsDone, 5000);
+		RunUntil(() => progress.IsDone, "the bundles' manifest is in");
 		loader.UpdateCache("icons/item");
-		GameHarness.RunUntil(() => loader.IsCacheExists("icons/item"), 5000);
+		RunUntil(() => loader.IsCacheExists("icons/item"), "the bundle is cached");
 
-		GameHarness.Await(loader.ClearCache());
+		((TitleController)SceneController.Current).OnTitleSettingButton();
+		RunUntil(() => Shows<TitleSettingView>(), "the title settings are shown");
+		((TitleSettingView)Object.FindObjectOfType(typeof(TitleSettingView))).OnCacheClearButton();
+		((AttentionConfirmWindow)Object.FindObjectOfType(typeof(AttentionConfirmWindow))).OnOKButtonClicked();
+		RunUntil(() => Object.FindObjectsOfType<ConfirmWindow>().Any(w => !(w is AttentionConfirmWindow)), "the caches are cleared", 30);
 		Assert.False(loader.IsCacheExists("icons/item"));
 
-		GameHarness.Await(Api.GameApi.Authenticate().Done(ServerApi.SetAccessToken), 5000);
-		Assert.True(GameHarness.Await(Game.CheckAccess()));
+		// The admin gesture: one finger up right then down right, another down left then up left, both let go.
+		var input = FingerGestures.Instance.InputProvider;
+		foreach (var step in new[] { new[] { 0, 0, 500, 500 }, new[] { 100, 100, 400, 400 }, new[] { 200, -100, 300, 600 } })
+		{
+			input.SetInputState(0, true, new Vector2(step[0], step[1]));
+			input.SetInputState(1, true, new Vector2(step[2], step[3]));
+			Engine.RunFrames(2);
+		}
+		input.SetInputState(0, false, Vector2.zero);
+		input.SetInputState(1, false, Vector2.zero);
+		RunUntil(() => Shows<TitleEnvSwitchWindow>(), "the access is checked and the environment switch shown");
+		Assert.Empty(Exceptions);
+	}
+
+	static bool Shows<T>() where T : Component
+	{
+		var ui = (T)Object.FindObjectOfType(typeof(T));
+		return ui != null && ui.gameObject.activeInHierarchy;
 	}
 }
