@@ -33,6 +33,10 @@ namespace BestHTTP
 
 		public static ICertificateVerifyer DefaultCertificateVerifyer { get; set; }
 
+		// Not BestHTTP's: a setting of the Player and the tests, as a hosts file holds. Each host (with its port where the
+		// code names one) is reached at the address given here; any other host as it is. Empty: every host as it is.
+		public static readonly Dictionary<string, string> Hosts = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+
 		static readonly ConcurrentQueue<Action> callbacks = new ConcurrentQueue<Action>();
 		static readonly Dictionary<string, SemaphoreSlim> connections = new Dictionary<string, SemaphoreSlim>();
 		// The last WWW-Authenticate challenge each server sent, so Credentials answer it in kind.
@@ -77,6 +81,16 @@ namespace BestHTTP
 		internal static void EnqueueCallback(Action callback)
 		{
 			callbacks.Enqueue(callback);
+		}
+
+		// Where a request to the uri goes (Hosts).
+		internal static Uri Route(Uri uri)
+		{
+			string address;
+			if (!Hosts.TryGetValue(uri.Authority, out address) && !Hosts.TryGetValue(uri.Host, out address))
+				return uri;
+			var to = new Uri(uri.Scheme + "://" + address);
+			return new UriBuilder(uri) { Host = to.Host, Port = to.Port }.Uri;
 		}
 
 		internal static string GetRootCacheFolder()

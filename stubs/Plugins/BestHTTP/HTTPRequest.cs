@@ -247,7 +247,7 @@ namespace BestHTTP
 
 		HttpRequestMessage BuildMessage()
 		{
-			var message = new HttpRequestMessage(new HttpMethod(methodType.ToString().ToUpperInvariant()), uri);
+			var message = new HttpRequestMessage(new HttpMethod(methodType.ToString().ToUpperInvariant()), HTTPManager.Route(uri));
 			message.Headers.ConnectionClose = !HTTPManager.KeepAliveDefaultValue;
 			if (methodType != HTTPMethods.Get && methodType != HTTPMethods.Head)
 			{

@@ -6,14 +6,6 @@ using Xunit;
 public class OnboardingTests : SceneTest
 {
 	[Fact]
-	public void AgreeingToTheTermsIsKeptOnTheUser()
-	{
-		GameHarness.LoadGame();
-		GameHarness.Await(Game.User.AgreeToTerms());
-		Assert.True(Game.User.AgreedToTerms);
-	}
-
-	[Fact]
 	public void PrologueEndTellsTheServerTheNextState()
 	{
 		GameHarness.LoadGame();

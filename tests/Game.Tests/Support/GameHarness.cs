@@ -29,6 +29,9 @@ public static class GameHarness
 		// As the Player does: a build for this machine (Game.UpdateAppEnvironment drops back to the default).
 		AppConfig.Environment.Default = AppEnvironment.Option.Local;
 		AppConfig.Environment.MemoryOverride(AppEnvironment.Option.Local);
+		// As the Player does: the outside sites that the code fetches from are the server stand-in.
+		foreach (var site in new[] { OfficialSite.TermOfServiceURL, SocketConfig.BaseUrl })
+			BestHTTP.HTTPManager.Hosts[new Uri(site).Authority] = new Uri(ApiConfig.BaseUrl).Authority;
 		ServerApi.Clear();
 		if (server == null) {
 			StartServer();

@@ -127,7 +127,7 @@ namespace BestHTTP.SocketIO
 
 		Uri WebSocketUri()
 		{
-			var builder = new UriBuilder(uri);
+			var builder = new UriBuilder(HTTPManager.Route(uri));
 			builder.Scheme = uri.Scheme == "https" ? "wss" : "ws";
 			var query = new StringBuilder("EIO=3&transport=websocket");
 			if (options.AdditionalQueryParams != null)
