@@ -30,6 +30,9 @@ namespace GameServer
 		readonly HttpListener listener = new HttpListener();
 		readonly string dataPath;
 
+		/// <summary>Each request as it comes ("POST /api/tutorials/create_avatars?…"), with its body (the form fields).</summary>
+		public event Action<string, string> Received;
+
 		public Server(string prefix, string dataPath)
 		{
 			this.dataPath = dataPath;
@@ -73,6 +76,12 @@ namespace GameServer
 			var response = context.Response;
 			var path = Uri.UnescapeDataString(request.Url.AbsolutePath).Trim('/');
 			Console.WriteLine(request.HttpMethod + " /" + path + request.Url.Query);
+			var received = Received;
+			if (received != null) {
+				using (var form = new StreamReader(request.InputStream, Encoding.UTF8)) {
+					received(request.HttpMethod + " /" + path + request.Url.Query, form.ReadToEnd());
+				}
+			}
 
 			if (path == "authenticator/sign_in" && request.Headers["Authorization"] == null) {
 				response.StatusCode = 401;

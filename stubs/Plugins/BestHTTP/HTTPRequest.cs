@@ -257,6 +257,13 @@ namespace BestHTTP
 					message.Content.Headers.TryAddWithoutValidation("Content-Type", formContentType);
 				}
 			}
+			else if (formData != null && formData.Length > 0)
+			{
+				// BestHTTP sends a GET's form fields as its body, which HttpClient refuses: they go in the query instead.
+				var query = new UriBuilder(message.RequestUri);
+				query.Query = (query.Query.Length > 1 ? query.Query.Substring(1) + "&" : "") + Encoding.UTF8.GetString(formData);
+				message.RequestUri = query.Uri;
+			}
 			foreach (var h in headers)
 			{
 				// The length is the body's own; a Content-Type set here replaces the form's.

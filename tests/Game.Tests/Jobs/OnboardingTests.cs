@@ -13,17 +13,6 @@ public class OnboardingTests : SceneTest
 	}
 
 	[Fact]
-	public void CreatingTheFamilyHeadGivesTheChosenCandidateTheUsersName()
-	{
-		GameHarness.LoadGame();
-		GameHarness.Await(TutorialModel.CheckNickname("Edmund"));
-		var candidates = GameHarness.Await(TutorialModel.HeadAvatarCandidates(AvatarModel.Gender.Male));
-		var family = GameHarness.Await(TutorialModel.CreateAvatars(0, "Edmund"));
-		Assert.Equal(candidates[0].name, family[0].name);
-		Assert.True(family[0].id.HasValue);
-	}
-
-	[Fact]
 	public void TutorialMarriageShowsCandidatesAtRankEightAndCreatesTheSpouse()
 	{
 		GameHarness.LoadGame();

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -11,25 +10,30 @@ using Xunit;
 /// </summary>
 public class TutorialSceneTests : SceneTest, System.IDisposable
 {
-	// The requests the game sent, as "PATCH /api/user/agree_to_terms" (HTTPLogger's "=> Patch http://host/…").
-	readonly List<string> sent = new List<string>();
+	// The requests that the server stand-in got, as "POST /api/tutorials/create_avatars head_avatar_num=1&user_name=Edmund".
+	readonly List<string> received = new List<string>();
 
 	public TutorialSceneTests()
 	{
-		Application.logMessageReceived += Record;
+		GameHarness.Server.Received += Receive;
 	}
 
 	void System.IDisposable.Dispose()
 	{
-		Application.logMessageReceived -= Record;
+		GameHarness.Server.Received -= Receive;
 		Dispose();
 	}
 
-	void Record(string message, string stackTrace, LogType type)
+	void Receive(string request, string form)
 	{
-		var request = Regex.Match(message, @"^=> (\w+) \w+://[^/]+(/[^?\s]*)");
-		if (request.Success)
-			sent.Add(request.Groups[1].Value.ToUpperInvariant() + " " + request.Groups[2].Value);
+		lock (received)
+			received.Add(form.Length > 0 ? request + " " + form : request);
+	}
+
+	List<string> Received()
+	{
+		lock (received)
+			return received.ToList();
 	}
 
 	static T Shown<T>() where T : Component
@@ -60,11 +64,53 @@ public class TutorialSceneTests : SceneTest, System.IDisposable
 			RunUntil(() => Shown<TOSWindow>() != null && Field<UILabel>(Shown<TOSWindow>(), "text").text == terms, "the terms are shown", 30);
 			RunUntil(() => Field<UIButton>(Shown<TOSWindow>(), "okButton").isEnabled, "the terms can be agreed to");
 			Shown<TOSWindow>().OnAgreeButton();
-			RunUntil(() => sent.Contains("PATCH /api/user/agree_to_terms"), "the agreement is sent");
+			RunUntil(() => Received().Contains("PATCH /api/user/agree_to_terms"), "the agreement is sent");
 		}
 		// The server now holds the terms agreed to: the town loads.
 		RunUntil(() => SceneController.Current is IngameController && SceneController.Current.Loaded, "the town is loaded", 60);
 		Assert.True(Game.User.AgreedToTerms);
+		Assert.Empty(Exceptions);
+	}
+
+	[Fact]
+	public void TheFamilyHeadIsNamedChosenAndCreatedThenTheTownFollows()
+	{
+		using (var user = new ServedUser(u => u["tutorialState"] = "AvatarCreateStart"))
+		{
+			// The town sends a player at this state of the tutorial on to the avatar creation.
+			StartScene("Ingame");
+			RunUntil(() => SceneController.Current is AvatarCreateController && Shown<AvatarNameSelectView>() != null, "the name is asked for", 60);
+			var name = Shown<AvatarNameSelectView>();
+			var input = Field<UIInput>(name, "input");
+
+			// A blank name is refused before it is sent.
+			input.value = "  ";
+			name.OnOKButtonClicked();
+			Shown<ConfirmWindow>().OnOKButtonClicked();
+			Assert.Equal("", input.value);
+
+			input.value = "Edmund";
+			name.OnOKButtonClicked();
+			RunUntil(() => Shown<AvatarCreateConfirmView>() != null && Field<UIButton>(Shown<AvatarCreateConfirmView>(), "okButton").isEnabled, "the candidates are shown");
+			Assert.Contains("GET /api/tutorials/check_nickname?nickname=Edmund", Received());
+			Assert.Contains("POST /api/tutorials/head_avatar_candidates gender=male", Received());
+			// The second candidate is chosen.
+			var confirm = Shown<AvatarCreateConfirmView>();
+			confirm.NextCandidateHead();
+			RunUntil(() => Field<UIButton>(confirm, "okButton").isEnabled, "the second candidate is shown");
+			confirm.OnOkButton();
+
+			RunUntil(() => Shown<BrotherView>() != null && Field<UIButton>(Shown<BrotherView>(), "okButton").isEnabled, "the family is shown");
+			Assert.Contains("POST /api/tutorials/create_avatars head_avatar_num=1&user_name=Edmund", Received());
+			Shown<BrotherView>().OnOkButton();
+			RunUntil(() => Shown<AvatarCreateStartView>() != null, "the start is offered");
+			// The server has moved the player on to the town's tutorial.
+			user.Change(u => u["tutorialState"] = "InitializeStep1");
+			Shown<AvatarCreateStartView>().OnOkButton();
+
+			RunUntil(() => SceneController.Current is IngameController && SceneController.Current.Loaded, "the town is loaded", 60);
+			Assert.Equal(TutorialStates.InitializeStep1, Game.User.TutorialState);
+		}
 		Assert.Empty(Exceptions);
 	}
 }

@@ -12,6 +12,12 @@ public static class GameHarness
 {
 	static GameServer.Server server;
 
+	/// <summary>The server stand-in, whose Received tells each request with its form fields.</summary>
+	public static GameServer.Server Server
+	{
+		get { return server; }
+	}
+
 	public static string ServerData
 	{
 		get { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data"); }
