@@ -16,6 +16,7 @@ public class NavigationController
 	{
 		Stack,
 		Switch,
+		SingleStack,
 	}
 
 	public Action<BaseUI> OnPushUI;
@@ -107,8 +108,8 @@ public class NavigationController
 			return;
 		}
 
-		if (navigationType == NavigationType.Switch && TopUI != null) {
-			// Switch mode suspends the old top instead of leaving it visible under the new one.
+		if ((navigationType == NavigationType.Switch || navigationType == NavigationType.SingleStack) && TopUI != null) {
+			// Switch and single stack modes suspend the old top instead of leaving it visible under the new one.
 			TopUI.Suspend(animation);
 		}
 
@@ -143,7 +144,7 @@ public class NavigationController
 
 		ui.Close(animation);
 
-		if (navigationType == NavigationType.Switch && TopUI != null) {
+		if ((navigationType == NavigationType.Switch || navigationType == NavigationType.SingleStack) && TopUI != null) {
 			TopUI.Resume(animation);
         }
     }

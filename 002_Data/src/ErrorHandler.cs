@@ -42,8 +42,6 @@ public abstract class ErrorHandler : IDisposable
 	}
 
 	public virtual void Dispose() {
-		// Dispose runs when the window has disappeared; the window's close then must not end the handler again.
-		window.OnDisappeared = null;
 		window.Close();
 		Showing = false;
 	}

@@ -47,7 +47,7 @@ public class WindowUI : BaseUI
 		base.Awake();
 		// A single stack so pushing a root UI replaces nothing and popping plays the back sound
 		// through OnPopUI.
-		localNavigation = new NavigationController(this, NavigationController.NavigationType.Stack);
+		localNavigation = new NavigationController(this, NavigationController.NavigationType.SingleStack);
 		localNavigation.OnPopUI = OnPopUI;
 	}
 

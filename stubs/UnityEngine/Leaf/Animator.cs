@@ -1,5 +1,6 @@
 // Stands in for UnityEngine.Animator: keeps the state it is put in and the parameters it is given; its controller's
-// states, transitions and clips are not here, so nothing moves and only Play changes the state.
+// clips are not here. Play changes the state at once; a trigger that the controller has a transition for is taken
+// on a later frame, while the animator is enabled on an active object.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -17,6 +18,8 @@ namespace UnityEngine
 		readonly Dictionary<int, int> m_Ints = new Dictionary<int, int>();
 		readonly Dictionary<int, bool> m_Bools = new Dictionary<int, bool>();
 		readonly Dictionary<Type, StateMachineBehaviour> m_Behaviours = new Dictionary<Type, StateMachineBehaviour>();
+		// The triggers set, in order, with the frame each was set on.
+		readonly List<KeyValuePair<int, int>> m_Triggers = new List<KeyValuePair<int, int>>();
 		int m_FullPathHash;
 		int m_ShortNameHash;
 		float m_StateTime;
@@ -60,6 +63,26 @@ namespace UnityEngine
 		{
 			if (isActiveAndEnabled) m_StateTime += (Time.time - m_LastTime) * speed;
 			m_LastTime = Time.time;
+			if (isActiveAndEnabled && runtimeAnimatorController != null) Transit();
+		}
+
+		// The first trigger set on an earlier frame that the controller has a transition for is used up, and its state
+		// entered (one that is the current state already is used up and changes nothing).
+		void Transit()
+		{
+			foreach (var trigger in m_Triggers) {
+				if (trigger.Value >= Time.frameCount) break;
+				foreach (var transition in runtimeAnimatorController.m_Transitions) {
+					if (transition.Key != trigger.Key) continue;
+					ResetTrigger(trigger.Key);
+					string full = transition.Value;
+					if (StringToHash(full) == m_FullPathHash) return;
+					m_FullPathHash = StringToHash(full);
+					m_ShortNameHash = StringToHash(full.Substring(full.LastIndexOf('.') + 1));
+					m_StateTime = 0f;
+					return;
+				}
+			}
 		}
 
 		// The controller's states are not here: any state can be played once there is a controller.
@@ -126,6 +149,7 @@ namespace UnityEngine
 			m_Floats.Clear();
 			m_Ints.Clear();
 			m_Bools.Clear();
+			m_Triggers.Clear();
 			m_FullPathHash = 0;
 			m_ShortNameHash = 0;
 			m_StateTime = 0f;
@@ -143,11 +167,22 @@ namespace UnityEngine
 			return (T)b;
 		}
 
-		// A trigger stays set: there are no transitions to use it up.
-		public void SetTrigger(string name) { m_Bools[StringToHash(name)] = true; }
-		public void SetTrigger(int id) { m_Bools[id] = true; }
-		public void ResetTrigger(string name) { m_Bools[StringToHash(name)] = false; }
-		public void ResetTrigger(int id) { m_Bools[id] = false; }
+		// A trigger stays set until a transition uses it up.
+		public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
+
+		public void SetTrigger(int id)
+		{
+			if (!GetBool(id)) m_Triggers.Add(new KeyValuePair<int, int>(id, Time.frameCount));
+			m_Bools[id] = true;
+		}
+
+		public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
+
+		public void ResetTrigger(int id)
+		{
+			m_Triggers.RemoveAll(t => t.Key == id);
+			m_Bools[id] = false;
+		}
 
 		public void SetBool(string name, bool value) { m_Bools[StringToHash(name)] = value; }
 		public void SetBool(int id, bool value) { m_Bools[id] = value; }

@@ -38,4 +38,41 @@ public class WindowButtonTests : SceneTest
 
 		Assert.Empty(Exceptions);
 	}
+
+	[Fact]
+	public void AWindowAppearsOnAFrameAfterTheOpenThatShowedIt()
+	{
+		StartScene("Title");
+		RunUntil(() => SceneController.Current != null, "the title scene is up");
+		var window = ConfirmWindow.GenerateOK("message");
+		var appeared = false;
+		// Its opener hands it what it needs after the open, before it appears.
+		window.OnAppeared = () => appeared = true;
+
+		Assert.True(window.IsAnimating, "the window is still showing after its open");
+		RunUntil(() => appeared, "the window has appeared");
+		Assert.Empty(Exceptions);
+	}
+
+	[Fact]
+	public void AWindowsViewIsResumedWhenTheViewAboveItGoesBack()
+	{
+		StartScene("Title");
+		RunUntil(() => SceneController.Current != null, "the title scene is up");
+		var window = ConfirmWindow.GenerateOK("message");
+		var root = UIManager.Instance.GenerateUI<BaseUI>();
+		window.SetRootUI(root);
+		var above = UIManager.Instance.GenerateUI<BaseUI>();
+		window.AddChild(above);
+		window.localNavigation.PushUI(above);
+		RunUntil(() => !window.IsAnimating && !above.IsAnimating, "the window and the view above have appeared");
+		var resumed = false;
+		root.OnAppeared = () => resumed = true;
+
+		window.localNavigation.Back();
+		RunUntil(() => above == null, "the view above has gone");
+
+		RunUntil(() => resumed, "the window's view is shown again", 2);
+		Assert.Empty(Exceptions);
+	}
 }
