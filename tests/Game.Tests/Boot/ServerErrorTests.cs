@@ -22,6 +22,7 @@ public class ServerErrorTests : SceneTest
 		Api.AvatarApi.Show(999);
 		RunUntil(() => ErrorHandler.Showing, "the error dialog shows");
 		var dialog = (ErrorWindow)UnityEngine.Object.FindObjectOfType(typeof(ErrorWindow));
+		RunUntil(() => !dialog.IsAnimating, "the error dialog has appeared");
 		dialog.OnOKButton();
 
 		RunUntil(() => SceneController.Current != title && SceneController.Current is TitleController && SceneController.Current.Loaded,
