@@ -45,21 +45,18 @@ public class TownTests : SceneTest, System.IDisposable
 		return facility;
 	}
 
-	static T Window<T>() where T : Object
-	{
-		return (T)Object.FindObjectOfType(typeof(T));
-	}
-
-	// Runs frames until the window is open, closing the tips that a first visit shows on the way.
+	// Runs frames until a window of that class is open, closing the tips that a first visit shows on the way.
 	static T Opened<T>() where T : BaseUI
 	{
+		T window = null;
 		RunUntil(() =>
 		{
 			foreach (var tip in Object.FindObjectsOfType<SupplementTutorialWindow>().Where(w => w.IsOpen && !w.IsAnimating))
 				tip.OnCloseButtonClicked();
-			return Window<T>() != null && Window<T>().IsOpen;
+			window = Object.FindObjectsOfType<T>().FirstOrDefault(w => w.GetType() == typeof(T) && w.IsOpen && !w.IsAnimating);
+			return window != null;
 		}, typeof(T).Name + " is open");
-		return Window<T>();
+		return window;
 	}
 
 	[Fact]
@@ -86,6 +83,49 @@ public class TownTests : SceneTest, System.IDisposable
 
 		Tap<InventoryFacility>(2);
 		Opened<BarnView>();
+		Assert.Empty(Exceptions);
+	}
+
+	[Fact]
+	public void ASecondLayoutIsBoughtCopiedRenamedAndActivatedAndTheTownReloads()
+	{
+		var town = ReadyIngame();
+		town.IngameUIRoot.IngamePanel.Menu.OnLayoutButtonClicked();
+		var window = Opened<LayoutWindow>();
+		System.Func<int, LayoutItem> item = n =>
+			window.GetComponentsInChildren<LayoutItem>().Single(i => i.name.StartsWith(n.ToString("D4")));
+		RunUntil(() => window.GetComponentsInChildren<LayoutItem>().Length == 2, "the layouts are listed");
+
+		// The second slot costs 20 crystals (of 30).
+		item(2).OnNotOwnContentClicked();
+		Opened<UseDiamondWindow>().OnOKButtonClicked();
+		Opened<AvatarConfirmWindow>().OnOKButtonClicked();
+		RunUntil(() => Game.User.Crystal == 10, "the slot is paid for");
+		Assert.True(Sent("POST /api/layouts/expand"));
+
+		// Spring is copied onto it.
+		item(1).OnOwnedContentClicked();
+		window.OnCopyButtonClicked();
+		item(2).OnCopyToButtonClicked();
+		RunUntil(() => Sent("PATCH /api/layouts/copy") && !IngameController.Layout.Layouts[1].IsDummy, "the layout is copied");
+
+		// A blank name is refused without a request; "Summer" is sent.
+		item(2).OnOwnedContentClicked();
+		var name = item(2).GetComponentInChildren<UIInput>(true);
+		name.value = "  ";
+		item(2).OnSubmit();
+		Opened<ConfirmWindow>().OnOKButtonClicked();
+		Assert.False(Sent("PATCH /api/layouts/change_name"));
+		name.value = "Summer";
+		item(2).OnSubmit();
+		RunUntil(() => IngameController.Layout.Layouts[1].Name == "Summer", "the layout is renamed");
+		Assert.True(Sent("PATCH /api/layouts/change_name"));
+
+		// Used: activated, and the town loads anew.
+		var user = Game.User;
+		window.OnUseButtonClicked();
+		RunUntil(() => Sent("PATCH /api/layouts/activate") && IngameController.Instance != null && IngameController.Instance.Loaded
+			&& Game.User != user, "the town is loaded anew", 60);
 		Assert.Empty(Exceptions);
 	}
 }
