@@ -128,4 +128,36 @@ public class TownTests : SceneTest, System.IDisposable
 			&& Game.User != user, "the town is loaded anew", 60);
 		Assert.Empty(Exceptions);
 	}
+
+	// The drag that a finger makes: the item pressed and dragged, then moved over the thing in the town under it.
+	static void Drag(UIDragDropItem item, GameObject over)
+	{
+		item.SendMessage("OnPress", true);
+		item.SendMessage("OnDragStart");
+		item.SendMessage("OnFingerGestureDrag", new DragGesture { State = GestureRecognitionState.InProgress, Selection = over, Fingers = { FingerGestures.GetFinger(0) } });
+		item.SendMessage("OnPress", false);
+	}
+
+	[Fact]
+	public void CornIsSownOnAFieldAndGrownWheatReaped()
+	{
+		ReadyIngame();
+		// The empty field: Arthur, picked first, sows corn, the second of its two seeds.
+		var field = Tap<PlowFieldFacility>(12);
+		Opened<AvatarSelectWindow>().OnDecideButton();
+		var seeds = Opened<ItemChooseDialog>().GetComponentsInChildren<ItemChooseContent>();
+		Assert.Equal(new[] { 1, 2 }, seeds.Select(s => s.Recipe.Id));
+		Drag(seeds[1], field.gameObject);
+		RunUntil(() => Sent("POST /api/slots/utilize"), "the corn is sown");
+		Assert.Equal(2, field.FacilitySlot.SlotModel.mstItemRecipeId);
+		Assert.Equal(5, Game.User.Items.FindByMstID(2).amount);
+
+		// The grown field: its wheat is reaped with the sickle.
+		var grown = Tap<PlowFieldFacility>(11);
+		var wheat = Game.User.Items.FindByMstID(1).amount;
+		Drag(Opened<SickleDialog>().GetComponentInChildren<Sickle>(), grown.gameObject);
+		RunUntil(() => Sent("DELETE /api/slots/collect"), "the wheat is reaped");
+		Assert.Equal(wheat + 2, Game.User.Items.FindByMstID(1).amount);
+		Assert.Empty(Exceptions);
+	}
 }
