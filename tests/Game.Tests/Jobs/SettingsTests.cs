@@ -1,21 +1,74 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
 using Xunit;
 
-/// <summary>Job 68: settings and profile.</summary>
-public class SettingsTests
+/// <summary>Job 68: settings and profile, from the HUD's setting button.</summary>
+public class SettingsTests : SceneTest
 {
-	[Fact]
-	public void NicknameAndNotificationHoursAreSaved()
+	// The open window of that class, once it has appeared.
+	static T Shown<T>() where T : BaseUI
 	{
-		GameHarness.LoadGame();
-		var notification = new NotificationModel(Game.User.notification);
-		notification.SilentFlg = true;
-		notification.SilentStartHour = 22;
+		T shown = null;
+		RunUntil(() => (shown = Object.FindObjectsOfType<T>().FirstOrDefault(w => w.IsOpen && !w.IsAnimating)) != null, typeof(T).Name + " is shown");
+		return shown;
+	}
 
-		GameHarness.Await(Game.User.ChangeNickname("Arthur II"));
-		GameHarness.Await(Game.User.UpdateNotification(notification));
+	// The confirmation's OK, once it has appeared; it is gone after.
+	static void Confirm()
+	{
+		var confirm = Shown<ConfirmWindow>();
+		confirm.OnOKButtonClicked();
+		RunUntil(() => confirm == null, "the confirmation is closed");
+	}
 
-		Assert.Equal("Arthur II", Game.User.Nickname);
-		Assert.True(Game.User.notification.SilentFlg);
+	[Fact]
+	public void NotificationHoursNicknameAndContactAreSaved()
+	{
+		ReadyIngame().IngameUIRoot.IngamePanel.Menu.OnSettingButtonClicked();
+		var setting = Shown<SettingView>();
+		var log = new List<string>();
+		Application.LogCallback logged = (message, trace, type) => log.Add(message);
+		Application.logMessageReceived += logged;
+
+		// The notification window: quiet hours on, from 22 o'clock (its drop-down list's item 22); two kinds of notice off.
+		setting.OnNotificationButtonClicked();
+		var window = Shown<NotificationSettingWindow>();
+		// A frame passes before the user's first tap: its toggles start.
+		Engine.Frame();
+		var time = window.GetComponentInChildren<NotificationSettingTime>();
+		time.OnSwitchSetting();
+		time.OnFromLabelButton();
+		Shown<DropDownList>().GetComponentsInChildren<DropDownListItem>()[22].OnSelect();
+		var items = window.GetComponentsInChildren<NotificationSettingItem>();
+		Assert.Equal(25, items.Length);
+		items[0].SetCheckBoxEnable(false);
+		items[3].SetCheckBoxEnable(false);
+		// Closing asks first; its OK saves, and the window closes once the answer is in.
+		window.OnCloseButtonClicked();
+		Confirm();
+		RunUntil(() => window == null, "the notification hours are saved");
+		var saved = log.Single(m => m.StartsWith("=> Patch http://localhost:3000/api/user/notification?"));
+		Assert.Contains("silent_flg=true&silent_start_hour=22&", saved);
+		Assert.Contains("information=false&birth=true&facility_built=true&king_order=false", saved);
 		Assert.Equal(22, Game.User.notification.SilentStartHour);
+
+		// The nickname: a blank one is refused without a request, a new one saved.
+		var input = setting.GetComponentInChildren<UIInput>();
+		input.value = "  ";
+		setting.OnNameChangeButtonClicked();
+		Confirm();
+		Assert.Equal(Game.User.Nickname, input.value);
+		input.value = "Merlin";
+		setting.OnNameChangeButtonClicked();
+		RunUntil(() => Game.User.Nickname == "Merlin", "the nickname is saved");
+		Confirm();
+
+		// The contact form opens with the contact code that the server hands out.
+		setting.OnQuestionButtonClicked();
+		Confirm();
+		RunUntil(() => log.Any(m => m.StartsWith("Application.OpenURL: ") && m.EndsWith("&user_name=Merlin&contact_id=C1024")), "the contact form opens");
+		Application.logMessageReceived -= logged;
+		Assert.Empty(Exceptions);
 	}
 }
