@@ -1,10 +1,74 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
 /// <summary>Jobs 27-32: order board, own kiosk, a neighbour's kiosk, shopping cart, costume harbor, crystals and their history.</summary>
-public class ShopsTests
+public class ShopsTests : SceneTest
 {
+	// The open window of that class, once it has appeared.
+	static T Shown<T>() where T : BaseUI
+	{
+		T shown = null;
+		RunUntil(() => (shown = Object.FindObjectsOfType<T>().FirstOrDefault(w => w.IsOpen && !w.IsAnimating)) != null, typeof(T).Name + " is shown");
+		return shown;
+	}
+
+	// The facility of that class in the town, tapped; the tips of its first tap closed.
+	static void Tap<T>() where T : FacilityBase
+	{
+		SingletonBehaviour<FacilityManager>.Instance.Find(f => f is T).OnTap(true);
+		foreach (var tip in Object.FindObjectsOfType<SupplementTutorialWindow>().Where(w => w.IsOpen))
+			tip.OnCloseButtonClicked();
+	}
+
+	// The requests that went out while the action ran, as the log shows them.
+	static List<string> Requests(System.Action action)
+	{
+		var requests = new List<string>();
+		Application.LogCallback logged = (message, trace, type) =>
+		{
+			if (message.StartsWith("=> "))
+				requests.Add(message.Substring(3).Replace("http://localhost:3000", ""));
+		};
+		Application.logMessageReceived += logged;
+		try {
+			action();
+		} finally {
+			Application.logMessageReceived -= logged;
+		}
+		return requests;
+	}
+
+	[Fact]
+	public void HarborTradesAPatternForItemsAndOneForCrystals()
+	{
+		ReadyIngame();
+		var crystal = Game.User.Crystal;
+		var wheat = Game.User.Items.FindByMstID(1).amount;
+		Tap<HarborFacility>();
+		var window = Shown<HarborWindow>();
+		HarborItem[] items = null;
+		RunUntil(() => (items = window.GetComponentsInChildren<HarborItem>()).Length == 2, "the ship's patterns are listed");
+
+		// The sailor pattern for 4 wheat and 2 corn; the straw hat pattern for 15 crystals, after a confirmation.
+		var requests = Requests(() =>
+		{
+			items[0].OnTap();
+			window.OnPurchaseButton();
+			RunUntil(() => Game.User.Items.FindByMstID(500).amount == 1, "the sailor pattern is traded");
+			items[1].OnTap();
+			window.OnPurchaseButton();
+			Shown<CommonIconCrystalRequestConfirmWindow>().OnOKButtonClicked();
+			RunUntil(() => Game.User.Items.FindByMstID(501).amount == 1, "the straw hat pattern is traded");
+		});
+
+		Assert.Equal(new[] { "Post /api/harbor/trade?costume_pattern_lineup_id=1", "Post /api/harbor/trade_by_crystal?costume_pattern_lineup_id=2" }, requests);
+		Assert.Equal(wheat - 4, Game.User.Items.FindByMstID(1).amount);
+		Assert.Equal(crystal - 15, Game.User.Crystal);
+		Assert.Empty(Exceptions);
+	}
+
 	// The title scene brings the game controller and the UI manager that the views and the purchase use.
 	static void StartTitleScene()
 	{
@@ -73,21 +137,6 @@ public class ShopsTests
 		Assert.True(cart.IsRented);
 		Assert.True(cart.IsShopping);
 		Assert.Equal(avatar.id, cart.avatarId);
-	}
-
-	[Fact]
-	public void HarborTradesACostumePattern()
-	{
-		GameHarness.LoadGame();
-		var facility = Game.User.Facilities.First(f => f.MstFacility.Category == Model.FacilityCategory.Harbor);
-		var harbor = GameHarness.Await(new Model.HarborModel(facility, Game.Evt.costumePatternLineup).Update());
-		var lineup = harbor.Lineups.First(l => !l.soldout);
-		Assert.True(lineup.IsTradable(Game.User.Crystal, Game.User.Items));
-
-		var operationalAt = GameHarness.Await(harbor.Trade(lineup));
-
-		Assert.True(lineup.soldout);
-		Assert.Equal(operationalAt, harbor.OperationalAt);
 	}
 
 	[Fact]
