@@ -77,6 +77,49 @@ public class ShopsTests : SceneTest
 	}
 
 	[Fact]
+	public void OwnKioskListsBreadCollectsEarningsAndShowsItsHistory()
+	{
+		ReadyIngame();
+		var money = Game.User.Money;
+		Tap<KioskFacillity>();
+		var view = Shown<KioskView>();
+		KioskBasket[] baskets = null;
+		RunUntil(() => (baskets = view.GetComponentsInChildren<KioskBasket>()).Length == 4, "the kiosk's four baskets are shown");
+
+		// Basket 1 is empty: of the barn's goods only the bread sells (its nail, axe and tonic do not); the user lists both
+		// breads (one more than the 1 offered) at 12 each (10 and 2 more).
+		var requests = Requests(() =>
+		{
+			baskets[1].OnTap();
+			var select = Shown<KioskItemSelectWindow>();
+			var barn = select.GetComponentsInChildren<KioskInventoryItem>();
+			Assert.Equal(4, barn.Single().ItemModel.mstItemId);
+			barn.Single().KioskSelectItem();
+			var details = select.GetComponentInChildren<KioskItemSelectDetails>();
+			details.OnTapPlusAmountButton(0);
+			details.OnTapPlusMoneyButton(0);
+			details.OnTapPlusMoneyButton(0);
+			select.SellButton(true);
+			Shown<ConfirmWindow>().OnOKButtonClicked();
+			RunUntil(() => baskets[1].Kiosk.IsExhibit, "the bread is listed");
+			// Basket 2 was sold to Beatrice: its earnings are collected.
+			baskets[2].OnTap();
+			RunUntil(() => !baskets[2].Kiosk.IsSold, "the earnings are collected");
+		});
+
+		Assert.Equal(new[] { "Post /api/kiosks?basket_number=1&mst_item_id=4&mst_costume_id=0&mst_costume_color_id=0&amount=2&price=24&friend_only=0",
+			"Patch /api/kiosks/2/collect" }, requests);
+		Assert.Equal(0, Game.User.Items.FindByMstID(4).amount);
+		Assert.Equal(money + 24, Game.User.Money);
+
+		// The history lists Beatrice's purchase.
+		view.OpneKioskHistory();
+		var history = Shown<KioskHistoryView>();
+		RunUntil(() => history.GetComponentsInChildren<KioskHistoryItem>().Length == 1, "the history shows the purchase");
+		Assert.Empty(Exceptions);
+	}
+
+	[Fact]
 	public void OrderBoardShipsAnOrderAndTakesTheNextOne()
 	{
 		GameHarness.LoadGame();
@@ -89,25 +132,6 @@ public class ShopsTests : SceneTest
 		Assert.Equal(11, next.Id);
 		Assert.Equal(order.Number, next.Number);
 		Assert.False(next.IsEnabled);
-	}
-
-	[Fact]
-	public void OwnKioskListsGoodsFromTheBarn()
-	{
-		GameHarness.LoadGame();
-		var products = GameHarness.Await(KioskProductModel.Index(Game.User.Id));
-		var basket = new GameObject("KioskBasket").AddComponent<KioskBasket>();
-		basket.Initialize(products.First(p => !p.IsExhibit), true);
-		basket.Kiosk.mstItemId = 1;
-		basket.Kiosk.amount = 5;
-		basket.Kiosk.price = 30;
-
-		var listed = GameHarness.Await(basket.Kiosk.Exhibition(false));
-		basket.Exhibition(listed);
-
-		Assert.True(basket.Kiosk.IsExhibit);
-		Assert.False(basket.Kiosk.IsNpcSold);
-		Assert.Equal(7, Game.User.Items.FindByMstID(1).amount);
 	}
 
 	[Fact]
