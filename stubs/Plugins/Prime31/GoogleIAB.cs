@@ -23,12 +23,14 @@ public static class GoogleIAB
 		GoogleIABManager.Raise(() => GoogleIABManager.OnBillingSupported());
 	}
 
-	// The store lists no products; the paid, unconsumed purchases are listed.
+	// The store lists each product asked for, named after it (its price blank); the paid, unconsumed
+	// purchases are listed.
 	public static void queryInventory(string[] skus)
 	{
 		Debug.Log("GoogleIAB.queryInventory: " + string.Join(", ", skus));
 		var owned = purchases.ToList();
-		GoogleIABManager.Raise(() => GoogleIABManager.OnQueryInventorySucceeded(owned, new List<GoogleSkuInfo>()));
+		var products = skus.Select(s => new GoogleSkuInfo { productId = s, title = s, description = "", price = "", priceCurrencyCode = "" }).ToList();
+		GoogleIABManager.Raise(() => GoogleIABManager.OnQueryInventorySucceeded(owned, products));
 	}
 
 	public static void purchaseProduct(string sku)

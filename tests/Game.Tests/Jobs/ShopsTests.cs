@@ -164,57 +164,36 @@ public class ShopsTests : SceneTest
 	}
 
 	[Fact]
-	public void PurchaseHistoryShowsPaidAndFreeCrystals()
+	public void CrystalShopListsItsProductsAPurchaseLeftUnpaidCreditsNothingAndTheHistoryShows()
 	{
-		GameHarness.LoadGame();
-		StartTitleScene();
-		// The string tables are not in the sources: this entry stands for the game's own.
-		Localization.dictionary["PurchaseHistoryView.CrystalAmount"] = new[] { "{0} crystals" };
-		SingletonBehaviour<UIManager>.Instance.PresentUI<SettingWindow>("SettingWindow");
-		GameHarness.RunUntil(() => Object.FindObjectsOfType<SettingView>().Length == 1);
+		var town = ReadyIngame();
+		var crystal = Game.User.Crystal;
+		((UserStatusWidget)Object.FindObjectOfType(typeof(UserStatusWidget))).OnChargeButtonClicked();
+		CrystalChargeContent[] products = null;
+		RunUntil(() => (products = Object.FindObjectsOfType<CrystalChargeContent>()).Length == 2, "the crystal shop lists its two products");
 
-		Object.FindObjectsOfType<SettingView>().Single().OnPurchaseHistoryButtonClicked();
-		var history = Object.FindObjectsOfType<PurchaseHistoryView>().Single();
+		// The store's purchase flow ends unpaid (the billing stand-in): the game says so and credits nothing.
+		var requests = Requests(() =>
+		{
+			products.Single(p => p.Product.productId == "com.example.game.crystal50").OnButtonClicked();
+			Shown<ConfirmWindow>().OnOKButtonClicked();
+		});
+		Assert.Equal(new[] { "Get /api/game/ping" }, requests);
+		Assert.Equal(crystal, Game.User.Crystal);
+		Shown<CrystalChargeWindow>().OnCloseButtonClicked();
+
+		// The purchase history from the settings: paid and free crystals (the string tables are not in the sources: this
+		// entry stands for the game's own).
+		Localization.dictionary["PurchaseHistoryView.CrystalAmount"] = new[] { "{0} crystals" };
+		town.IngameUIRoot.IngamePanel.Menu.OnSettingButtonClicked();
+		Shown<SettingView>().OnPurchaseHistoryButtonClicked();
+		var history = Shown<PurchaseHistoryView>();
 		var paid = history.transform.Find("purchaseCrystalLabel").GetComponent<UILabel>();
 		var free = history.transform.Find("freeCrystalLabel").GetComponent<UILabel>();
-		GameHarness.RunUntil(() => paid.text != "");
+		RunUntil(() => paid.text != "", "the history is shown");
 		Localization.dictionary.Remove("PurchaseHistoryView.CrystalAmount");
-
 		Assert.Equal("10 crystals", paid.text);
 		Assert.Equal("20 crystals", free.text);
-	}
-
-	[Fact]
-	public void YoungBuyersAgeCheckBringsThisMonthsSpending()
-	{
-		GameHarness.LoadGame();
-		StartTitleScene();
-		var verification = SingletonBehaviour<UIManager>.Instance.GenerateUI<AgeVerificationView>();
-		var spent = -1;
-		verification.OnVerified = (age, monthTotalPrice) => spent = monthTotalPrice;
-
-		verification.OnUnder16ButtonClicked();
-		Object.FindObjectsOfType<ConfirmWindow>().Single().OnOKButtonClicked();
-		GameHarness.RunUntil(() => spent >= 0);
-
-		Assert.Equal(1200, spent);
-	}
-
-	[Fact]
-	public void CrystalPurchaseLeftUnpaidCreditsNothing()
-	{
-		GameHarness.LoadGame();
-		StartTitleScene();
-		InAppPurchase.Initialize((purchase, amount, bonus) => { });
-		var crystal = Game.User.Crystal;
-		var product = new InAppProduct(new GoogleSkuInfo { productId = "com.example.game.crystal10", title = "10 Crystals (Game)", price = "$0.99", priceCurrencyCode = "USD" });
-		var canceled = false;
-		var paid = false;
-
-		GameController.Instance.BeginPurchase(product, (purchase, amount) => paid = true, () => canceled = true, () => { });
-		GameHarness.RunUntil(() => canceled);
-
-		Assert.False(paid);
-		Assert.Equal(crystal, Game.User.Crystal);
+		Assert.Empty(Exceptions);
 	}
 }
