@@ -1,15 +1,122 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
 /// <summary>Jobs 27-32: order board, own kiosk, a neighbour's kiosk, shopping cart, costume harbor, crystals and their history.</summary>
-public class ShopsTests
+public class ShopsTests : SceneTest
 {
+	// The open window of that class, once it has appeared.
+	static T Shown<T>() where T : BaseUI
+	{
+		T shown = null;
+		RunUntil(() => (shown = Object.FindObjectsOfType<T>().FirstOrDefault(w => w.IsOpen && !w.IsAnimating)) != null, typeof(T).Name + " is shown");
+		return shown;
+	}
+
+	// The facility of that class in the town, tapped; the tips of its first tap closed.
+	static void Tap<T>() where T : FacilityBase
+	{
+		SingletonBehaviour<FacilityManager>.Instance.Find(f => f is T).OnTap(true);
+		foreach (var tip in Object.FindObjectsOfType<SupplementTutorialWindow>().Where(w => w.IsOpen))
+			tip.OnCloseButtonClicked();
+	}
+
+	// The requests that went out while the action ran, as the log shows them.
+	static List<string> Requests(System.Action action)
+	{
+		var requests = new List<string>();
+		Application.LogCallback logged = (message, trace, type) =>
+		{
+			if (message.StartsWith("=> "))
+				requests.Add(message.Substring(3).Replace("http://localhost:3000", ""));
+		};
+		Application.logMessageReceived += logged;
+		try {
+			action();
+		} finally {
+			Application.logMessageReceived -= logged;
+		}
+		return requests;
+	}
+
+	[Fact]
+	public void HarborTradesAPatternForItemsAndOneForCrystals()
+	{
+		ReadyIngame();
+		var crystal = Game.User.Crystal;
+		var wheat = Game.User.Items.FindByMstID(1).amount;
+		Tap<HarborFacility>();
+		var window = Shown<HarborWindow>();
+		HarborItem[] items = null;
+		RunUntil(() => (items = window.GetComponentsInChildren<HarborItem>()).Length == 2, "the ship's patterns are listed");
+
+		// The sailor pattern for 4 wheat and 2 corn; the straw hat pattern for 15 crystals, after a confirmation.
+		var requests = Requests(() =>
+		{
+			items[0].OnTap();
+			window.OnPurchaseButton();
+			RunUntil(() => Game.User.Items.FindByMstID(500).amount == 1, "the sailor pattern is traded");
+			items[1].OnTap();
+			window.OnPurchaseButton();
+			Shown<CommonIconCrystalRequestConfirmWindow>().OnOKButtonClicked();
+			RunUntil(() => Game.User.Items.FindByMstID(501).amount == 1, "the straw hat pattern is traded");
+		});
+
+		Assert.Equal(new[] { "Post /api/harbor/trade?costume_pattern_lineup_id=1", "Post /api/harbor/trade_by_crystal?costume_pattern_lineup_id=2" }, requests);
+		Assert.Equal(wheat - 4, Game.User.Items.FindByMstID(1).amount);
+		Assert.Equal(crystal - 15, Game.User.Crystal);
+		Assert.Empty(Exceptions);
+	}
+
 	// The title scene brings the game controller and the UI manager that the views and the purchase use.
 	static void StartTitleScene()
 	{
 		Player.SceneBuilder.Start("Title");
 		GameHarness.RunUntil(() => SceneController.Current != null && SceneController.Current is TitleController);
+	}
+
+	[Fact]
+	public void OwnKioskListsBreadCollectsEarningsAndShowsItsHistory()
+	{
+		ReadyIngame();
+		var money = Game.User.Money;
+		Tap<KioskFacillity>();
+		var view = Shown<KioskView>();
+		KioskBasket[] baskets = null;
+		RunUntil(() => (baskets = view.GetComponentsInChildren<KioskBasket>()).Length == 4, "the kiosk's four baskets are shown");
+
+		// Basket 1 is empty: of the barn's goods only the bread sells (its nail, axe and tonic do not); the user lists both
+		// breads (one more than the 1 offered) at 12 each (10 and 2 more).
+		var requests = Requests(() =>
+		{
+			baskets[1].OnTap();
+			var select = Shown<KioskItemSelectWindow>();
+			var barn = select.GetComponentsInChildren<KioskInventoryItem>();
+			Assert.Equal(4, barn.Single().ItemModel.mstItemId);
+			barn.Single().KioskSelectItem();
+			var details = select.GetComponentInChildren<KioskItemSelectDetails>();
+			details.OnTapPlusAmountButton(0);
+			details.OnTapPlusMoneyButton(0);
+			details.OnTapPlusMoneyButton(0);
+			select.SellButton(true);
+			Shown<ConfirmWindow>().OnOKButtonClicked();
+			RunUntil(() => baskets[1].Kiosk.IsExhibit, "the bread is listed");
+			// Basket 2 was sold to Beatrice: its earnings are collected.
+			baskets[2].OnTap();
+			RunUntil(() => !baskets[2].Kiosk.IsSold, "the earnings are collected");
+		});
+
+		Assert.Equal(new[] { "Post /api/kiosks?basket_number=1&mst_item_id=4&mst_costume_id=0&mst_costume_color_id=0&amount=2&price=24&friend_only=0",
+			"Patch /api/kiosks/2/collect" }, requests);
+		Assert.Equal(0, Game.User.Items.FindByMstID(4).amount);
+		Assert.Equal(money + 24, Game.User.Money);
+
+		// The history lists Beatrice's purchase.
+		view.OpneKioskHistory();
+		var history = Shown<KioskHistoryView>();
+		RunUntil(() => history.GetComponentsInChildren<KioskHistoryItem>().Length == 1, "the history shows the purchase");
+		Assert.Empty(Exceptions);
 	}
 
 	[Fact]
@@ -25,25 +132,6 @@ public class ShopsTests
 		Assert.Equal(11, next.Id);
 		Assert.Equal(order.Number, next.Number);
 		Assert.False(next.IsEnabled);
-	}
-
-	[Fact]
-	public void OwnKioskListsGoodsFromTheBarn()
-	{
-		GameHarness.LoadGame();
-		var products = GameHarness.Await(KioskProductModel.Index(Game.User.Id));
-		var basket = new GameObject("KioskBasket").AddComponent<KioskBasket>();
-		basket.Initialize(products.First(p => !p.IsExhibit), true);
-		basket.Kiosk.mstItemId = 1;
-		basket.Kiosk.amount = 5;
-		basket.Kiosk.price = 30;
-
-		var listed = GameHarness.Await(basket.Kiosk.Exhibition(false));
-		basket.Exhibition(listed);
-
-		Assert.True(basket.Kiosk.IsExhibit);
-		Assert.False(basket.Kiosk.IsNpcSold);
-		Assert.Equal(7, Game.User.Items.FindByMstID(1).amount);
 	}
 
 	[Fact]
@@ -76,72 +164,36 @@ public class ShopsTests
 	}
 
 	[Fact]
-	public void HarborTradesACostumePattern()
+	public void CrystalShopListsItsProductsAPurchaseLeftUnpaidCreditsNothingAndTheHistoryShows()
 	{
-		GameHarness.LoadGame();
-		var facility = Game.User.Facilities.First(f => f.MstFacility.Category == Model.FacilityCategory.Harbor);
-		var harbor = GameHarness.Await(new Model.HarborModel(facility, Game.Evt.costumePatternLineup).Update());
-		var lineup = harbor.Lineups.First(l => !l.soldout);
-		Assert.True(lineup.IsTradable(Game.User.Crystal, Game.User.Items));
+		var town = ReadyIngame();
+		var crystal = Game.User.Crystal;
+		((UserStatusWidget)Object.FindObjectOfType(typeof(UserStatusWidget))).OnChargeButtonClicked();
+		CrystalChargeContent[] products = null;
+		RunUntil(() => (products = Object.FindObjectsOfType<CrystalChargeContent>()).Length == 2, "the crystal shop lists its two products");
 
-		var operationalAt = GameHarness.Await(harbor.Trade(lineup));
+		// The store's purchase flow ends unpaid (the billing stand-in): the game says so and credits nothing.
+		var requests = Requests(() =>
+		{
+			products.Single(p => p.Product.productId == "com.example.game.crystal50").OnButtonClicked();
+			Shown<ConfirmWindow>().OnOKButtonClicked();
+		});
+		Assert.Equal(new[] { "Get /api/game/ping" }, requests);
+		Assert.Equal(crystal, Game.User.Crystal);
+		Shown<CrystalChargeWindow>().OnCloseButtonClicked();
 
-		Assert.True(lineup.soldout);
-		Assert.Equal(operationalAt, harbor.OperationalAt);
-	}
-
-	[Fact]
-	public void PurchaseHistoryShowsPaidAndFreeCrystals()
-	{
-		GameHarness.LoadGame();
-		StartTitleScene();
-		// The string tables are not in the sources: this entry stands for the game's own.
+		// The purchase history from the settings: paid and free crystals (the string tables are not in the sources: this
+		// entry stands for the game's own).
 		Localization.dictionary["PurchaseHistoryView.CrystalAmount"] = new[] { "{0} crystals" };
-		SingletonBehaviour<UIManager>.Instance.PresentUI<SettingWindow>("SettingWindow");
-		GameHarness.RunUntil(() => Object.FindObjectsOfType<SettingView>().Length == 1);
-
-		Object.FindObjectsOfType<SettingView>().Single().OnPurchaseHistoryButtonClicked();
-		var history = Object.FindObjectsOfType<PurchaseHistoryView>().Single();
+		town.IngameUIRoot.IngamePanel.Menu.OnSettingButtonClicked();
+		Shown<SettingView>().OnPurchaseHistoryButtonClicked();
+		var history = Shown<PurchaseHistoryView>();
 		var paid = history.transform.Find("purchaseCrystalLabel").GetComponent<UILabel>();
 		var free = history.transform.Find("freeCrystalLabel").GetComponent<UILabel>();
-		GameHarness.RunUntil(() => paid.text != "");
+		RunUntil(() => paid.text != "", "the history is shown");
 		Localization.dictionary.Remove("PurchaseHistoryView.CrystalAmount");
-
 		Assert.Equal("10 crystals", paid.text);
 		Assert.Equal("20 crystals", free.text);
-	}
-
-	[Fact]
-	public void YoungBuyersAgeCheckBringsThisMonthsSpending()
-	{
-		GameHarness.LoadGame();
-		StartTitleScene();
-		var verification = SingletonBehaviour<UIManager>.Instance.GenerateUI<AgeVerificationView>();
-		var spent = -1;
-		verification.OnVerified = (age, monthTotalPrice) => spent = monthTotalPrice;
-
-		verification.OnUnder16ButtonClicked();
-		Object.FindObjectsOfType<ConfirmWindow>().Single().OnOKButtonClicked();
-		GameHarness.RunUntil(() => spent >= 0);
-
-		Assert.Equal(1200, spent);
-	}
-
-	[Fact]
-	public void CrystalPurchaseLeftUnpaidCreditsNothing()
-	{
-		GameHarness.LoadGame();
-		StartTitleScene();
-		InAppPurchase.Initialize((purchase, amount, bonus) => { });
-		var crystal = Game.User.Crystal;
-		var product = new InAppProduct(new GoogleSkuInfo { productId = "com.example.game.crystal10", title = "10 Crystals (Game)", price = "$0.99", priceCurrencyCode = "USD" });
-		var canceled = false;
-		var paid = false;
-
-		GameController.Instance.BeginPurchase(product, (purchase, amount) => paid = true, () => canceled = true, () => { });
-		GameHarness.RunUntil(() => canceled);
-
-		Assert.False(paid);
-		Assert.Equal(crystal, Game.User.Crystal);
+		Assert.Empty(Exceptions);
 	}
 }
