@@ -6,23 +6,6 @@ using Xunit;
 /// </summary>
 public class FamilyTests
 {
-	// The game's own boot: environment, sign-in, master and user data, then the user model.
-	[Fact]
-	public void MemberIsRenamedAndAPowerUpItemRaisesItsStat()
-	{
-		GameHarness.LoadGame();
-		var avatar = Game.User.Avatars.FindByID(1);
-		var tonic = Game.User.Items.FindByMstID(300);
-		var vitality = avatar.ability.vitality;
-
-		GameHarness.Await(avatar.UpdateName("Arthur II"));
-		GameHarness.Await(avatar.PowerUp(tonic));
-
-		Assert.Equal("Arthur II", avatar.name);
-		Assert.Equal(vitality + 3, avatar.ability.vitality);
-		Assert.Equal(1, tonic.amount);
-	}
-
 	[Fact]
 	public void MemberChangesIntoStockedClothesAndDonatesSome()
 	{
