@@ -26,22 +26,6 @@ public class FamilyTests
 	}
 
 	[Fact]
-	public void SingleMemberProposesAtChurchToASuggestedAvatar()
-	{
-		GameHarness.LoadGame();
-		var daphne = Game.User.Avatars.FindByID(301);
-		Assert.True(daphne.CanMarry);
-
-		var suggested = GameHarness.Await(Api.AvatarSearchApi.Suggest(daphne, AvatarModel.Gender.Male));
-		var target = suggested.First();
-		Assert.True(ProposalModel.AffinityPoint(daphne, target, Game.User.Rank, target.UserProfile.MstRank) >= 0);
-		var proposal = GameHarness.Await(ProposalModel.Create(daphne.id.Value, target.id.Value, ProposalModel.Approach.Arranged));
-
-		Assert.True(proposal.IsSent && proposal.Pending);
-		Assert.Equal(target.id, proposal.toAvatarId);
-	}
-
-	[Fact]
 	public void HesitantProposalAskedAgainEndsInAWedding()
 	{
 		GameHarness.LoadGame();

@@ -94,4 +94,44 @@ public class MarriageTests : SceneTest, System.IDisposable
 		RunUntil(() => cedric.name == "Cedric II", "Cedric is renamed");
 		Assert.Empty(Exceptions);
 	}
+
+	// The church tapped, the tips of its first visit closed, and the row of the member of that name.
+	static T ChurchRow<T>(string name) where T : ChurchContentBase
+	{
+		SingletonBehaviour<FacilityManager>.Instance.Find<ChurchFacility>().OnTap(true);
+		T row = null;
+		RunUntil(() =>
+		{
+			foreach (var tip in Object.FindObjectsOfType<SupplementTutorialWindow>().Where(w => w.IsOpen && !w.IsAnimating))
+				tip.OnCloseButtonClicked();
+			row = Object.FindObjectsOfType<T>().FirstOrDefault(r => r.avatarModel != null && r.avatarModel.name == name);
+			return row != null;
+		}, "the church lists " + name);
+		return row;
+	}
+
+	[Fact]
+	public void SingleMemberSearchesAtChurchAndProposes()
+	{
+		ReadyIngame();
+		// Edmund, single, is offered to be matched; the search finds Gideon and Iris.
+		ChurchRow<ChurchNotApproach>("Edmund").OnArrangedMarriageButton();
+		var list = Open<ChurchListView>();
+		Sent("=> Get /api/avatars/search/suggest");
+		list.OnSearchButton();
+		Open<ChurchSearchView>().OnSearchButton();
+		Assert.Contains("gender=1", Sent("=> Get /api/avatars/search?"));
+		ChurchSearchResult iris = null;
+		RunUntil(() => (iris = Object.FindObjectsOfType<ChurchSearchResult>().FirstOrDefault(r => r.GetComponentsInChildren<UILabel>().Any(l => l.text == "Iris"))) != null,
+			"the search lists Iris");
+		Assert.Equal(2, Object.FindObjectsOfType<ChurchSearchResult>().Length);
+		iris.OnArrangedMarriageButton();
+		Open<ProposeApproachWindow>().OnOKButtonClicked();
+		Assert.Contains("to_avatar_id=354", Sent("=> Post /api/avatars/401/sent_proposal"));
+		// Its notice closed, the church shows Edmund's row as approaching Iris.
+		Open<ProposeRequestSuccessWindow>().Close();
+		ChurchApproaching approaching = null;
+		RunUntil(() => (approaching = Object.FindObjectsOfType<ChurchApproaching>().FirstOrDefault(r => r.avatarModel.name == "Edmund")) != null, "Edmund's row is approaching");
+		Assert.Empty(Exceptions);
+	}
 }
