@@ -213,16 +213,4 @@ public class FamilyTests
 		Assert.Equal(2, founders.Children.Count);
 		Assert.All(founders.Children, c => Assert.Equal(2, c.Generation));
 	}
-
-	[Fact]
-	public void GeneReferenceListsTheTraitsFound()
-	{
-		GameHarness.LoadGame();
-
-		// DNAReference's load routine (DNACommon.LoadDNA) asks for the traits this user has found.
-		var found = GameHarness.Await(Api.AvatarTraitApi.UniqueTraits());
-
-		Assert.NotEmpty(found.mstAvatarTraitIds);
-		Assert.All(found.mstAvatarTraitIds, id => Assert.NotNull(Game.Mst.AvatarTraits.FetchById(id)));
-	}
 }

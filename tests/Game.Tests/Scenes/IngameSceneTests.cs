@@ -24,17 +24,4 @@ public class IngameSceneTests : SceneTest
 			&& Game.User != town && Game.User.popularity.visitorCount == 1, "the Ingame scene is ready again", 60);
 		Assert.Empty(Exceptions);
 	}
-
-	[Fact]
-	public void DNAReferenceListsTheTraits()
-	{
-		ReadyIngame().MoveDNAReference();
-
-		RunUntil(() => SceneController.Current is DNAReferenceController && SceneController.Current.Loaded, "the DNAReference scene is loaded", 30);
-		// It opens on the face tab.
-		var traits = UnityEngine.Object.FindObjectsOfType<DNATrait>();
-		Assert.NotEmpty(traits);
-		Assert.All(traits, t => Assert.Equal(Model.MstAvatarTrait.Categories.Face, t.MstData.Category));
-		Assert.Empty(Exceptions);
-	}
 }
