@@ -102,6 +102,7 @@ public static class DummyAvatarModelFactory
 	static DummyAvatarModel Generate(DummyType type, AvatarModel.Gender gender, int? useNumber = null)
 	{
 		var model = new DummyAvatarModel();
+		model.id = -(int)type;
 		model.type = type;
 		model.atlasName = type.ToString() + (useNumber.HasValue ? useNumber.Value.ToString() : string.Empty);
 		model.name = Localization.Get("DummyAvatarModel.Name." + type);
