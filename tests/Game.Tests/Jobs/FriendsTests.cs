@@ -1,38 +1,128 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 
-/// <summary>Jobs 47-50: friends and requests, visiting a town, nearby matching, rankings.</summary>
-public class FriendsTests
+/// <summary>
+/// A job's test from its entry in the town, keeping the requests that the game logs as it sends them ("Post
+/// /api/friend_requests?to_user_id=3&amp;category=1").
+/// </summary>
+public abstract class JobSceneTest : SceneTest, IDisposable
+{
+	readonly List<string> requests = new List<string>();
+
+	protected JobSceneTest()
+	{
+		Application.logMessageReceived += OnRequest;
+	}
+
+	public new void Dispose()
+	{
+		Application.logMessageReceived -= OnRequest;
+		base.Dispose();
+	}
+
+	void OnRequest(string condition, string stackTrace, LogType type)
+	{
+		if (condition.StartsWith("=> "))
+			requests.Add(condition.Substring(3).Replace("http://localhost:3000", ""));
+	}
+
+	/// <summary>How many requests that start so have been sent.</summary>
+	protected int Sent(string request)
+	{
+		return requests.Count(r => r.StartsWith(request));
+	}
+
+	protected static T Field<T>(object owner, string name)
+	{
+		for (var t = owner.GetType(); t != null; t = t.BaseType) {
+			var field = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+			if (field != null)
+				return (T)field.GetValue(owner);
+		}
+		throw new MissingFieldException(owner.GetType().Name, name);
+	}
+
+	protected static T Find<T>() where T : Object
+	{
+		return Object.FindObjectsOfType<T>().FirstOrDefault();
+	}
+
+	protected static T Single<T>() where T : Object
+	{
+		return Object.FindObjectsOfType<T>().Single();
+	}
+
+	/// <summary>The user reads the tips of a first visit to the end and closes them.</summary>
+	protected static bool CloseTips()
+	{
+		foreach (var tip in Object.FindObjectsOfType<SupplementTutorialWindow>().Where(w => w.IsOpen && !w.IsAnimating))
+			tip.OnCloseButtonClicked();
+		return true;
+	}
+}
+
+/// <summary>Jobs 47-50 from their entries: friends and requests, visiting a town, nearby matching, rankings.</summary>
+public class FriendsTests : JobSceneTest
 {
 	[Fact]
-	public void FriendRequestIsSentToAUserFoundByCode()
+	public void FriendsAreFoundByCodeRequestedAcceptedAndDeleted()
 	{
-		GameHarness.LoadGame();
-		var user = GameHarness.Await(FriendModel.Search("CD3R1C9X"));
-		var created = false;
-		var accepted = false;
+		var town = ReadyIngame();
+		town.IngameUIRoot.IngamePanel.Menu.OnFriendButtonClicked();
+		RunUntil(() => CloseTips() && Find<FriendInventoryItem>() != null, "the friend list is shown (no real friends yet)");
+		var view = Single<FriendListView>();
 
-		GameHarness.Await(FriendRequestModel.Create(user, FriendCategory.game, () => created = true, () => accepted = true, () => { }));
+		// The sent requests' tab holds the search by code: the user's own code is refused, another's found and asked.
+		Field<FriendTab>(view, "friendTab").OnSentClicked();
+		RunUntil(() => Find<FriendSearchItem>() != null, "the search by code is shown");
+		var search = Single<FriendSearchItem>();
+		Field<UIInput>(search, "userIdInput").value = Game.User.UserCode;
+		search.OnSearchButtonClicked();
+		var refused = Single<ConfirmWindow>();
+		Assert.Equal("FriendList.InputOwnId", refused.DescriptionLabel.text);
+		refused.OnOKButtonClicked();
+		Field<UIInput>(search, "userIdInput").value = "CD3R1C9X";
+		search.OnSearchButtonClicked();
+		RunUntil(() => Find<FriendRequestConfirmWindow>() != null, "the user found is shown");
+		Assert.Equal(0, Sent("Get /api/friends/search?user_code=" + Game.User.UserCode));
+		Assert.Equal(1, Sent("Get /api/friends/search?user_code=CD3R1C9X"));
+		Single<FriendRequestConfirmWindow>().OnOKButtonClicked();
+		RunUntil(() => Sent("Get /api/friend_requests/sent") == 2, "the request is sent and the sent list reloaded");
+		Assert.Equal(1, Sent("Post /api/friend_requests?to_user_id=3&category=1"));
 
-		Assert.Equal("Cedric", user.Nickname);
-		Assert.True(created);
-		Assert.False(accepted);
+		// A received request accepted: a game friend more.
+		Field<FriendTab>(view, "friendTab").OnRecievedClicked();
+		RunUntil(() => Find<FriendAvatarItem>() != null, "the received requests are shown");
+		var count = Game.User.popularity.friendCount;
+		Single<FriendAvatarItem>().OnAcceptButton();
+		Single<CommonIconConfirmWindow>().OnOKButtonClicked();
+		RunUntil(() => Game.User.popularity.friendCount == count + 1, "the request is accepted");
+		Assert.Equal(1, Sent("Post /api/friend_requests/5/accept"));
+
+		// The game friends' tab (its toggle's change calls the view's handler, as its prefab wires it): Cedric deleted.
+		var toggle = Field<UIToggle>(view, "tugutomoToggle");
+		toggle.onChange.Add(new EventDelegate(view, "OnTugutomoButton"));
+		toggle.value = true;
+		FriendAvatarItem friend = null;
+		RunUntil(() => Find<PagerItem>() != null
+			&& (friend = Object.FindObjectsOfType<FriendAvatarItem>().FirstOrDefault(i => Field<FriendModel>(i, "friendModel") != null)) != null,
+			"the game friends are shown");
+		friend.OnDeleteButton();
+		Object.FindObjectsOfType<CommonIconConfirmWindow>().Single(w => w.IsOpen).OnOKButtonClicked();
+		RunUntil(() => Sent("Get /api/friends/game_users") == 2 && Find<FriendAvatarItem>() != null, "the friend is deleted and the list reloaded");
+		Assert.Equal(1, Sent("Delete /api/friends/7"));
+		Assert.Empty(Exceptions);
 	}
+}
 
-	[Fact]
-	public void ReceivedFriendRequestIsAccepted()
-	{
-		GameHarness.LoadGame();
-		var received = GameHarness.Await(FriendRequestModel.Received(1));
-		var request = received.Entries.First(r => r.IsReceived);
-
-		var friend = GameHarness.Await(request.Accept());
-
-		Assert.Equal(request.User.Id, friend.User.Id);
-		Assert.True(friend.IsGame);
-	}
-
+/// <summary>Jobs 48-50 at their model step, until their tests from the entry stand.</summary>
+public class FriendsModelTests
+{
 	[Fact]
 	public void VisitedTownIsLoadedAndBookmarked()
 	{
