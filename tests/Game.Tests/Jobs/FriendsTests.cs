@@ -118,6 +118,29 @@ public class FriendsTests : JobSceneTest
 		Assert.Equal(1, Sent("Delete /api/friends/7"));
 		Assert.Empty(Exceptions);
 	}
+
+	[Fact]
+	public void RankingBoardShowsTheTopAndTheUsersOwnRank()
+	{
+		ReadyIngame();
+		SingletonBehaviour<FarmRoot>.Instance.GetComponentInChildren<RankingBoard>().OnTap(true);
+		RunUntil(() => Object.FindObjectsOfType<RankingListItem>().Length == 3, "the popularity ranking's rows are shown");
+		var first = Object.FindObjectsOfType<RankingListItem>().Single(i => i.name == "item001");
+		Assert.Equal("1", Field<UILabel>(first, "rankingNumberLabel").text);
+		Assert.Equal(RankingModel.GoldMedalSprite, Field<UISprite>(first, "medalSprite").spriteName);
+
+		// The level ranking, and the user's own rank in it.
+		var view = Single<RankingView>();
+		Field<RankingViewHeader>(view, "header").OnLevelButton();
+		RunUntil(() => Sent("Get /api/rankings?") == 2 && Object.FindObjectsOfType<RankingListItem>().Length == 3, "the level ranking is shown");
+		var rows = Object.FindObjectsOfType<RankingListItem>();
+		Field<RankingViewFooter>(view, "footer").OnOwnersRankingButton();
+		RunUntil(() => Object.FindObjectsOfType<RankingListItem>().Count(i => !rows.Contains(i)) == 3, "the page of the user's own rank is shown");
+		var own = Object.FindObjectsOfType<RankingListItem>().Single(i => i.name == "item002");
+		Assert.True(Field<GameObject>(own, "myRankingBg").activeSelf);
+		Assert.Equal(2, Sent("Get /api/rankings/own"));
+		Assert.Empty(Exceptions);
+	}
 }
 
 /// <summary>Jobs 48-50 at their model step, until their tests from the entry stand.</summary>
@@ -151,17 +174,5 @@ public class FriendsModelTests
 
 		Assert.Equal("Beatrice", matchers.Single().Nickname);
 		Assert.Equal(12, matchers.Single().RoomId);
-	}
-
-	[Fact]
-	public void RankingsListTheTopAndTheUsersOwnRank()
-	{
-		GameHarness.LoadGame();
-		var rankings = GameHarness.Await(RankingModel.LoadRankings(RankingModel.Genre.Global, RankingModel.Category.Level, 1));
-		var own = GameHarness.Await(RankingModel.LoadOwnRanking(RankingModel.Genre.Global, RankingModel.Category.Level));
-
-		Assert.Equal(RankingModel.GoldMedalSprite, RankingModel.MedalSpriteName(rankings[0].Number));
-		Assert.Equal(Game.User.Id, own.UserId);
-		Assert.Equal(own.Number, rankings.Single(r => r.UserId == Game.User.Id).Number);
 	}
 }
