@@ -57,6 +57,14 @@ public abstract class JobSceneTest : SceneTest, IDisposable
 		return Object.FindObjectsOfType<T>().Single();
 	}
 
+	/// <summary>The window of that class once it is open (its showing done).</summary>
+	protected static T Shown<T>() where T : BaseUI
+	{
+		T shown = null;
+		RunUntil(() => (shown = Object.FindObjectsOfType<T>().FirstOrDefault(w => w.IsOpen && !w.IsAnimating)) != null, typeof(T).Name + " is shown");
+		return shown;
+	}
+
 	/// <summary>The user reads the tips of a first visit to the end and closes them.</summary>
 	protected static bool CloseTips()
 	{
@@ -83,15 +91,14 @@ public class FriendsTests : JobSceneTest
 		var search = Single<FriendSearchItem>();
 		Field<UIInput>(search, "userIdInput").value = Game.User.UserCode;
 		search.OnSearchButtonClicked();
-		var refused = Single<ConfirmWindow>();
+		var refused = Shown<ConfirmWindow>();
 		Assert.Equal("FriendList.InputOwnId", refused.DescriptionLabel.text);
 		refused.OnOKButtonClicked();
 		Field<UIInput>(search, "userIdInput").value = "CD3R1C9X";
 		search.OnSearchButtonClicked();
-		RunUntil(() => Find<FriendRequestConfirmWindow>() != null, "the user found is shown");
 		Assert.Equal(0, Sent("Get /api/friends/search?user_code=" + Game.User.UserCode));
 		Assert.Equal(1, Sent("Get /api/friends/search?user_code=CD3R1C9X"));
-		Single<FriendRequestConfirmWindow>().OnOKButtonClicked();
+		Shown<FriendRequestConfirmWindow>().OnOKButtonClicked();
 		RunUntil(() => Sent("Get /api/friend_requests/sent") == 2, "the request is sent and the sent list reloaded");
 		Assert.Equal(1, Sent("Post /api/friend_requests?to_user_id=3&category=1"));
 
@@ -100,7 +107,7 @@ public class FriendsTests : JobSceneTest
 		RunUntil(() => Find<FriendAvatarItem>() != null, "the received requests are shown");
 		var count = Game.User.popularity.friendCount;
 		Single<FriendAvatarItem>().OnAcceptButton();
-		Single<CommonIconConfirmWindow>().OnOKButtonClicked();
+		Shown<CommonIconConfirmWindow>().OnOKButtonClicked();
 		RunUntil(() => Game.User.popularity.friendCount == count + 1, "the request is accepted");
 		Assert.Equal(1, Sent("Post /api/friend_requests/5/accept"));
 
@@ -113,7 +120,7 @@ public class FriendsTests : JobSceneTest
 			&& (friend = Object.FindObjectsOfType<FriendAvatarItem>().FirstOrDefault(i => Field<FriendModel>(i, "friendModel") != null)) != null,
 			"the game friends are shown");
 		friend.OnDeleteButton();
-		Object.FindObjectsOfType<CommonIconConfirmWindow>().Single(w => w.IsOpen).OnOKButtonClicked();
+		Shown<CommonIconConfirmWindow>().OnOKButtonClicked();
 		RunUntil(() => Sent("Get /api/friends/game_users") == 2 && Find<FriendAvatarItem>() != null, "the friend is deleted and the list reloaded");
 		Assert.Equal(1, Sent("Delete /api/friends/7"));
 		Assert.Empty(Exceptions);
