@@ -32,9 +32,58 @@ public class IngameSceneTests : SceneTest
 
 		RunUntil(() => SceneController.Current is DNAReferenceController && SceneController.Current.Loaded, "the DNAReference scene is loaded", 30);
 		// It opens on the face tab.
-		var traits = UnityEngine.Object.FindObjectsOfType<DNATrait>();
+		var traits = Object.FindObjectsOfType<DNATrait>();
 		Assert.NotEmpty(traits);
 		Assert.All(traits, t => Assert.Equal(Model.MstAvatarTrait.Categories.Face, t.MstData.Category));
+		Assert.Empty(Exceptions);
+	}
+
+	[Fact]
+	public void ObstacleRemovedWithCrystalsAndLockedHarborNoticed()
+	{
+		ReadyIngame();
+		var crystal = Game.User.Crystal;
+		// The stone, whose tool is not in stock: the tool dropped on it asks for crystals.
+		var obstacle = Object.FindObjectsOfType<ObstacleObject>().First(o => o.name.StartsWith("Stone"));
+		// The user taps it, closes the tips of the first time, drops the tool of its dialog on it and pays.
+		obstacle.OnTap(true);
+		DestructionDialog dialog = null;
+		RunUntil(() =>
+		{
+			foreach (var tip in Object.FindObjectsOfType<SupplementTutorialWindow>().Where(w => w.IsOpen && !w.IsAnimating))
+				tip.OnCloseButtonClicked();
+			dialog = Object.FindObjectsOfType<DestructionDialog>().FirstOrDefault();
+			return dialog != null;
+		}, "the obstacle's dialog is open");
+		dialog.OnSelect(obstacle.gameObject);
+		UseDiamondWindow confirm = null;
+		RunUntil(() => (confirm = Object.FindObjectsOfType<UseDiamondWindow>().FirstOrDefault()) != null, "the crystals are asked");
+		confirm.OnOKButtonClicked();
+		// The spent crystals fall from the obstacle; when they have faded, the HUD counts them down.
+		var left = (crystal - Game.Config.Price.obstacleRemoveCost).ToString();
+		RunUntil(() => Object.FindObjectsOfType<UILabel>().Any(l => l.name == "diamondLabel" && l.text == left), "the HUD shows the crystals left");
+		Assert.Equal(crystal - Game.Config.Price.obstacleRemoveCost, Game.User.Crystal);
+
+		// The harbor is locked below its rank: tapping it says so.
+		Object.FindObjectsOfType<TradeShipHarbor>().FirstOrDefault().OnTap(true);
+		Assert.NotNull(Object.FindObjectsOfType<PopupMessage>().FirstOrDefault());
+		Assert.Empty(Exceptions);
+	}
+
+	[Fact]
+	public void FacilityIsPutableOnlyOnFreeLand()
+	{
+		ReadyIngame();
+		var house = SingletonBehaviour<FacilityManager>.Instance.MyHouse;
+		var mailbox = Game.Mst.Facilities.First(f => f.Category == Model.FacilityCategory.Mailbox);
+		Assert.True(FacilityManager.IsPutable(mailbox, new GridUV(60, 60)));
+		// Off the town's land, and on the house's tiles.
+		Assert.False(FacilityManager.IsPutable(mailbox, new GridUV(2, 2)));
+		Assert.False(FacilityManager.IsPutable(mailbox, house.GetGridPoint()));
+		// The house itself, where it stands and one tile over onto free land; not half off the land.
+		Assert.True(house.IsPutable());
+		Assert.True(FacilityManager.IsPutable(house.MstData, new GridUV(60, 60), house));
+		Assert.False(FacilityManager.IsPutable(house.MstData, new GridUV(70, 60), house));
 		Assert.Empty(Exceptions);
 	}
 }
