@@ -2,7 +2,7 @@
 //
 // Public API (the Player and the tests drive the engine with it):
 //   Engine.FrameStep        seconds one frame lasts (default 1/30); Time advances by it each frame.
-//   Engine.Frame()          runs exactly one frame: scene load if one is pending, Start, Update, invokes,
+//   Engine.Frame()          runs exactly one frame: scene load if one is pending, Start, Update, animators, invokes,
 //                           coroutines, LateUpdate, end-of-frame coroutines, then pending destroys.
 //   Engine.RunFrames(n)     runs up to n frames, stopping early when the game has quit; returns frames run.
 //   Engine.SceneBuilder     called with a scene's name to make its root objects (SceneManager.LoadScene);
@@ -64,6 +64,7 @@ namespace UnityEngine
 			s_Context.Run();
 			RunStarts();
 			ForEachBehaviour("Update");
+			Animator.UpdateAll();
 			Invokes.Run();
 			Coroutines.Resume(false);
 			s_Context.Run();

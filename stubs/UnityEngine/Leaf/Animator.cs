@@ -1,6 +1,6 @@
-// Stands in for UnityEngine.Animator: keeps the state it is put in and the parameters it is given; its controller's
-// clips are not here. Play changes the state at once; a trigger that the controller has a transition for is taken
-// on a later frame, while the animator is enabled on an active object.
+// Stands in for UnityEngine.Animator: keeps the state it is put in and the parameters it is given. Play changes the
+// state at once; a trigger that the controller has a transition for is taken on a later frame, while the animator is
+// enabled on an active object; the events of the clip that the controller's state plays fire as its time passes them.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -48,22 +48,57 @@ namespace UnityEngine
 			return hash;
 		}
 
+		// The enabled animators, which advance every frame.
+		static readonly List<Animator> s_Enabled = new List<Animator>();
+
 		void ILifeCycle.OnMessage(string message)
 		{
 			if (message == "OnEnable") {
 				m_LastTime = Time.time;
+				if (!s_Enabled.Contains(this)) s_Enabled.Add(this);
 			} else if (message == "OnDisable") {
 				m_StateTime += (Time.time - m_LastTime) * speed;
 				m_LastTime = Time.time;
+				s_Enabled.Remove(this);
 			}
 		}
 
-		// The state's time runs with the frame loop while the animator is enabled on an active object.
+		// Each frame after the scripts' Update, as Unity's animation update: the states' times run and their clips'
+		// events fire.
+		internal static void UpdateAll()
+		{
+			s_Enabled.RemoveAll(a => a == null);
+			foreach (var animator in s_Enabled.ToArray())
+				if (animator != null) animator.Advance();
+		}
+
+		// The state's time runs with the frame loop while the animator is enabled on an active object; a controller
+		// with states starts in its first; the events of the state's clip between the last time and now fire.
 		void Advance()
 		{
+			if (isActiveAndEnabled && runtimeAnimatorController != null && m_FullPathHash == 0 && runtimeAnimatorController.m_States.Count > 0) {
+				string first = runtimeAnimatorController.m_States[0].Key;
+				m_FullPathHash = StringToHash(first);
+				m_ShortNameHash = StringToHash(first.Substring(first.LastIndexOf('.') + 1));
+				m_StateTime = 0f;
+				m_LastTime = Time.time;
+			}
+			float from = m_StateTime;
 			if (isActiveAndEnabled) m_StateTime += (Time.time - m_LastTime) * speed;
 			m_LastTime = Time.time;
-			if (isActiveAndEnabled && runtimeAnimatorController != null) Transit();
+			if (isActiveAndEnabled && runtimeAnimatorController != null) {
+				Fire(from, m_StateTime);
+				Transit();
+			}
+		}
+
+		void Fire(float from, float to)
+		{
+			foreach (var state in runtimeAnimatorController.m_States) {
+				if (StringToHash(state.Key) != m_FullPathHash || state.Value == null) continue;
+				foreach (var e in state.Value.events)
+					if (from < e.time && e.time <= to) gameObject.SendMessage(e.functionName);
+			}
 		}
 
 		// The first trigger set on an earlier frame that the controller has a transition for is used up, and its state

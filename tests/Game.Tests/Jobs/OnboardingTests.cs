@@ -6,13 +6,6 @@ using Xunit;
 public class OnboardingTests : SceneTest
 {
 	[Fact]
-	public void PrologueEndTellsTheServerTheNextState()
-	{
-		GameHarness.LoadGame();
-		GameHarness.Await(TutorialModel.NextState());
-	}
-
-	[Fact]
 	public void TutorialMarriageShowsCandidatesAtRankEightAndCreatesTheSpouse()
 	{
 		GameHarness.LoadGame();

@@ -47,6 +47,14 @@ public class TutorialSceneTests : SceneTest, System.IDisposable
 		return (T)owner.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(owner);
 	}
 
+	// Taps the backdrop of the window once it lets a tap close it.
+	static void TapAway(WindowUI window)
+	{
+		var backdrop = window.GetComponentInChildren<Halftone>();
+		RunUntil(() => backdrop.IsEnabled, "the backdrop takes a tap");
+		backdrop.OnClick();
+	}
+
 	[Fact]
 	public void TheTermsAreShownAgreedToAndTheTownFollows()
 	{
@@ -69,6 +77,23 @@ public class TutorialSceneTests : SceneTest, System.IDisposable
 		// The server now holds the terms agreed to: the town loads.
 		RunUntil(() => SceneController.Current is IngameController && SceneController.Current.Loaded, "the town is loaded", 60);
 		Assert.True(Game.User.AgreedToTerms);
+		Assert.Empty(Exceptions);
+	}
+
+	[Fact]
+	public void ThePrologueIsTappedThroughAndTheAvatarCreationFollows()
+	{
+		using (new ServedUser(u => u["tutorialState"] = "GachaEnd"))
+		{
+			// The town sends a player at this state of the tutorial on to the prologue.
+			StartScene("Ingame");
+			RunUntil(() => SceneController.Current is PrologueController && SceneController.Current.Loaded && Shown<PrologueView>() != null, "the prologue is shown", 60);
+			Shown<PrologueView>().Next();
+
+			RunUntil(() => SceneController.Current is AvatarCreateController && SceneController.Current.Loaded, "the avatar creation follows");
+			Assert.Contains("POST /api/tutorials/next_state", Received());
+			Assert.Equal(TutorialStates.AvatarCreateStart, Game.User.TutorialState);
+		}
 		Assert.Empty(Exceptions);
 	}
 
