@@ -155,9 +155,35 @@ public class TownTests : SceneTest, System.IDisposable
 		// The grown field: its wheat is reaped with the sickle.
 		var grown = Tap<PlowFieldFacility>(11);
 		var wheat = Game.User.Items.FindByMstID(1).amount;
-		Drag(Opened<SickleDialog>().GetComponentInChildren<Sickle>(), grown.gameObject);
+		Drag(Opened<SickleDialog>().GetComponentInChildren<CollectContent>(), grown.gameObject);
 		RunUntil(() => Sent("DELETE /api/slots/collect"), "the wheat is reaped");
 		Assert.Equal(wheat + 2, Game.User.Items.FindByMstID(1).amount);
+		Assert.Empty(Exceptions);
+	}
+
+	[Fact]
+	public void ATreeIsFelledWithTheAxeAWeedPulledAndLandOpened()
+	{
+		ReadyIngame();
+		// The broadleaf tree: the axe (of two) is dragged onto it.
+		var tree = Object.FindObjectsOfType<ObstacleObject>().Single(o => o.name.StartsWith("BroadleafTree"));
+		tree.OnTap(true);
+		Drag(Opened<DestructionDialog>().GetComponentInChildren<CollectContent>(), tree.gameObject);
+		RunUntil(() => Sent("DELETE /api/obstacles/remove"), "the tree is felled");
+		Assert.Equal(1, Game.User.Items.FindByMstID(20).amount);
+
+		// The weed that has grown: pulled with the other axe.
+		var weed = Object.FindObjectsOfType<WeedObject>().Single();
+		weed.OnTap(true);
+		Drag(Opened<DestructionDialog>().GetComponentInChildren<CollectContent>(), weed.gameObject);
+		RunUntil(() => Sent("DELETE /api/weeds/7001/remove"), "the weed is pulled");
+		Assert.Equal(0, Game.User.Items.FindByMstID(20).amount);
+
+		// The untapped block of land: it takes no items, so a yes opens it.
+		Object.FindObjectsOfType<UntappedLandBlock>().Single().OnTap(true);
+		Opened<TappedLandWindow>().OnTappedLandButton();
+		Opened<ConfirmWindow>().OnOKButtonClicked();
+		RunUntil(() => Sent("POST /api/lands"), "the land is opened");
 		Assert.Empty(Exceptions);
 	}
 }
