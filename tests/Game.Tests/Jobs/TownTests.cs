@@ -186,4 +186,30 @@ public class TownTests : SceneTest, System.IDisposable
 		RunUntil(() => Sent("POST /api/lands"), "the land is opened");
 		Assert.Empty(Exceptions);
 	}
+
+	[Fact]
+	public void CedricExploresTheMountainIsCalledBackAndBringsHisFinds()
+	{
+		ReadyIngame();
+		// The mountain: Cedric is picked in place of the first in the list, and sent.
+		var mountain = Tap<ExplorationFacility>(8001);
+		var select = Opened<ExplorerSelectWindow>();
+		var first = select.GetComponentsInChildren<AvatarSelectItem>().Single(i => i.IsSelect);
+		first.OnTap();
+		select.GetComponentsInChildren<AvatarSelectItem>().Single(i => i.avatar != null && i.avatar.id == 3).OnTap();
+		select.OnDecideButtonTap();
+		Opened<ExplorationWindow>().OnOKButtonClicked();
+		RunUntil(() => Sent("POST /api/facilities/8001/explorers") && mountain.Model.explorers.Single().id == 1, "Cedric sets off");
+
+		// Tapped again while he explores: he is called back with crystals.
+		mountain.OnTap(true);
+		RunUntil(() => Object.FindObjectsOfType<RemainingTime>().Any(), "the time left is shown");
+		Object.FindObjectsOfType<RemainingTime>().Single().OnShortenButton();
+		Opened<UseDiamondWindow>().OnOKButtonClicked();
+		RunUntil(() => Sent("PATCH /api/facilities/8001/explorers/force_return"), "Cedric is called back");
+
+		// His finds are collected, one a tap.
+		RunUntil(() => { mountain.OnTap(true); return Sent("PATCH /api/facilities/8001/explorers/1/collect"); }, "his finds are collected");
+		Assert.Empty(Exceptions);
+	}
 }
