@@ -212,4 +212,26 @@ public class TownTests : SceneTest, System.IDisposable
 		RunUntil(() => { mountain.OnTap(true); return Sent("PATCH /api/facilities/8001/explorers/1/collect"); }, "his finds are collected");
 		Assert.Empty(Exceptions);
 	}
+
+	[Fact]
+	public void ArthurAndBeatriceBuildTheFeedMillWhichIsFinishedWithCrystalsAndOpened()
+	{
+		ReadyIngame();
+		// The feed mill waits for builders: Beatrice joins Arthur, picked first.
+		var construction = Tap<ConstructionFacility>(9001);
+		var select = Opened<AvatarSelectWindow>();
+		select.GetComponentsInChildren<AvatarSelectItem>().Single(i => i.avatar != null && i.avatar.id == 2).OnTap();
+		select.OnDecideButton();
+		RunUntil(() => Sent("POST /api/facilities/9001/builders"), "the builders start");
+		Assert.Equal(new[] { 1, 2 }, construction.Model.builders.Select(b => b.avatarId).OrderBy(id => id));
+
+		// Tapped while they build: the work is cut short with crystals, then the finished mill is opened.
+		construction.OnTap(true);
+		Opened<ConstructingView>().OnShortenButtonTap();
+		Opened<UseDiamondWindow>().OnOKButtonClicked();
+		RunUntil(() => Sent("POST /api/facilities/9001/builders/reduce"), "the work is cut short");
+		construction.OnTap(true);
+		RunUntil(() => Sent("PATCH /api/facilities/9001/activate"), "the mill is opened");
+		Assert.Empty(Exceptions);
+	}
 }
