@@ -139,7 +139,7 @@ public class TownTests : SceneTest, System.IDisposable
 	}
 
 	[Fact]
-	public void CornIsSownOnAFieldAndGrownWheatReaped()
+	public void CornIsSownWheatReapedFeedGroundAndAHenFed()
 	{
 		ReadyIngame();
 		// The empty field: Arthur, picked first, sows corn, the second of its two seeds.
@@ -158,6 +158,22 @@ public class TownTests : SceneTest, System.IDisposable
 		Drag(Opened<SickleDialog>().GetComponentInChildren<CollectContent>(), grown.gameObject);
 		RunUntil(() => Sent("DELETE /api/slots/collect"), "the wheat is reaped");
 		Assert.Equal(wheat + 2, Game.User.Items.FindByMstID(1).amount);
+
+		// The feed mill: Arthur, picked first, grinds chicken feed from a corn, dropped on a free place of its bench.
+		Tap<ManufacturerFacility>(9002);
+		Opened<AvatarSelectWindow>().OnDecideButton();
+		var produce = Opened<ProduceItemChooseView>();
+		var feed = produce.GetComponentsInChildren<ProduceItemContent>().Single();
+		feed.SendMessage("OnPress", true);
+		feed.SendMessage("OnDragStart");
+		feed.StopDragging(produce.GetComponentsInChildren<ProduceStock>().First(s => s.slot.IsWaiting).gameObject);
+		Assert.Equal(4, Game.User.Items.FindByMstID(2).amount);
+
+		// The poultry farm's hungry hens: one is fed.
+		var poultry = Tap<StockFarmFacility>(9003);
+		Opened<AvatarSelectWindow>().OnDecideButton();
+		Drag(Opened<ItemChooseDialog>().GetComponentsInChildren<ItemChooseContent>().Single(), poultry.GetComponentsInChildren<StockSlot>().First().gameObject);
+		RunUntil(() => Game.User.Items.FindByMstID(5).amount == 1 && SlotRequestQueue.RequestCount == 0, "the hen is fed");
 		Assert.Empty(Exceptions);
 	}
 
