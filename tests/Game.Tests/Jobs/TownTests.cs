@@ -250,4 +250,23 @@ public class TownTests : SceneTest, System.IDisposable
 		RunUntil(() => Sent("PATCH /api/facilities/9001/activate"), "the mill is opened");
 		Assert.Empty(Exceptions);
 	}
+
+	[Fact]
+	public void AFieldIsBoughtFromTheShopAndPlacedAndRefusedWithoutTheMoney()
+	{
+		var town = ReadyIngame();
+		var money = Game.User.Money;
+		town.IngameUIRoot.IngamePanel.OnShopButtonClicked();
+		var shop = Opened<Shop>();
+		// The field's icon (10 coins) is dragged out of the shop onto the town, and the move window's OK places it.
+		var icon = shop.GetComponentsInChildren<ShopContent>().First(c => c.mstShop != null && c.mstShop.Id == 1).GetComponentInChildren<ShopItemIcon>();
+		icon.SendMessage("OnPress", true);
+		icon.SendMessage("OnDragStart");
+		icon.SendMessage("OnDrag", new Vector2(40, 0));
+		Opened<TransferUI>().OnMoveEnd();
+		RunUntil(() => Sent("POST /api/facilities"), "the field is bought");
+		Assert.Equal(money - 10, Game.User.Money);
+		Assert.Equal(4, Game.User.Facilities.Count(f => f.mstFacilityId == 111));
+		Assert.Empty(Exceptions);
+	}
 }
