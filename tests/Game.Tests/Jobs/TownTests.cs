@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -267,6 +268,45 @@ public class TownTests : SceneTest, System.IDisposable
 		RunUntil(() => Sent("POST /api/facilities"), "the field is bought");
 		Assert.Equal(money - 10, Game.User.Money);
 		Assert.Equal(4, Game.User.Facilities.Count(f => f.mstFacilityId == 111));
+		Assert.Empty(Exceptions);
+	}
+
+	// A finger held on the facility, as the town's concentration detector reports it: started, charging, then long
+	// enough to move it; the finger then lifted.
+	static void LongPress(FacilityBase facility)
+	{
+		var town = IngameController.Instance;
+		foreach (var held in new[] { 0f, 0.1f, 1f })
+		{
+			var e = new FingerConcentrationEvent { Phase = held == 0f ? FingerConcentrationPhase.Started : FingerConcentrationPhase.Updated, StartTime = Time.time - held };
+			typeof(FingerEvent).GetProperty("Finger").SetValue(e, FingerGestures.GetFinger(0));
+			typeof(FingerEvent).GetProperty("Selection").SetValue(e, facility.gameObject);
+			typeof(IngameController).GetMethod("OnFingerConcentration", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(town, new object[] { e });
+		}
+		typeof(IngameController).GetMethod("OnFingerUp", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(town, new object[] { new FingerUpEvent() });
+	}
+
+	[Fact]
+	public void TheFlowerBedIsMovedStoredAndSetAgain()
+	{
+		var town = ReadyIngame();
+		var bed = SingletonBehaviour<FacilityManager>.Instance.Find(f => f.Model.id == 14);
+		LongPress(bed);
+		Opened<TransferUI>().OnMoveEnd();
+		RunUntil(() => Sent("PATCH /api/facilities/14/move"), "the bed is moved");
+
+		LongPress(bed);
+		Opened<TransferUI>().OnPutBack();
+		RunUntil(() => Sent("PATCH /api/facilities/14/unset") && Game.User.StoredFacilities.AmountOfFacility(151) == 1, "the bed is stored");
+
+		// Set again from the shop, where the stored bed waits.
+		town.IngameUIRoot.IngamePanel.OnShopButtonClicked();
+		var icon = Opened<Shop>().GetComponentsInChildren<ShopContent>().First(c => c.mstShop != null && c.mstShop.Id == 5).GetComponentInChildren<ShopItemIcon>();
+		icon.SendMessage("OnPress", true);
+		icon.SendMessage("OnDragStart");
+		icon.SendMessage("OnDrag", new Vector2(40, 0));
+		Opened<TransferUI>().OnMoveEnd();
+		RunUntil(() => Sent("PATCH /api/facilities/set") && Game.User.StoredFacilities.AmountOfFacility(151) == 0, "the bed is set again");
 		Assert.Empty(Exceptions);
 	}
 }
