@@ -252,6 +252,14 @@ public class TownTests : SceneTest, System.IDisposable
 		Assert.Empty(Exceptions);
 	}
 
+	// A shop icon dragged out to the right, onto the town.
+	static void DragOut(ShopItemIcon icon)
+	{
+		icon.SendMessage("OnPress", true);
+		icon.SendMessage("OnDragStart");
+		icon.SendMessage("OnDrag", new Vector2(40, 0));
+	}
+
 	[Fact]
 	public void AFieldIsBoughtFromTheShopAndPlacedAndRefusedWithoutTheMoney()
 	{
@@ -261,12 +269,19 @@ public class TownTests : SceneTest, System.IDisposable
 		var shop = Opened<Shop>();
 		// The field's icon (10 coins) is dragged out of the shop onto the town, and the move window's OK places it.
 		var icon = shop.GetComponentsInChildren<ShopContent>().First(c => c.mstShop != null && c.mstShop.Id == 1).GetComponentInChildren<ShopItemIcon>();
-		icon.SendMessage("OnPress", true);
-		icon.SendMessage("OnDragStart");
-		icon.SendMessage("OnDrag", new Vector2(40, 0));
+		DragOut(icon);
 		Opened<TransferUI>().OnMoveEnd();
 		RunUntil(() => Sent("POST /api/facilities"), "the field is bought");
 		Assert.Equal(money - 10, Game.User.Money);
+		Assert.Equal(4, Game.User.Facilities.Count(f => f.mstFacilityId == 111));
+
+		// With 5 coins the next field is not bought: crystals are offered instead, and declined.
+		Game.User.Money = 5;
+		DragOut(icon);
+		Opened<TransferUI>().OnMoveEnd();
+		Opened<UseDiamondWindow>().OnCancelButtonClicked();
+		Assert.Equal(5, Game.User.Money);
+		Assert.Equal(1, sent.Count(r => r == "POST /api/facilities"));
 		Assert.Equal(4, Game.User.Facilities.Count(f => f.mstFacilityId == 111));
 		Assert.Empty(Exceptions);
 	}
@@ -302,9 +317,7 @@ public class TownTests : SceneTest, System.IDisposable
 		// Set again from the shop, where the stored bed waits.
 		town.IngameUIRoot.IngamePanel.OnShopButtonClicked();
 		var icon = Opened<Shop>().GetComponentsInChildren<ShopContent>().First(c => c.mstShop != null && c.mstShop.Id == 5).GetComponentInChildren<ShopItemIcon>();
-		icon.SendMessage("OnPress", true);
-		icon.SendMessage("OnDragStart");
-		icon.SendMessage("OnDrag", new Vector2(40, 0));
+		DragOut(icon);
 		Opened<TransferUI>().OnMoveEnd();
 		RunUntil(() => Sent("PATCH /api/facilities/set") && Game.User.StoredFacilities.AmountOfFacility(151) == 0, "the bed is set again");
 		Assert.Empty(Exceptions);
