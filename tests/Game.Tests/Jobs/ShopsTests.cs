@@ -6,20 +6,23 @@ using Xunit;
 /// <summary>Jobs 27-32: order board, own kiosk, a neighbour's kiosk, shopping cart, costume harbor, crystals and their history.</summary>
 public class ShopsTests : SceneTest
 {
-	// The open window of that class, once it has appeared.
+	// The open window of that class, once it has appeared; the tips that a first visit shows before it are closed.
 	static T Shown<T>() where T : BaseUI
 	{
 		T shown = null;
-		RunUntil(() => (shown = Object.FindObjectsOfType<T>().FirstOrDefault(w => w.IsOpen && !w.IsAnimating)) != null, typeof(T).Name + " is shown");
+		RunUntil(() =>
+		{
+			foreach (var tip in Object.FindObjectsOfType<SupplementTutorialWindow>().Where(w => w.IsOpen && !w.IsAnimating))
+				tip.OnCloseButtonClicked();
+			return (shown = Object.FindObjectsOfType<T>().FirstOrDefault(w => w.IsOpen && !w.IsAnimating)) != null;
+		}, typeof(T).Name + " is shown");
 		return shown;
 	}
 
-	// The facility of that class in the town, tapped; the tips of its first tap closed.
+	// The facility of that class in the town, tapped.
 	static void Tap<T>() where T : FacilityBase
 	{
 		SingletonBehaviour<FacilityManager>.Instance.Find(f => f is T).OnTap(true);
-		foreach (var tip in Object.FindObjectsOfType<SupplementTutorialWindow>().Where(w => w.IsOpen))
-			tip.OnCloseButtonClicked();
 	}
 
 	// The requests that went out while the action ran, as the log shows them.
