@@ -19,10 +19,10 @@ public class ShopsTests : SceneTest
 		return shown;
 	}
 
-	// The facility of that class in the town, tapped.
+	// The facility of that class in the town, tapped (at home or in a visited town, as the town's tap handler says).
 	static void Tap<T>() where T : FacilityBase
 	{
-		SingletonBehaviour<FacilityManager>.Instance.Find(f => f is T).OnTap(true);
+		SingletonBehaviour<FacilityManager>.Instance.Find(f => f is T).OnTap(SceneContext.IsHome);
 	}
 
 	// The requests that went out while the action ran, as the log shows them.
@@ -138,16 +138,29 @@ public class ShopsTests : SceneTest
 	}
 
 	[Fact]
-	public void NeighboursKioskSellsAProduct()
+	public void VisitedTownsKioskSellsItsBread()
 	{
-		GameHarness.LoadGame();
-		var kiosk = GameHarness.Await(NeighberKioskProductModel.NeigherKioskProducts(2));
-		var product = kiosk.KioskProducts.First(p => p.IsExhibit && !p.IsSold);
+		var town = ReadyIngame();
+		town.VisitFriend(Game.User.Avatars.First(), 2);
+		RunUntil(() => IngameController.Instance != town && IngameController.Instance != null && IngameController.Instance.Loaded, "Beatrice's town is loaded", 60);
+		Tap<KioskFacillity>();
+		var view = Shown<KioskView>();
+		KioskBasket[] baskets = null;
+		RunUntil(() => (baskets = view.GetComponentsInChildren<KioskBasket>()).Length == 4, "her kiosk's baskets are shown");
+		var money = Game.User.Money;
+		var bread = Game.User.Items.FindByMstID(4).amount;
 
-		GameHarness.Await(product.Purchase(Game.User.Nickname));
+		// Basket 3 holds two breads for 40 (the server stand-in answers her kiosk's products with the one list it has).
+		var requests = Requests(() =>
+		{
+			baskets[3].OnTap();
+			RunUntil(() => baskets[3].Kiosk.IsSold, "the bread is bought");
+		});
 
-		Assert.True(product.IsSold);
-		Assert.Equal(Game.User.Nickname, product.purchasedUserName);
+		Assert.Equal(new[] { "Patch /api/kiosks/21/purchase?mst_item_id=4&mst_costume_id=0&mst_costume_color_id=0&amount=2&price=40" }, requests);
+		Assert.Equal(bread + 2, Game.User.Items.FindByMstID(4).amount);
+		Assert.Equal(money - 40, Game.User.Money);
+		Assert.Empty(Exceptions);
 	}
 
 	[Fact]
