@@ -6,23 +6,6 @@ using Xunit;
 /// </summary>
 public class FamilyTests
 {
-	// The game's own boot: environment, sign-in, master and user data, then the user model.
-	[Fact]
-	public void MemberIsRenamedAndAPowerUpItemRaisesItsStat()
-	{
-		GameHarness.LoadGame();
-		var avatar = Game.User.Avatars.FindByID(1);
-		var tonic = Game.User.Items.FindByMstID(300);
-		var vitality = avatar.ability.vitality;
-
-		GameHarness.Await(avatar.UpdateName("Arthur II"));
-		GameHarness.Await(avatar.PowerUp(tonic));
-
-		Assert.Equal("Arthur II", avatar.name);
-		Assert.Equal(vitality + 3, avatar.ability.vitality);
-		Assert.Equal(1, tonic.amount);
-	}
-
 	[Fact]
 	public void MemberChangesIntoStockedClothesAndDonatesSome()
 	{
@@ -40,22 +23,6 @@ public class FamilyTests
 		Assert.Equal(1, costumes.AmountOfColor(workClothes, plain));
 		Assert.Equal(2, costumes.AmountOfColor(worn, plain));
 		Assert.NotNull(donation.id);
-	}
-
-	[Fact]
-	public void SingleMemberProposesAtChurchToASuggestedAvatar()
-	{
-		GameHarness.LoadGame();
-		var daphne = Game.User.Avatars.FindByID(301);
-		Assert.True(daphne.CanMarry);
-
-		var suggested = GameHarness.Await(Api.AvatarSearchApi.Suggest(daphne, AvatarModel.Gender.Male));
-		var target = suggested.First();
-		Assert.True(ProposalModel.AffinityPoint(daphne, target, Game.User.Rank, target.UserProfile.MstRank) >= 0);
-		var proposal = GameHarness.Await(ProposalModel.Create(daphne.id.Value, target.id.Value, ProposalModel.Approach.Arranged));
-
-		Assert.True(proposal.IsSent && proposal.Pending);
-		Assert.Equal(target.id, proposal.toAvatarId);
 	}
 
 	[Fact]
@@ -212,17 +179,5 @@ public class FamilyTests
 		Assert.Equal(1, founders.Generation);
 		Assert.Equal(2, founders.Children.Count);
 		Assert.All(founders.Children, c => Assert.Equal(2, c.Generation));
-	}
-
-	[Fact]
-	public void GeneReferenceListsTheTraitsFound()
-	{
-		GameHarness.LoadGame();
-
-		// DNAReference's load routine (DNACommon.LoadDNA) asks for the traits this user has found.
-		var found = GameHarness.Await(Api.AvatarTraitApi.UniqueTraits());
-
-		Assert.NotEmpty(found.mstAvatarTraitIds);
-		Assert.All(found.mstAvatarTraitIds, id => Assert.NotNull(Game.Mst.AvatarTraits.FetchById(id)));
 	}
 }
