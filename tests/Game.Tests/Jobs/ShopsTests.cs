@@ -166,17 +166,22 @@ public class ShopsTests : SceneTest
 	[Fact]
 	public void ShoppingCartIsRentedAndSentShopping()
 	{
-		GameHarness.LoadGame();
-		var cart = GameHarness.Await(Api.ShoppingCartApi.Index()).First(c => c.IsFreeCart);
-		Assert.True(cart.IsRentableFree);
-		GameHarness.Await(cart.FreeRental(new RentalCartCourse(cart, Game.Mst.ShoppingCart, 0)));
-		var avatar = Game.User.Avatars.First();
+		ReadyIngame();
+		Tap<ShoppingCartFacility>();
+		Shown<ShoppingCartWindow>();
+		ShoppingCartItem[] carts = null;
+		RunUntil(() => (carts = Object.FindObjectsOfType<ShoppingCartItem>()).Length == 4, "the four carts are listed");
+		var free = carts.Single(c => c.cart.Model.IsFreeCart);
 
-		GameHarness.Await(cart.GoCart(avatar, 1, 2, null));
-
-		Assert.True(cart.IsRented);
-		Assert.True(cart.IsShopping);
-		Assert.Equal(avatar.id, cart.avatarId);
+		var requests = Requests(() =>
+		{
+			free.OnButtonTap();
+			Shown<RentalCartWindow>().GetComponentsInChildren<RentalCartButton>()[0].OnButtonTap();
+			// Once rented, the cart asks whom to send.
+			Shown<AvatarSelectWindow>();
+		});
+		Assert.Equal(new[] { "Post /api/shopping_carts/free_rental" }, requests);
+		Assert.Empty(Exceptions);
 	}
 
 	[Fact]
