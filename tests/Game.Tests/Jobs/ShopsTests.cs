@@ -177,10 +177,16 @@ public class ShopsTests : SceneTest
 		{
 			free.OnButtonTap();
 			Shown<RentalCartWindow>().GetComponentsInChildren<RentalCartButton>()[0].OnButtonTap();
-			// Once rented, the cart asks whom to send.
-			Shown<AvatarSelectWindow>();
+			// Once rented, the cart asks whom to send (the first is picked) and what to buy: a bread (all she can carry).
+			Shown<AvatarSelectWindow>().OnDecideButton();
+			var shop = Shown<ShoppingWindow>();
+			shop.GetComponentsInChildren<ShoppingItem>().Single(i => i.Item.mstItemId == 4).SelectItem();
+			shop.GetComponentInChildren<ShoppingItemDetailView>().OnTapPlusAmountButton(0);
+			shop.GoShopping();
+			RunUntil(() => free.cart.Model.IsShopping, "the shopper is out");
 		});
-		Assert.Equal(new[] { "Post /api/shopping_carts/free_rental" }, requests);
+		Assert.Equal(new[] { "Post /api/shopping_carts/free_rental", "Post /api/shopping_carts/go?cart_number=1&avatar_id=2&mst_product_id=4&amount=1" },
+			requests.Where(r => r.Contains("/shopping_carts")));
 		Assert.Empty(Exceptions);
 	}
 
