@@ -25,13 +25,14 @@ public class ShopsTests : SceneTest
 		SingletonBehaviour<FacilityManager>.Instance.Find(f => f is T).OnTap(SceneContext.IsHome);
 	}
 
-	// The requests that went out while the action ran, as the log shows them.
-	static List<string> Requests(System.Action action)
+	// The requests to paths under that one that went out while the action ran, as the log shows them (the town's polling
+	// goes on meanwhile).
+	static List<string> Requests(string path, System.Action action)
 	{
 		var requests = new List<string>();
 		Application.LogCallback logged = (message, trace, type) =>
 		{
-			if (message.StartsWith("=> "))
+			if (message.StartsWith("=> ") && message.Contains(" http://localhost:3000" + path))
 				requests.Add(message.Substring(3).Replace("http://localhost:3000", ""));
 		};
 		Application.logMessageReceived += logged;
@@ -55,7 +56,7 @@ public class ShopsTests : SceneTest
 		RunUntil(() => (items = window.GetComponentsInChildren<HarborItem>()).Length == 2, "the ship's patterns are listed");
 
 		// The sailor pattern for 4 wheat and 2 corn; the straw hat pattern for 15 crystals, after a confirmation.
-		var requests = Requests(() =>
+		var requests = Requests("/api/harbor", () =>
 		{
 			items[0].OnTap();
 			window.OnPurchaseButton();
@@ -91,7 +92,7 @@ public class ShopsTests : SceneTest
 
 		// Basket 1 is empty: of the barn's goods only the bread sells (its nail, axe and tonic do not); the user lists both
 		// breads (one more than the 1 offered) at 12 each (10 and 2 more).
-		var requests = Requests(() =>
+		var requests = Requests("/api/kiosks", () =>
 		{
 			baskets[1].OnTap();
 			var select = Shown<KioskItemSelectWindow>();
@@ -123,18 +124,43 @@ public class ShopsTests : SceneTest
 	}
 
 	[Fact]
-	public void OrderBoardShipsAnOrderAndTakesTheNextOne()
+	public void OrderBoardDeletesAnOrderAndDeliversAnother()
 	{
-		GameHarness.LoadGame();
-		var orders = GameHarness.Await(OrderModel.Bundle(Game.User));
-		var order = orders.First(o => o.Id == 1);
-		Assert.True(order.IsPossible(Game.User.Items));
+		ReadyIngame();
+		var wheat = Game.User.Items.FindByMstID(1).amount;
+		var money = Game.User.Money;
+		Tap<OrderBoardFacility>();
+		var board = Shown<OrderBoardWindow>();
+		var orders = board.GetComponentsInChildren<OrderBoardItem>(true);
+		Assert.Equal(12, orders.Length);
 
-		var next = GameHarness.Await(order.Complete());
-
-		Assert.Equal(11, next.Id);
-		Assert.Equal(order.Number, next.Number);
-		Assert.False(next.IsEnabled);
+		var requests = Requests("/api/orders", () =>
+		{
+			// Nothing picked: the truck and the dust box send nothing.
+			board.OnTruck();
+			board.OnDustBox();
+			// The second order goes to the dust box, after a confirmation; a new one takes its place.
+			var second = orders.Single(o => o.Order.Id == 2);
+			board.OnSelectItem(second);
+			board.OnDustBox();
+			Shown<ConfirmWindow>().OnOKButtonClicked();
+			RunUntil(() => second.Order.Id == 12, "the order is deleted");
+			// The first order (3 wheat) goes on the truck.
+			board.OnSelectItem(orders.Single(o => o.Order.Id == 1));
+			board.OnTruck();
+			RunUntil(() => board == null, "the order is delivered");
+			// The truck drives off with its cargo; its animation (not here) ends with its event, ShipComplete. Back, it is
+			// tapped through the board, and the order's reward is received.
+			var truck = (Truck)Object.FindObjectOfType(typeof(Truck));
+			var drive = truck.GetComponentsInChildren<Animator>().Single(a => a.name == "trunkAnimator");
+			RunUntil(() => drive.GetInteger("State") == (int)Truck.ActionStateType.Ship, "the truck drives off");
+			truck.ShipComplete();
+			Tap<OrderBoardFacility>();
+			RunUntil(() => Game.User.Money == money + 60, "the reward is received");
+		});
+		Assert.Equal(new[] { "Delete /api/orders/2", "Patch /api/orders/1/complete", "Patch /api/orders/receive" }, requests);
+		Assert.Equal(wheat - 3, Game.User.Items.FindByMstID(1).amount);
+		Assert.Empty(Exceptions);
 	}
 
 	[Fact]
@@ -151,7 +177,7 @@ public class ShopsTests : SceneTest
 		var bread = Game.User.Items.FindByMstID(4).amount;
 
 		// Basket 3 holds two breads for 40 (the server stand-in answers her kiosk's products with the one list it has).
-		var requests = Requests(() =>
+		var requests = Requests("/api/kiosks", () =>
 		{
 			baskets[3].OnTap();
 			RunUntil(() => baskets[3].Kiosk.IsSold, "the bread is bought");
@@ -173,7 +199,7 @@ public class ShopsTests : SceneTest
 		RunUntil(() => (carts = Object.FindObjectsOfType<ShoppingCartItem>()).Length == 4, "the four carts are listed");
 		var free = carts.Single(c => c.cart.Model.IsFreeCart);
 
-		var requests = Requests(() =>
+		var requests = Requests("/api/shopping_carts", () =>
 		{
 			free.OnButtonTap();
 			Shown<RentalCartWindow>().GetComponentsInChildren<RentalCartButton>()[0].OnButtonTap();
@@ -185,8 +211,7 @@ public class ShopsTests : SceneTest
 			shop.GoShopping();
 			RunUntil(() => free.cart.Model.IsShopping, "the shopper is out");
 		});
-		Assert.Equal(new[] { "Post /api/shopping_carts/free_rental", "Post /api/shopping_carts/go?cart_number=1&avatar_id=2&mst_product_id=4&amount=1" },
-			requests.Where(r => r.Contains("/shopping_carts")));
+		Assert.Equal(new[] { "Post /api/shopping_carts/free_rental", "Post /api/shopping_carts/go?cart_number=1&avatar_id=2&mst_product_id=4&amount=1" }, requests);
 		Assert.Empty(Exceptions);
 	}
 
@@ -200,7 +225,7 @@ public class ShopsTests : SceneTest
 		RunUntil(() => (products = Object.FindObjectsOfType<CrystalChargeContent>()).Length == 2, "the crystal shop lists its two products");
 
 		// The store's purchase flow ends unpaid (the billing stand-in): the game says so and credits nothing.
-		var requests = Requests(() =>
+		var requests = Requests("/api/game", () =>
 		{
 			products.Single(p => p.Product.productId == "com.example.game.crystal50").OnButtonClicked();
 			Shown<ConfirmWindow>().OnOKButtonClicked();
