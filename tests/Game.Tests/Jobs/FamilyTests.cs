@@ -26,36 +26,6 @@ public class FamilyTests
 	}
 
 	[Fact]
-	public void HesitantProposalAskedAgainEndsInAWedding()
-	{
-		GameHarness.LoadGame();
-		var proposal = Game.User.Proposals.Sent.Single(p => p.fromAvatarId == 301);
-		Assert.True(proposal.Hesitant);
-
-		Assert.True(GameHarness.Await(proposal.Retry(false)));
-		GameHarness.Await(proposal.Wedded());
-	}
-
-	[Fact]
-	public void OfferIsAcceptedAndTheMarriageLinkIssued()
-	{
-		GameHarness.LoadGame();
-		var daphne = Game.User.Avatars.FindByID(301);
-		var offer = Game.User.Proposals.FindReceived(daphne);
-
-		GameHarness.Await(offer.Accept());
-		GameHarness.Await(Api.ProposalBlockUserApi.Block(offer.fromAvatar.user.id));
-		GameHarness.Await(daphne.ToggleMarriageActivity());
-		var url = GameHarness.Await(daphne.MarriageUrl());
-		// Who opens the link looks the avatar up by the code at its end.
-		var found = GameHarness.Await(Api.AvatarSearchApi.CodeSearch(url.Substring(url.LastIndexOf('/') + 1)));
-
-		Assert.Equal(ProposalModel.State.Accepted, offer.state);
-		Assert.True(daphne.marriageActivity);
-		Assert.Equal(daphne.id, found.id);
-	}
-
-	[Fact]
 	public void ButlerBringsAFianceAndExpandsTheHouse()
 	{
 		GameHarness.LoadGame();

@@ -29,26 +29,63 @@ public class MarriageTests : SceneTest, System.IDisposable
 	// Runs until a request that starts so ("=> Patch /api/avatars/1") has gone out; returns it.
 	string Sent(string request)
 	{
-		RunUntil(() => sent.Any(s => s.StartsWith(request)), request);
+		Until(() => sent.Any(s => s.StartsWith(request)), request);
 		return sent.Last(s => s.StartsWith(request));
 	}
 
-	static T Open<T>() where T : Object
+	// The tips that the first time of a step shows, closed once each (a window stays open while its backdrop fades).
+	readonly HashSet<SupplementTutorialWindow> tipsClosed = new HashSet<SupplementTutorialWindow>();
+
+	void CloseTips()
+	{
+		foreach (var tip in Object.FindObjectsOfType<SupplementTutorialWindow>().Where(w => w.IsOpen && !w.IsAnimating && tipsClosed.Add(w)))
+			tip.OnCloseButtonClicked();
+	}
+
+	// The windows that the test has used (a window closed stays a while, hidden or fading, then is destroyed).
+	readonly HashSet<Component> used = new HashSet<Component>();
+
+	// The last opened of its class that is open and not used yet, once the tips are closed.
+	T Open<T>(string prefab = null) where T : Component
 	{
 		T found = null;
-		RunUntil(() => (found = Object.FindObjectsOfType<T>().LastOrDefault()) != null, typeof(T).Name + " is open");
+		Until(() =>
+		{
+			CloseTips();
+			found = Object.FindObjectsOfType<T>().LastOrDefault(c => c.gameObject.activeInHierarchy && !used.Contains(c) && (prefab == null || c.name == prefab + "(Clone)"));
+			return found != null && !(found is BaseUI && ((BaseUI)(Component)found).IsAnimating) && used.Add(found);
+		}, (prefab ?? typeof(T).Name) + " is open");
 		return found;
 	}
 
+	// RunUntil, its failure telling the windows open and the exceptions logged.
+	void Until(System.Func<bool> done, string what)
+	{
+		try {
+			RunUntil(done, what);
+		} catch (Xunit.Sdk.XunitException e) {
+			throw new Xunit.Sdk.XunitException(e.Message + " [" + string.Join("; ", Object.FindObjectsOfType<BaseUI>()
+				.Where(w => w.gameObject.activeInHierarchy).Select(w => w.name)) + "] " + string.Join("\n", Exceptions));
+		}
+	}
+
+	// A cut-in tapped away once it has played (for a second: a tap before that is dropped).
+	void Dismiss(string cutin)
+	{
+		var window = Open<CutinAvatarWindow>(cutin);
+		var shown = Time.time;
+		RunUntil(() => Time.time > shown + 1, cutin + " has played");
+		window.Close();
+	}
+
 	// The house tapped, the tips of its first visit closed, and the member of that name picked from its list.
-	static AvatarWidgetView OpenMember(string name)
+	AvatarWidgetView OpenMember(string name)
 	{
 		SingletonBehaviour<FacilityManager>.Instance.MyHouse.OnTap(true);
 		AvatarListItem member = null;
 		RunUntil(() =>
 		{
-			foreach (var tip in Object.FindObjectsOfType<SupplementTutorialWindow>().Where(w => w.IsOpen && !w.IsAnimating))
-				tip.OnCloseButtonClicked();
+			CloseTips();
 			member = Object.FindObjectsOfType<AvatarListItem>().FirstOrDefault(i => i.GetComponentsInChildren<UILabel>().Any(l => l.text == name));
 			return member != null;
 		}, "the house lists " + name);
@@ -95,15 +132,15 @@ public class MarriageTests : SceneTest, System.IDisposable
 		Assert.Empty(Exceptions);
 	}
 
-	// The church tapped, the tips of its first visit closed, and the row of the member of that name.
-	static T ChurchRow<T>(string name) where T : ChurchContentBase
+	// The church tapped (unless its window is open), the tips closed, and the row of the member of that name.
+	T ChurchRow<T>(string name) where T : ChurchContentBase
 	{
-		SingletonBehaviour<FacilityManager>.Instance.Find<ChurchFacility>().OnTap(true);
+		if (!Object.FindObjectsOfType<ChurchView>().Any(v => v.gameObject.activeInHierarchy))
+			SingletonBehaviour<FacilityManager>.Instance.Find<ChurchFacility>().OnTap(true);
 		T row = null;
 		RunUntil(() =>
 		{
-			foreach (var tip in Object.FindObjectsOfType<SupplementTutorialWindow>().Where(w => w.IsOpen && !w.IsAnimating))
-				tip.OnCloseButtonClicked();
+			CloseTips();
 			row = Object.FindObjectsOfType<T>().FirstOrDefault(r => r.avatarModel != null && r.avatarModel.name == name);
 			return row != null;
 		}, "the church lists " + name);
@@ -132,6 +169,86 @@ public class MarriageTests : SceneTest, System.IDisposable
 		Open<ProposeRequestSuccessWindow>().Close();
 		ChurchApproaching approaching = null;
 		RunUntil(() => (approaching = Object.FindObjectsOfType<ChurchApproaching>().FirstOrDefault(r => r.avatarModel.name == "Edmund")) != null, "Edmund's row is approaching");
+		Assert.Empty(Exceptions);
+	}
+
+	[Fact]
+	public void ProposalsAreFollowedUpAtChurch()
+	{
+		ReadyIngame();
+		// Hal gives up his proposal without paying: it costs him a point of charm.
+		var hal = Game.User.Avatars.FindByID(312);
+		var charm = hal.ability.charm;
+		ChurchRow<ChurchApproaching>("Hal").OnApproachingButton();
+		Open<ProposeApproachWindow>().OnOKButtonClicked();
+		Open<ProposeCancelWindow>().OnCancelButton();
+		Sent("=> Delete /api/avatars/312/sent_proposal/cancel");
+		RunUntil(() => hal.ability.charm == charm - 1, "Hal's charm drops");
+
+		// Gwen's partner hesitates: a ring given, he is asked again and says no: her heart broken, she is cheered up.
+		ChurchRow<ChurchApproaching>("Gwen").OnApproachingButton();
+		Open<ProposeApproachWindow>().OnOKButtonClicked();
+		Open<ChurchSelectRingWindow>().OnRingButton();
+		Open<ProposeApproachWindow>().OnOKButtonClicked();
+		Sent("=> Patch /api/avatars/311/sent_proposal/retry");
+		Dismiss("CutinProposeFail");
+		ChurchNotApproach heartBroken = null;
+		RunUntil(() => (heartBroken = Object.FindObjectsOfType<ChurchNotApproach>().FirstOrDefault(r => r.avatarModel.name == "Gwen")) != null, "Gwen's heart is broken");
+		var exp = Game.User.ExpPoint;
+		heartBroken.OnHeartBrokenButton();
+		Sent("=> Delete /api/avatars/311/sent_proposal/cheer_up");
+		RunUntil(() => Game.User.ExpPoint == exp + 10, "the cheering up brings exp");
+
+		// Daphne's partner hesitates as well, and says yes: the wedding's cut-ins play, her husband joins the family.
+		ChurchRow<ChurchApproaching>("Daphne").OnApproachingButton();
+		Open<ProposeApproachWindow>().OnOKButtonClicked();
+		Open<ChurchSelectRingWindow>().OnRingButton();
+		Open<ProposeApproachWindow>().OnOKButtonClicked();
+		Sent("=> Patch /api/avatars/301/sent_proposal/retry");
+		Dismiss("CutinProposeSuccess");
+		Dismiss("CutinMarriage");
+		var daphne = Game.User.Avatars.FindByID(301);
+		RunUntil(() => daphne.spouseId == 351 && Game.User.Avatars.FindByID(351) != null, "Daphne's husband joins");
+		Assert.Empty(Exceptions);
+	}
+
+	// The offer of the avatar of that name in the list of offers.
+	OfferAvatarItem Offer(string name)
+	{
+		OfferAvatarItem offer = null;
+		RunUntil(() => (offer = Object.FindObjectsOfType<OfferAvatarItem>().FirstOrDefault(o => o.GetComponentsInChildren<UILabel>().Any(l => l.text == name))) != null, "the offers list " + name);
+		return offer;
+	}
+
+	[Fact]
+	public void OffersAreAnsweredFromTheMarriageMenu()
+	{
+		ReadyIngame();
+		var daphne = Game.User.Avatars.FindByID(301);
+		OpenMember("Daphne");
+		Open<AvatarOperationMyHouseWidget>().OnMarriageButtonClick();
+		// She looks for a partner, and her marriage link's picture shows her skills.
+		var menu = Open<AvatarMarriageMenuView>();
+		menu.OnMarriageActivityButtonClick();
+		Sent("=> Patch /api/avatars/301/marriage_activation");
+		RunUntil(() => daphne.marriageActivity, "her marriage activity is on");
+		menu.OnCopyURLButtonClick();
+		Sent("=> Get /api/avatars/301/marriage_url");
+		var picture = Open<MarriagePictureConfirmWindow>();
+		Assert.Equal(9, picture.GetComponentsInChildren<MarriagePictureSkillItem>().Length);
+		picture.Close();
+
+		// Her offers: Felix's is refused, Gideon's (listed as the refusal reloads them) accepted: she marries into his family.
+		menu.OnMarriageOfferButtonClick();
+		Sent("=> Get /api/avatars/301/received_proposals/friends");
+		Offer("Felix").OnRefuseButton();
+		Open<ProposeRejectWindow>().OnOKButtonClicked();
+		Sent("=> Patch /api/avatars/301/received_proposals/reject");
+		Offer("Gideon").OnAcceptButton();
+		Open<ConfirmWindow>("ProposeAcceptWindow").OnOKButtonClicked();
+		Assert.Contains("from_avatar_id=353", Sent("=> Patch /api/avatars/301/received_proposals/accept"));
+		Dismiss("CutinMarry");
+		RunUntil(() => Game.User.Avatars.FindByID(301) == null, "Daphne leaves the family");
 		Assert.Empty(Exceptions);
 	}
 }
