@@ -247,7 +247,7 @@ namespace BestHTTP
 
 		HttpRequestMessage BuildMessage()
 		{
-			var message = new HttpRequestMessage(new HttpMethod(methodType.ToString().ToUpperInvariant()), uri);
+			var message = new HttpRequestMessage(new HttpMethod(methodType.ToString().ToUpperInvariant()), HTTPManager.Route(uri));
 			message.Headers.ConnectionClose = !HTTPManager.KeepAliveDefaultValue;
 			if (methodType != HTTPMethods.Get && methodType != HTTPMethods.Head)
 			{
@@ -256,6 +256,13 @@ namespace BestHTTP
 				{
 					message.Content.Headers.TryAddWithoutValidation("Content-Type", formContentType);
 				}
+			}
+			else if (formData != null && formData.Length > 0)
+			{
+				// BestHTTP sends a GET's form fields as its body, which HttpClient refuses: they go in the query instead.
+				var query = new UriBuilder(message.RequestUri);
+				query.Query = (query.Query.Length > 1 ? query.Query.Substring(1) + "&" : "") + Encoding.UTF8.GetString(formData);
+				message.RequestUri = query.Uri;
 			}
 			foreach (var h in headers)
 			{
