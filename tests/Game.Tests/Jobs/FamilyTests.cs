@@ -7,25 +7,6 @@ using Xunit;
 public class FamilyTests
 {
 	[Fact]
-	public void MemberChangesIntoStockedClothesAndDonatesSome()
-	{
-		GameHarness.LoadGame();
-		var avatar = Game.User.Avatars.FindByID(1);
-		var costumes = Game.User.Costumes;
-		var worn = avatar.costume.Mst;
-		var workClothes = Game.Mst.Costumes.FetchById(3);
-		var plain = Game.Mst.CostumeColors.FetchById(1);
-
-		GameHarness.Await(costumes.Reload());
-		GameHarness.Await(costumes.ChangeCostume(avatar, workClothes, plain));
-		var donation = GameHarness.Await(CostumeDonationModel.Donate(workClothes.Id, plain.Id, 1));
-
-		Assert.Equal(1, costumes.AmountOfColor(workClothes, plain));
-		Assert.Equal(2, costumes.AmountOfColor(worn, plain));
-		Assert.NotNull(donation.id);
-	}
-
-	[Fact]
 	public void ButlerBringsAFianceAndExpandsTheHouse()
 	{
 		GameHarness.LoadGame();

@@ -251,4 +251,36 @@ public class MarriageTests : SceneTest, System.IDisposable
 		RunUntil(() => Game.User.Avatars.FindByID(301) == null, "Daphne leaves the family");
 		Assert.Empty(Exceptions);
 	}
+
+	[Fact]
+	public void MemberChangesClothesAndSomeAreDonated()
+	{
+		ReadyIngame();
+		// Arthur's clothes: his own and work clothes are listed; the work clothes in their one colour are decided.
+		var arthur = Game.User.Avatars.FindByID(1);
+		OpenMember("Arthur");
+		Open<AvatarOperationMyHouseWidget>().OnChangeClothesButtonClick();
+		var clothes = Open<ChangeClothesView>();
+		ChangeClothesItem[] items = null;
+		Until(() => (items = Object.FindObjectsOfType<ChangeClothesItem>().Where(i => i.CostumeItem != null).ToArray()).Length == 2, "his clothes are listed");
+		clothes.OnTapItem(items.Single(i => i.CostumeItem.MstCostume.Id == 3));
+		Open<CostumeColorPickerItem>().OnTap();
+		clothes.OnDecidedButton();
+		Assert.Contains("mst_costume_id=3", Sent("=> Patch /api/costumes/change"));
+		RunUntil(() => arthur.costume.Mst.Id == 3, "Arthur wears work clothes");
+
+		// The costume donation in the town: one of the work clothes is given for exp.
+		Object.FindObjectsOfType<CostumeDonation>().Single().OnTap(true);
+		var donation = Open<CostumeDonationView>();
+		var exp = Game.User.ExpPoint;
+		Until(() => Object.FindObjectsOfType<CostumeDonationListItem>().Any(i => i.CostumeItemModel != null), "the clothes to give are listed");
+		Object.FindObjectsOfType<CostumeDonationListItem>().Single(i => i.CostumeItemModel != null && i.CostumeItemModel.MstCostume.Id == 3).OnTap();
+		Open<CostumeColorPickerItem>().OnTap();
+		donation.OnMinusButtonClicked(0);
+		donation.OnDonateButtonClicked();
+		Open<CostumeDonationConfirmWindow>().OnOKButton();
+		Assert.Contains("amount=1", Sent("=> Post /api/costume_donations"));
+		RunUntil(() => Game.User.ExpPoint == exp + 1, "the gift brings exp");
+		Assert.Empty(Exceptions);
+	}
 }
