@@ -22,28 +22,6 @@ public class FamilyTests
 	}
 
 	[Fact]
-	public void FriendBroughtOnScheduleMarriesTheMember()
-	{
-		GameHarness.LoadGame();
-		var daphne = Game.User.Avatars.FindByID(301);
-		// The schedule the boot brought for her, come due.
-		var schedule = new NpcSpouseScheduleModel(new Data.NpcSpouseSchedule { id = 301, avatarId = 301, visibleAt = GameTime.Now });
-		Game.User.NpcSpouseSchedules.Add(schedule);
-
-		// The scheduler shows a schedule once it comes due and queues the next one the server gives.
-		new UnityEngine.GameObject("NpcSpouseScheduler").AddComponent<NpcSpouseScheduler>();
-		NpcSpouseScheduler.Activate();
-		GameHarness.RunUntil(() => Game.User.NpcSpouseSchedules.Count == 2);
-		var next = Game.User.NpcSpouseSchedules.Last();
-		var candidates = GameHarness.Await(schedule.Candidates());
-		var spouse = GameHarness.Await(schedule.Propose(candidates.First()));
-
-		Assert.True(schedule.IsVisible && schedule.IsCompleted);
-		Assert.Equal(daphne.id, next.AvatarId);
-		Assert.Equal(daphne.id, spouse.spouseId);
-	}
-
-	[Fact]
 	public void CoupleHasABaby()
 	{
 		GameHarness.LoadGame();

@@ -177,12 +177,12 @@ public class MarriageTests : SceneTest, System.IDisposable
 	{
 		ReadyIngame();
 		// Hal gives up his proposal without paying: it costs him a point of charm.
-		var hal = Game.User.Avatars.FindByID(312);
+		var hal = Game.User.Avatars.FindByID(322);
 		var charm = hal.ability.charm;
 		ChurchRow<ChurchApproaching>("Hal").OnApproachingButton();
 		Open<ProposeApproachWindow>().OnOKButtonClicked();
 		Open<ProposeCancelWindow>().OnCancelButton();
-		Sent("=> Delete /api/avatars/312/sent_proposal/cancel");
+		Sent("=> Delete /api/avatars/322/sent_proposal/cancel");
 		RunUntil(() => hal.ability.charm == charm - 1, "Hal's charm drops");
 
 		// Gwen's partner hesitates: a ring given, he is asked again and says no: her heart broken, she is cheered up.
@@ -190,13 +190,13 @@ public class MarriageTests : SceneTest, System.IDisposable
 		Open<ProposeApproachWindow>().OnOKButtonClicked();
 		Open<ChurchSelectRingWindow>().OnRingButton();
 		Open<ProposeApproachWindow>().OnOKButtonClicked();
-		Sent("=> Patch /api/avatars/311/sent_proposal/retry");
+		Sent("=> Patch /api/avatars/321/sent_proposal/retry");
 		Dismiss("CutinProposeFail");
 		ChurchNotApproach heartBroken = null;
 		RunUntil(() => (heartBroken = Object.FindObjectsOfType<ChurchNotApproach>().FirstOrDefault(r => r.avatarModel.name == "Gwen")) != null, "Gwen's heart is broken");
 		var exp = Game.User.ExpPoint;
 		heartBroken.OnHeartBrokenButton();
-		Sent("=> Delete /api/avatars/311/sent_proposal/cheer_up");
+		Sent("=> Delete /api/avatars/321/sent_proposal/cheer_up");
 		RunUntil(() => Game.User.ExpPoint == exp + 10, "the cheering up brings exp");
 
 		// Daphne's partner hesitates as well, and says yes: the wedding's cut-ins play, her husband joins the family.
@@ -281,6 +281,28 @@ public class MarriageTests : SceneTest, System.IDisposable
 		Open<CostumeDonationConfirmWindow>().OnOKButton();
 		Assert.Contains("amount=1", Sent("=> Post /api/costume_donations"));
 		RunUntil(() => Game.User.ExpPoint == exp + 1, "the gift brings exp");
+		Assert.Empty(Exceptions);
+	}
+
+	[Fact]
+	public void FriendBroughtOnScheduleMarriesTheMember()
+	{
+		ReadyIngame();
+		// Daphne's schedule has come due: a friend is brought, Quentin picked and proposed to with the plain ring.
+		var daphne = Game.User.Avatars.FindByID(301);
+		OpenMember("Daphne");
+		Open<AvatarOperationMyHouseWidget>().OnBringFriendButtonClick();
+		Open<AvatarConfirmWindow>().OnOKButtonClicked();
+		Sent("=> Get /api/npc_spouse_schedules/301/candidates");
+		BringFriendItem quentin = null;
+		Until(() => (quentin = Object.FindObjectsOfType<BringFriendItem>().FirstOrDefault(i => i.GetComponentsInChildren<UILabel>().Any(l => l.text == "Quentin"))) != null, "Quentin is a candidate");
+		quentin.OnProposalButton();
+		Open<ProposeApproachWindow>().OnOKButtonClicked();
+		Open<SelectRingWindow>().OnRingButton();
+		Sent("=> Post /api/npc_spouse_schedules/301/propose");
+		Dismiss("CutinProposeSuccess");
+		Dismiss("CutinMarriage");
+		RunUntil(() => daphne.spouseId == 312 && Game.User.Avatars.FindByID(312) != null, "Quentin joins the family");
 		Assert.Empty(Exceptions);
 	}
 }
