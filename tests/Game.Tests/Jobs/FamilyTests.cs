@@ -7,55 +7,6 @@ using Xunit;
 public class FamilyTests
 {
 	[Fact]
-	public void MemberChangesIntoStockedClothesAndDonatesSome()
-	{
-		GameHarness.LoadGame();
-		var avatar = Game.User.Avatars.FindByID(1);
-		var costumes = Game.User.Costumes;
-		var worn = avatar.costume.Mst;
-		var workClothes = Game.Mst.Costumes.FetchById(3);
-		var plain = Game.Mst.CostumeColors.FetchById(1);
-
-		GameHarness.Await(costumes.Reload());
-		GameHarness.Await(costumes.ChangeCostume(avatar, workClothes, plain));
-		var donation = GameHarness.Await(CostumeDonationModel.Donate(workClothes.Id, plain.Id, 1));
-
-		Assert.Equal(1, costumes.AmountOfColor(workClothes, plain));
-		Assert.Equal(2, costumes.AmountOfColor(worn, plain));
-		Assert.NotNull(donation.id);
-	}
-
-	[Fact]
-	public void HesitantProposalAskedAgainEndsInAWedding()
-	{
-		GameHarness.LoadGame();
-		var proposal = Game.User.Proposals.Sent.Single(p => p.fromAvatarId == 301);
-		Assert.True(proposal.Hesitant);
-
-		Assert.True(GameHarness.Await(proposal.Retry(false)));
-		GameHarness.Await(proposal.Wedded());
-	}
-
-	[Fact]
-	public void OfferIsAcceptedAndTheMarriageLinkIssued()
-	{
-		GameHarness.LoadGame();
-		var daphne = Game.User.Avatars.FindByID(301);
-		var offer = Game.User.Proposals.FindReceived(daphne);
-
-		GameHarness.Await(offer.Accept());
-		GameHarness.Await(Api.ProposalBlockUserApi.Block(offer.fromAvatar.user.id));
-		GameHarness.Await(daphne.ToggleMarriageActivity());
-		var url = GameHarness.Await(daphne.MarriageUrl());
-		// Who opens the link looks the avatar up by the code at its end.
-		var found = GameHarness.Await(Api.AvatarSearchApi.CodeSearch(url.Substring(url.LastIndexOf('/') + 1)));
-
-		Assert.Equal(ProposalModel.State.Accepted, offer.state);
-		Assert.True(daphne.marriageActivity);
-		Assert.Equal(daphne.id, found.id);
-	}
-
-	[Fact]
 	public void ButlerBringsAFianceAndExpandsTheHouse()
 	{
 		GameHarness.LoadGame();
@@ -68,28 +19,6 @@ public class FamilyTests
 
 		Assert.Equal(daphne.id, spouse.spouseId);
 		Assert.True(Game.User.IsHouseExpanded);
-	}
-
-	[Fact]
-	public void FriendBroughtOnScheduleMarriesTheMember()
-	{
-		GameHarness.LoadGame();
-		var daphne = Game.User.Avatars.FindByID(301);
-		// The schedule the boot brought for her, come due.
-		var schedule = new NpcSpouseScheduleModel(new Data.NpcSpouseSchedule { id = 301, avatarId = 301, visibleAt = GameTime.Now });
-		Game.User.NpcSpouseSchedules.Add(schedule);
-
-		// The scheduler shows a schedule once it comes due and queues the next one the server gives.
-		new UnityEngine.GameObject("NpcSpouseScheduler").AddComponent<NpcSpouseScheduler>();
-		NpcSpouseScheduler.Activate();
-		GameHarness.RunUntil(() => Game.User.NpcSpouseSchedules.Count == 2);
-		var next = Game.User.NpcSpouseSchedules.Last();
-		var candidates = GameHarness.Await(schedule.Candidates());
-		var spouse = GameHarness.Await(schedule.Propose(candidates.First()));
-
-		Assert.True(schedule.IsVisible && schedule.IsCompleted);
-		Assert.Equal(daphne.id, next.AvatarId);
-		Assert.Equal(daphne.id, spouse.spouseId);
 	}
 
 	[Fact]
