@@ -94,8 +94,10 @@ namespace UnityEngine
 		public void Play(string stateName) { Play(stateName, -1, float.NegativeInfinity); }
 		public void Play(string stateName, int layer) { Play(stateName, layer, float.NegativeInfinity); }
 
+		// A null name names no state: nothing plays (Unity warns that the state could not be found).
 		public void Play(string stateName, int layer, float normalizedTime)
 		{
+			if (stateName == null) return;
 			string full = stateName.Contains(".") ? stateName : "Base Layer." + stateName;
 			string shortName = full.Substring(full.LastIndexOf('.') + 1);
 			Enter(StringToHash(full), StringToHash(shortName), normalizedTime);

@@ -67,6 +67,71 @@ public class RewardsTests : JobSceneTest
 		Assert.Equal("https://example.com/town/share", opened);
 		Assert.Empty(Exceptions);
 	}
+
+	[Fact]
+	public void RouletteSaleIsPlayedAndItsPrizeCredited()
+	{
+		ReadyIngame();
+		var crystal = Game.User.Crystal;
+		var planks = Game.User.Items.AmountOfItem(11);
+		SingletonBehaviour<FarmRoot>.Instance.GetComponentInChildren<Roulette>().OnTap(true);
+		RouletteSaleSelectWindow sale = null;
+		RunUntil(() => CloseTips() && (sale = Object.FindObjectsOfType<RouletteSaleSelectWindow>().FirstOrDefault(w => w.IsOpen && !w.IsAnimating)) != null, "the sale is offered");
+		sale.OnBuySinglePlay();
+		Shown<UseDiamondWindow>().OnOKButtonClicked();
+		// The wheel stops at the prize the server drew (wheel index 2, a plank), whose result the user closes.
+		Shown<RouletteResultView>().OnClick();
+		RunUntil(() => Game.User.Items.AmountOfItem(11) == planks + 1, "the prize is credited");
+		Assert.Equal(1, Sent("Post /api/roulette/play"));
+		Assert.Equal(crystal - 10, Game.User.Crystal);
+		Assert.Equal(30, Game.User.GetRoulettePrice(OprRoulette.ActiveCrystalRoulettes.Single()));
+		Assert.Empty(Exceptions);
+	}
+
+	[Fact]
+	public void SlotMachineIsPlayedAndItsPrizeCredited()
+	{
+		ReadyIngame();
+		var crystal = Game.User.Crystal;
+		var patterns = Game.User.Items.AmountOfItem(501);
+		var slot = SingletonBehaviour<FarmRoot>.Instance.GetComponentInChildren<SlotMachine>();
+		RunUntil(() => Field<SlotMachineModel>(slot, "model") != null, "the slot machine is ready");
+		slot.OnTap(true);
+		SlotMachineView view = null;
+		RunUntil(() => CloseTips() && (view = Find<SlotMachineView>()) != null && view.IsOpen && !view.IsAnimating, "the slot machine's window is open");
+		view.OnUseCrystalStartButton();
+		Shown<UseDiamondWindow>().OnOKButtonClicked();
+		// The reels stop at the prize the server drew (prize 2, a sailor dress pattern), whose result the user closes.
+		Shown<SlotMachineResultView>().OnClick();
+		RunUntil(() => Game.User.Items.AmountOfItem(501) == patterns + 1, "the prize is credited");
+		Assert.Equal(1, Sent("Post /api/slot_machine/play"));
+		Assert.Equal(crystal - 5, Game.User.Crystal);
+		Assert.Empty(Exceptions);
+	}
+
+	[Fact]
+	public void LuckyBagIsDrawnAndItsCostumesCredited()
+	{
+		ReadyIngame();
+		var crystal = Game.User.Crystal;
+		var workClothes = Game.Mst.Costumes.Single(c => c.Name == "Work clothes");
+		var owned = Game.User.Costumes.AmountOfColor(workClothes, workClothes.Colors.First());
+		SingletonBehaviour<FarmRoot>.Instance.GetComponentInChildren<LuckyBagShop>().OnTap(true);
+		LuckyBagItem bag = null;
+		RunUntil(() => CloseTips() && (bag = Find<LuckyBagItem>()) != null && Find<LuckyBagWindow>().IsOpen, "the lucky bags are shown");
+		bag.OnBuy();
+		Shown<UseDiamondWindow>().OnOKButtonClicked();
+		// The cut-in shows the draws one by one; the user skips to all of them and closes it.
+		var cutin = Shown<CutinLuckyBagWindow>();
+		RunUntil(() => Field<UIButton>(cutin, "tapButton").isEnabled && !SingletonBehaviour<UIManager>.Instance.IsLocked, "the draws are ready to show");
+		cutin.OnTap();
+		cutin.OnSkipAllResult();
+		cutin.OnCloseButtonClicked();
+		RunUntil(() => Game.User.Costumes.AmountOfColor(workClothes, workClothes.Colors.First()) == owned + 1, "the costumes are credited");
+		Assert.Equal(1, Sent("Post /api/lucky_bags/draw"));
+		Assert.Equal(crystal - 20, Game.User.Crystal);
+		Assert.Empty(Exceptions);
+	}
 }
 
 /// <summary>Jobs 51, 54 and 55 at their model step (51 and 55 until their tests from the entry stand).</summary>
@@ -99,46 +164,5 @@ public class RewardsModelTests
 		Assert.True(reward.IsReceived);
 		Assert.True(reward.IsCrystalReward);
 		Assert.Equal(2, reward.CrystalAmount);
-	}
-
-	[Fact]
-	public void RoulettePlayLandsOnAPrizeAndUsesUpTheSale()
-	{
-		GameHarness.LoadGame();
-		var roulette = OprRoulette.ActiveCrystalRoulettes.Single();
-		Assert.Equal(10, Game.User.GetRoulettePrice(roulette));
-
-		var results = GameHarness.Await(roulette.Play());
-		// The roulette's view marks the sale played once it takes the fee (RouletteView.ConsumeFee).
-		Game.User.PlayRouletteSale(roulette);
-
-		var prize = roulette.roulettePrizes.Single(p => p.wheelIndex == results.Single().wheelIndex);
-		Assert.Equal("Plank", prize.MstItem.Name);
-		Assert.Equal(30, Game.User.GetRoulettePrice(roulette));
-	}
-
-	[Fact]
-	public void SlotMachinePlayTakesAPrize()
-	{
-		GameHarness.LoadGame();
-		var slot = GameHarness.Await(SlotMachineModel.Current());
-		Assert.Same(Game.Evt.slotMachine, slot.Evt);
-
-		var prizeId = GameHarness.Await(slot.Play());
-
-		Assert.DoesNotContain(prizeId, slot.RemainPrizeIds);
-		Assert.True(slot.ExistsPrize);
-	}
-
-	[Fact]
-	public void LuckyBagDrawsCostumes()
-	{
-		GameHarness.LoadGame();
-		var bag = Game.Evt.luckyBagSale.luckyBags.First();
-
-		var result = GameHarness.Await(Model.LuckyBagResultModel.Draw(bag));
-
-		Assert.Equal(bag.amount, result.Count);
-		Assert.Equal("Work clothes", result[0].MstCostume.Name);
 	}
 }
