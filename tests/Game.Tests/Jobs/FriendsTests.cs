@@ -117,7 +117,7 @@ public class FriendsTests : JobSceneTest
 		toggle.value = true;
 		FriendAvatarItem friend = null;
 		RunUntil(() => Find<PagerItem>() != null
-			&& (friend = Object.FindObjectsOfType<FriendAvatarItem>().FirstOrDefault(i => Field<FriendModel>(i, "friendModel") != null)) != null,
+			&& (friend = Object.FindObjectsOfType<FriendAvatarItem>().FirstOrDefault(i => Field<FriendModel>(i, "friendModel")?.User.Nickname == "Cedric")) != null,
 			"the game friends are shown");
 		friend.OnDeleteButton();
 		Shown<CommonIconConfirmWindow>().OnOKButtonClicked();
@@ -148,26 +148,51 @@ public class FriendsTests : JobSceneTest
 		Assert.Equal(2, Sent("Get /api/rankings/own"));
 		Assert.Empty(Exceptions);
 	}
+
+	[Fact]
+	public void FriendsTownIsVisitedBookmarkedAndLeft()
+	{
+		var home = ReadyIngame();
+		var head = Game.User.Avatars.FamilyHead;
+		home.IngameUIRoot.IngamePanel.Menu.OnFriendButtonClicked();
+		RunUntil(() => CloseTips() && Find<FriendInventoryItem>() != null, "the friend list is shown");
+		var toggle = Field<UIToggle>(Single<FriendListView>(), "tugutomoToggle");
+		toggle.onChange.Add(new EventDelegate(Single<FriendListView>(), "OnTugutomoButton"));
+		toggle.value = true;
+		FriendAvatarItem beatrice = null;
+		RunUntil(() => (beatrice = Object.FindObjectsOfType<FriendAvatarItem>()
+			.FirstOrDefault(i => Field<FriendModel>(i, "friendModel")?.User.Nickname == "Beatrice")) != null, "the game friends are shown");
+
+		// Her visit button: the user picks who goes (the family head) from the avatar choice.
+		beatrice.OnGotoOtherButton();
+		var choice = Shown<AvatarSelectWindow>();
+		AvatarSelectItem item = null;
+		RunUntil(() => (item = Object.FindObjectsOfType<AvatarSelectItem>().FirstOrDefault(i => i.avatar == head)) != null, "the family is listed");
+		item.OnTap();
+		choice.OnDecideButton();
+		RunUntil(() => IngameController.Instance != home && IngameController.Instance != null && IngameController.Instance.Loaded
+			&& !SceneContext.IsHome, "Beatrice's town is loaded", 60);
+		Assert.Equal("Beatrice", IngameController.Instance.User.Nickname);
+		Assert.Same(head, SceneContext.visitingAvatar);
+		Assert.Equal(1, Sent("Get /api/neighbor/visit?user_id=2"));
+
+		// The tips of a first visit read, her town bookmarked by the toggle in her status, then home again.
+		RunUntil(() => CloseTips() && Sent("Post /api/supplemental_tutorials?category=" + (int)SupplementalTutorialModel.Categories.GotoNeighbor) == 1, "the visit's tips are read");
+		var bookmark = Field<UIToggle>(Field<FriendStatusWidget>(IngameController.Instance.IngameUIRoot.IngamePanel, "friendStatus"), "bookmarkToggle");
+		bookmark.value = false;
+		RunUntil(() => ((NeighborUserModel)IngameController.Instance.User).IsBookmark, "her town is bookmarked");
+		Assert.Equal(1, Sent("Post /api/bookmarks"));
+		var visit = IngameController.Instance;
+		visit.IngameUIRoot.IngamePanel.OnHomeButtonClicked();
+		RunUntil(() => IngameController.Instance != visit && IngameController.Instance != null && IngameController.Instance.Loaded
+			&& SceneContext.IsHome && Game.User.popularity.visitorCount == 1, "home again", 60);
+		Assert.Empty(Exceptions);
+	}
 }
 
-/// <summary>Jobs 48-50 at their model step, until their tests from the entry stand.</summary>
+/// <summary>Job 49 at its model step, until its test from the entry stands.</summary>
 public class FriendsModelTests
 {
-	[Fact]
-	public void VisitedTownIsLoadedAndBookmarked()
-	{
-		GameHarness.LoadGame();
-		var bundle = GameHarness.Await(Api.NeighborApi.Visit(2, SceneContext.Type.Friend, true).Select(d => new Model.NeighborBundle(d, Game.Mst)));
-		var neighbor = bundle.User;
-		Assert.Equal("Beatrice", neighbor.Nickname);
-		Assert.True(neighbor.IsFriend);
-		Assert.NotEmpty(neighbor.Facilities);
-
-		var bookmark = GameHarness.Await(neighbor.CreateBookmark());
-
-		Assert.Equal(neighbor.Id, bookmark.User.Id);
-	}
-
 	[Fact]
 	public void NearbyMatchingFindsAPlayer()
 	{
