@@ -188,6 +188,19 @@ public class FriendsTests : JobSceneTest
 			&& SceneContext.IsHome && Game.User.popularity.visitorCount == 1, "home again", 60);
 		Assert.Empty(Exceptions);
 	}
+
+	[Fact]
+	public void NearbyMatchingWindowMeetsALostSocketWithTheGamesOwnMessage()
+	{
+		// The menu shows the button in Japanese only (IngameMenuWidget.Initialize); its handler is the tap.
+		ReadyIngame().IngameUIRoot.IngamePanel.Menu.OnLocationMatchingButtonClicked();
+		RunUntil(() => Find<LocationSearchMatchingView>() != null, "the nearby matching window is open");
+		var message = Shown<ConfirmWindow>();
+		Assert.Equal("Common.Socket.Disconnected", message.DescriptionLabel.text);
+		Assert.Equal(1, Sent("Get /api/location_matchings/socket_server_status"));
+		Assert.Equal(0, Sent("Post /api/game/client_error_report"));
+		Assert.Empty(Exceptions);
+	}
 }
 
 /// <summary>Job 49 at its model step, until its test from the entry stands.</summary>

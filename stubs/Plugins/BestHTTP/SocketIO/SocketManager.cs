@@ -189,7 +189,7 @@ namespace BestHTTP.SocketIO
 			{
 				if (!token.IsCancellationRequested)
 				{
-					HTTPManager.Log(BestHTTP.Logger.Loglevels.Exception, "SocketManager", uri + ": " + e.Message);
+					HTTPManager.Log(BestHTTP.Logger.Loglevels.Error, "SocketManager", uri + ": " + e.Message);
 					Post(id, () => Fail("error", e.Message));
 				}
 			}
