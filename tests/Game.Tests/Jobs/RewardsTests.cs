@@ -132,25 +132,36 @@ public class RewardsTests : JobSceneTest
 		Assert.Equal(crystal - 20, Game.User.Crystal);
 		Assert.Empty(Exceptions);
 	}
+
+	[Fact]
+	public void DaysLoginBonusIsClaimedOnLoadAndTheCalendarShownFromTheSettings()
+	{
+		// Today's bonus not received yet: the town's load shows the calendar and claims it (AfterLoadFlow.ShowLoginBonus).
+		using (new ServedUser(u => u["loginBonus"]["normalReceived"] = false))
+		{
+			StartScene("Ingame");
+			RunUntil(() => Find<CalendarCutinWindow>() != null, "the day's bonus is claimed", 60);
+		}
+		var axes = Game.User.Items.AmountOfItem(20);
+		Shown<CalendarCutinWindow>().OnCloseButtonClicked();
+		RunUntil(() => Game.User.Items.AmountOfItem(20) == axes + 1, "the day's axe is credited");
+		Shown<CalendarWindow>().OnCloseButtonClicked();
+		RunUntil(() => IngameController.Instance.Loaded && Game.User.popularity.visitorCount == 1, "the town is ready", 60);
+		Assert.Equal(1, Sent("Post /api/login_bonus/receive"));
+		Assert.True(Game.User.loginBonus.normalReceived);
+
+		// The calendar again from the settings: the month's days, today's received.
+		IngameController.Instance.IngameUIRoot.IngamePanel.Menu.OnSettingButtonClicked();
+		Shown<SettingView>().OnLoginBonusButtonClicked();
+		Shown<CalendarView>();
+		RunUntil(() => Object.FindObjectsOfType<CalendarItem>().Length == Game.Opr.normalLoginBonus.rewards.Count, "the month's days are shown");
+		Assert.Empty(Exceptions);
+	}
 }
 
-/// <summary>Jobs 51, 54 and 55 at their model step (51 and 55 until their tests from the entry stand).</summary>
+/// <summary>Job 54 at its model step.</summary>
 public class RewardsModelTests
 {
-	[Fact]
-	public void DailyLoginBonusIsReceived()
-	{
-		GameHarness.LoadGame();
-		var bonus = Game.User.loginBonus;
-		var count = bonus.normalLoginBonusHistories.Count;
-
-		var history = GameHarness.Await(bonus.AttendNormalLogin());
-
-		Assert.True(bonus.normalReceived);
-		Assert.Equal(count + 1, bonus.normalLoginBonusHistories.Count);
-		Assert.Equal(4, Game.Opr.normalLoginBonus.rewards.Find(r => r.id == history.oprLoginBonusRewardId).day);
-	}
-
 	[Fact]
 	public void VideoRewardIsCompletedAndReceived()
 	{
