@@ -123,9 +123,7 @@ public class UIManager : SingletonBehaviour<UIManager>
 
 	public T GenerateUI<T>(Prefab prefab) where T : BaseUI
 	{
-		// Prefab is cast through object, so this works only if the value given is a GameObject at
-		// runtime.
-		return GenerateUI<T>((GameObject)(object)prefab);
+		return GenerateUI<T>(prefab.gameObject);
 	}
 
 	public T GenerateUI<T>(GameObject prefab) where T : BaseUI

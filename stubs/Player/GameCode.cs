@@ -27,7 +27,8 @@ namespace Player
 			public bool Cast;
 		}
 
-		static readonly string[] GenericCalls = { "GetComponent", "GetComponentInChildren", "InstantiateTo", "Instantiate", "GenerateUI" };
+		static readonly string[] GenericCalls = { "GetComponent", "GetComponentInChildren", "InstantiateTo", "InstantiateClearTo", "Instantiate",
+			"GenerateUI" };
 
 		static readonly Dictionary<short, OpCode> OpCodesByValue = typeof(OpCodes).GetFields(BindingFlags.Public | BindingFlags.Static)
 			.Select(f => (OpCode)f.GetValue(null)).ToDictionary(o => o.Value);
@@ -123,6 +124,7 @@ namespace Player
 			var typeArgs = method.DeclaringType.IsGenericType ? method.DeclaringType.GetGenericArguments() : null;
 			var methodArgs = method.IsGenericMethod ? method.GetGenericArguments() : null;
 			var stack = new List<Value>();
+			var locals = new Dictionary<int, Value>();
 			Func<Value> pop = () =>
 			{
 				if (stack.Count == 0)
@@ -145,7 +147,8 @@ namespace Player
 					if (op == OpCodes.Ldfld || op == OpCodes.Ldflda)
 						pop();
 					var field = Resolve(() => method.Module.ResolveField(token, typeArgs, methodArgs));
-					stack.Add(new Value { Field = field != null && HoldsObjects(field.FieldType) ? field : null });
+					var serialized = field != null && field.DeclaringType.Assembly == asker.Assembly && HoldsObjects(field.FieldType);
+					stack.Add(new Value { Field = serialized ? field : null });
 				}
 				else if (op == OpCodes.Call || op == OpCodes.Callvirt || op == OpCodes.Newobj)
 				{
@@ -168,14 +171,14 @@ namespace Player
 					// Util.InstantiateTo(parent, prefab) and UIManager.GenerateUI(prefab), its last.
 					var last = called.Name == "GenerateUI" || called.Name == "InstantiateTo" && called.IsStatic;
 					var source = args.Length == 0 ? new Value() : last ? args[args.Length - 1] : args[0];
-					var getterField = Getter(called);
+					var getterField = called.DeclaringType.Assembly == asker.Assembly && !PassingCalls.Contains(called.Name) ? Getter(called) : null;
 					if (getterField != null)
 						stack.Add(new Value { Field = getterField });
 					else if (called.IsGenericMethod && GenericCalls.Contains(called.Name))
 					{
 						var component = called.GetGenericArguments()[0];
 						if (source.Field != null && typeof(Component).IsAssignableFrom(component) && !component.IsAbstract
-							&& !component.ContainsGenericParameters && component.Assembly == asker.Assembly)
+							&& !component.ContainsGenericParameters)
 							Add(result, source.Field, new Ask { Asker = asker, Component = component,
 								Instantiated = source.Instantiated || !called.Name.StartsWith("GetComponent") });
 						stack.Add(new Value());
@@ -194,6 +197,13 @@ namespace Player
 						&& !cast.ContainsGenericParameters)
 						Add(result, field, new Ask { Asker = asker, Component = cast, Cast = true });
 					stack.Add(value);
+				}
+				else if (Local(op, il, i) >= 0 && op.Name.StartsWith("st"))
+					locals[Local(op, il, i)] = pop();
+				else if (Local(op, il, i) >= 0)
+				{
+					Value local;
+					stack.Add(locals.TryGetValue(Local(op, il, i), out local) ? local : new Value());
 				}
 				else if (op == OpCodes.Dup)
 					stack.Add(stack.Count == 0 ? new Value() : stack[stack.Count - 1]);
@@ -214,8 +224,20 @@ namespace Player
 			}
 		}
 
-		// Calls whose result is the object they are called on, or a part of it.
-		static readonly string[] PassingCalls = { "get_gameObject", "get_transform", "get_Item" };
+		// Calls whose result is the object they are called on, or a part of it (a Prefab passed as an Object).
+		static readonly string[] PassingCalls = { "get_gameObject", "get_transform", "get_Item", "op_Implicit" };
+
+		// The local variable that the instruction (just read, its operand ending at end) stores or loads, or -1.
+		static int Local(OpCode op, byte[] il, int end)
+		{
+			if (!op.Name.StartsWith("stloc") && !op.Name.StartsWith("ldloc") || op == OpCodes.Ldloca || op == OpCodes.Ldloca_S)
+				return -1;
+			if (op.OperandType == OperandType.ShortInlineVar)
+				return il[end - 1];
+			if (op.OperandType == OperandType.InlineVar)
+				return BitConverter.ToUInt16(il, end - 2);
+			return op.Name[op.Name.Length - 1] - '0';
+		}
 
 		static int Pops(StackBehaviour behaviour)
 		{
@@ -268,10 +290,28 @@ namespace Player
 				il = body == null ? null : body.GetILAsByteArray();
 			}
 			catch (Exception) { return null; }
-			if (il == null || il.Length != 7 || il[0] != 0x02 || il[1] != 0x7B || il[6] != 0x2A)
+			// ldarg.0, ldfld, ret; in a debug build with nop, stloc.0, br.s, ldloc.0 between.
+			if (il == null)
+				return null;
+			var ops = new List<OpCode>();
+			var at = 0;
+			for (var i = 0; i < il.Length;)
+			{
+				OpCode op;
+				if (!OpCodesByValue.TryGetValue(il[i] == 0xFE && i + 1 < il.Length ? (short)(0xFE00 | il[i + 1]) : il[i], out op))
+					return null;
+				i += op.Size;
+				if (op == OpCodes.Ldfld)
+					at = i;
+				i += OperandSize(op, il, i);
+				if (op != OpCodes.Nop)
+					ops.Add(op);
+			}
+			if (!ops.SequenceEqual(new[] { OpCodes.Ldarg_0, OpCodes.Ldfld, OpCodes.Ret })
+				&& !ops.SequenceEqual(new[] { OpCodes.Ldarg_0, OpCodes.Ldfld, OpCodes.Stloc_0, OpCodes.Br_S, OpCodes.Ldloc_0, OpCodes.Ret }))
 				return null;
 			var typeArgs = method.DeclaringType.IsGenericType ? method.DeclaringType.GetGenericArguments() : null;
-			var field = Resolve(() => method.Module.ResolveField(BitConverter.ToInt32(il, 2), typeArgs, null));
+			var field = Resolve(() => method.Module.ResolveField(BitConverter.ToInt32(il, at), typeArgs, null));
 			return field != null && HoldsObjects(field.FieldType) ? field : null;
 		}
 
