@@ -123,7 +123,7 @@ public class UIManager : SingletonBehaviour<UIManager>
 
 	public T GenerateUI<T>(Prefab prefab) where T : BaseUI
 	{
-		return GenerateUI<T>(prefab.gameObject);
+		return GenerateUI<T>((GameObject)prefab);
 	}
 
 	public T GenerateUI<T>(GameObject prefab) where T : BaseUI

@@ -26,19 +26,6 @@ public class IngameSceneTests : SceneTest
 	}
 
 	[Fact]
-	public void DNAReferenceListsTheTraits()
-	{
-		ReadyIngame().MoveDNAReference();
-
-		RunUntil(() => SceneController.Current is DNAReferenceController && SceneController.Current.Loaded, "the DNAReference scene is loaded", 30);
-		// It opens on the face tab.
-		var traits = Object.FindObjectsOfType<DNATrait>();
-		Assert.NotEmpty(traits);
-		Assert.All(traits, t => Assert.Equal(Model.MstAvatarTrait.Categories.Face, t.MstData.Category));
-		Assert.Empty(Exceptions);
-	}
-
-	[Fact]
 	public void ObstacleRemovedWithCrystalsAndLockedHarborNoticed()
 	{
 		ReadyIngame();

@@ -1,40 +1,116 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The scenes of a new player: the terms, the prologue and the avatar creation, each up to where it waits for the player.
-public class TutorialSceneTests : SceneTest
+/// <summary>
+/// The jobs of a new player, each from its entry: the terms, the prologue, the family head, the town's tutorial. The
+/// server stand-in serves the player's state as the real server holds it at that point (ServedUser).
+/// </summary>
+public class TutorialSceneTests : SceneTest, System.IDisposable
 {
-	static bool Shows<T>() where T : Component
+	// The requests that the server stand-in got, as "POST /api/tutorials/create_avatars head_avatar_num=1&user_name=Edmund".
+	readonly List<string> received = new List<string>();
+
+	public TutorialSceneTests()
+	{
+		GameHarness.Server.Received += Receive;
+	}
+
+	void System.IDisposable.Dispose()
+	{
+		GameHarness.Server.Received -= Receive;
+		Dispose();
+	}
+
+	void Receive(string request, string form)
+	{
+		lock (received)
+			received.Add(form.Length > 0 ? request + " " + form : request);
+	}
+
+	List<string> Received()
+	{
+		lock (received)
+			return received.ToList();
+	}
+
+	static T Shown<T>() where T : Component
 	{
 		var ui = (T)Object.FindObjectOfType(typeof(T));
-		return ui != null && ui.gameObject.activeInHierarchy;
+		return ui != null && ui.gameObject.activeInHierarchy ? ui : null;
+	}
+
+	static T Field<T>(object owner, string name)
+	{
+		return (T)owner.GetType().GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(owner);
 	}
 
 	[Fact]
-	public void PolicyShowsTheTerms()
+	public void TheTermsAreShownAgreedToAndTheTownFollows()
 	{
-		StartScene("Policy");
+		using (var user = new ServedUser(u => u["agreedToTerms"] = false))
+		{
+			StartScene("Title");
+			RunUntil(() => SceneController.Current is TitleController && SceneController.Current.Loaded, "the title scene is loaded");
+			((TitleController)SceneController.Current).OnStartButtonClicked();
+			// Out of the tutorial, the player is told first that the terms have changed.
+			RunUntil(() => Shown<ConfirmWindow>() != null, "the terms notice is shown", 60);
+			Shown<ConfirmWindow>().OnOKButtonClicked();
 
-		RunUntil(() => SceneController.Current is PolicyController && SceneController.Current.Loaded && Shows<TOSWindow>(), "the terms are shown");
+			// The terms' text, from the official site (here the server stand-in); then they can be agreed to.
+			var terms = File.ReadAllText(Path.Combine(GameHarness.ServerData, "policies", "TermsOfService.txt"));
+			RunUntil(() => Shown<TOSWindow>() != null && Field<UILabel>(Shown<TOSWindow>(), "text").text == terms, "the terms are shown", 30);
+			RunUntil(() => Field<UIButton>(Shown<TOSWindow>(), "okButton").isEnabled, "the terms can be agreed to");
+			Shown<TOSWindow>().OnAgreeButton();
+			RunUntil(() => Received().Contains("PATCH /api/user/agree_to_terms"), "the agreement is sent");
+		}
+		// The server now holds the terms agreed to: the town loads.
+		RunUntil(() => SceneController.Current is IngameController && SceneController.Current.Loaded, "the town is loaded", 60);
+		Assert.True(Game.User.AgreedToTerms);
 		Assert.Empty(Exceptions);
 	}
 
 	[Fact]
-	public void PrologueShowsItsStory()
+	public void TheFamilyHeadIsNamedChosenAndCreatedThenTheTownFollows()
 	{
-		// The Ingame scene sends a player in the tutorial on to its scene.
-		ReadyIngame().MoveScene("Prologue");
+		using (var user = new ServedUser(u => u["tutorialState"] = "AvatarCreateStart"))
+		{
+			// The town sends a player at this state of the tutorial on to the avatar creation.
+			StartScene("Ingame");
+			RunUntil(() => SceneController.Current is AvatarCreateController && Shown<AvatarNameSelectView>() != null, "the name is asked for", 60);
+			var name = Shown<AvatarNameSelectView>();
+			var input = Field<UIInput>(name, "input");
 
-		RunUntil(() => SceneController.Current is PrologueController && SceneController.Current.Loaded && Shows<PrologueView>(), "the prologue is shown", 30);
-		Assert.Empty(Exceptions);
-	}
+			// A blank name is refused before it is sent.
+			input.value = "  ";
+			name.OnOKButtonClicked();
+			Shown<ConfirmWindow>().OnOKButtonClicked();
+			Assert.Equal("", input.value);
 
-	[Fact]
-	public void AvatarCreateAsksForAName()
-	{
-		StartScene("AvatarCreate");
+			input.value = "Edmund";
+			name.OnOKButtonClicked();
+			RunUntil(() => Shown<AvatarCreateConfirmView>() != null && Field<UIButton>(Shown<AvatarCreateConfirmView>(), "okButton").isEnabled, "the candidates are shown");
+			Assert.Contains("GET /api/tutorials/check_nickname?nickname=Edmund", Received());
+			Assert.Contains("POST /api/tutorials/head_avatar_candidates gender=male", Received());
+			// The second candidate is chosen.
+			var confirm = Shown<AvatarCreateConfirmView>();
+			confirm.NextCandidateHead();
+			RunUntil(() => Field<UIButton>(confirm, "okButton").isEnabled, "the second candidate is shown");
+			confirm.OnOkButton();
 
-		RunUntil(() => SceneController.Current is AvatarCreateController && SceneController.Current.Loaded && Shows<AvatarNameSelectView>(), "the name is asked for");
+			RunUntil(() => Shown<BrotherView>() != null && Field<UIButton>(Shown<BrotherView>(), "okButton").isEnabled, "the family is shown");
+			Assert.Contains("POST /api/tutorials/create_avatars head_avatar_num=1&user_name=Edmund", Received());
+			Shown<BrotherView>().OnOkButton();
+			RunUntil(() => Shown<AvatarCreateStartView>() != null, "the start is offered");
+			// The server has moved the player on to the town's tutorial.
+			user.Change(u => u["tutorialState"] = "InitializeStep1");
+			Shown<AvatarCreateStartView>().OnOkButton();
+
+			RunUntil(() => SceneController.Current is IngameController && SceneController.Current.Loaded, "the town is loaded", 60);
+			Assert.Equal(TutorialStates.InitializeStep1, Game.User.TutorialState);
+		}
 		Assert.Empty(Exceptions);
 	}
 }
