@@ -7,21 +7,6 @@ using Xunit;
 public class FamilyTests
 {
 	[Fact]
-	public void ButlerBringsAFianceAndExpandsTheHouse()
-	{
-		GameHarness.LoadGame();
-		var daphne = Game.User.Avatars.FindByID(301);
-
-		var candidates = GameHarness.Await(Api.AvatarFianceApi.Candidates(daphne));
-		var spouse = GameHarness.Await(Api.AvatarFianceApi.Propose(candidates.First()));
-		var option = Game.Config.HouseBonusExpansion.options.First();
-		GameHarness.Await(Game.User.HouseBonusExpand(option.category, false));
-
-		Assert.Equal(daphne.id, spouse.spouseId);
-		Assert.True(Game.User.IsHouseExpanded);
-	}
-
-	[Fact]
 	public void CoupleHasABaby()
 	{
 		GameHarness.LoadGame();

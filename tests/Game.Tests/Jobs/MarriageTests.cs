@@ -51,18 +51,17 @@ public class MarriageTests : SceneTest, System.IDisposable
 		T found = null;
 		Until(() =>
 		{
-			CloseTips();
 			found = Object.FindObjectsOfType<T>().LastOrDefault(c => c.gameObject.activeInHierarchy && !used.Contains(c) && (prefab == null || c.name == prefab + "(Clone)"));
 			return found != null && !(found is BaseUI && ((BaseUI)(Component)found).IsAnimating) && used.Add(found);
 		}, (prefab ?? typeof(T).Name) + " is open");
 		return found;
 	}
 
-	// RunUntil, its failure telling the windows open and the exceptions logged.
+	// RunUntil with the tips closed, its failure telling the windows open and the exceptions logged.
 	void Until(System.Func<bool> done, string what)
 	{
 		try {
-			RunUntil(done, what);
+			RunUntil(() => { CloseTips(); return done(); }, what);
 		} catch (Xunit.Sdk.XunitException e) {
 			throw new Xunit.Sdk.XunitException(e.Message + " [" + string.Join("; ", Object.FindObjectsOfType<BaseUI>()
 				.Where(w => w.gameObject.activeInHierarchy).Select(w => w.name)) + "] " + string.Join("\n", Exceptions));
@@ -303,6 +302,50 @@ public class MarriageTests : SceneTest, System.IDisposable
 		Dismiss("CutinProposeSuccess");
 		Dismiss("CutinMarriage");
 		RunUntil(() => daphne.spouseId == 312 && Game.User.Avatars.FindByID(312) != null, "Quentin joins the family");
+		Assert.Empty(Exceptions);
+	}
+
+	[Fact]
+	public void ButlerBringsAFianceAndExpandsTheHouse()
+	{
+		ReadyIngame();
+		// The butler tapped, his menu: the house's bonus room taken for its first, free term.
+		var butler = Object.FindObjectsOfType<TeacherButler>().Single();
+		var capacity = Game.User.HouseCapacityWithBonus;
+		butler.Control.extraTapTrigger(true, butler.Control);
+		ButlerMenuButton[] buttons = null;
+		Until(() => (buttons = Object.FindObjectsOfType<ButlerMenuButton>()).Length == 5, "the butler's menu");
+		buttons.Single(b => b.name.EndsWith("_002")).OnClick();
+		AvatarPeriodItem term = null;
+		Until(() => (term = Object.FindObjectsOfType<AvatarPeriodItem>().SingleOrDefault()) != null, "the terms are offered");
+		term.OnClicked();
+		Open<ConfirmWindow>().OnOKButtonClicked();
+		Sent("=> Patch /api/bonus_expansions/house_bonus_expand");
+		RunUntil(() => Game.User.HouseCapacityWithBonus == capacity + 2, "the house takes two more");
+
+		// Again the butler, his menu closed before, its fiancé button: Edmund picked, the butler paid, Olive proposed to.
+		Open<AvatarListWindow>().Close();
+		var menu = Object.FindObjectsOfType<ButlerMenuWindow>().Single();
+		RunUntil(() => menu == null, "the butler's menu is closed");
+		butler.Control.extraTapTrigger(true, butler.Control);
+		Until(() => (buttons = Object.FindObjectsOfType<ButlerMenuButton>().Where(b => b.gameObject.activeInHierarchy).ToArray()).Length == 5, "the butler's menu");
+		buttons.Single(b => b.name.EndsWith("_000")).OnClick();
+		AvatarSelectItem edmund = null;
+		Until(() => (edmund = Object.FindObjectsOfType<AvatarSelectItem>().FirstOrDefault(i => i.GetComponentsInChildren<UILabel>().Any(l => l.text == "Edmund"))) != null, "Edmund can be picked");
+		edmund.OnTap();
+		var select = Open<AvatarSelectWindow>();
+		select.OnDecideButton();
+		Assert.Equal(new long?[] { 401 }, ((List<AvatarModel>)typeof(AvatarSelectWindow).GetField("selectAvatars", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(select)).Select(a => (long?)a.id));
+		Open<ButlerUseCrystalWindow>().OnOKButtonClicked();
+		Sent("=> Patch /api/avatars/fiance/candidates");
+		ButlerBringFriendItem olive = null;
+		Until(() => (olive = Object.FindObjectsOfType<ButlerBringFriendItem>().FirstOrDefault(i => i.GetComponentsInChildren<UILabel>().Any(l => l.text == "Olive"))) != null, "Olive is a candidate");
+		olive.OnProposalButton();
+		Open<ProposeApproachWindow>().OnOKButtonClicked();
+		Open<ButlerBringFriendSelectRingWindow>().OnRingButton();
+		Sent("=> Post /api/avatars/fiance/propose");
+		var edmundModel = Game.User.Avatars.FindByID(401);
+		RunUntil(() => edmundModel.spouseId == 311, "Olive marries Edmund");
 		Assert.Empty(Exceptions);
 	}
 }
