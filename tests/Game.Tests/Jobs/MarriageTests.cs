@@ -82,12 +82,8 @@ public class MarriageTests : SceneTest, System.IDisposable
 	{
 		SingletonBehaviour<FacilityManager>.Instance.MyHouse.OnTap(true);
 		AvatarListItem member = null;
-		RunUntil(() =>
-		{
-			CloseTips();
-			member = Object.FindObjectsOfType<AvatarListItem>().FirstOrDefault(i => i.GetComponentsInChildren<UILabel>().Any(l => l.text == name));
-			return member != null;
-		}, "the house lists " + name);
+		Until(() => (member = Object.FindObjectsOfType<AvatarListItem>().FirstOrDefault(i => i.GetComponentsInChildren<UILabel>().Any(l => l.text == name))) != null,
+			"the house lists " + name);
 		member.AvatarListItemsTap();
 		return Open<AvatarWidgetView>();
 	}
@@ -98,7 +94,7 @@ public class MarriageTests : SceneTest, System.IDisposable
 		ReadyIngame();
 		var arthur = Game.User.Avatars.FindByID(1);
 		var vitality = arthur.ability.vitality;
-		var view = OpenMember("Arthur");
+		OpenMember("Arthur");
 		Open<AvatarAbilityWidget>().OnUseItemButton();
 		var items = Open<UsePowerUpItemWindow>();
 		items.OnAbilityTab();
@@ -137,12 +133,8 @@ public class MarriageTests : SceneTest, System.IDisposable
 		if (!Object.FindObjectsOfType<ChurchView>().Any(v => v.gameObject.activeInHierarchy))
 			SingletonBehaviour<FacilityManager>.Instance.Find<ChurchFacility>().OnTap(true);
 		T row = null;
-		RunUntil(() =>
-		{
-			CloseTips();
-			row = Object.FindObjectsOfType<T>().FirstOrDefault(r => r.avatarModel != null && r.avatarModel.name == name);
-			return row != null;
-		}, "the church lists " + name);
+		Until(() => (row = Object.FindObjectsOfType<T>().FirstOrDefault(r => r.avatarModel != null && r.avatarModel.name == name)) != null,
+			"the church lists " + name);
 		return row;
 	}
 
