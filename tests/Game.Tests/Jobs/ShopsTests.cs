@@ -25,9 +25,9 @@ public class ShopsTests : SceneTest
 		SingletonBehaviour<FacilityManager>.Instance.Find(f => f is T).OnTap(SceneContext.IsHome);
 	}
 
-	// The requests to paths under that one that went out while the action ran, as the log shows them (the town's polling
-	// goes on meanwhile).
-	static List<string> Requests(string path, System.Action action)
+	// The requests to paths under that one that went out while the action ran, once that many went out, as the log shows
+	// them (the town's polling goes on meanwhile).
+	static List<string> Requests(string path, int count, System.Action action)
 	{
 		var requests = new List<string>();
 		Application.LogCallback logged = (message, trace, type) =>
@@ -38,6 +38,7 @@ public class ShopsTests : SceneTest
 		Application.logMessageReceived += logged;
 		try {
 			action();
+			RunUntil(() => requests.Count >= count, count + " requests to " + path);
 		} finally {
 			Application.logMessageReceived -= logged;
 		}
@@ -56,7 +57,7 @@ public class ShopsTests : SceneTest
 		RunUntil(() => (items = window.GetComponentsInChildren<HarborItem>()).Length == 2, "the ship's patterns are listed");
 
 		// The sailor pattern for 4 wheat and 2 corn; the straw hat pattern for 15 crystals, after a confirmation.
-		var requests = Requests("/api/harbor", () =>
+		var requests = Requests("/api/harbor", 2, () =>
 		{
 			items[0].OnTap();
 			window.OnPurchaseButton();
@@ -92,7 +93,7 @@ public class ShopsTests : SceneTest
 
 		// Basket 1 is empty: of the barn's goods only the bread sells (its nail, axe and tonic do not); the user lists both
 		// breads (one more than the 1 offered) at 12 each (10 and 2 more).
-		var requests = Requests("/api/kiosks", () =>
+		var requests = Requests("/api/kiosks", 2, () =>
 		{
 			baskets[1].OnTap();
 			var select = Shown<KioskItemSelectWindow>();
@@ -105,7 +106,7 @@ public class ShopsTests : SceneTest
 			details.OnTapPlusMoneyButton(0);
 			select.SellButton(true);
 			Shown<ConfirmWindow>().OnOKButtonClicked();
-			RunUntil(() => baskets[1].Kiosk.IsExhibit, "the bread is listed");
+			RunUntil(() => Game.User.Items.FindByMstID(4).amount == 0, "the bread is listed, out of the barn");
 			// Basket 2 was sold to Beatrice: its earnings are collected.
 			baskets[2].OnTap();
 			RunUntil(() => !baskets[2].Kiosk.IsSold, "the earnings are collected");
@@ -113,7 +114,7 @@ public class ShopsTests : SceneTest
 
 		Assert.Equal(new[] { "Post /api/kiosks?basket_number=1&mst_item_id=4&mst_costume_id=0&mst_costume_color_id=0&amount=2&price=24&friend_only=0",
 			"Patch /api/kiosks/2/collect" }, requests);
-		Assert.Equal(0, Game.User.Items.FindByMstID(4).amount);
+		Assert.True(baskets[1].Kiosk.IsExhibit);
 		Assert.Equal(money + 24, Game.User.Money);
 
 		// The history lists Beatrice's purchase.
@@ -134,7 +135,7 @@ public class ShopsTests : SceneTest
 		var orders = board.GetComponentsInChildren<OrderBoardItem>(true);
 		Assert.Equal(12, orders.Length);
 
-		var requests = Requests("/api/orders", () =>
+		var requests = Requests("/api/orders", 3, () =>
 		{
 			// Nothing picked: the truck and the dust box send nothing.
 			board.OnTruck();
@@ -177,7 +178,7 @@ public class ShopsTests : SceneTest
 		var bread = Game.User.Items.FindByMstID(4).amount;
 
 		// Basket 3 holds two breads for 40 (the server stand-in answers her kiosk's products with the one list it has).
-		var requests = Requests("/api/kiosks", () =>
+		var requests = Requests("/api/kiosks", 1, () =>
 		{
 			baskets[3].OnTap();
 			RunUntil(() => baskets[3].Kiosk.IsSold, "the bread is bought");
@@ -199,7 +200,7 @@ public class ShopsTests : SceneTest
 		RunUntil(() => (carts = Object.FindObjectsOfType<ShoppingCartItem>()).Length == 4, "the four carts are listed");
 		var free = carts.Single(c => c.cart.Model.IsFreeCart);
 
-		var requests = Requests("/api/shopping_carts", () =>
+		var requests = Requests("/api/shopping_carts", 2, () =>
 		{
 			free.OnButtonTap();
 			Shown<RentalCartWindow>().GetComponentsInChildren<RentalCartButton>()[0].OnButtonTap();
@@ -225,7 +226,7 @@ public class ShopsTests : SceneTest
 		RunUntil(() => (products = Object.FindObjectsOfType<CrystalChargeContent>()).Length == 2, "the crystal shop lists its two products");
 
 		// The store's purchase flow ends unpaid (the billing stand-in): the game says so and credits nothing.
-		var requests = Requests("/api/game", () =>
+		var requests = Requests("/api/game", 1, () =>
 		{
 			products.Single(p => p.Product.productId == "com.example.game.crystal50").OnButtonClicked();
 			Shown<ConfirmWindow>().OnOKButtonClicked();
