@@ -169,6 +169,17 @@ public class ShopsTests : SceneTest
 	{
 		var town = ReadyIngame();
 		town.VisitFriend(Game.User.Avatars.First(), 2);
+		try {
+			BuysInVisitedKiosk(town);
+		} finally {
+			// The visit is over: the next scene is the user's own town again.
+			SceneContext.Reset();
+		}
+		Assert.Empty(Exceptions);
+	}
+
+	static void BuysInVisitedKiosk(IngameController town)
+	{
 		RunUntil(() => IngameController.Instance != town && IngameController.Instance != null && IngameController.Instance.Loaded, "Beatrice's town is loaded", 60);
 		Tap<KioskFacillity>();
 		var view = Shown<KioskView>();
@@ -187,7 +198,6 @@ public class ShopsTests : SceneTest
 		Assert.Equal(new[] { "Patch /api/kiosks/21/purchase?mst_item_id=4&mst_costume_id=0&mst_costume_color_id=0&amount=2&price=40" }, requests);
 		Assert.Equal(bread + 2, Game.User.Items.FindByMstID(4).amount);
 		Assert.Equal(money - 40, Game.User.Money);
-		Assert.Empty(Exceptions);
 	}
 
 	[Fact]
