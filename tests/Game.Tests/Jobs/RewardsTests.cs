@@ -93,7 +93,7 @@ public class RewardsTests : JobSceneTest
 	{
 		ReadyIngame();
 		var crystal = Game.User.Crystal;
-		var patterns = Game.User.Items.AmountOfItem(501);
+		var patterns = Game.User.Items.AmountOfItem(520);
 		var slot = SingletonBehaviour<FarmRoot>.Instance.GetComponentInChildren<SlotMachine>();
 		RunUntil(() => Field<SlotMachineModel>(slot, "model") != null, "the slot machine is ready");
 		slot.OnTap(true);
@@ -103,7 +103,7 @@ public class RewardsTests : JobSceneTest
 		Shown<UseDiamondWindow>().OnOKButtonClicked();
 		// The reels stop at the prize the server drew (prize 2, a sailor dress pattern), whose result the user closes.
 		Shown<SlotMachineResultView>().OnClick();
-		RunUntil(() => Game.User.Items.AmountOfItem(501) == patterns + 1, "the prize is credited");
+		RunUntil(() => Game.User.Items.AmountOfItem(520) == patterns + 1, "the prize is credited");
 		Assert.Equal(1, Sent("Post /api/slot_machine/play"));
 		Assert.Equal(crystal - 5, Game.User.Crystal);
 		Assert.Empty(Exceptions);
