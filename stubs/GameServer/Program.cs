@@ -23,11 +23,12 @@ namespace GameServer
 	/// under data are served as they are; a path with no file of its own gets the `_default` file of the
 	/// nearest folder above it (the asset host's bundles, all blank placeholders). Sign-in answers 401 with a
 	/// nonce first, as the real server's challenge does, and a request that carries another token than the
-	/// one sign-in hands out gets 401, as an expired session does.
+	/// one sign-in hands out gets 401, as an expired session does. Its socket server (SocketServer) takes the port after its own.
 	/// </summary>
 	public class Server
 	{
 		readonly HttpListener listener = new HttpListener();
+		readonly SocketServer sockets;
 		readonly string dataPath;
 
 		/// <summary>Each request as it comes ("POST /api/tutorials/create_avatars?…"), with its body (the form fields).</summary>
@@ -37,17 +38,20 @@ namespace GameServer
 		{
 			this.dataPath = dataPath;
 			listener.Prefixes.Add(prefix);
+			sockets = new SocketServer(new Uri(prefix).Port + 1);
 		}
 
 		public void Start()
 		{
 			listener.Start();
 			listener.BeginGetContext(OnContext, null);
+			sockets.Start();
 		}
 
 		public void Stop()
 		{
 			listener.Close();
+			sockets.Stop();
 		}
 
 		void OnContext(IAsyncResult ar)

@@ -190,34 +190,39 @@ public class FriendsTests : JobSceneTest
 	}
 
 	[Fact]
-	public void NearbyMatchingWindowMeetsALostSocketWithTheGamesOwnMessage()
+	public void NearbyMatchingConnectsItsSocketAndListsAPlayerFound()
 	{
 		// The menu shows the button in Japanese only (IngameMenuWidget.Initialize); its handler is the tap.
 		ReadyIngame().IngameUIRoot.IngamePanel.Menu.OnLocationMatchingButtonClicked();
+		var view = Shown<LocationSearchMatchingView>();
+		RunUntil(() => Field<GameObject>(view, "contents").activeSelf, "the socket is connected");
+
+		// Looking for a partner: the search finds Beatrice, listed to be picked.
+		view.OnSenderButton();
+		RunUntil(() => Find<LocationMatchingSelectItem>() != null, "the players found are listed");
+		Assert.Equal(1, Sent("Post /api/location_matchings"));
+		Assert.Equal(1, Sent("Get /api/location_matchings/search?location_matching_id=3"));
+
+		// Beatrice picked: her room (12) joined over the socket, the user waiting for her to lock it.
+		Find<LocationMatchingSelectItem>().OnSelectButton();
+		var room = Field<SocketEventHandler>(Field<LocationMatchingUserSelectModel>(view, "matching"), "room");
+		RunUntil(() => room.IsConnected, "the room is joined");
+		Assert.Equal(12, room.Id);
+		Assert.True(Shown<LocationWaitPanel>().IsOpen);
+		Assert.Empty(Exceptions);
+	}
+
+	[Fact]
+	public void NearbyMatchingWindowMeetsALostSocketWithTheGamesOwnMessage()
+	{
+		var town = ReadyIngame();
+		// The socket's host answers nothing (the socket server gone).
+		BestHTTP.HTTPManager.Hosts[new Uri(SocketConfig.BaseUrl).Authority] = "localhost:1";
+		town.IngameUIRoot.IngamePanel.Menu.OnLocationMatchingButtonClicked();
 		RunUntil(() => Find<LocationSearchMatchingView>() != null, "the nearby matching window is open");
 		var message = Shown<ConfirmWindow>();
 		Assert.Equal("Common.Socket.Disconnected", message.DescriptionLabel.text);
-		Assert.Equal(1, Sent("Get /api/location_matchings/socket_server_status"));
 		Assert.Equal(0, Sent("Post /api/game/client_error_report"));
 		Assert.Empty(Exceptions);
-	}
-}
-
-/// <summary>Job 49 at its model step, until its test from the entry stands.</summary>
-public class FriendsModelTests
-{
-	[Fact]
-	public void NearbyMatchingFindsAPlayer()
-	{
-		GameHarness.LoadGame();
-		var status = GameHarness.Await(Api.LocationMatchingApi.SocketServerStatus());
-		Assert.Equal(SocketServerStatus.Code.Available, status.code);
-		var matching = new LocationMatchingUserSelectAsSenderModel(Game.User, NetworkManager.CreateSailsInstance(Game.User));
-
-		var result = GameHarness.Await(matching.Start(DateTime.Now));
-		var matchers = GameHarness.Await(Api.LocationMatchingApi.Search(result.locationMatchingId));
-
-		Assert.Equal("Beatrice", matchers.Single().Nickname);
-		Assert.Equal(12, matchers.Single().RoomId);
 	}
 }

@@ -35,9 +35,10 @@ public static class GameHarness
 		// As the Player does: a build for this machine (Game.UpdateAppEnvironment drops back to the default).
 		AppConfig.Environment.Default = AppEnvironment.Option.Local;
 		AppConfig.Environment.MemoryOverride(AppEnvironment.Option.Local);
-		// As the Player does: the outside sites that the code fetches from are the server stand-in.
-		foreach (var site in new[] { OfficialSite.TermOfServiceURL, SocketConfig.BaseUrl })
-			BestHTTP.HTTPManager.Hosts[new Uri(site).Authority] = new Uri(ApiConfig.BaseUrl).Authority;
+		// As the Player does: the outside sites that the code fetches from are the server stand-in (its sockets on the next port).
+		var api = new Uri(ApiConfig.BaseUrl);
+		BestHTTP.HTTPManager.Hosts[new Uri(OfficialSite.TermOfServiceURL).Authority] = api.Authority;
+		BestHTTP.HTTPManager.Hosts[new Uri(SocketConfig.BaseUrl).Authority] = api.Host + ":" + (api.Port + 1);
 		ServerApi.Clear();
 		if (server == null) {
 			StartServer();
