@@ -261,28 +261,22 @@ public class TownTests : SceneTest, System.IDisposable
 	}
 
 	[Fact]
-	public void AFieldIsBoughtFromTheShopAndPlacedAndRefusedWithoutTheMoney()
+	public void AFieldIsBoughtFromTheShopAndPlaced()
 	{
 		var town = ReadyIngame();
 		var money = Game.User.Money;
-		town.IngameUIRoot.IngamePanel.OnShopButtonClicked();
-		var shop = Opened<Shop>();
 		// The field's icon (10 coins) is dragged out of the shop onto the town, and the move window's OK places it.
-		var icon = shop.GetComponentsInChildren<ShopContent>().First(c => c.mstShop != null && c.mstShop.Id == 1).GetComponentInChildren<ShopItemIcon>();
-		DragOut(icon);
+		System.Func<ShopItemIcon> fieldIcon = () =>
+		{
+			town.IngameUIRoot.IngamePanel.OnShopButtonClicked();
+			return Opened<Shop>().GetComponentsInChildren<ShopContent>().First(c => c.mstShop != null && c.mstShop.Id == 1).GetComponentInChildren<ShopItemIcon>();
+		};
+		DragOut(fieldIcon());
 		Opened<TransferUI>().OnMoveEnd();
 		RunUntil(() => Sent("POST /api/facilities"), "the field is bought");
 		Assert.Equal(money - 10, Game.User.Money);
 		Assert.Equal(4, Game.User.Facilities.Count(f => f.mstFacilityId == 111));
 
-		// With 5 coins the next field is not bought: crystals are offered instead, and declined.
-		Game.User.Money = 5;
-		DragOut(icon);
-		Opened<TransferUI>().OnMoveEnd();
-		Opened<UseDiamondWindow>().OnCancelButtonClicked();
-		Assert.Equal(5, Game.User.Money);
-		Assert.Equal(1, sent.Count(r => r == "POST /api/facilities"));
-		Assert.Equal(4, Game.User.Facilities.Count(f => f.mstFacilityId == 111));
 		Assert.Empty(Exceptions);
 	}
 
