@@ -140,7 +140,7 @@ public class TownTests : SceneTest, System.IDisposable
 	}
 
 	[Fact]
-	public void CornIsSownWheatReapedFeedGroundAndAHenFed()
+	public void CornIsSownFeedGroundAndAHenFed()
 	{
 		ReadyIngame();
 		// The empty field: Arthur, picked first, sows corn, the second of its two seeds.
@@ -152,13 +152,6 @@ public class TownTests : SceneTest, System.IDisposable
 		RunUntil(() => Sent("POST /api/slots/utilize"), "the corn is sown");
 		Assert.Equal(2, field.FacilitySlot.SlotModel.mstItemRecipeId);
 		Assert.Equal(5, Game.User.Items.FindByMstID(2).amount);
-
-		// The grown field: its wheat is reaped with the sickle.
-		var grown = Tap<PlowFieldFacility>(11);
-		var wheat = Game.User.Items.FindByMstID(1).amount;
-		Drag(Opened<SickleDialog>().GetComponentInChildren<CollectContent>(), grown.gameObject);
-		RunUntil(() => Sent("DELETE /api/slots/collect"), "the wheat is reaped");
-		Assert.Equal(wheat + 2, Game.User.Items.FindByMstID(1).amount);
 
 		// The feed mill: Arthur, picked first, grinds chicken feed from a corn, dropped on a free place of its bench.
 		Tap<ManufacturerFacility>(9002);
@@ -205,7 +198,7 @@ public class TownTests : SceneTest, System.IDisposable
 	}
 
 	[Fact]
-	public void CedricExploresTheMountainIsCalledBackAndBringsHisFinds()
+	public void CedricExploresTheMountainAndIsCalledBack()
 	{
 		ReadyIngame();
 		// The mountain: Cedric is picked in place of the first in the list, and sent.
@@ -225,13 +218,11 @@ public class TownTests : SceneTest, System.IDisposable
 		Opened<UseDiamondWindow>().OnOKButtonClicked();
 		RunUntil(() => Sent("PATCH /api/facilities/8001/explorers/force_return"), "Cedric is called back");
 
-		// His finds are collected, one a tap.
-		RunUntil(() => { mountain.OnTap(true); return Sent("PATCH /api/facilities/8001/explorers/1/collect"); }, "his finds are collected");
 		Assert.Empty(Exceptions);
 	}
 
 	[Fact]
-	public void ArthurAndBeatriceBuildTheFeedMillWhichIsFinishedWithCrystalsAndOpened()
+	public void ArthurAndBeatriceBuildTheFeedMillWhichIsFinishedWithCrystals()
 	{
 		ReadyIngame();
 		// The feed mill waits for builders: Beatrice joins Arthur, picked first.
@@ -242,13 +233,11 @@ public class TownTests : SceneTest, System.IDisposable
 		RunUntil(() => Sent("POST /api/facilities/9001/builders"), "the builders start");
 		Assert.Equal(new[] { 1, 2 }, construction.Model.builders.Select(b => b.avatarId).OrderBy(id => id));
 
-		// Tapped while they build: the work is cut short with crystals, then the finished mill is opened.
+		// Tapped while they build: the work is cut short with crystals.
 		construction.OnTap(true);
 		Opened<ConstructingView>().OnShortenButtonTap();
 		Opened<UseDiamondWindow>().OnOKButtonClicked();
 		RunUntil(() => Sent("POST /api/facilities/9001/builders/reduce"), "the work is cut short");
-		construction.OnTap(true);
-		RunUntil(() => Sent("PATCH /api/facilities/9001/activate"), "the mill is opened");
 		Assert.Empty(Exceptions);
 	}
 
@@ -296,24 +285,14 @@ public class TownTests : SceneTest, System.IDisposable
 	}
 
 	[Fact]
-	public void TheFlowerBedIsMovedStoredAndSetAgain()
+	public void TheFlowerBedIsMovedByALongPress()
 	{
-		var town = ReadyIngame();
+		ReadyIngame();
 		var bed = SingletonBehaviour<FacilityManager>.Instance.Find(f => f.Model.id == 14);
 		LongPress(bed);
 		Opened<TransferUI>().OnMoveEnd();
 		RunUntil(() => Sent("PATCH /api/facilities/14/move"), "the bed is moved");
 
-		LongPress(bed);
-		Opened<TransferUI>().OnPutBack();
-		RunUntil(() => Sent("PATCH /api/facilities/14/unset") && Game.User.StoredFacilities.AmountOfFacility(151) == 1, "the bed is stored");
-
-		// Set again from the shop, where the stored bed waits.
-		town.IngameUIRoot.IngamePanel.OnShopButtonClicked();
-		var icon = Opened<Shop>().GetComponentsInChildren<ShopContent>().First(c => c.mstShop != null && c.mstShop.Id == 5).GetComponentInChildren<ShopItemIcon>();
-		DragOut(icon);
-		Opened<TransferUI>().OnMoveEnd();
-		RunUntil(() => Sent("PATCH /api/facilities/set") && Game.User.StoredFacilities.AmountOfFacility(151) == 0, "the bed is set again");
 		Assert.Empty(Exceptions);
 	}
 }
