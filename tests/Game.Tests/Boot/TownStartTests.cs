@@ -79,4 +79,38 @@ public class TownStartTests : SceneTest, System.IDisposable
 		Assert.Contains("POST /api/user/register_push_token", sent);
 		Assert.Empty(Exceptions);
 	}
+
+	// The last one of its class that is shown and, a window, has appeared (its buttons take a tap).
+	static T Shown<T>() where T : Component
+	{
+		return Object.FindObjectsOfType<T>().LastOrDefault(u => u.gameObject.activeInHierarchy && !(u is BaseUI && ((BaseUI)(Component)u).IsAnimating));
+	}
+
+	[Fact]
+	public void TheNewsAndTheCalendarComeFirstAndTheCalendarClaimsTheLoginBonus()
+	{
+		using (new ServedUser(u => u["user"]["loginBonus"]["normalReceived"] = false))
+		using (new ServedAnswer("api/announcements.GET.json", "[{ \"message\": \"The summer fair opens\", \"startAt\": \"{now-1h}\", "
+			+ "\"endAt\": \"{now+6d}\", \"imagePath\": null, \"htmlLink\": null, \"priority\": 1, \"eventFlg\": false, \"eventUrl\": null, \"oprRouletteId\": null }]"))
+		{
+			StartScene("Ingame");
+			RunUntil(() => Shown<AnnouncementWindow>() != null && Shown<AnnouncementItem>() != null, "the news are shown", 60);
+			Shown<AnnouncementWindow>().OnCloseButtonClicked();
+
+			// The calendar claims today's bonus, the fourth day's, and shows it.
+			RunUntil(() => Shown<CalendarCutinWindow>() != null, "the bonus is claimed and shown");
+			Assert.Contains("POST /api/login_bonus/receive", sent);
+			Assert.True(Game.User.loginBonus.normalReceived);
+			// Closed, it credits the bonus: one of item 20.
+			var items = Game.User.Items.AmountOfItem(20);
+			Shown<CalendarCutinWindow>().OnCloseButtonClicked();
+			RunUntil(() => Shown<CalendarCutinWindow>() == null, "the bonus's cut-in is closed");
+			Assert.Equal(items + 1, Game.User.Items.AmountOfItem(20));
+			Shown<CalendarWindow>().OnCloseButtonClicked();
+
+			// Then the town starts: its polling.
+			RunUntil(() => sent.Contains("GET /api/polling"), "the town starts", 30);
+		}
+		Assert.Empty(Exceptions);
+	}
 }

@@ -36,10 +36,10 @@ public class TutorialSceneTests : SceneTest, System.IDisposable
 			return received.ToList();
 	}
 
+	// The last one of its class that is shown and, a window, has appeared (its buttons take a tap).
 	static T Shown<T>() where T : Component
 	{
-		var ui = (T)Object.FindObjectOfType(typeof(T));
-		return ui != null && ui.gameObject.activeInHierarchy ? ui : null;
+		return Object.FindObjectsOfType<T>().LastOrDefault(u => u.gameObject.activeInHierarchy && !(u is BaseUI && ((BaseUI)(Component)u).IsAnimating));
 	}
 
 	static T Field<T>(object owner, string name)
@@ -50,15 +50,15 @@ public class TutorialSceneTests : SceneTest, System.IDisposable
 	// Taps the backdrop of the window once it lets a tap close it.
 	static void TapAway(WindowUI window)
 	{
-		var backdrop = window.GetComponentInChildren<Halftone>();
-		RunUntil(() => backdrop.IsEnabled, "the backdrop takes a tap");
+		Halftone backdrop = null;
+		RunUntil(() => (backdrop = window.GetComponentInChildren<Halftone>()) != null && backdrop.IsEnabled && !window.IsAnimating, "the backdrop takes a tap");
 		backdrop.OnClick();
 	}
 
 	[Fact]
 	public void TheTermsAreShownAgreedToAndTheTownFollows()
 	{
-		using (var user = new ServedUser(u => u["agreedToTerms"] = false))
+		using (new ServedUser(u => u["user"]["agreedToTerms"] = false))
 		{
 			StartScene("Title");
 			RunUntil(() => SceneController.Current is TitleController && SceneController.Current.Loaded, "the title scene is loaded");
@@ -83,7 +83,7 @@ public class TutorialSceneTests : SceneTest, System.IDisposable
 	[Fact]
 	public void ThePrologueIsTappedThroughAndTheAvatarCreationFollows()
 	{
-		using (new ServedUser(u => u["tutorialState"] = "GachaEnd"))
+		using (new ServedUser(u => u["user"]["tutorialState"] = "GachaEnd"))
 		{
 			// The town sends a player at this state of the tutorial on to the prologue.
 			StartScene("Ingame");
@@ -100,7 +100,7 @@ public class TutorialSceneTests : SceneTest, System.IDisposable
 	[Fact]
 	public void TheFamilyHeadIsNamedChosenAndCreatedThenTheTownFollows()
 	{
-		using (var user = new ServedUser(u => u["tutorialState"] = "AvatarCreateStart"))
+		using (var user = new ServedUser(u => u["user"]["tutorialState"] = "AvatarCreateStart"))
 		{
 			// The town sends a player at this state of the tutorial on to the avatar creation.
 			StartScene("Ingame");
@@ -111,6 +111,7 @@ public class TutorialSceneTests : SceneTest, System.IDisposable
 			// A blank name is refused before it is sent.
 			input.value = "  ";
 			name.OnOKButtonClicked();
+			RunUntil(() => Shown<ConfirmWindow>() != null, "the blank name is refused");
 			Shown<ConfirmWindow>().OnOKButtonClicked();
 			Assert.Equal("", input.value);
 
@@ -130,7 +131,7 @@ public class TutorialSceneTests : SceneTest, System.IDisposable
 			Shown<BrotherView>().OnOkButton();
 			RunUntil(() => Shown<AvatarCreateStartView>() != null, "the start is offered");
 			// The server has moved the player on to the town's tutorial.
-			user.Change(u => u["tutorialState"] = "InitializeStep1");
+			user.Change(u => u["user"]["tutorialState"] = "InitializeStep1");
 			Shown<AvatarCreateStartView>().OnOkButton();
 
 			RunUntil(() => SceneController.Current is IngameController && SceneController.Current.Loaded, "the town is loaded", 60);
