@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -139,7 +140,7 @@ public class TownTests : SceneTest, System.IDisposable
 	}
 
 	[Fact]
-	public void CornIsSownOnAFieldAndGrownWheatReaped()
+	public void CornIsSownWheatReapedFeedGroundAndAHenFed()
 	{
 		ReadyIngame();
 		// The empty field: Arthur, picked first, sows corn, the second of its two seeds.
@@ -155,9 +156,170 @@ public class TownTests : SceneTest, System.IDisposable
 		// The grown field: its wheat is reaped with the sickle.
 		var grown = Tap<PlowFieldFacility>(11);
 		var wheat = Game.User.Items.FindByMstID(1).amount;
-		Drag(Opened<SickleDialog>().GetComponentInChildren<Sickle>(), grown.gameObject);
+		Drag(Opened<SickleDialog>().GetComponentInChildren<CollectContent>(), grown.gameObject);
 		RunUntil(() => Sent("DELETE /api/slots/collect"), "the wheat is reaped");
 		Assert.Equal(wheat + 2, Game.User.Items.FindByMstID(1).amount);
+
+		// The feed mill: Arthur, picked first, grinds chicken feed from a corn, dropped on a free place of its bench.
+		Tap<ManufacturerFacility>(9002);
+		Opened<AvatarSelectWindow>().OnDecideButton();
+		var produce = Opened<ProduceItemChooseView>();
+		var feed = produce.GetComponentsInChildren<ProduceItemContent>().Single();
+		feed.SendMessage("OnPress", true);
+		feed.SendMessage("OnDragStart");
+		feed.StopDragging(produce.GetComponentsInChildren<ProduceStock>().First(s => s.slot.IsWaiting).gameObject);
+		Assert.Equal(4, Game.User.Items.FindByMstID(2).amount);
+
+		// The poultry farm's hungry hens: one is fed.
+		var poultry = Tap<StockFarmFacility>(9003);
+		Opened<AvatarSelectWindow>().OnDecideButton();
+		Drag(Opened<ItemChooseDialog>().GetComponentsInChildren<ItemChooseContent>().Single(), poultry.GetComponentsInChildren<StockSlot>().First().gameObject);
+		RunUntil(() => Game.User.Items.FindByMstID(5).amount == 1 && SlotRequestQueue.RequestCount == 0, "the hen is fed");
+		Assert.Empty(Exceptions);
+	}
+
+	[Fact]
+	public void ATreeIsFelledWithTheAxeAWeedPulledAndLandOpened()
+	{
+		ReadyIngame();
+		// The broadleaf tree: the axe (of two) is dragged onto it.
+		var tree = Object.FindObjectsOfType<ObstacleObject>().Single(o => o.name.StartsWith("BroadleafTree"));
+		tree.OnTap(true);
+		Drag(Opened<DestructionDialog>().GetComponentInChildren<CollectContent>(), tree.gameObject);
+		RunUntil(() => Sent("DELETE /api/obstacles/remove"), "the tree is felled");
+		Assert.Equal(1, Game.User.Items.FindByMstID(20).amount);
+
+		// The weed that has grown: pulled with the other axe.
+		var weed = Object.FindObjectsOfType<WeedObject>().Single();
+		weed.OnTap(true);
+		Drag(Opened<DestructionDialog>().GetComponentInChildren<CollectContent>(), weed.gameObject);
+		RunUntil(() => Sent("DELETE /api/weeds/7001/remove"), "the weed is pulled");
+		Assert.Equal(0, Game.User.Items.FindByMstID(20).amount);
+
+		// The untapped block of land: it takes no items, so a yes opens it.
+		Object.FindObjectsOfType<UntappedLandBlock>().Single().OnTap(true);
+		Opened<TappedLandWindow>().OnTappedLandButton();
+		Opened<ConfirmWindow>().OnOKButtonClicked();
+		RunUntil(() => Sent("POST /api/lands"), "the land is opened");
+		Assert.Empty(Exceptions);
+	}
+
+	[Fact]
+	public void CedricExploresTheMountainIsCalledBackAndBringsHisFinds()
+	{
+		ReadyIngame();
+		// The mountain: Cedric is picked in place of the first in the list, and sent.
+		var mountain = Tap<ExplorationFacility>(8001);
+		var select = Opened<ExplorerSelectWindow>();
+		var first = select.GetComponentsInChildren<AvatarSelectItem>().Single(i => i.IsSelect);
+		first.OnTap();
+		select.GetComponentsInChildren<AvatarSelectItem>().Single(i => i.avatar != null && i.avatar.id == 3).OnTap();
+		select.OnDecideButtonTap();
+		Opened<ExplorationWindow>().OnOKButtonClicked();
+		RunUntil(() => Sent("POST /api/facilities/8001/explorers") && mountain.Model.explorers.Single().id == 1, "Cedric sets off");
+
+		// Tapped again while he explores: he is called back with crystals.
+		mountain.OnTap(true);
+		RunUntil(() => Object.FindObjectsOfType<RemainingTime>().Any(), "the time left is shown");
+		Object.FindObjectsOfType<RemainingTime>().Single().OnShortenButton();
+		Opened<UseDiamondWindow>().OnOKButtonClicked();
+		RunUntil(() => Sent("PATCH /api/facilities/8001/explorers/force_return"), "Cedric is called back");
+
+		// His finds are collected, one a tap.
+		RunUntil(() => { mountain.OnTap(true); return Sent("PATCH /api/facilities/8001/explorers/1/collect"); }, "his finds are collected");
+		Assert.Empty(Exceptions);
+	}
+
+	[Fact]
+	public void ArthurAndBeatriceBuildTheFeedMillWhichIsFinishedWithCrystalsAndOpened()
+	{
+		ReadyIngame();
+		// The feed mill waits for builders: Beatrice joins Arthur, picked first.
+		var construction = Tap<ConstructionFacility>(9001);
+		var select = Opened<AvatarSelectWindow>();
+		select.GetComponentsInChildren<AvatarSelectItem>().Single(i => i.avatar != null && i.avatar.id == 2).OnTap();
+		select.OnDecideButton();
+		RunUntil(() => Sent("POST /api/facilities/9001/builders"), "the builders start");
+		Assert.Equal(new[] { 1, 2 }, construction.Model.builders.Select(b => b.avatarId).OrderBy(id => id));
+
+		// Tapped while they build: the work is cut short with crystals, then the finished mill is opened.
+		construction.OnTap(true);
+		Opened<ConstructingView>().OnShortenButtonTap();
+		Opened<UseDiamondWindow>().OnOKButtonClicked();
+		RunUntil(() => Sent("POST /api/facilities/9001/builders/reduce"), "the work is cut short");
+		construction.OnTap(true);
+		RunUntil(() => Sent("PATCH /api/facilities/9001/activate"), "the mill is opened");
+		Assert.Empty(Exceptions);
+	}
+
+	// A shop icon dragged out to the right, onto the town.
+	static void DragOut(ShopItemIcon icon)
+	{
+		icon.SendMessage("OnPress", true);
+		icon.SendMessage("OnDragStart");
+		icon.SendMessage("OnDrag", new Vector2(40, 0));
+	}
+
+	[Fact]
+	public void AFieldIsBoughtFromTheShopAndPlacedAndRefusedWithoutTheMoney()
+	{
+		var town = ReadyIngame();
+		var money = Game.User.Money;
+		town.IngameUIRoot.IngamePanel.OnShopButtonClicked();
+		var shop = Opened<Shop>();
+		// The field's icon (10 coins) is dragged out of the shop onto the town, and the move window's OK places it.
+		var icon = shop.GetComponentsInChildren<ShopContent>().First(c => c.mstShop != null && c.mstShop.Id == 1).GetComponentInChildren<ShopItemIcon>();
+		DragOut(icon);
+		Opened<TransferUI>().OnMoveEnd();
+		RunUntil(() => Sent("POST /api/facilities"), "the field is bought");
+		Assert.Equal(money - 10, Game.User.Money);
+		Assert.Equal(4, Game.User.Facilities.Count(f => f.mstFacilityId == 111));
+
+		// With 5 coins the next field is not bought: crystals are offered instead, and declined.
+		Game.User.Money = 5;
+		DragOut(icon);
+		Opened<TransferUI>().OnMoveEnd();
+		Opened<UseDiamondWindow>().OnCancelButtonClicked();
+		Assert.Equal(5, Game.User.Money);
+		Assert.Equal(1, sent.Count(r => r == "POST /api/facilities"));
+		Assert.Equal(4, Game.User.Facilities.Count(f => f.mstFacilityId == 111));
+		Assert.Empty(Exceptions);
+	}
+
+	// A finger held on the facility, as the town's concentration detector reports it: started, charging, then long
+	// enough to move it; the finger then lifted.
+	static void LongPress(FacilityBase facility)
+	{
+		var town = IngameController.Instance;
+		foreach (var held in new[] { 0f, 0.1f, 1f })
+		{
+			var e = new FingerConcentrationEvent { Phase = held == 0f ? FingerConcentrationPhase.Started : FingerConcentrationPhase.Updated, StartTime = Time.time - held };
+			typeof(FingerEvent).GetProperty("Finger").SetValue(e, FingerGestures.GetFinger(0));
+			typeof(FingerEvent).GetProperty("Selection").SetValue(e, facility.gameObject);
+			typeof(IngameController).GetMethod("OnFingerConcentration", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(town, new object[] { e });
+		}
+		typeof(IngameController).GetMethod("OnFingerUp", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(town, new object[] { new FingerUpEvent() });
+	}
+
+	[Fact]
+	public void TheFlowerBedIsMovedStoredAndSetAgain()
+	{
+		var town = ReadyIngame();
+		var bed = SingletonBehaviour<FacilityManager>.Instance.Find(f => f.Model.id == 14);
+		LongPress(bed);
+		Opened<TransferUI>().OnMoveEnd();
+		RunUntil(() => Sent("PATCH /api/facilities/14/move"), "the bed is moved");
+
+		LongPress(bed);
+		Opened<TransferUI>().OnPutBack();
+		RunUntil(() => Sent("PATCH /api/facilities/14/unset") && Game.User.StoredFacilities.AmountOfFacility(151) == 1, "the bed is stored");
+
+		// Set again from the shop, where the stored bed waits.
+		town.IngameUIRoot.IngamePanel.OnShopButtonClicked();
+		var icon = Opened<Shop>().GetComponentsInChildren<ShopContent>().First(c => c.mstShop != null && c.mstShop.Id == 5).GetComponentInChildren<ShopItemIcon>();
+		DragOut(icon);
+		Opened<TransferUI>().OnMoveEnd();
+		RunUntil(() => Sent("PATCH /api/facilities/set") && Game.User.StoredFacilities.AmountOfFacility(151) == 0, "the bed is set again");
 		Assert.Empty(Exceptions);
 	}
 }
