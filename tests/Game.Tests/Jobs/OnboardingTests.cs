@@ -6,17 +6,6 @@ using Xunit;
 public class OnboardingTests : SceneTest
 {
 	[Fact]
-	public void TutorialMarriageShowsCandidatesAtRankEightAndCreatesTheSpouse()
-	{
-		GameHarness.LoadGame();
-		var candidates = GameHarness.Await(TutorialModel.SpouseAvatarCandidates());
-		Assert.All(candidates, c => Assert.Equal(8, c.rankLevel));
-		var spouse = GameHarness.Await(TutorialModel.CreateSpouseAvatars(1));
-		Assert.Equal(candidates[1].name, spouse.name);
-		GameHarness.Await(TutorialModel.AuntMarriage(spouse));
-	}
-
-	[Fact]
 	public void DeviceTransferLinksWithTheCodesTheOldDeviceShowed()
 	{
 		GameHarness.LoadGame();

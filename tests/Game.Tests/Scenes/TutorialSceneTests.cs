@@ -139,4 +139,71 @@ public class TutorialSceneTests : SceneTest, System.IDisposable
 		}
 		Assert.Empty(Exceptions);
 	}
+
+	static string Step()
+	{
+		var tutorial = SingletonBehaviour<TutorialManager>.Instance;
+		return tutorial.InTutorial ? tutorial.CurrentStepGroup.Topic : null;
+	}
+
+	[Fact]
+	public void TheTownsTutorialMarriesTheHeadAndTheAuntThenEnds()
+	{
+		// A new player: no marriage offers yet, none to poll for.
+		var polling = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(GameHarness.ServerData, "api", "polling.json")));
+		polling["proposal"] = false;
+		using (new ServedUser(u => { u["user"]["tutorialState"] = "InitializeStep1"; u["proposals"] = new Newtonsoft.Json.Linq.JArray(); }))
+		using (new ServedAnswer("api/polling.GET.json", polling.ToString()))
+		{
+			StartScene("Ingame");
+			// Its first step brings a friend: the spouse's candidates; the second is proposed to with the plain ring.
+			RunUntil(() => Shown<BringFriendView>() != null && Shown<BringFriendView>().GetComponentsInChildren<BringFriendItem>().Length > 1, "the spouse's candidates are shown", 60);
+			Assert.Contains("POST /api/tutorials/spouse_avatar_candidates", Received());
+			Shown<BringFriendView>().GetComponentsInChildren<BringFriendItem>()[1].OnProposalButton();
+			RunUntil(() => Shown<ProposeApproachWindow>() != null, "the proposal is asked for");
+			Shown<ProposeApproachWindow>().OnOKButtonClicked();
+			RunUntil(() => Shown<SelectRingWindow>() != null, "the ring is asked for");
+			Shown<SelectRingWindow>().OnRingButton();
+			RunUntil(() => Shown<CutinAvatarWindow>() != null, "the proposal's success is shown");
+			TapAway(Shown<CutinAvatarWindow>());
+			RunUntil(() => Received().Any(r => r.StartsWith("POST /api/tutorials/create_spouse_avatars")), "the spouse is created");
+			Assert.Contains("POST /api/tutorials/create_spouse_avatars spouse_avatar_num=1", Received());
+			RunUntil(() => Shown<CutinAvatarWindow>() != null, "the marriage is shown");
+			TapAway(Shown<CutinAvatarWindow>());
+
+			// Then the aunt is offered a marriage; her offer is accepted from the house's list, her view, its marriage menu.
+			RunUntil(() => Step() == "AcceptMarriageOffer", "the aunt is offered a marriage");
+			var auntId = Game.User.Proposals.Received.Single().toAvatarId;
+			SingletonBehaviour<FacilityManager>.Instance.MyHouse.OnTap(true);
+			AvatarListItem aunt = null;
+			RunUntil(() => (aunt = Object.FindObjectsOfType<AvatarListItem>().FirstOrDefault(i => i.OnSelect != null && Field<AvatarModel>(i, "avatar").id == auntId)) != null,
+				"the house lists the aunt");
+			aunt.AvatarListItemsTap();
+			RunUntil(() => Shown<AvatarOperationMyHouseWidget>() != null, "the aunt is shown");
+			Shown<AvatarOperationMyHouseWidget>().OnMarriageButtonClick();
+			RunUntil(() => Shown<AvatarMarriageMenuView>() != null, "her marriage menu is shown");
+			Shown<AvatarMarriageMenuView>().OnMarriageOfferButtonClick();
+			RunUntil(() => Shown<OfferAvatarItem>() != null, "her offer is shown");
+			Shown<OfferAvatarItem>().OnAcceptButton();
+			RunUntil(() => Shown<ConfirmWindow>() != null, "the acceptance is asked for");
+			Shown<ConfirmWindow>().OnOKButtonClicked();
+			RunUntil(() => Received().Any(r => r.StartsWith("POST /api/tutorials/aunt_marriage")), "the aunt's marriage is sent");
+			Assert.Contains("POST /api/tutorials/aunt_marriage avatar_id=" + auntId, Received());
+
+			// The butler's talks to the end, each tapped through; the marriage's cut-ins tapped away between.
+			RunUntil(() =>
+			{
+				var backdrop = Shown<CutinAvatarWindow>() == null ? null : Shown<CutinAvatarWindow>().GetComponentInChildren<Halftone>();
+				if (backdrop != null && backdrop.IsEnabled)
+					backdrop.OnClick();
+				if (Shown<ButlerMessageWindow>() != null)
+					Shown<ButlerMessageWindow>().OnClick();
+				return !Game.User.InTutorial;
+			}, "the tutorial ends", 60);
+			RunUntil(() => Received().Contains("POST /api/tutorials/done"), "the end is sent");
+			// Its last talk opens the church.
+			RunUntil(() => Shown<ChurchWindow>() != null, "the church is open");
+		}
+		Assert.Empty(Exceptions);
+	}
 }
