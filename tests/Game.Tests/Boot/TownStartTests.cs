@@ -65,18 +65,40 @@ public class TownStartTests : SceneTest, System.IDisposable
 	}
 
 	[Fact]
-	public void BreadInTheOvenIsAnnouncedAndThePushTokenRegistered()
+	public void BreadPutInTheOvenIsAnnouncedAndThePushTokenRegistered()
 	{
-		ReadyIngame();
-
-		// The bakery's slot 2 bakes until 20 minutes after the user's data was served: the device is told to announce
-		// it then, under the workshop's id 9000 + the slot's.
-		var notice = javaCalls.FirstOrDefault(c => c.Contains(".sendNotification(") && c.Contains(", 9002, "));
-		Assert.NotNull(notice);
-		Assert.InRange(int.Parse(Regex.Match(notice, @"sendNotification\((\d+),").Groups[1].Value), 19 * 60, 20 * 60);
+		// The bakery idle (the stand-in's has the butler baking).
+		using (new ServedUser(u => u["facilities"].First(f => (int)f["id"] == 15)["slots"] = new Newtonsoft.Json.Linq.JArray()))
+			ReadyIngame();
 		// Outside the tutorial the boot registers the device for push notices and sends the token to the server.
 		Assert.True(SingletonBehaviour<PushNotification>.Instance.IsRegistered);
 		Assert.Contains("POST /api/user/register_push_token", sent);
+
+		// The bakery tapped (its baker picked if it has none), a recipe dragged onto a free place of its workbench.
+		var bakery = SingletonBehaviour<FacilityManager>.Instance.FindAll(f => f.MstData.Category == Model.FacilityCategory.Bakery)[0];
+		bakery.OnTap(true);
+		RunUntil(() =>
+		{
+			if (Shown<AvatarSelectWindow>() != null && Shown<AvatarSelectItem>() != null)
+			{
+				Shown<AvatarSelectItem>().OnTap();
+				Shown<AvatarSelectWindow>().OnDecideButton();
+			}
+			return Shown<ProduceItemContent>() != null && Shown<ProduceStock>() != null;
+		}, "the bakery's recipes are shown");
+		var content = Shown<ProduceItemContent>();
+		var notices = javaCalls.Count(c => c.Contains(".sendNotification("));
+		typeof(ProduceItemContent).GetMethod("OnDragDropRelease", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+			.Invoke(content, new object[] { Shown<ProduceStock>().gameObject });
+
+		// Its work is sent, and the device is told to announce its end
+		RunUntil(() => answered.Contains("200 /api/slots/utilize"), "the work is sent");
+		var notice = javaCalls.Where(c => c.Contains(".sendNotification(")).Skip(notices).FirstOrDefault();
+		Assert.NotNull(notice);
+		// when the bread is baked (five minutes), under the workshop's id 9000 + the new slot's.
+		var call = Regex.Match(notice, @"sendNotification\((\d+), (\d+),");
+		Assert.InRange(int.Parse(call.Groups[1].Value), 4 * 60, 5 * 60);
+		Assert.InRange(int.Parse(call.Groups[2].Value), 9001, 9000 + 10000);
 		Assert.Empty(Exceptions);
 	}
 
