@@ -1,4 +1,5 @@
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -6,19 +7,26 @@ using Xunit;
 /// Jobs of the children: a baby, retiring and inheriting, the nursery, school and university, and the gene reference,
 /// each from its entry.
 /// </summary>
-public class ChildrenTests : SceneTest
+public class ChildrenTests : SceneTest, System.IDisposable
 {
-	// The requests sent, as the game logs them ("=> Post http://localhost:3000/api/school/attend?…").
+	// The requests sent, as the game logs them ("Post /api/school/attend?avatar_id=3&mst_skill_curriculum_id=21").
 	readonly System.Collections.Generic.List<string> requests = new System.Collections.Generic.List<string>();
 
 	public ChildrenTests()
 	{
-		Application.logMessageReceived += (message, trace, type) =>
-		{
-			if (type == LogType.Exception || type == LogType.Error || message.StartsWith("=> ")) System.IO.File.AppendAllText("/tmp/ch.log", type + ": " + message + "\n" + (type == LogType.Exception ? trace : "") + "\n"); // DEBUG
-			if (message.StartsWith("=> "))
-				requests.Add(message.Substring(3).Replace("http://localhost:3000", ""));
-		};
+		Application.logMessageReceived += OnRequest;
+	}
+
+	void System.IDisposable.Dispose()
+	{
+		Application.logMessageReceived -= OnRequest;
+		Dispose();
+	}
+
+	void OnRequest(string message, string trace, LogType type)
+	{
+		if (message.StartsWith("=> "))
+			requests.Add(message.Substring(3).Replace("http://localhost:3000", ""));
 	}
 
 	static T Find<T>() where T : Object
@@ -52,10 +60,10 @@ public class ChildrenTests : SceneTest
 		return Object.FindObjectsOfType<T>().Last(w => w.IsOpen);
 	}
 
-	// Runs frames until done, the user tapping each cut-in away once it may close.
+	// Runs frames until done, the user tapping each cut-in (and tip) away once it may close.
 	static void TapThroughCutins(System.Func<bool> done, string what)
 	{
-		RunUntil(() =>
+		PastTips(() =>
 		{
 			foreach (var cutin in Object.FindObjectsOfType<CutinWindowBase>().Where(w => w.IsOpen && !w.IsAnimating))
 				cutin.Close();
@@ -125,16 +133,16 @@ public class ChildrenTests : SceneTest
 	[Fact]
 	public void MembersRetireAnHeirInheritsAndAChildIsAdopted()
 	{
-		// Beatrice, not the head, retires: the confirmation shows the family's skills before and after, in stars.
+		// Edmund, not the head, retires: the confirmation shows the family's skills before and after, in stars.
 		ReadyIngame();
-		OpenMember("Beatrice").OnRetireButtonClick();
+		OpenMember("Edmund").OnRetireButtonClick();
 		// Fewer than six members: the butler asks first.
 		Window<AvatarConfirmWindow>().OnOKButtonClicked();
 		var confirm = Window<RetireConfirmWindow>();
 		Assert.Equal(9, confirm.GetComponentsInChildren<RetireSkillItem>().Length);
 		Assert.Equal(18, confirm.GetComponentsInChildren<SkillStars>().Length);
 		confirm.OnOKButton();
-		TapThroughCutins(() => requests.Contains("Patch /api/avatars/2/retire") && Game.User.Avatars.FindByID(2) == null, "Beatrice retires");
+		TapThroughCutins(() => requests.Contains("Patch /api/avatars/401/retire") && Game.User.Avatars.FindByID(401) == null, "Edmund retires");
 		TapThroughCutins(() => Object.FindObjectsOfType<WindowUI>().All(w => !w.IsOpen), "the windows close");
 
 		// Arthur, the head, retires and Daphne inherits.
@@ -159,10 +167,24 @@ public class ChildrenTests : SceneTest
 	}
 
 	[Fact]
-	public void NurseryReportIsReceivedAndChildrenPlay()
+	public void NurseryReportIsReceivedChildrenPlayATutorComesAndPraiseIsRewarded()
 	{
+		// A player of rank 6 (the praise board shows from there) who has met the maid, short of level 5 by more than
+		// the report and the praise give.
+		using (new ServedUser(u =>
+		{
+			u["status"]["mstRankId"] = 6;
+			u["status"]["rankPoint"] = 6000;
+			u["status"]["expPoint"] = 40;
+			u["supplementalTutorials"] = JArray.FromObject(new[] { new { category = "MaidAppeared" } });
+		}))
+		{
+			// Its tips of the ranks reached are closed as they come.
+			StartScene("Ingame");
+			PastTips(() => IngameController.Instance != null && IngameController.Instance.Loaded && Game.User.popularity.visitorCount == 1, "the town is ready");
+		}
+
 		// The tutor's report on Cedric waits at the nursery: a tap receives it.
-		ReadyIngame();
 		var nursery = Find<NurseryFacility>();
 		nursery.OnTap(true);
 		Window<NurseryReportWindow>().Close();
@@ -185,6 +207,55 @@ public class ChildrenTests : SceneTest
 		Window<ConfirmWindow>().OnOKButtonClicked();
 		RunUntil(() => nursery.ExistTutor, "the tutor comes");
 		Assert.Contains("Post /api/tutor?hour=1&category=0", requests);
+
+		// The praise board lists the praise from friends; its rewards are received at once.
+		var intelligence = Game.User.Avatars.FindByID(3).ability.intelligence;
+		nursery.GetComponentInChildren<NurseryPraiseBoard>().OnTap(true);
+		var praise = Window<NurseryPraiseView>();
+		RunUntil(() => praise.GetComponentInChildren<NurseryPraiseUnreceivedListItem>() != null, "the praise is listed");
+		praise.GetComponentInChildren<NurseryPraiseUnreceivedContents>().OnBulkReceiveButtonClicked();
+		var rewards = Window<NurseryPraiseBulkRewardsWindow>();
+		RunUntil(() => rewards.GetComponentInChildren<NurseryPraiseRewardListItem>() != null, "the rewards are shown");
+		rewards.OnReceiveButtonClicked();
+		Assert.Contains("Post /api/nursery_praise_summaries/receive_reward?nursery_praise_summary_ids[]=301", requests);
+		Assert.Equal(intelligence + 1, Game.User.Avatars.FindByID(3).ability.intelligence);
+		Assert.Empty(Exceptions);
+	}
+
+	// The butler's menu: a prayer for a child, for the first couple listed, Arthur and Beatrice.
+	static void PrayForAChild()
+	{
+		Find<TeacherButler>().Control.OnTap(true);
+		PastTips(() => Object.FindObjectsOfType<ButlerMenuButton>().Length == 5, "the butler's menu is shown");
+		Object.FindObjectsOfType<ButlerMenuButton>().Single(b => b.name.EndsWith("_" + ((int)ButlerMenuButton.Type.ConceptionPray).ToString("000"))).OnClick();
+		var couples = Window<MarriedCoupleSelectWindow>();
+		Item<MarriedCoupleSelectItem>("Arthur");
+		couples.OnDecideButton();
+	}
+
+	[Fact]
+	public void CoupleHasABabyPaidWithCrystals()
+	{
+		ReadyIngame();
+		PrayForAChild();
+		var crystal = Game.User.Crystal;
+		Window<UseDiamondWindow>().OnOKButtonClicked();
+		RunUntil(() => Game.User.Avatars.FindByID(313) != null, "the baby is born");
+		Assert.Contains("Post /api/avatars/2/children?crystal=10", requests);
+		Assert.Equal(crystal - 10, Game.User.Crystal);
+		Assert.Empty(Exceptions);
+	}
+
+	[Fact]
+	public void WithTooFewCrystalsThePrayerOpensTheCrystalWindow()
+	{
+		using (new ServedUser(u => u["status"]["crystal"] = 5))
+			ReadyIngame();
+		PrayForAChild();
+		Window<UseDiamondWindow>().OnOKButtonClicked();
+		Window<CrystalChargeWindow>();
+		Assert.DoesNotContain("Post /api/avatars/2/children", requests);
+		Assert.Equal(5, Game.User.Crystal);
 		Assert.Empty(Exceptions);
 	}
 }

@@ -106,61 +106,19 @@ public class FamilyTests
 	}
 
 	[Fact]
-	public void HeadRetiresAnHeirInheritsAndAChildIsAdopted()
+	public void AnAdultPassesUniversity()
 	{
 		GameHarness.LoadGame();
-		var head = Game.User.Avatars.FamilyHead;
-		Assert.True(head.CanRetire);
-
-		var retirePoints = GameHarness.Await(head.Retire());
-		var heir = Game.User.Avatars.CollectInheritable().First(a => a.id == 301);
-		var inheritPoints = GameHarness.Await(heir.Inherit());
-		var candidates = GameHarness.Await(Api.AvatarAdoptableApi.Candidates());
-		var adopted = GameHarness.Await(Game.User.AdoptAvatar(candidates.First()));
-
-		Assert.True(retirePoints > 0 && inheritPoints > 0);
-		Assert.Equal(AvatarModel.Origin.Adopted, adopted.origin);
-		Assert.True(Game.User.LastAdoptedAt > GameTime.Now.AddSeconds(-60));
-	}
-
-	[Fact]
-	public void ChildPlaysAtTheNurseryATutorReportsAndPraiseIsRewarded()
-	{
-		GameHarness.LoadGame();
-		var cedric = Game.User.Avatars.FindByID(3);
-		var student = new NurseryFacilityStudentModel();
-
-		GameHarness.Await(student.Play(cedric));
-		var tutor = GameHarness.Await(TutorModel.Create(1, Model.MstTutor.Categories.Intelligence));
-		var reports = GameHarness.Await(tutor.Leave());
-		GameHarness.Await(reports.First().Receive());
-		var praise = GameHarness.Await(NurseryPraiseSummaryModel.Index(false, 1));
-		var reward = GameHarness.Await(NurseryPraiseSummaryModel.ReceiveReward(praise.SummaryIds));
-
-		Assert.Equal(cedric.id, student.avatarId);
-		Assert.True(student.returnAt > GameTime.Now);
-		Assert.Equal(cedric.id, reports.First().avatarId);
-		Assert.Equal(praise.Entries.First().ExpPoint, reward.ExpPoint);
-	}
-
-	[Fact]
-	public void ChildAttendsSchoolAndAnAdultPassesUniversity()
-	{
-		GameHarness.LoadGame();
-		var cedric = Game.User.Avatars.FindByID(3);
 		var daphne = Game.User.Avatars.FindByID(301);
 		// This term of the town's university, as the boot lists it.
 		var university = new UniversityModel { id = 301, mstUniversityId = 301 };
 
-		var student = GameHarness.Await(SchoolFacilityStudentModel.Attend(cedric, Game.Mst.SkillCurriculums.First()));
-		GameHarness.Await(student.Graduate());
 		var entry = GameHarness.Await(university.Entry(daphne));
 		var result = GameHarness.Await(entry.Confirm());
 		// The judgement hands the degree to the avatar that passed.
 		daphne.universityDegree = result.universityDegree;
 		var report = GameHarness.Await(university.Receive(daphne));
 
-		Assert.Equal(cedric.id, student.avatarId);
 		Assert.Contains(entry, university.entries);
 		Assert.Equal(report.afterIntelligence, daphne.ability.intelligence);
 		Assert.Equal(UniversityDegreeModel.State.Received, daphne.universityDegree.state);
