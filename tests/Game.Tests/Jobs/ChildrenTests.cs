@@ -136,8 +136,6 @@ public class ChildrenTests : SceneTest, System.IDisposable
 		// Edmund, not the head, retires: the confirmation shows the family's skills before and after, in stars.
 		ReadyIngame();
 		OpenMember("Edmund").OnRetireButtonClick();
-		// Fewer than six members: the butler asks first.
-		Window<AvatarConfirmWindow>().OnOKButtonClicked();
 		var confirm = Window<RetireConfirmWindow>();
 		Assert.Equal(9, confirm.GetComponentsInChildren<RetireSkillItem>().Length);
 		Assert.Equal(18, confirm.GetComponentsInChildren<SkillStars>().Length);
@@ -147,7 +145,6 @@ public class ChildrenTests : SceneTest, System.IDisposable
 
 		// Arthur, the head, retires and Daphne inherits.
 		OpenMember("Arthur").OnRetireButtonClick();
-		Window<AvatarConfirmWindow>().OnOKButtonClicked();
 		Window<RetireConfirmWindow>().OnOKButton();
 		Item<InheritAvatarItem>("Daphne").OnInheritButton();
 		Window<ConfirmWindow>().OnOKButtonClicked();

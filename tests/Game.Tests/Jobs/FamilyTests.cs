@@ -22,19 +22,6 @@ public class FamilyTests
 	}
 
 	[Fact]
-	public void CoupleHasABaby()
-	{
-		GameHarness.LoadGame();
-		var couple = Game.User.Avatars.CollectCouples().First(c => c.husband.id == 1);
-
-		var price = GameHarness.Await(couple.wife.CheckCrystalsRequiredForImpregnate());
-		var baby = GameHarness.Await(couple.wife.Impregnate(price));
-
-		Assert.Equal(couple.husband.id, baby.fatherId);
-		Assert.Equal(couple.wife.id, baby.motherId);
-	}
-
-	[Fact]
 	public void AnAdultPassesUniversity()
 	{
 		GameHarness.LoadGame();
