@@ -8,9 +8,67 @@ using Xunit;
 /// </summary>
 public class ChildrenTests : SceneTest
 {
+	// The requests sent, as the game logs them ("=> Post http://localhost:3000/api/school/attend?…").
+	readonly System.Collections.Generic.List<string> requests = new System.Collections.Generic.List<string>();
+
+	public ChildrenTests()
+	{
+		Application.logMessageReceived += (message, trace, type) =>
+		{
+			if (type == LogType.Exception || type == LogType.Error || message.StartsWith("=> ")) System.IO.File.AppendAllText("/tmp/ch.log", type + ": " + message + "\n" + (type == LogType.Exception ? trace : "") + "\n"); // DEBUG
+			if (message.StartsWith("=> "))
+				requests.Add(message.Substring(3).Replace("http://localhost:3000", ""));
+		};
+	}
+
 	static T Find<T>() where T : Object
 	{
 		return (T)Object.FindObjectOfType(typeof(T));
+	}
+
+	// Runs frames until done, the user closing the tips of each first visit.
+	static void PastTips(System.Func<bool> done, string what)
+	{
+		RunUntil(() =>
+		{
+			foreach (var tip in Object.FindObjectsOfType<SupplementTutorialWindow>().Where(w => w.IsOpen && !w.IsAnimating))
+				tip.OnCloseButtonClicked();
+			return done();
+		}, what);
+	}
+
+	// The item of that component type that shows the name, once it is there.
+	static T Item<T>(string name) where T : Component
+	{
+		System.Func<T> item = () => Object.FindObjectsOfType<T>().FirstOrDefault(i => i.GetComponentsInChildren<UILabel>().Any(l => l.text == name));
+		PastTips(() => item() != null, "an item shows " + name);
+		return item();
+	}
+
+	// The window open on top, once it has appeared.
+	static T Window<T>() where T : BaseUI
+	{
+		PastTips(() => Object.FindObjectsOfType<T>().Any(w => w.IsOpen && !w.IsAnimating), typeof(T).Name + " is open");
+		return Object.FindObjectsOfType<T>().Last(w => w.IsOpen);
+	}
+
+	// Runs frames until done, the user tapping each cut-in away once it may close.
+	static void TapThroughCutins(System.Func<bool> done, string what)
+	{
+		RunUntil(() =>
+		{
+			foreach (var cutin in Object.FindObjectsOfType<CutinWindowBase>().Where(w => w.IsOpen && !w.IsAnimating))
+				cutin.Close();
+			return done();
+		}, what);
+	}
+
+	// A member's view from the house's list.
+	static AvatarOperationMyHouseWidget OpenMember(string name)
+	{
+		SingletonBehaviour<FacilityManager>.Instance.MyHouse.OnTap(true);
+		Item<AvatarListItem>(name).AvatarListItemsTap();
+		return Find<AvatarOperationMyHouseWidget>();
 	}
 
 	[Fact]
@@ -34,6 +92,99 @@ public class ChildrenTests : SceneTest
 			Engine.Frame();
 			Assert.Equal(new[] { tab }, shown());
 		}
+		Assert.Empty(Exceptions);
+	}
+
+	[Fact]
+	public void ChildGoesToSchoolAndGraduates()
+	{
+		// The school lists who may attend; the user picks Cedric.
+		ReadyIngame();
+		Find<SchoolFacility>().OnTap(true);
+		SchoolAvatarItem cedric = null;
+		RunUntil(() => (cedric = Object.FindObjectsOfType<SchoolAvatarItem>().FirstOrDefault(i => i.GetComponentsInChildren<UILabel>().Any(l => l.text == "Cedric"))) != null, "the school lists Cedric");
+		cedric.AvatarListItemsTap();
+		var select = Find<SchoolSelectView>();
+		Engine.Frame();
+
+		// Each skill's button shows its own course; fishing's is taken.
+		var price = select.transform.Find("money").GetComponent<UILabel>();
+		select.OnSmithingButton();
+		Assert.Equal("180", price.text);
+		select.OnFishingButton();
+		Assert.Equal("120", price.text);
+		var money = Game.User.Money;
+		select.OnGoSchool();
+		RunUntil(() => requests.Contains("Delete /api/school/graduate?avatar_id=3"), "Cedric goes to school and graduates");
+		Assert.Contains("Post /api/school/attend?avatar_id=3&mst_skill_curriculum_id=21", requests);
+		Assert.Equal(money - 120, Game.User.Money);
+		RunUntil(() => Game.User.Avatars.FindByID(3).skill.fishingPoint > 0, "Cedric's fishing is raised");
+		Assert.Empty(Exceptions);
+	}
+
+	[Fact]
+	public void MembersRetireAnHeirInheritsAndAChildIsAdopted()
+	{
+		// Beatrice, not the head, retires: the confirmation shows the family's skills before and after, in stars.
+		ReadyIngame();
+		OpenMember("Beatrice").OnRetireButtonClick();
+		// Fewer than six members: the butler asks first.
+		Window<AvatarConfirmWindow>().OnOKButtonClicked();
+		var confirm = Window<RetireConfirmWindow>();
+		Assert.Equal(9, confirm.GetComponentsInChildren<RetireSkillItem>().Length);
+		Assert.Equal(18, confirm.GetComponentsInChildren<SkillStars>().Length);
+		confirm.OnOKButton();
+		TapThroughCutins(() => requests.Contains("Patch /api/avatars/2/retire") && Game.User.Avatars.FindByID(2) == null, "Beatrice retires");
+		TapThroughCutins(() => Object.FindObjectsOfType<WindowUI>().All(w => !w.IsOpen), "the windows close");
+
+		// Arthur, the head, retires and Daphne inherits.
+		OpenMember("Arthur").OnRetireButtonClick();
+		Window<AvatarConfirmWindow>().OnOKButtonClicked();
+		Window<RetireConfirmWindow>().OnOKButton();
+		Item<InheritAvatarItem>("Daphne").OnInheritButton();
+		Window<ConfirmWindow>().OnOKButtonClicked();
+		TapThroughCutins(() => Game.User.Avatars.FamilyHead.id == 301 && Object.FindObjectsOfType<CutinWindowBase>().Length == 0, "the heir inherits");
+		Assert.Contains("Put /api/avatars/301/inherit", requests);
+		TapThroughCutins(() => Object.FindObjectsOfType<WindowUI>().All(w => !w.IsOpen), "the windows close");
+
+		// The house has room: its list offers a child to adopt.
+		SingletonBehaviour<FacilityManager>.Instance.MyHouse.OnTap(true);
+		RunUntil(() => Find<AdoptedChildButton>() != null, "the house offers adoption");
+		Find<AdoptedChildButton>().onButtonClicked();
+		Item<AdoptedChildItem>("Jasper").OnAdoptedChildButton();
+		Window<ConfirmWindow>().OnOKButtonClicked();
+		TapThroughCutins(() => Game.User.Avatars.FindByID(314) != null && Object.FindObjectsOfType<CutinWindowBase>().Length == 0, "Jasper is adopted");
+		Assert.Equal(AvatarModel.Origin.Adopted, Game.User.Avatars.FindByID(314).origin);
+		Assert.Empty(Exceptions);
+	}
+
+	[Fact]
+	public void NurseryReportIsReceivedAndChildrenPlay()
+	{
+		// The tutor's report on Cedric waits at the nursery: a tap receives it.
+		ReadyIngame();
+		var nursery = Find<NurseryFacility>();
+		nursery.OnTap(true);
+		Window<NurseryReportWindow>().Close();
+		RunUntil(() => Object.FindObjectsOfType<NurseryReportWindow>().Length == 0, "the report is closed");
+		Assert.Contains("Patch /api/nursery/reports/receive?nursery_facility_student_ids[]=301", requests);
+
+		// The next tap lists the children; the eldest, Cedric, is chosen first, and the user adds Flora.
+		nursery.OnTap(true);
+		var select = Window<AvatarSelectWindow>();
+		Item<AvatarSelectItem>("Flora").OnTap();
+		select.OnDecideButton();
+		RunUntil(() => requests.Count(r => r.StartsWith("Patch /api/nursery/play")) == 2, "the children play");
+		Assert.Contains("Patch /api/nursery/play?avatar_id=3", requests);
+		Assert.Contains("Patch /api/nursery/play?avatar_id=501", requests);
+
+		// The maid calls a tutor: the first one is free, for the short lesson.
+		nursery.MaidAvatar.OnTap(true);
+		Window<TutorSelectWindow>().GetComponentsInChildren<TutorSelectItem>().First().OnAskButton();
+		Window<TutorSetPeriodView>().OnShortHourClicked();
+		Window<ConfirmWindow>().OnOKButtonClicked();
+		RunUntil(() => nursery.ExistTutor, "the tutor comes");
+		Assert.Contains("Post /api/tutor?hour=1&category=0", requests);
 		Assert.Empty(Exceptions);
 	}
 }
