@@ -1,111 +1,221 @@
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Limited-time event jobs (parade, balloon), each through the models their windows call, against the server stand-in.</summary>
-public class EventsTests
+/// <summary>
+/// The limited-time event jobs 63-67 (parade, noble, friends' parades, balloon, business) from their entry in the town:
+/// the tap on the figure or building, the handlers that the windows' buttons call, to the request sent with the values
+/// picked and its result.
+/// </summary>
+public class EventsTests : JobSceneTest
 {
-	static UserModel LoadGame()
+	// Runs until the window or view of that class is open and has appeared, closing the tips of a first visit before it.
+	static T Opened<T>() where T : BaseUI
 	{
-		GameHarness.LoadGame();
-		LocalStorage.Initialize();
-		return Game.User;
-	}
-
-	static ParadeMemberModel Member(int avatarId, ParadeMemberModel.Ordinality ordinality)
-	{
-		return new ParadeMemberModel(new Data.ParadeMember { avatarId = avatarId, ordinality = ordinality, origin = ParadeMemberModel.Origin.Local });
+		RunUntil(() => CloseTips() && Object.FindObjectsOfType<T>().Any(w => w.IsOpen && !w.IsAnimating), typeof(T).Name + " is shown");
+		return Shown<T>();
 	}
 
 	[Fact]
-	public void ParadeIsOrganisedAndMarches()
+	public void ParadeIsOrganisedFromTheKnightAndStarted()
 	{
-		LoadGame();
-		var parade = GameHarness.Await(ParadeBundleModel.Show(EvtParade.Current)).Parade;
+		ReadyIngame();
+		// The knight in the town opens the parade menu; its button the seats of the parade's members.
+		Object.FindObjectsOfType<ParadeKnightControl>().First().OnTap(true);
+		Opened<ParadeMenuView>().OnAlignAudienceButtonTap();
+		var members = Opened<ParadeMemberView>();
+		RunUntil(() => members.GetComponentsInChildren<ParadeMemberItem>().Length == 4, "the seats are shown");
 
-		GameHarness.Await(parade.AssignMembers(
-			new List<ParadeMemberModel> { Member(1, ParadeMemberModel.Ordinality.Mandatory), Member(2, ParadeMemberModel.Ordinality.Mandatory) },
-			new List<ParadeMemberModel>(), true));
-		Assert.True(parade.CanStart);
-		GameHarness.Await(parade.Start());
+		// The first mandatory seat: two avatars picked for its two seats, a third refused.
+		members.GetComponentsInChildren<ParadeMemberItem>()[0].OnClick();
+		var assign = Opened<ParadeAssignView>();
+		RunUntil(() => assign.GetComponentsInChildren<ParadeAssignItem>().Length > 3, "the avatars are listed");
+		var avatars = assign.GetComponentsInChildren<ParadeAssignItem>();
+		foreach (var id in new[] { 1, 2, 3 })
+			avatars.Single(i => i.Member.AvatarId == id).OnSelect();
+		Assert.False(avatars.Single(i => i.Member.AvatarId == 3).Selection, "a third pick for two seats is refused");
+		assign.OnDecideButtonClick();
+		RunUntil(() => assign == null && !members.IsAnimating, "the seats are shown again");
+		Assert.Equal(1, Sent("Patch /api/parade/assign_members?is_mandatory=true&add_avatar_ids[]=1&add_avatar_ids[]=2"));
 
-		Assert.True(parade.IsStarted);
-		Assert.True(parade.SecondsUntilEnd > 0);
+		// An optional seat: Cedric.
+		RunUntil(() => members.GetComponentsInChildren<ParadeMemberItem>().Length == 4
+			&& !members.GetComponentsInChildren<ParadeMemberItem>()[1].IsEmpty(), "the mandatory seats are taken");
+		members.GetComponentsInChildren<ParadeMemberItem>()[2].OnClick();
+		assign = Opened<ParadeAssignView>();
+		RunUntil(() => assign.GetComponentsInChildren<ParadeAssignItem>().Length > 0, "the free avatars are listed");
+		assign.GetComponentsInChildren<ParadeAssignItem>().Single(i => i.Member.AvatarId == 3).OnSelect();
+		assign.OnDecideButtonClick();
+		RunUntil(() => assign == null && !members.IsAnimating, "the seats are shown again");
+		Assert.Equal(1, Sent("Patch /api/parade/assign_members?add_avatar_ids[]=3"));
+
+		// Once the noble's troops have arrived, the start button starts the parade.
+		RunUntil(() => ParadeManager.Instance.IsTroopsArrived, "the troops arrive");
+		members.OnStartButtonClick();
+		RunUntil(() =>
+		{
+			foreach (var tip in Object.FindObjectsOfType<SupplementTutorialWindow>().Where(w => w.IsOpen && !w.IsAnimating))
+				tip.OnCloseButtonClicked();
+			return Game.User.ParadeBundle.Parade.IsStarted;
+		}, "the parade starts");
+		Assert.Equal(1, Sent("Patch /api/parade/start"));
+		Assert.True(Game.User.ParadeBundle.Parade.SecondsUntilEnd > 0);
+		Assert.Empty(Exceptions);
 	}
 
 	[Fact]
-	public void NobleDemandIsMetAndTheNobleLeaves()
+	public void JoinsAFriendsParadeSeesTheRankingAndReceivesAReward()
 	{
-		LoadGame();
-		var noble = GameHarness.Await(ParadeBundleModel.Show(EvtParade.Current)).Parade.CurrentNoble;
+		ReadyIngame();
+		// The parade menu's join button lists the friends' parades that take members; Matilda's has two free seats.
+		Object.FindObjectsOfType<ParadeKnightControl>().First().OnTap(true);
+		Opened<ParadeMenuView>().OnFriendParadeJoinButtonTap();
+		var parades = Opened<ParadeParticipationView>();
+		RunUntil(() => parades.GetComponentsInChildren<ParadeParticipateButton>().Length == 1, "Matilda's parade is listed");
+		parades.GetComponentsInChildren<ParadeParticipateButton>()[0].OnClicked();
+		var assign = Opened<ParadeAssignView>();
+		RunUntil(() => assign.GetComponentsInChildren<ParadeAssignItem>().Length > 3, "the avatars are listed");
+		foreach (var id in new[] { 3, 301 })
+			assign.GetComponentsInChildren<ParadeAssignItem>().Single(i => i.Member.AvatarId == id).OnSelect();
+		assign.OnDecideButtonClick();
+		RunUntil(() => assign == null && !parades.IsAnimating, "the parades are shown again");
+		Assert.Equal(1, Sent("Post /api/parade_participations?parade_id=9&add_avatar_ids[]=3&add_avatar_ids[]=301"));
+		Assert.Equal(new int?[] { 3, 301 }, Game.User.ParadeBundle.Participations.Single().Members.Select(m => m.AvatarId));
 
-		GameHarness.Await(noble.Demand.RequestHelp());
-		Assert.True(noble.Demand.HelpRequested);
-		GameHarness.Await(noble.Demand.Deliver(noble.Demand.RemainAmount));
-		Assert.True(noble.Demand.IsCompleted);
-		var result = GameHarness.Await(noble.Finish(false));
+		// The ranking board beside the stage: Matilda first, Arthur second.
+		FarmRoot.FixedObjects.Parade.RankingBoard.OnTap(true);
+		var ranking = Opened<ParadeRankingView>();
+		RunUntil(() => ranking.GetComponentsInChildren<ParadeRankingItem>().Length == 2, "the ranking is listed");
+		Assert.Equal(1, Sent("Get /api/parade/ranking?page=1"));
+		Find<ParadeRankingWindow>().Close();
+		RunUntil(() => Find<ParadeRankingWindow>() == null, "the ranking is closed");
 
-		Assert.Equal(ParadeNobleResultModel.Grade.Good, result.ParadeGrade);
+		// The menu's reward button, its points tab: the reward for 100 points (Arthur has 120), two of item 10.
+		Object.FindObjectsOfType<ParadeKnightControl>().First().OnTap(true);
+		Opened<ParadeMenuView>().OnRewardButtonTap();
+		var rewards = Opened<ParadeRewardView>();
+		rewards.OnPointButtonClicked();
+		RunUntil(() => rewards.GetComponentsInChildren<ParadeRewardListItem>().Length == 1, "the reward is listed");
+		var items = Game.User.Items.AmountOfItem(10);
+		rewards.GetComponentsInChildren<ParadeRewardListItem>()[0].OnReceiveButton();
+		RunUntil(() => Game.User.ParadeBundle.ReceivedRewards.Count == 1, "the reward is received");
+		Assert.Equal(1, Sent("Patch /api/parade/rewards/receive?evt_parade_reward_id=1"));
+		Assert.Equal(items + 2, Game.User.Items.AmountOfItem(10));
+		Assert.Empty(Exceptions);
 	}
 
 	[Fact]
-	public void JoinsAFriendsParadeAndSeesTheRanking()
-	{
-		LoadGame();
-		var participation = GameHarness.Await(FriendParadeModel.Participables(1)).Entries[0];
-		var seats = participation.Parade.OptionalAvatarCount;
-
-		GameHarness.Await(participation.AssignMembers(
-			new List<ParadeMemberModel> { Member(3, ParadeMemberModel.Ordinality.Optional) }, new List<ParadeMemberModel>()));
-		var ranking = GameHarness.Await(ParadeRankingModel.PointRanking(1));
-
-		Assert.False(participation.IsNew);
-		Assert.Equal(seats + 1, participation.Parade.OptionalAvatarCount);
-		Assert.Equal(new[] { 1, 2 }, ranking.Rankings.Select(r => r.RankNum));
-	}
-
-	[Fact]
-	public void BalloonIsPackedAndShipped()
-	{
-		var user = LoadGame();
-		var balloon = GameHarness.Await(BalloonModel.LoadOrCreate(user));
-
-		var packed = 0;
-		balloon.Cargos.ForEach(cargo => cargo.Pack(true, p => packed++, c => { }));
-		GameHarness.RunUntil(() => packed == balloon.Cargos.Count);
-		var reward = GameHarness.Await(balloon.Shipping());
-
-		Assert.True(balloon.Cargos.All(c => c.packed));
-		Assert.True(balloon.shipping);
-		Assert.Equal(6, reward.balloonPoint);
-	}
-}
-
-/// <summary>The business event at the town's station (job 67): a request staffed, the train sent off, the polling answered.</summary>
-public class BusinessStationTests : SceneTest
-{
-	[Fact]
-	public void BusinessRequestIsStaffedAndTheTrainLeaves()
+	public void BusinessRequestIsStaffedAtTheStationAndTheTrainLeaves()
 	{
 		var town = ReadyIngame();
-		var business = town.Business;
-		var started = false;
-		town.BusinessAssign(business, business.businessRequests[0], Game.User.Avatars.Find(a => a.id == 1));
-		RunUntil(() => business.IsDispatchable, "the request is staffed");
+		// The station's business view: Arthur staffs the user's request.
+		FarmRoot.FixedObjects.GetStation().OnTap(true);
+		var view = Opened<BusinessView>();
+		RunUntil(() => view.GetComponentsInChildren<BusinessRequestItem>().Length > 1, "the requests are shown");
+		view.GetComponentsInChildren<BusinessRequestItem>()[0].OnTap();
+		var appointment = Opened<BusinessAppointmentView>();
+		RunUntil(() => appointment.GetComponentsInChildren<BusinessAppointmentListItem>().Length > 0, "the avatars are listed");
+		appointment.GetComponentsInChildren<BusinessAppointmentListItem>().First(i => i.Avatar.id == 1).OnTap();
+		appointment.OnAppointmentButton();
+		RunUntil(() => town.Business.IsDispatchable && Find<BusinessAppointmentWindow>() == null && !view.IsAnimating, "the request is staffed");
+		Assert.Equal(1, Sent("Patch /api/businesses/my_requests/31/assign?avatar_id=1&display_number=0"));
 
-		// The station's window, its start button's steps: the business started, then the window's departure.
-		FarmRoot.FixedObjects.GetStation().OpenBusinessWindow();
-		var view = Object.FindObjectsOfType<BusinessView>().Single();
-		town.StartBusiness().Done(_ => { started = true; view.onStart(); });
+		// A friend's seat lists the friend dispatchers; Beatrice goes to Matilda's request.
+		view.GetComponentsInChildren<BusinessRequestItem>()[1].OnTap();
+		var dispatchers = Opened<FriendDispatcherView>();
+		RunUntil(() => dispatchers.GetComponentsInChildren<FriendDispatcherListItem>().Length == 1, "Matilda is listed");
+		dispatchers.GetComponentsInChildren<FriendDispatcherListItem>()[0].OnShowRequestButtonClicked();
+		Opened<BusinessFriendDispatcherView>().GetComponentsInChildren<BusinessRequestItem>()[0].OnTap();
+		appointment = Opened<BusinessAppointmentView>();
+		RunUntil(() => appointment.GetComponentsInChildren<BusinessAppointmentListItem>().Length > 0, "the avatars are listed");
+		appointment.GetComponentsInChildren<BusinessAppointmentListItem>().First(i => i.Avatar.id == 2).OnTap();
+		appointment.OnAppointmentButton();
+		RunUntil(() => Find<BusinessFriendDispatcherView>() == null && Find<FriendDispatcherView>() == null && !view.IsAnimating, "back at the station");
+		Assert.Equal(1, Sent("Patch /api/businesses/friend_requests/72/assign?avatar_id=2"));
+
+		// The rewards: 15 points reach the 10-point reward, 50 money.
+		view.OnShowRewardButton();
+		var rewards = Opened<BusinessRewardView>();
+		RunUntil(() => rewards.GetComponentsInChildren<LoadingIcon>().Length == 0, "the rewards are loaded");
+		rewards.OnRewardPointButtonClicked();
+		var points = Opened<BusinessRewardPointView>();
+		RunUntil(() => points.GetComponentsInChildren<BusinessRewardPointListItem>().Length == 1, "the reward is listed");
+		var money = Game.User.Money;
+		points.GetComponentsInChildren<BusinessRewardPointListItem>()[0].OnReceiveButton();
+		RunUntil(() => Game.User.Money == money + 50, "the reward is received");
+		Assert.Equal(1, Sent("Post /api/businesses/rewards/receive?evt_business_reward_id=11"));
+		rewards.navigation.Back();
+		RunUntil(() => rewards == null && !view.IsAnimating, "back at the station");
+
+		// The ranking board in the town.
+		Single<BusinessRankingBoard>().OnTap(true);
+		var ranking = Opened<BusinessRankingView>();
+		RunUntil(() => ranking.GetComponentsInChildren<BusinessRankingListItem>().Length == 2, "the ranking is listed");
+		Find<BusinessRankingWindow>().Close();
+		RunUntil(() => Find<BusinessRankingWindow>() == null, "the ranking is closed");
+
+		// Started: the train leaves.
+		view.OnStartButtonClick();
 		var train = FarmRoot.FixedObjects.GetTrain();
-		RunUntil(() => started && !train.IsIdling && !train.IsWaitStaring, "the train leaves");
-		var dispatched = town.Business;
-		Assert.True(dispatched.IsDispatching);
-		Assert.True(town.IngameUIRoot.IngamePanel.BusinessSummary.IsActive);
+		RunUntil(() => !train.IsIdling && !train.IsWaitStaring, "the train leaves");
+		Assert.Equal(1, Sent("Patch /api/businesses/1/start"));
+		Assert.True(town.Business.IsDispatching);
+		Assert.Empty(Exceptions);
+	}
 
-		// The station's polling (each minute) finds the end time moved and reloads the business.
-		RunUntil(() => town.Business != dispatched, "the polling is answered", 60);
+	[Fact]
+	public void NobleDemandIsMetWithFriendsHelpAskedAndCancelled()
+	{
+		ReadyIngame();
+		// The noble at the head of her troops: help asked and cancelled, the friends' deliveries listed.
+		Object.FindObjectsOfType<ParadeAvatarControl>().First(c => c.name == "Minister").OnTap(true);
+		Opened<ParadeDeliverWindow>();
+		var panel = Find<ParadeDeliverPanel>();
+		RunUntil(() => Field<ParadeNobleModel>(panel, "noble") != null, "the noble is loaded");
+		var demand = Game.User.ParadeBundle.Parade.CurrentNoble.Demand;
+		panel.OnRequestHelpButtonTap();
+		RunUntil(() => Sent("Patch /api/parade/noble/demand/request_help") == 1 && demand.HelpRequested, "help is asked");
+		panel.OnCancelHelpButtonTap();
+		RunUntil(() => Sent("Patch /api/parade/noble/demand/cancel_help") == 1 && !demand.HelpRequested, "help is cancelled");
+		panel.OnHelpedFriendListButtonTap();
+		var deliveries = Opened<ParadeFriendDeliveryWindow>();
+		RunUntil(() => deliveries.GetComponentsInChildren<ParadeFriendDeliveryItem>().Length == 1, "Matilda's delivery is listed");
+		deliveries.Close();
+		RunUntil(() => deliveries == null, "the deliveries are closed");
+
+		// Both items she asks for delivered: her exp brings the level-up cut-in, which closes.
+		panel.OnPlusButtonTap(0);
+		panel.OnDeliverButtonTap();
+		Opened<ConfirmWindow>().OnOKButtonClicked();
+		RunUntil(() => demand.IsCompleted, "the demand is met");
+		Assert.Equal(1, Sent("Patch /api/parade/noble/demand/deliver?amount=2"));
+		var cutin = Opened<CutinLevelUpWindow>();
+		// The user taps it until it closes (taps during its opening animation are dropped).
+		RunUntil(() => { if (cutin != null) cutin.Close(); return cutin == null; }, "the cut-in is closed");
+		Assert.Empty(Exceptions);
+	}
+
+	[Fact]
+	public void BalloonCargosArePackedWithHelpAsked()
+	{
+		ReadyIngame();
+		// The balloon at its port: help asked for the second cargo, both packed.
+		Single<BalloonPort>().OnTap(true);
+		var view = Opened<BalloonView>();
+		RunUntil(() => view.GetComponentsInChildren<CargoItem>().Length == 2, "the cargos are listed");
+		var detail = Find<BalloonViewDetail>();
+		var cargos = view.GetComponentsInChildren<CargoItem>();
+		cargos[1].OnTap();
+		detail.OnHelpFriendButton();
+		RunUntil(() => Sent("Patch /api/balloons/cargos/12/help?help_type=1") == 1 && !UIManager.Instance.IsLocked, "help is asked");
+		foreach (var cargo in cargos)
+		{
+			cargo.OnTap();
+			detail.OnPackButton();
+			RunUntil(() => cargo.Model.IsPacked && !UIManager.Instance.IsLocked, "the cargo is packed");
+		}
+		Assert.Equal(1, Sent("Patch /api/balloons/cargos/11/pack"));
+		Assert.Equal(1, Sent("Patch /api/balloons/cargos/12/pack"));
 		Assert.Empty(Exceptions);
 	}
 }
