@@ -25,6 +25,8 @@ public abstract class SceneTest : IDisposable
 			cache.GetField("instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
 		// The last test's scene controller would stay the current one, destroyed but still "is" its type.
 		typeof(SceneController).GetProperty("Current").SetValue(null, null);
+		// The last test's error window, left open, would hold every later scene (SceneController.Start waits on it).
+		typeof(ErrorHandler).GetProperty("Showing").SetValue(null, false);
 		Application.logMessageReceived += OnLog;
 	}
 
