@@ -170,10 +170,10 @@ public class ChildrenTests : SceneTest, System.IDisposable
 		// the report and the praise give.
 		using (new ServedUser(u =>
 		{
-			u["status"]["mstRankId"] = 6;
-			u["status"]["rankPoint"] = 6000;
-			u["status"]["expPoint"] = 40;
-			u["supplementalTutorials"] = JArray.FromObject(new[] { new { category = "MaidAppeared" } });
+			u["user"]["status"]["mstRankId"] = 6;
+			u["user"]["status"]["rankPoint"] = 6000;
+			u["user"]["status"]["expPoint"] = 40;
+			u["user"]["supplementalTutorials"] = JArray.FromObject(new[] { new { category = "MaidAppeared" } });
 		}))
 		{
 			// Its tips of the ranks reached are closed as they come.
@@ -246,7 +246,7 @@ public class ChildrenTests : SceneTest, System.IDisposable
 	[Fact]
 	public void WithTooFewCrystalsThePrayerOpensTheCrystalWindow()
 	{
-		using (new ServedUser(u => u["status"]["crystal"] = 5))
+		using (new ServedUser(u => u["user"]["status"]["crystal"] = 5))
 			ReadyIngame();
 		PrayForAChild();
 		Window<UseDiamondWindow>().OnOKButtonClicked();

@@ -137,7 +137,7 @@ public class RewardsTests : JobSceneTest
 	public void DaysLoginBonusIsClaimedOnLoadAndTheCalendarShownFromTheSettings()
 	{
 		// Today's bonus not received yet: the town's load shows the calendar and claims it (AfterLoadFlow.ShowLoginBonus).
-		using (new ServedUser(u => u["loginBonus"]["normalReceived"] = false))
+		using (new ServedUser(u => u["user"]["loginBonus"]["normalReceived"] = false))
 		{
 			StartScene("Ingame");
 			RunUntil(() => Find<CalendarCutinWindow>() != null, "the day's bonus is claimed", 60);

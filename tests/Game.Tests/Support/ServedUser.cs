@@ -17,7 +17,13 @@ internal sealed class ServedUser : IDisposable
 	public ServedUser(Action<JObject> change)
 	{
 		Directory.Move(Parts, Hidden);
-		Change(change);
+		try {
+			Change(change);
+		} catch {
+			// A change that fails must not leave the parts hidden from every later test.
+			Directory.Move(Hidden, Parts);
+			throw;
+		}
 	}
 
 	/// <summary>Serves the stand-in's data with this change instead of the last one, as the server does once its state moved.</summary>
