@@ -71,6 +71,12 @@ namespace UnityEngine
 			ForEachBehaviour("LateUpdate");
 			Coroutines.Resume(true);
 			RunDestroys();
+			if (s_Destroyed)
+			{
+				s_GameObjects.RemoveAll(go => !go.Exists);
+				s_Behaviours.RemoveAll(mb => !mb.Exists);
+				s_Destroyed = false;
+			}
 		}
 
 		public static int RunFrames(int count)
@@ -122,9 +128,12 @@ namespace UnityEngine
 			s_GameObjects.Add(go);
 		}
 
+		// A destroyed object leaves the lists at the end of the frame, all at once (one Remove compares it with each object).
+		static bool s_Destroyed;
+
 		internal static void Unregister(GameObject go)
 		{
-			s_GameObjects.Remove(go);
+			s_Destroyed = true;
 		}
 
 		// Live GameObjects that are in the scene (not prefab assets).
@@ -524,7 +533,7 @@ namespace UnityEngine
 			{
 				Coroutines.StopAll(mb);
 				Invokes.Cancel(mb, null);
-				s_Behaviours.Remove(mb);
+				s_Destroyed = true;
 			}
 			c.OnDestroyInternal();
 		}

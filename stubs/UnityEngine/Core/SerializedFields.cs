@@ -17,9 +17,10 @@ namespace UnityEngine
 		// The stand-ins' own components hold no scene data.
 		static bool IsStandIn(Type declaring)
 		{
-			var asm = declaring.Assembly;
-			return asm == typeof(Object).Assembly || asm.GetName().Name == "Plugins";
+			return s_StandIns.GetOrAdd(declaring.Assembly, asm => asm == typeof(Object).Assembly || asm.GetName().Name == "Plugins");
 		}
+
+		static readonly System.Collections.Concurrent.ConcurrentDictionary<Assembly, bool> s_StandIns = new System.Collections.Concurrent.ConcurrentDictionary<Assembly, bool>();
 
 		// Public or [SerializeField] instance fields that Unity would serialize, the bases' ones included.
 		internal static FieldInfo[] Of(Type type)

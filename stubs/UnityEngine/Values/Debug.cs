@@ -29,7 +29,8 @@ namespace UnityEngine
 			case LogType.Warning: Console.WriteLine("Warning: " + text); break;
 			default: Console.WriteLine(type + ": " + text); break;
 			}
-			Application.CallLogCallback(text, new System.Diagnostics.StackTrace(2, false).ToString(), type);
+			// As a build that logs no stack trace for plain messages.
+			Application.CallLogCallback(text, type == LogType.Log ? "" : new System.Diagnostics.StackTrace(2, false).ToString(), type);
 		}
 	}
 }

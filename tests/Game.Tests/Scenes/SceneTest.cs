@@ -59,14 +59,18 @@ public abstract class SceneTest : IDisposable
 		return IngameController.Instance;
 	}
 
-	/// <summary>Runs frames until done is true; fails once the seconds have passed (the server answers in real time).</summary>
+	/// <summary>
+	/// Runs frames until done is true; fails once the seconds have passed both in the game's time and on the clock (the
+	/// server answers in real time; a slow machine runs fewer frames a second).
+	/// </summary>
 	protected static void RunUntil(Func<bool> done, string what, double seconds = 20)
 	{
 		var clock = Stopwatch.StartNew();
+		var start = Time.realtimeSinceStartup;
 		while (!done())
 		{
 			Assert.False(Engine.HasQuit, "The game quit before " + what);
-			Assert.True(clock.Elapsed.TotalSeconds < seconds, "Not within " + seconds + " s: " + what);
+			Assert.True(clock.Elapsed.TotalSeconds < seconds || Time.realtimeSinceStartup - start < seconds, "Not within " + seconds + " s: " + what);
 			Engine.Frame();
 			Thread.Sleep(1);
 		}
