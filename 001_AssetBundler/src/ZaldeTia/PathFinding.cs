@@ -76,9 +76,11 @@ namespace ZaldeTia {
 				open.Remove(current);
 				closed.Add(current);
 				foreach (var joinLoc in current.Location.GetJoinLocation(target)) {
-					if (closed.Exists(n => n.Location.Equals(joinLoc))) continue;
-					float cost = current.CalculateJoinCost(joinLoc);
+					// A location is open or closed, not both; the open ones are few, and a closed neighbour was
+					// closed lately, so the closed are searched from the last.
 					var known = open.Find(n => n.Location.Equals(joinLoc));
+					if (known == null && closed.FindLastIndex(n => n.Location.Equals(joinLoc)) >= 0) continue;
+					float cost = current.CalculateJoinCost(joinLoc);
 					if (known != null) {
 						if (known.Cost <= cost) continue;
 						open.Remove(known);
