@@ -35,14 +35,14 @@ public class ChildrenTests : SceneTest, System.IDisposable
 	}
 
 	// Runs frames until done, the user closing the tips of each first visit.
-	static void PastTips(System.Func<bool> done, string what)
+	static void PastTips(System.Func<bool> done, string what, double seconds = 20)
 	{
 		RunUntil(() =>
 		{
 			foreach (var tip in Object.FindObjectsOfType<SupplementTutorialWindow>().Where(w => w.IsOpen && !w.IsAnimating))
 				tip.OnCloseButtonClicked();
 			return done();
-		}, what);
+		}, what, seconds);
 	}
 
 	// The item of that component type that shows the name, once it is there.
@@ -176,9 +176,10 @@ public class ChildrenTests : SceneTest, System.IDisposable
 			u["user"]["supplementalTutorials"] = JArray.FromObject(new[] { new { category = "MaidAppeared" } });
 		}))
 		{
-			// Its tips of the ranks reached are closed as they come.
+			// The town loads, given as long as ReadyIngame gives it (the load alone passes 20 s on a slow machine); the tip
+			// of the rank reached (the university's) is closed as it comes, and the first polling is answered after it.
 			StartScene("Ingame");
-			PastTips(() => IngameController.Instance != null && IngameController.Instance.Loaded && Game.User.popularity.visitorCount == 1, "the town is ready");
+			PastTips(() => IngameController.Instance != null && IngameController.Instance.Loaded && Game.User.popularity.visitorCount == 1, "the town is ready", 60);
 		}
 
 		// The tutor's report on Cedric waits at the nursery: a tap receives it.
