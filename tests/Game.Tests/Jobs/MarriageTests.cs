@@ -71,7 +71,7 @@ public class MarriageTests : SceneTest, System.IDisposable
 	// A cut-in tapped away once it has played (for a second: a tap before that is dropped).
 	void Dismiss(string cutin)
 	{
-		var window = Open<CutinAvatarWindow>(cutin);
+		var window = Open<CutinWindowBase>(cutin);
 		var shown = Time.time;
 		RunUntil(() => Time.time > shown + 1, cutin + " has played");
 		window.Close();
@@ -189,6 +189,10 @@ public class MarriageTests : SceneTest, System.IDisposable
 		heartBroken.OnHeartBrokenButton();
 		Sent("=> Delete /api/avatars/321/sent_proposal/cheer_up");
 		RunUntil(() => Game.User.ExpPoint == exp + 10, "the cheering up brings exp");
+		// The served level (4) lags its exp (70: level 5 by the level table), so the exp brings a level-up.
+		Dismiss("CutinLevelUp");
+		// Level 5's tip (moving facilities) closed, the level-up ends: a sequence started while it runs would wait for good.
+		Until(() => !SingletonBehaviour<SequenceManager>.Instance.IsStarted, "the level-up ends");
 
 		// Daphne's partner hesitates as well, and says yes: the wedding's cut-ins play, her husband joins the family.
 		ChurchRow<ChurchApproaching>("Daphne").OnApproachingButton();
@@ -336,8 +340,10 @@ public class MarriageTests : SceneTest, System.IDisposable
 		Open<ProposeApproachWindow>().OnOKButtonClicked();
 		Open<ButlerBringFriendSelectRingWindow>().OnRingButton();
 		Sent("=> Post /api/avatars/fiance/propose");
+		Dismiss("CutinProposeSuccess");
+		Dismiss("CutinMarriage");
 		var edmundModel = Game.User.Avatars.FindByID(401);
-		RunUntil(() => edmundModel.spouseId == 311, "Olive marries Edmund");
+		RunUntil(() => edmundModel.spouseId == 311 && Game.User.Avatars.FindByID(311) != null, "Olive marries Edmund");
 		Assert.Empty(Exceptions);
 	}
 }
