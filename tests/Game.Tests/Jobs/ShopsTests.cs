@@ -74,13 +74,6 @@ public class ShopsTests : SceneTest
 		Assert.Empty(Exceptions);
 	}
 
-	// The title scene brings the game controller and the UI manager that the views and the purchase use.
-	static void StartTitleScene()
-	{
-		Player.SceneBuilder.Start("Title");
-		GameHarness.RunUntil(() => SceneController.Current != null && SceneController.Current is TitleController);
-	}
-
 	[Fact]
 	public void OwnKioskListsBreadCollectsEarningsAndShowsItsHistory()
 	{
@@ -91,15 +84,15 @@ public class ShopsTests : SceneTest
 		KioskBasket[] baskets = null;
 		RunUntil(() => (baskets = view.GetComponentsInChildren<KioskBasket>()).Length == 4, "the kiosk's four baskets are shown");
 
-		// Basket 1 is empty: of the barn's goods only the bread sells (its nail, axe and tonic do not); the user lists both
-		// breads (one more than the 1 offered) at 12 each (10 and 2 more).
+		// Basket 1 is empty: of the barn's goods the bread and the chicken feed sell (its nail, axe, tonic and coal do not);
+		// the user lists both breads (one more than the 1 offered) at 12 each (10 and 2 more).
 		var requests = Requests("/api/kiosks", 2, () =>
 		{
 			baskets[1].OnTap();
 			var select = Shown<KioskItemSelectWindow>();
 			var barn = select.GetComponentsInChildren<KioskInventoryItem>();
-			Assert.Equal(4, barn.Single().ItemModel.mstItemId);
-			barn.Single().KioskSelectItem();
+			Assert.Equal(new[] { 4, 5 }, barn.Select(i => i.ItemModel.mstItemId));
+			barn.Single(i => i.ItemModel.mstItemId == 4).KioskSelectItem();
 			var details = select.GetComponentInChildren<KioskItemSelectDetails>();
 			details.OnTapPlusAmountButton(0);
 			details.OnTapPlusMoneyButton(0);
