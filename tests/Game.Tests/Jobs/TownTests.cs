@@ -237,7 +237,12 @@ public class TownTests : SceneTest, System.IDisposable
 		construction.OnTap(true);
 		Opened<ConstructingView>().OnShortenButtonTap();
 		Opened<UseDiamondWindow>().OnOKButtonClicked();
-		RunUntil(() => Sent("POST /api/facilities/9001/builders/reduce"), "the work is cut short");
+		RunUntil(() => Sent("POST /api/facilities/9001/builders/reduce") && construction.Model.IsBuildEnded && !construction.Model.IsConnectingCompleteBuilders, "the work is cut short");
+
+		// Tapped once built: the feed mill is opened.
+		construction.OnTap(true);
+		RunUntil(() => Sent("PATCH /api/facilities/9001/activate")
+			&& SingletonBehaviour<FacilityManager>.Instance.FindAll<ManufacturerFacility>().Any(f => f.Model.id == 9001), "the feed mill is opened");
 		Assert.Empty(Exceptions);
 	}
 
