@@ -216,7 +216,14 @@ public class TownTests : SceneTest, System.IDisposable
 		RunUntil(() => Object.FindObjectsOfType<RemainingTime>().Any(), "the time left is shown");
 		Object.FindObjectsOfType<RemainingTime>().Single().OnShortenButton();
 		Opened<UseDiamondWindow>().OnOKButtonClicked();
-		RunUntil(() => Sent("PATCH /api/facilities/8001/explorers/force_return"), "Cedric is called back");
+		RunUntil(() => Sent("PATCH /api/facilities/8001/explorers/force_return") && mountain.GetComponentsInChildren<FacilityProduct>().Any(), "Cedric is called back");
+
+		// Back home: a tap collects his find, two of item 130.
+		var found = Game.User.Items.FindByMstID(130);
+		var had = found == null ? 0 : found.amount;
+		mountain.OnTap(true);
+		RunUntil(() => Sent("PATCH /api/facilities/8001/explorers/1/collect"), "his find is collected");
+		Assert.Equal(had + 2, Game.User.Items.FindByMstID(130).amount);
 
 		Assert.Empty(Exceptions);
 	}
