@@ -1030,7 +1030,7 @@ public class Shop : BaseUI
                 continue;
             }
 
-            var c = havingCatalogScrollView.Objects[i].GetComponentInChildren<ShopContent>();
+            var c = havingCatalogScrollView.Objects[i].GetComponentInChildren<ShopContent>(true);
             c.Initialize(this.havingDecoList[index]);
             c.UpdateVisual();
             c.OnSelect = OnShopItemSelect;

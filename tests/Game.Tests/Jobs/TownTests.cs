@@ -305,6 +305,11 @@ public class TownTests : SceneTest, System.IDisposable
 		Opened<TransferUI>().OnMoveEnd();
 		RunUntil(() => Sent("PATCH /api/facilities/14/move"), "the bed is moved");
 
+		// Held again and put back: it is stored.
+		LongPress(bed);
+		Opened<TransferUI>().OnPutBack();
+		RunUntil(() => Sent("PATCH /api/facilities/14/unset"), "the bed is stored");
+
 		Assert.Empty(Exceptions);
 	}
 }
