@@ -306,9 +306,21 @@ public class TownTests : SceneTest, System.IDisposable
 		RunUntil(() => Sent("PATCH /api/facilities/14/move"), "the bed is moved");
 
 		// Held again and put back: it is stored.
+		var stood = bed.Position;
 		LongPress(bed);
 		Opened<TransferUI>().OnPutBack();
-		RunUntil(() => Sent("PATCH /api/facilities/14/unset"), "the bed is stored");
+		RunUntil(() => Sent("PATCH /api/facilities/14/unset") && IngameController.Instance.IsNormalState, "the bed is stored");
+
+		// Dragged out of the shop again, the stored bed is set, not bought.
+		var money = Game.User.Money;
+		IngameController.Instance.IngameUIRoot.IngamePanel.OnShopButtonClicked();
+		DragOut(Opened<Shop>().GetComponentsInChildren<ShopContent>().First(c => c.mstShop != null && c.mstShop.PurchasableId == 151).GetComponentInChildren<ShopItemIcon>());
+		// The mock-up is dragged to where the bed stood.
+		var transfer = Opened<TransferUI>();
+		Object.FindObjectsOfType<FacilityShopMockup>().Single().Position = stood;
+		transfer.OnMoveEnd();
+		RunUntil(() => Sent("PATCH /api/facilities/set") && Game.User.Facilities.Any(f => f.mstFacilityId == 151 && f.u != null), "the bed is set");
+		Assert.Equal(money, Game.User.Money);
 
 		Assert.Empty(Exceptions);
 	}
