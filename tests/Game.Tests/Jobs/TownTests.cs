@@ -267,16 +267,27 @@ public class TownTests : SceneTest, System.IDisposable
 		var town = ReadyIngame();
 		var money = Game.User.Money;
 		// The field's icon (10 coins) is dragged out of the shop onto the town, and the move window's OK places it.
-		System.Func<ShopItemIcon> fieldIcon = () =>
-		{
-			town.IngameUIRoot.IngamePanel.OnShopButtonClicked();
-			return Opened<Shop>().GetComponentsInChildren<ShopContent>().First(c => c.mstShop != null && c.mstShop.Id == 1).GetComponentInChildren<ShopItemIcon>();
-		};
-		DragOut(fieldIcon());
+		System.Func<Shop, ShopItemIcon> fieldIcon = shop =>
+			shop.GetComponentsInChildren<ShopContent>().First(c => c.mstShop != null && c.mstShop.Id == 1).GetComponentInChildren<ShopItemIcon>();
+		town.IngameUIRoot.IngamePanel.OnShopButtonClicked();
+		DragOut(fieldIcon(Opened<Shop>()));
 		Opened<TransferUI>().OnMoveEnd();
 		RunUntil(() => Sent("POST /api/facilities"), "the field is bought");
 		Assert.Equal(money - 10, Game.User.Money);
 		Assert.Equal(4, Game.User.Facilities.Count(f => f.mstFacilityId == 111));
+
+		// With 5 coins left, another field, dragged out of the shop that is open again and on beside the first (placed at
+		// 30,42, 2 by 2), is refused: crystals are offered instead, and a no buys nothing.
+		Game.User.Money = 5;
+		DragOut(fieldIcon(Opened<Shop>()));
+		var transfer = Opened<TransferUI>();
+		Object.FindObjectsOfType<FacilityShopMockup>().Single().Position = FarmRoot.Territory.Tiles.UVToWorld(new GridUV(30, 45));
+		transfer.OnMoveEnd();
+		Opened<UseDiamondWindow>().OnCancelButtonClicked();
+		RunUntil(() => !Object.FindObjectsOfType<FacilityShopMockup>().Any(), "the purchase is called off");
+		Assert.Equal(5, Game.User.Money);
+		Assert.Equal(4, Game.User.Facilities.Count(f => f.mstFacilityId == 111));
+		Assert.Equal(30, Game.User.Crystal);
 
 		Assert.Empty(Exceptions);
 	}
