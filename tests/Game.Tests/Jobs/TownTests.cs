@@ -140,7 +140,7 @@ public class TownTests : SceneTest, System.IDisposable
 	}
 
 	[Fact]
-	public void CornIsSownFeedGroundAndAHenFed()
+	public void CornIsSownFeedGroundAHenFedAndWheatReaped()
 	{
 		ReadyIngame();
 		// The empty field: Arthur, picked first, sows corn, the second of its two seeds.
@@ -168,6 +168,13 @@ public class TownTests : SceneTest, System.IDisposable
 		Opened<AvatarSelectWindow>().OnDecideButton();
 		Drag(Opened<ItemChooseDialog>().GetComponentsInChildren<ItemChooseContent>().Single(), poultry.GetComponentsInChildren<StockSlot>().First().gameObject);
 		RunUntil(() => Game.User.Items.FindByMstID(5).amount == 1 && SlotRequestQueue.RequestCount == 0, "the hen is fed");
+
+		// The ripe wheat field: the sickle is dragged onto it, and two wheat are reaped.
+		var wheat = Game.User.Items.FindByMstID(1).amount;
+		var ripe = Tap<PlowFieldFacility>(11);
+		Drag(Opened<SickleDialog>().GetComponentInChildren<CollectContent>(), ripe.gameObject);
+		RunUntil(() => Sent("DELETE /api/slots/collect") && SlotRequestQueue.RequestCount == 0, "the wheat is reaped");
+		Assert.Equal(wheat + 2, Game.User.Items.FindByMstID(1).amount);
 		Assert.Empty(Exceptions);
 	}
 
@@ -308,7 +315,7 @@ public class TownTests : SceneTest, System.IDisposable
 	}
 
 	[Fact]
-	public void TheFlowerBedIsMovedByALongPress()
+	public void TheFlowerBedIsMovedByALongPressStoredAndSetAgain()
 	{
 		ReadyIngame();
 		var bed = SingletonBehaviour<FacilityManager>.Instance.Find(f => f.Model.id == 14);
