@@ -1,9 +1,10 @@
 using System.Collections.Generic;
 using System.Linq;
+using UnityEngine;
 using Xunit;
 
 /// <summary>Trade ship jobs: each runs the step its window calls, through the game's actions and API, against the server stand-in.</summary>
-public class TradeTests
+public class TradeTests : SceneTest, System.IDisposable
 {
 	static UserModel LoadGame()
 	{
@@ -12,28 +13,135 @@ public class TradeTests
 		return Game.User;
 	}
 
+	// The requests the game sent, as HTTPLogger writes them ("=> Patch /api/trade_ship/charge_fuel?…").
+	readonly List<string> sent = new List<string>();
+
+	public TradeTests()
+	{
+		Application.logMessageReceived += Record;
+	}
+
+	void System.IDisposable.Dispose()
+	{
+		Application.logMessageReceived -= Record;
+		Dispose();
+	}
+
+	void Record(string message, string stackTrace, LogType type)
+	{
+		if (message.StartsWith("=> "))
+			sent.Add(message.Replace("http://localhost:3000", ""));
+	}
+
+	// Runs until a request that starts so has gone out; returns it.
+	string Sent(string request)
+	{
+		Until(() => sent.Any(s => s.StartsWith(request)), request);
+		return sent.Last(s => s.StartsWith(request));
+	}
+
+	// The windows that the test has used.
+	readonly HashSet<Component> used = new HashSet<Component>();
+
+	// The last opened of its class that is open and not used yet.
+	T Open<T>() where T : Component
+	{
+		T found = null;
+		Until(() =>
+		{
+			found = Object.FindObjectsOfType<T>().LastOrDefault(c => c.gameObject.activeInHierarchy && !used.Contains(c));
+			return found != null && !(found is BaseUI && ((BaseUI)(Component)found).IsAnimating) && used.Add(found);
+		}, typeof(T).Name + " is open");
+		return found;
+	}
+
+	// RunUntil, its failure telling the windows open and the exceptions logged.
+	void Until(System.Func<bool> done, string what)
+	{
+		try {
+			RunUntil(done, what);
+		} catch (Xunit.Sdk.XunitException e) {
+			throw new Xunit.Sdk.XunitException(e.Message + " [" + string.Join("; ", Object.FindObjectsOfType<BaseUI>()
+				.Where(w => w.gameObject.activeInHierarchy).Select(w => w.name)) + "] " + string.Join("\n", Exceptions));
+		}
+	}
+
+	// The user at rank 2 (the harbor's), the trade tutorial done, the ship in harbor with fuel 40 of 100: the harbor
+	// tapped, the trade ship's view open.
+	TradeShipView OpenHarbor()
+	{
+		ReadyIngame();
+		Object.FindObjectsOfType<TradeShipHarbor>().Single().OnTap(true);
+		var view = Open<TradeShipView>();
+		Open<TradeShipStatusView>();
+		return view;
+	}
+
+	static ServedUser ShipInHarbor()
+	{
+		return new ServedUser(u =>
+		{
+			u["user"]["status"]["mstRankId"] = 2;
+			u["user"]["status"]["rankPoint"] = 150;
+			u["tradeShip"]["tradeShipStatus"]["tutorialState"] = true;
+			u["tradeShip"]["tradeShipStatus"]["fuel"] = 40;
+		});
+	}
+
+	// The view's tab tapped; its view once open.
+	T Tab<T>(TradeShipView view, TradeShipView.Tab tab) where T : BaseUI
+	{
+		view.GetComponentInChildren<UITabBar>().TabBarElements[(int)tab].SendMessage("OnClick");
+		return Open<T>();
+	}
+
 	[Fact]
 	public void CrewCargoAndFuelMakeTheShipReady()
 	{
-		var user = LoadGame();
-		var ship = user.TradeShip;
-		var coal = Game.Mst.TradeSetting.CoalItem;
-		var coals = user.Items.AmountOfItem(coal.Id);
-		var bread = user.Items.AmountOfItem(4);
+		using (ShipInHarbor())
+		{
+			var view = OpenHarbor();
+			var user = Game.User;
+			var ship = user.TradeShip;
+			var bread = user.Items.AmountOfItem(4);
+			var coals = user.Items.AmountOfItem(Game.Mst.TradeSetting.CoalItem.Id);
 
-		GameHarness.Await(user.TradeShipContainerAction.EditAvatarContainers(
-			new List<TradeShipAvatarContainerModel> { new TradeShipAvatarContainerModel(1, true), new TradeShipAvatarContainerModel(401, false) },
-			new List<TradeShipAvatarContainerModel>()));
-		GameHarness.Await(user.TradeShipContainerAction.EditProductContainers(
-			new List<TradeShipStagingProductContainerModel> { TradeShipStagingProductContainerModel.Build(Model.MstCityProduct.Category.Item, 4, null, false) },
-			null));
-		GameHarness.Await(user.TradeShipAction.ChargeFuel(1, 0, 0, false));
+			// Crew: Edmund and Arthur picked, Arthur made captain.
+			var cargo = Tab<TradeShipContainerView>(view, TradeShipView.Tab.Container);
+			cargo.OnAvatarSelectButton();
+			var crew = Open<TradeShipAvatarSelectView>();
+			foreach (var id in new[] { 401, 1 })
+				Object.FindObjectsOfType<TradeShipAvatarSelectElement>().First(e => e.Container != null && e.Container.AvatarId == id).OnSelect();
+			crew.OnDecide();
+			var captain = Open<TradeShipCaptainSelectView>();
+			Object.FindObjectsOfType<TradeShipAvatarSelectElement>().First(e => e.gameObject.activeInHierarchy && e.Container != null && e.Container.AvatarId == 1).OnSelect();
+			captain.OnDecide();
+			Assert.Contains("add_containers[0][avatar_id]=401&add_containers[1][is_captain]=true&add_containers[1][avatar_id]=1",
+				Sent("=> Patch /api/trade_ship/avatar_containers/edit"));
 
-		Assert.Equal(1, ship.CaptainAvatarId);
-		Assert.Equal(2, ship.AvatarContainers.Count);
-		Assert.Equal(new[] { 4 }, ship.ProductContainers.Select(c => c.ProductId));
-		Assert.Equal(bread - 1, user.Items.AmountOfItem(4));
-		Assert.Equal(coals - 1, user.Items.AmountOfItem(coal.Id));
+			// Cargo: a loaf of bread from the barn. (The cargo view, back, stays "animating": its buttons' handlers are called.)
+			Until(() => cargo.gameObject.activeInHierarchy && ship.CaptainAvatarId == 1, "the crew is on board");
+			cargo.OnItemSelectButton();
+			var goods = Open<TradeShipProductSelectView>();
+			Object.FindObjectsOfType<TradeShipUserInventoryElement>().First(e => e.StagingProductContainer != null && e.StagingProductContainer.ProductId == 4).SendMessage("OnSelect");
+			goods.GetComponentInChildren<SetAmountView>().OnTapPlusAmountButton(0);
+			goods.OnUpdateContainer();
+			Assert.Equal("=> Patch /api/trade_ship/product_containers/edit?add_containers[0][category]=0&add_containers[0][product_id]=4",
+				Sent("=> Patch /api/trade_ship/product_containers/edit"));
+			Until(() => cargo.gameObject.activeInHierarchy && ship.ProductContainers.Count == 1, "the bread is on board");
+
+			// Fuel: a coal from the barn.
+			var panel = Tab<TradeShipHomeChargeView>(view, TradeShipView.Tab.Charge).GetComponentInChildren<TradeShipHomeChargeFuelPanel>();
+			panel.GetComponentInChildren<SetAmountView>().OnTapPlusAmountButton(0);
+			panel.OnChargeFuelButtonClick();
+			Assert.Equal("=> Patch /api/trade_ship/charge_fuel?coal_amount=1&refined_coal_amount=0&crystal_amount=0", Sent("=> Patch /api/trade_ship/charge_fuel"));
+			Until(() => ship.CurrentFuel == 100, "the ship is fuelled");
+
+			Assert.Equal(new[] { 1, 401 }, ship.AvatarContainers.Select(c => c.AvatarId).OrderBy(i => i));
+			Assert.Equal(bread - 1, user.Items.AmountOfItem(4));
+			Assert.Equal(coals - 1, user.Items.AmountOfItem(Game.Mst.TradeSetting.CoalItem.Id));
+			Assert.Empty(Exceptions);
+		}
 	}
 
 	[Fact]
