@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Trade ship jobs: each runs the step its window calls, through the game's actions and API, against the server stand-in.</summary>
+/// <summary>Trade ship jobs: 56 and 57 from the harbor's tap in the town; the others run the step their window calls, through the game's actions and API, against the server stand-in.</summary>
 public class TradeTests : SceneTest, System.IDisposable
 {
 	static UserModel LoadGame()
@@ -66,8 +66,7 @@ public class TradeTests : SceneTest, System.IDisposable
 		}
 	}
 
-	// The user at rank 2 (the harbor's), the trade tutorial done, the ship in harbor with fuel 40 of 100: the harbor
-	// tapped, the trade ship's view open.
+	// The harbor tapped in the town, the trade ship's view open.
 	TradeShipView OpenHarbor()
 	{
 		ReadyIngame();
@@ -77,14 +76,15 @@ public class TradeTests : SceneTest, System.IDisposable
 		return view;
 	}
 
-	static ServedUser ShipInHarbor()
+	// The user at the harbor's rank (2), the trade tutorial done, the ship in harbor as the change leaves it.
+	static ServedUser ShipInHarbor(System.Action<Newtonsoft.Json.Linq.JToken> ship)
 	{
 		return new ServedUser(u =>
 		{
 			u["user"]["status"]["mstRankId"] = 2;
 			u["user"]["status"]["rankPoint"] = 150;
 			u["tradeShip"]["tradeShipStatus"]["tutorialState"] = true;
-			u["tradeShip"]["tradeShipStatus"]["fuel"] = 40;
+			ship(u["tradeShip"]);
 		});
 	}
 
@@ -98,7 +98,8 @@ public class TradeTests : SceneTest, System.IDisposable
 	[Fact]
 	public void CrewCargoAndFuelMakeTheShipReady()
 	{
-		using (ShipInHarbor())
+		// The ship's fuel 40 of 100.
+		using (ShipInHarbor(ship => ship["tradeShipStatus"]["fuel"] = 40))
 		{
 			var view = OpenHarbor();
 			var user = Game.User;
@@ -147,16 +148,33 @@ public class TradeTests : SceneTest, System.IDisposable
 	[Fact]
 	public void ShipSetsOffForTheChosenCity()
 	{
-		var user = LoadGame();
-		var ship = user.TradeShip;
-		var city = Game.Mst.Cities.FetchById(2);
+		// Arthur on board as captain, the tank full (100: short of the route's 120), no cargo.
+		using (ShipInHarbor(ship => ship["avatarContainers"] = Newtonsoft.Json.Linq.JArray.Parse("[{ \"id\": 11, \"tradeShipId\": 1, \"avatarId\": 1, \"isCaptain\": true }]")))
+		{
+			var view = OpenHarbor();
+			var ship = Game.User.TradeShip;
 
-		GameHarness.Await(user.TradeShipAction.SelectDestination(city));
-		Assert.Equal(city, ship.DestinationCity);
-		GameHarness.Await(user.TradeShipVoyageAction.VoyageToCity());
+			// The second city picked on the map and decided.
+			var map = Tab<TradeSelectCityView>(view, TradeShipView.Tab.Destination);
+			map.WorldMapView.CityIcons.Single(c => c.MstCity.Id == 2).OnClicked();
+			Open<TradeCitySelectPanel>().OnDecide();
+			Assert.Equal("=> Patch /api/trade_ship/select_destination?mst_city_id=2", Sent("=> Patch /api/trade_ship/select_destination"));
+			Until(() => ship.DestinationCity != null && ship.DestinationCity.Id == 2, "the destination is set");
 
-		Assert.True(ship.IsVoyaging);
-		Assert.Equal(city, ship.Voyage.ToCity);
+			// Set sail: the captain's two warnings (fuel short of the route, no cargo) accepted.
+			Tab<ConfirmVoyageView>(view, TradeShipView.Tab.Confirm).OnVoyageButton();
+			foreach (var warning in new[] { "TradeShip.CaptainMessage.FuelNotEnough", "TradeShip.CaptainMessage.ProductContainerEmpty" })
+			{
+				var confirm = Open<AvatarConfirmWindow>();
+				Assert.Contains(confirm.GetComponentsInChildren<UILabel>(), l => l.text == warning);
+				confirm.OnOKButtonClicked();
+			}
+			Sent("=> Post /api/trade_ship/voyage");
+			Until(() => ship.IsVoyaging && !view, "the ship sets off and the trade window closes");
+
+			Assert.Equal(2, ship.Voyage.ToCity.Id);
+			Assert.Empty(Exceptions);
+		}
 	}
 
 	[Fact]
