@@ -22,6 +22,8 @@ namespace UnityEngine
 	[Serializable]
 	public class AnimationCurve
 	{
+		// Serialized, so that a copied object (Instantiate) keeps its curve, as Unity's does.
+		[SerializeField]
 		Keyframe[] m_Keys;
 
 		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }

@@ -190,8 +190,14 @@ public class EventsTests : JobSceneTest
 		RunUntil(() => demand.IsCompleted, "the demand is met");
 		Assert.Equal(1, Sent("Patch /api/parade/noble/demand/deliver?amount=2"));
 		var cutin = Opened<CutinLevelUpWindow>();
-		// The user taps it until it closes (taps during its opening animation are dropped).
+		// The user taps it until it closes (taps during its opening animation are dropped), then reads its tips.
 		RunUntil(() => { if (cutin != null) cutin.Close(); return cutin == null; }, "the cut-in is closed");
+		RunUntil(() => CloseTips() && Find<SequenceLevelUp>() == null, "the level-up's tips are closed");
+
+		// Her finish button: the troops march past the cheering (none cheered), her parade is finished and its result shown.
+		panel.OnFinishButtonTap();
+		Opened<ParadeResultWindow>();
+		Assert.Equal(1, Sent("Patch /api/parade/noble/finish?cheer_point=0"));
 		Assert.Empty(Exceptions);
 	}
 
