@@ -202,7 +202,7 @@ public class EventsTests : JobSceneTest
 	}
 
 	[Fact]
-	public void BalloonCargosArePackedWithHelpAsked()
+	public void BalloonCargosArePackedWithHelpAskedAndShipped()
 	{
 		ReadyIngame();
 		// The balloon at its port: help asked for the second cargo, both packed.
@@ -222,6 +222,11 @@ public class EventsTests : JobSceneTest
 		}
 		Assert.Equal(1, Sent("Patch /api/balloons/cargos/11/pack"));
 		Assert.Equal(1, Sent("Patch /api/balloons/cargos/12/pack"));
+
+		// Both packed: the flight button ships the balloon; the view closes and the balloon takes off.
+		detail.OnFlightBalloonButton();
+		RunUntil(() => view == null && Single<Balloon>().IsMoving, "the balloon takes off");
+		Assert.Equal(1, Sent("Patch /api/balloons/1/shipping"));
 		Assert.Empty(Exceptions);
 	}
 }
