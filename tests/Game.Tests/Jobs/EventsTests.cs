@@ -190,13 +190,19 @@ public class EventsTests : JobSceneTest
 		RunUntil(() => demand.IsCompleted, "the demand is met");
 		Assert.Equal(1, Sent("Patch /api/parade/noble/demand/deliver?amount=2"));
 		var cutin = Opened<CutinLevelUpWindow>();
-		// The user taps it until it closes (taps during its opening animation are dropped).
+		// The user taps it until it closes (taps during its opening animation are dropped), then reads its tips.
 		RunUntil(() => { if (cutin != null) cutin.Close(); return cutin == null; }, "the cut-in is closed");
+		RunUntil(() => CloseTips() && Find<SequenceLevelUp>() == null, "the level-up's tips are closed");
+
+		// Her finish button: the troops march past the cheering (none cheered), her parade is finished and its result shown.
+		panel.OnFinishButtonTap();
+		Opened<ParadeResultWindow>();
+		Assert.Equal(1, Sent("Patch /api/parade/noble/finish?cheer_point=0"));
 		Assert.Empty(Exceptions);
 	}
 
 	[Fact]
-	public void BalloonCargosArePackedWithHelpAsked()
+	public void BalloonCargosArePackedWithHelpAskedAndShipped()
 	{
 		ReadyIngame();
 		// The balloon at its port: help asked for the second cargo, both packed.
@@ -216,6 +222,11 @@ public class EventsTests : JobSceneTest
 		}
 		Assert.Equal(1, Sent("Patch /api/balloons/cargos/11/pack"));
 		Assert.Equal(1, Sent("Patch /api/balloons/cargos/12/pack"));
+
+		// Both packed: the flight button ships the balloon; the view closes and the balloon takes off.
+		detail.OnFlightBalloonButton();
+		RunUntil(() => view == null && Single<Balloon>().IsMoving, "the balloon takes off");
+		Assert.Equal(1, Sent("Patch /api/balloons/1/shipping"));
 		Assert.Empty(Exceptions);
 	}
 }
