@@ -118,9 +118,17 @@ public class ShopsTests : SceneTest
 	}
 
 	[Fact]
-	public void OrderBoardDeletesAnOrderAndDeliversAnother()
+	public void OrderBoardDeletesAnOrderAndDeliversAnotherAndThePrincessOrder()
 	{
-		ReadyIngame();
+		// A duke (rank 11: the princess's orders are open to him; he has seen the university's tip of rank 3); his town's
+		// start asks for her first order.
+		using (new ServedUser(u =>
+		{
+			u["user"]["status"]["mstRankId"] = 11;
+			u["user"]["status"]["rankPoint"] = 128000;
+			u["user"]["supplementalTutorials"] = Newtonsoft.Json.Linq.JArray.FromObject(new[] { new { category = "University" } });
+		}))
+			ReadyIngame();
 		var wheat = Game.User.Items.FindByMstID(1).amount;
 		var money = Game.User.Money;
 		Tap<OrderBoardFacility>();
@@ -154,6 +162,26 @@ public class ShopsTests : SceneTest
 		});
 		Assert.Equal(new[] { "Delete /api/orders/2", "Patch /api/orders/1/complete", "Patch /api/orders/receive" }, requests);
 		Assert.Equal(wheat - 3, Game.User.Items.FindByMstID(1).amount);
+
+		// The princess wants a shirt (the user has one): her order is taken on after a confirmation, goes on the truck, and
+		// the truck back, her reward is received.
+		var rankPoint = Game.User.RankPoint;
+		requests = Requests("/api/princess_order", 3, () =>
+		{
+			Tap<OrderBoardFacility>();
+			board = Shown<OrderBoardWindow>();
+			board.GetComponentInChildren<PrincessOrderBoardItem>().SendMessage("OnClick");
+			Shown<ConfirmWindow>().OnOKButtonClicked();
+			board.OnTruck();
+			RunUntil(() => board == null, "her order is delivered");
+			var truck = (Truck)Object.FindObjectOfType(typeof(Truck));
+			RunUntil(() => truck.ActionState == Truck.ActionStateType.Ship, "the truck drives off");
+			truck.ShipComplete();
+			Tap<OrderBoardFacility>();
+			RunUntil(() => Game.User.RankPoint == rankPoint + 5, "her reward is received");
+		});
+		Assert.Equal(new[] { "Patch /api/princess_order/activate", "Patch /api/princess_order/deliver", "Patch /api/princess_order/reward" }, requests);
+		Assert.Equal(0, Game.User.Costumes.FindByMstCostume(Model.MstCostume.FindByID(1)).TotalAmount);
 		Assert.Empty(Exceptions);
 	}
 
