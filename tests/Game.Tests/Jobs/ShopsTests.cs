@@ -244,6 +244,18 @@ public class ShopsTests : SceneTest
 			RunUntil(() => free.cart.Model.IsShopping, "the shopper is out");
 		});
 		Assert.Equal(new[] { "Post /api/shopping_carts/free_rental", "Post /api/shopping_carts/go?cart_number=1&avatar_id=2&mst_product_id=4&amount=1" }, requests);
+
+		// Her trip takes ten minutes of the game's clock: past them, she is back with the bread, which a tap on the cart
+		// collects into the barn.
+		var bread = Game.User.Items.FindByMstID(4).amount;
+		requests = Requests("/api/shopping_carts", 2, () =>
+		{
+			GameTime.BaseTime = GameTime.Now.DateTimeOffset.AddMinutes(11);
+			RunUntil(() => free.cart.HasFieldProduct, "she is back with the bread");
+			Tap<ShoppingCartFacility>();
+			RunUntil(() => Game.User.Items.FindByMstID(4).amount == bread + 1, "the bread is collected");
+		});
+		Assert.Equal(new[] { "Post /api/shopping_carts/complete?cart_number=1", "Post /api/shopping_carts/collect?cart_number=1" }, requests);
 		Assert.Empty(Exceptions);
 	}
 
