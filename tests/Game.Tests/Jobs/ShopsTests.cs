@@ -222,9 +222,16 @@ public class ShopsTests : SceneTest
 	}
 
 	[Fact]
-	public void ShoppingCartIsRentedAndSentShopping()
+	public void ShoppingCartIsRentedSentShoppingItsGoodsCollectedAndAVisitingShopperIsSoldTwoBreads()
 	{
-		ReadyIngame();
+		// Beatrice comes to the town to buy two breads.
+		using (new ServedAnswer("api/user/visitor_bundle.GET.json", @"{""visitors"": [], ""choppers"": [], ""shoppers"": [{""id"": 2,
+			""nickname"": ""Beatrice"", ""generationNumber"": 1, ""mstRankId"": 1, ""cart"": {""id"": 7, ""mstProductId"": 4, ""mstCostumeColorId"": null, ""amount"": 2},
+			""avatar"": {""id"": 601, ""userId"": 2, ""name"": ""Beatrice"", ""gender"": ""Female"", ""familyId"": 2, ""origin"": ""Local"", ""birthday"": ""{now-30d}"",
+			""state"": ""Unassigned"", ""ability"": {""personality"": 10, ""intelligence"": 10, ""vitality"": 10, ""charm"": 10, ""favorite"": 10},
+			""costume"": {""mstCostumeId"": 2, ""mstCostumeColorId"": 1}, ""skill"": {}, ""clarified"": true, ""isHead"": true,
+			""trait"": [1, 11, 21, 31, 41, 51, 61, 1, 11, 11, 21, 31], ""work"": {""count"": 0}}}]}"))
+			ReadyIngame();
 		Tap<ShoppingCartFacility>();
 		Shown<ShoppingCartWindow>();
 		ShoppingCartItem[] carts = null;
@@ -256,6 +263,17 @@ public class ShopsTests : SceneTest
 			RunUntil(() => Game.User.Items.FindByMstID(4).amount == bread + 1, "the bread is collected");
 		});
 		Assert.Equal(new[] { "Post /api/shopping_carts/complete?cart_number=1", "Post /api/shopping_carts/collect?cart_number=1" }, requests);
+
+		// Beatrice, tapped, asks for her two breads at 8 each: the user sells them.
+		var money = Game.User.Money;
+		requests = Requests("/api/shopping_carts", 1, () =>
+		{
+			((VisitedShoppingAvatar)Object.FindObjectOfType(typeof(VisitedShoppingAvatar))).OnTap(true);
+			Shown<ShoppingAvatarWindow>().OnButtonTap();
+			RunUntil(() => Game.User.Money == money + 16, "the breads are sold");
+		});
+		Assert.Equal(new[] { "Post /api/shopping_carts/sell?id=7&amount=2&mst_product_id=4" }, requests);
+		Assert.Equal(bread - 1, Game.User.Items.FindByMstID(4).amount);
 		Assert.Empty(Exceptions);
 	}
 
