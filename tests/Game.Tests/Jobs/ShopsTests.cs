@@ -175,7 +175,8 @@ public class ShopsTests : SceneTest
 			board.OnTruck();
 			RunUntil(() => board == null, "her order is delivered");
 			var truck = (Truck)Object.FindObjectOfType(typeof(Truck));
-			RunUntil(() => truck.ActionState == Truck.ActionStateType.Ship, "the truck drives off");
+			var drive = truck.GetComponentsInChildren<Animator>().Single(a => a.name == "trunkAnimator");
+			RunUntil(() => drive.GetInteger("State") == (int)Truck.ActionStateType.Ship, "the truck drives off");
 			truck.ShipComplete();
 			Tap<OrderBoardFacility>();
 			RunUntil(() => Game.User.RankPoint == rankPoint + 5, "her reward is received");
