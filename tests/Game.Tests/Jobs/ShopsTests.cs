@@ -118,9 +118,17 @@ public class ShopsTests : SceneTest
 	}
 
 	[Fact]
-	public void OrderBoardDeletesAnOrderAndDeliversAnother()
+	public void OrderBoardDeletesAnOrderAndDeliversAnotherAndThePrincessOrder()
 	{
-		ReadyIngame();
+		// A duke (rank 11: the princess's orders are open to him; he has seen the university's tip of rank 3); his town's
+		// start asks for her first order.
+		using (new ServedUser(u =>
+		{
+			u["user"]["status"]["mstRankId"] = 11;
+			u["user"]["status"]["rankPoint"] = 128000;
+			u["user"]["supplementalTutorials"] = Newtonsoft.Json.Linq.JArray.FromObject(new[] { new { category = "University" } });
+		}))
+			ReadyIngame();
 		var wheat = Game.User.Items.FindByMstID(1).amount;
 		var money = Game.User.Money;
 		Tap<OrderBoardFacility>();
@@ -154,6 +162,27 @@ public class ShopsTests : SceneTest
 		});
 		Assert.Equal(new[] { "Delete /api/orders/2", "Patch /api/orders/1/complete", "Patch /api/orders/receive" }, requests);
 		Assert.Equal(wheat - 3, Game.User.Items.FindByMstID(1).amount);
+
+		// The princess wants a shirt (the user has one): her order is taken on after a confirmation, goes on the truck, and
+		// the truck back, her reward is received.
+		var rankPoint = Game.User.RankPoint;
+		requests = Requests("/api/princess_order", 3, () =>
+		{
+			Tap<OrderBoardFacility>();
+			board = Shown<OrderBoardWindow>();
+			board.GetComponentInChildren<PrincessOrderBoardItem>().SendMessage("OnClick");
+			Shown<ConfirmWindow>().OnOKButtonClicked();
+			board.OnTruck();
+			RunUntil(() => board == null, "her order is delivered");
+			var truck = (Truck)Object.FindObjectOfType(typeof(Truck));
+			var drive = truck.GetComponentsInChildren<Animator>().Single(a => a.name == "trunkAnimator");
+			RunUntil(() => drive.GetInteger("State") == (int)Truck.ActionStateType.Ship, "the truck drives off");
+			truck.ShipComplete();
+			Tap<OrderBoardFacility>();
+			RunUntil(() => Game.User.RankPoint == rankPoint + 5, "her reward is received");
+		});
+		Assert.Equal(new[] { "Patch /api/princess_order/activate", "Patch /api/princess_order/deliver", "Patch /api/princess_order/reward" }, requests);
+		Assert.Equal(0, Game.User.Costumes.FindByMstCostume(Model.MstCostume.FindByID(1)).TotalAmount);
 		Assert.Empty(Exceptions);
 	}
 
@@ -194,9 +223,16 @@ public class ShopsTests : SceneTest
 	}
 
 	[Fact]
-	public void ShoppingCartIsRentedAndSentShopping()
+	public void ShoppingCartIsRentedSentShoppingItsGoodsCollectedAndAVisitingShopperIsSoldTwoBreads()
 	{
-		ReadyIngame();
+		// Beatrice comes to the town to buy two breads.
+		using (new ServedAnswer("api/user/visitor_bundle.GET.json", @"{""visitors"": [], ""choppers"": [], ""shoppers"": [{""id"": 2,
+			""nickname"": ""Beatrice"", ""generationNumber"": 1, ""mstRankId"": 1, ""cart"": {""id"": 7, ""mstProductId"": 4, ""mstCostumeColorId"": null, ""amount"": 2},
+			""avatar"": {""id"": 601, ""userId"": 2, ""name"": ""Beatrice"", ""gender"": ""Female"", ""familyId"": 2, ""origin"": ""Local"", ""birthday"": ""{now-30d}"",
+			""state"": ""Unassigned"", ""ability"": {""personality"": 10, ""intelligence"": 10, ""vitality"": 10, ""charm"": 10, ""favorite"": 10},
+			""costume"": {""mstCostumeId"": 2, ""mstCostumeColorId"": 1}, ""skill"": {}, ""clarified"": true, ""isHead"": true,
+			""trait"": [1, 11, 21, 31, 41, 51, 61, 1, 11, 11, 21, 31], ""work"": {""count"": 0}}}]}"))
+			ReadyIngame();
 		Tap<ShoppingCartFacility>();
 		Shown<ShoppingCartWindow>();
 		ShoppingCartItem[] carts = null;
@@ -216,6 +252,29 @@ public class ShopsTests : SceneTest
 			RunUntil(() => free.cart.Model.IsShopping, "the shopper is out");
 		});
 		Assert.Equal(new[] { "Post /api/shopping_carts/free_rental", "Post /api/shopping_carts/go?cart_number=1&avatar_id=2&mst_product_id=4&amount=1" }, requests);
+
+		// Her trip takes ten minutes of the game's clock: past them, she is back with the bread, which a tap on the cart
+		// collects into the barn.
+		var bread = Game.User.Items.FindByMstID(4).amount;
+		requests = Requests("/api/shopping_carts", 2, () =>
+		{
+			GameTime.BaseTime = GameTime.Now.DateTimeOffset.AddMinutes(11);
+			RunUntil(() => free.cart.HasFieldProduct, "she is back with the bread");
+			Tap<ShoppingCartFacility>();
+			RunUntil(() => Game.User.Items.FindByMstID(4).amount == bread + 1, "the bread is collected");
+		});
+		Assert.Equal(new[] { "Post /api/shopping_carts/complete?cart_number=1", "Post /api/shopping_carts/collect?cart_number=1" }, requests);
+
+		// Beatrice, tapped, asks for her two breads at 8 each: the user sells them.
+		var money = Game.User.Money;
+		requests = Requests("/api/shopping_carts", 1, () =>
+		{
+			((VisitedShoppingAvatar)Object.FindObjectOfType(typeof(VisitedShoppingAvatar))).OnTap(true);
+			Shown<ShoppingAvatarWindow>().OnButtonTap();
+			RunUntil(() => Game.User.Money == money + 16, "the breads are sold");
+		});
+		Assert.Equal(new[] { "Post /api/shopping_carts/sell?id=7&amount=2&mst_product_id=4" }, requests);
+		Assert.Equal(bread - 1, Game.User.Items.FindByMstID(4).amount);
 		Assert.Empty(Exceptions);
 	}
 
