@@ -238,7 +238,8 @@ public class ChildrenTests : SceneTest, System.IDisposable
 		PrayForAChild();
 		var crystal = Game.User.Crystal;
 		Window<UseDiamondWindow>().OnOKButtonClicked();
-		RunUntil(() => Game.User.Avatars.FindByID(313) != null, "the baby is born");
+		// The couple walks to the church first (some 500 frames), then the request goes out.
+		RunUntil(() => Game.User.Avatars.FindByID(313) != null, "the baby is born", 60);
 		Assert.Contains("Post /api/avatars/2/children?crystal=10", requests);
 		Assert.Equal(crystal - 10, Game.User.Crystal);
 		Assert.Empty(Exceptions);

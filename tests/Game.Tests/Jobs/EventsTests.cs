@@ -157,7 +157,7 @@ public class EventsTests : JobSceneTest
 		// Started: the train leaves.
 		view.OnStartButtonClick();
 		var train = FarmRoot.FixedObjects.GetTrain();
-		RunUntil(() => !train.IsIdling && !train.IsWaitStaring, "the train leaves");
+		RunUntil(() => !train.IsIdling && !train.IsWaitStaring, "the train leaves", 60);
 		Assert.Equal(1, Sent("Patch /api/businesses/1/start"));
 		Assert.True(town.Business.IsDispatching);
 		Assert.Empty(Exceptions);

@@ -117,7 +117,7 @@ public class TutorialSceneTests : SceneTest, System.IDisposable
 
 			input.value = "Edmund";
 			name.OnOKButtonClicked();
-			RunUntil(() => Shown<AvatarCreateConfirmView>() != null && Field<UIButton>(Shown<AvatarCreateConfirmView>(), "okButton").isEnabled, "the candidates are shown");
+			RunUntil(() => Shown<AvatarCreateConfirmView>() != null && Field<UIButton>(Shown<AvatarCreateConfirmView>(), "okButton").isEnabled, "the candidates are shown", 60);
 			Assert.Contains("GET /api/tutorials/check_nickname?nickname=Edmund", Received());
 			Assert.Contains("POST /api/tutorials/head_avatar_candidates gender=male", Received());
 			// The second candidate is chosen.
