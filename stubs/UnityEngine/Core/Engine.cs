@@ -102,10 +102,14 @@ namespace UnityEngine
 
 		public static void Reset()
 		{
-			// Assets (prefabs) are not scene objects: they stay, as the game's caches of them do.
-			foreach (var go in s_GameObjects.ToArray())
-				if (go.Exists && go.transform.parent == null && !go.IsAssetTree)
-					DestroyNow(go);
+			// The game's log callbacks end with it: what its objects log while they are torn down reaches none.
+			Application.Reset();
+			// Assets (prefabs) are not scene objects: they stay, as the game's caches of them do. An object that an
+			// OnDestroy makes while the rest are torn down (a singleton asked for anew) goes with them.
+			for (var pass = 0; pass < 10 && SceneRoots().Any(); pass++)
+				foreach (var go in SceneRoots().ToArray())
+					if (go.Exists)
+						DestroyNow(go);
 			s_GameObjects.RemoveAll(go => !go.Exists || !go.IsAssetTree);
 			s_Behaviours.Clear();
 			s_PendingDestroys.Clear();
@@ -114,7 +118,6 @@ namespace UnityEngine
 			Invokes.Reset();
 			Time.Reset();
 			SceneManagement.SceneManager.Reset();
-			Application.Reset();
 			HasQuit = false;
 		}
 
