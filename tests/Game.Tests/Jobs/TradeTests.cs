@@ -177,22 +177,49 @@ public class TradeTests : SceneTest, System.IDisposable
 		}
 	}
 
-	[Fact]
-	public void CaptainsChoiceSettlesAStorm()
+	// The answer the server gave at that path: the ship's state as it left it.
+	static Newtonsoft.Json.Linq.JObject Answer(string path)
 	{
-		var user = LoadGame();
-		var ship = user.TradeShip;
-		GameHarness.Await(user.TradeShipVoyageAction.VoyageToCity());
-		var storm = ship.Voyage.CurrentEvent;
-		Assert.Equal(VoyageEventCategory.Typhoon, storm.category);
+		return Newtonsoft.Json.Linq.JObject.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(GameHarness.ServerData, path)));
+	}
 
-		GameHarness.Await(user.TradeShipVoyageAction.EventActionDecide(storm.Id, VoyageEventSelection.Negative));
-		var decided = ship.Voyage.SearchEvent(storm.Id);
-		var diaries = GameHarness.Await(user.TradeShipVoyageAction.ReceiveDiaries());
+	// The ship at sea as the voyage's answer left it, Arthur on board as captain.
+	static ServedUser ShipAtSea()
+	{
+		return ShipInHarbor(ship =>
+		{
+			var voyage = Answer("api/trade_ship/voyage.json");
+			ship["tradeShipVoyage"] = voyage["tradeShipVoyage"];
+			ship["tradeShipStatus"] = voyage["tradeShipStatus"];
+			ship["avatarContainers"] = Newtonsoft.Json.Linq.JArray.Parse("[{ \"id\": 11, \"tradeShipId\": 1, \"avatarId\": 1, \"isCaptain\": true }]");
+		});
+	}
 
-		Assert.True(decided.IsUserSelected);
-		Assert.True(decided.IsNegativeSelected);
-		Assert.Equal(new int?[] { storm.Id, 32 }, diaries.Select(d => d.EventId));
+	[Fact]
+	public void StormMetAtSeaIsWeathered()
+	{
+		using (ShipAtSea())
+		{
+			// The harbor tapped: the voyage's map, and the storm that the ship meets.
+			ReadyIngame();
+			Object.FindObjectsOfType<TradeShipHarbor>().Single().OnTap(true);
+			Open<TradeVoyageView>();
+			var storm = Open<TradeVoyageEventView>();
+			var ship = Game.User.TradeShip;
+
+			// The crew weathers it.
+			storm.OnPositiveDecideButton();
+			Assert.Equal("=> Patch /api/trade_ship/voyage/event_action_decide?voyage_event_id=31&voyage_event_selection=" + (int)VoyageEventSelection.Positive,
+				Sent("=> Patch /api/trade_ship/voyage/event_action_decide"));
+			// Its result seen and closed, the event's window closes on the voyage's map.
+			var window = Object.FindObjectsOfType<TradeVoyageHappeningWindow>().Single();
+			Open<TradeVoyageEventResultView>().CloseView();
+			Until(() => !window, "the event's window is closed");
+
+			Assert.True(ship.Voyage.SearchEvent(31).IsUserSelected);
+			Assert.True(ship.Voyage.SearchEvent(31).IsPositiveSelected);
+			Assert.Empty(Exceptions);
+		}
 	}
 
 	[Fact]
