@@ -91,7 +91,7 @@ namespace UnityEngine
 		}
 
 		// Copies a serialized value: objects of the copied hierarchy are swapped for their copies,
-		// arrays, lists and [Serializable] classes are copied deep. False: Unity does not copy it.
+		// arrays, lists and [Serializable] classes and structs are copied deep. False: Unity does not copy it.
 		static bool TryCopy(object value, Type type, Dictionary<Object, Object> map, int nesting, bool copyAll, out object result)
 		{
 			result = value;
@@ -106,6 +106,19 @@ namespace UnityEngine
 				return true;
 			}
 			var vt = value.GetType();
+			// A [Serializable] struct of the game's is copied field by field as well (its boxed copy).
+			if (SerializedFields.IsSerializableStruct(vt) && nesting < MaxNesting)
+			{
+				var copy = System.Runtime.CompilerServices.RuntimeHelpers.GetObjectValue(value);
+				foreach (var f in SerializedFields.Of(vt))
+				{
+					object e;
+					if (TryCopy(f.GetValue(value), f.FieldType, map, nesting + 1, copyAll, out e))
+						f.SetValue(copy, e);
+				}
+				result = copy;
+				return true;
+			}
 			if (vt.IsValueType || value is string)
 				return true;
 			if (nesting >= MaxNesting)

@@ -59,7 +59,7 @@ namespace UnityEngine
 		}
 
 		// A [Serializable] struct of the game's (its boxed copy is filled and set back).
-		static bool IsSerializableStruct(Type t)
+		internal static bool IsSerializableStruct(Type t)
 		{
 			return t.IsValueType && !t.IsPrimitive && !t.IsEnum && !IsStandIn(t) && t.IsDefined(typeof(SerializableAttribute), false);
 		}

@@ -55,11 +55,20 @@ public class TradeTests : SceneTest, System.IDisposable
 		return found;
 	}
 
-	// RunUntil, its failure telling the windows open and the exceptions logged.
+	// The tips that the first time of a step shows, closed once each (a window stays open while its backdrop fades).
+	readonly HashSet<SupplementTutorialWindow> tipsClosed = new HashSet<SupplementTutorialWindow>();
+
+	void CloseTips()
+	{
+		foreach (var tip in Object.FindObjectsOfType<SupplementTutorialWindow>().Where(w => w.IsOpen && !w.IsAnimating && tipsClosed.Add(w)))
+			tip.OnCloseButtonClicked();
+	}
+
+	// RunUntil with the tips closed, its failure telling the windows open and the exceptions logged.
 	void Until(System.Func<bool> done, string what)
 	{
 		try {
-			RunUntil(done, what);
+			RunUntil(() => { CloseTips(); return done(); }, what);
 		} catch (Xunit.Sdk.XunitException e) {
 			throw new Xunit.Sdk.XunitException(e.Message + " [" + string.Join("; ", Object.FindObjectsOfType<BaseUI>()
 				.Where(w => w.gameObject.activeInHierarchy).Select(w => w.name)) + "] " + string.Join("\n", Exceptions));
@@ -222,35 +231,57 @@ public class TradeTests : SceneTest, System.IDisposable
 		}
 	}
 
-	[Fact]
-	public void GoodsBoughtAndSoldInPortMoveTheShipsMoney()
+	// The ship in the port of Hilminer (city 2) as the server data's state holds it, the voyage's reward received, and as the change leaves it.
+	static ServedUser ShipInPort(System.Action<Newtonsoft.Json.Linq.JToken> ship = null)
 	{
-		var user = LoadGame();
-		var ship = user.TradeShip;
-		var money = user.Money;
-		var bread = Game.Mst.CityProducts.FetchById(1);
+		return ShipInHarbor(s =>
+		{
+			((Newtonsoft.Json.Linq.JObject)s).Merge(Answer("api/user/states/ship_in_port.json")["tradeShip"]);
+			if (ship != null)
+				ship(s);
+		});
+	}
 
-		GameHarness.Await(user.TradeShipAction.EditMoney(500));
-		GameHarness.Await(user.TradeShipContainerAction.Buy(bread.Id, 1, bread.LocalPrice, null));
-		Assert.Equal(500 - bread.LocalPrice, ship.CurrentMoney);
-		GameHarness.Await(user.TradeShipContainerAction.Sell(ship.ProductContainers.ToList(), 25));
-
-		Assert.Equal(money - 500, user.Money);
-		Assert.Equal(500 - bread.LocalPrice + 25, ship.CurrentMoney);
-		Assert.Empty(ship.ProductContainers);
+	// The harbor tapped, the port on the voyage's map tapped: the port's menu.
+	TradeVoyageCityMenuView OpenPort()
+	{
+		ReadyIngame();
+		Object.FindObjectsOfType<TradeShipHarbor>().Single().OnTap(true);
+		Open<TradeVoyageView>().WorldMapView.CityIcons.Single(c => c.MstCity.Id == 2).OnClicked();
+		return Open<TradeVoyageCityMenuView>();
 	}
 
 	[Fact]
-	public void DecorationsBoughtAsSouvenirsGoToStorage()
+	public void GoodsBoughtAndSoldInPort()
 	{
-		var user = LoadGame();
-		var souvenir = Game.Mst.CitySouvenirs.FindById(1);
-		Assert.True(souvenir.IsDecorationFacility);
-		var stored = user.StoredFacilities.AmountOfFacility(souvenir.ProductId);
+		// The ship's purse 100.
+		using (ShipInPort())
+		{
+			// The coin shop: a loaf of bread bought (20, 10 % off at the port's friendship level 1).
+			OpenPort().OnExchangeButton();
+			var ship = Game.User.TradeShip;
+			var shop = Open<TradeShipCoinShopView>();
+			Until(() => Object.FindObjectsOfType<TradeCityProductElement>().Any(e => e.MstCityProduct.Id == 2), "the shop lists bread");
+			Object.FindObjectsOfType<TradeCityProductElement>().First(e => e.MstCityProduct.Id == 2).GetComponentInChildren<SelectionMark>().OnClicked();
+			shop.GetComponentInChildren<CoinShopTransactContent>().OnBuyButton();
+			Open<ConfirmWindow>().OnOKButtonClicked();
+			Assert.Equal("=> Patch /api/trade_ship/product_containers/buy?mst_city_product_id=2&amount=1", Sent("=> Patch /api/trade_ship/product_containers/buy"));
+			Until(() => ship.ProductContainers.Count == 1 && ship.CurrentMoney == 82, "the bread is on board");
 
-		GameHarness.Await(user.TradeShipCityAction.PurchaseSouvenir(souvenir.Id, 2));
-
-		Assert.Equal(stored + 2, user.StoredFacilities.AmountOfFacility(souvenir.ProductId));
+			// The hold: the bread sold for half its price here (20).
+			var cutin = Open<CutinTradeExchangePerform>();
+			Until(() => !cutin, "the cut-in has played");
+			shop.OnContainerShipButton();
+			var hold = Open<TradeShipContainerShopView>();
+			Until(() => Object.FindObjectsOfType<TradeShipContainerShopItem>().Any(), "the hold lists the bread");
+			Object.FindObjectsOfType<TradeShipContainerShopItem>().Single().GetComponentInChildren<SelectionMark>().OnClicked();
+			hold.OnSellButton();
+			Open<ConfirmWindow>().OnOKButtonClicked();
+			Assert.Equal("=> Patch /api/trade_ship/product_containers/sell?sell_container_ids[]=41", Sent("=> Patch /api/trade_ship/product_containers/sell"));
+			Until(() => ship.CurrentMoney == 82 + 10, "the bread is sold");
+			Assert.Empty(ship.ProductContainers);
+			Assert.Empty(Exceptions);
+		}
 	}
 
 	[Fact]
