@@ -284,21 +284,53 @@ public class TradeTests : SceneTest, System.IDisposable
 		}
 	}
 
-	[Fact]
-	public void CityOrderIsTakenAndDelivered()
+	// A cut-in tapped away once it has played (for a second: a tap before that is dropped), and gone.
+	void Dismiss<T>() where T : CutinWindowBase
 	{
-		var user = LoadGame();
-		var ship = user.TradeShip;
-		GameHarness.Await(user.TradeShipOrderAction.Show());
-		var order = ship.Cities.Find(c => c.MstCity.Id == 2).SmallMstOrder;
+		var cutin = Open<T>();
+		var shown = Time.time;
+		RunUntil(() => Time.time > shown + 1, typeof(T).Name + " has played");
+		cutin.Close();
+		Until(() => !cutin, typeof(T).Name + " is closed");
+	}
 
-		GameHarness.Await(user.TradeShipOrderAction.Receive(order));
-		Assert.Equal(order.Id, ship.CityOrder.Value.MstCityOrder.Id);
-		GameHarness.Await(user.TradeShipOrderAction.Deliver());
+	// The port's order panel of that class, once it is the one shown (the other one hidden).
+	T OrderPanel<T, TOther>(TradeVoyageCityMenuView menu, string what) where T : Component where TOther : Component
+	{
+		Until(() => menu.GetComponentInChildren<T>() != null && menu.GetComponentInChildren<TOther>() == null, what + " is shown");
+		return menu.GetComponentInChildren<T>();
+	}
 
-		Assert.Null(ship.CityOrder.Value);
-		Assert.Equal(order.MstCityOrderSheet.RewardTrustPoint, ship.Cities.Find(c => c.MstCity.Id == 2).TrustPoint);
-		Assert.Equal(order.MstCityOrderSheet.RewardMoney, ship.CurrentMoney);
+	[Fact]
+	public void CityOrderDeliveredAndTheNextOneTaken()
+	{
+		// A loaf of bread in the hold for the home port's order (sheet 2) to Hilminer.
+		using (ShipInPort(ship =>
+		{
+			ship["productContainers"] = Newtonsoft.Json.Linq.JArray.Parse("[{ \"id\": 41, \"tradeShipId\": 1, \"category\": \"Item\", \"productId\": 4, \"productSubId\": null, \"locked\": false }]");
+			ship["tradeShipCityOrder"] = Newtonsoft.Json.Linq.JObject.Parse("{ \"compensationMoney\": 50, \"endAt\": \"{now+2h}\", \"mstCityOrder\": { \"id\": 2, \"mstCityOrderSheetId\": 2, "
+				+ "\"destinationMstCityId\": 2, \"requests\": [{ \"category\": \"Item\", \"productId\": 4, \"productSubId\": null, \"amount\": 1 }] } }");
+		}))
+		{
+			// The port's menu shows the order to deliver: delivered, its reward paid.
+			var menu = OpenPort();
+			var ship = Game.User.TradeShip;
+			OrderPanel<TradeShipCityOrderDeliverPanel, TradeShipCityOrderReceivePanel>(menu, "the order to deliver").OnDeliverButton();
+			Sent("=> Patch /api/trade_ship/city_order/deliver");
+			Dismiss<CutinOrderSuccess>();
+			Until(() => ship.CityOrder.Value == null && ship.CurrentMoney == 300, "the reward is paid");
+
+			// The port's own order (to the home port) taken, its compensation paid.
+			OrderPanel<TradeShipCityOrderReceivePanel, TradeShipCityOrderDeliverPanel>(menu, "the port's orders").OnReceiveButton();
+			Open<AttentionConfirmWindow>().OnOKButtonClicked();
+			Assert.Equal("=> Post /api/trade_ship/city_order/receive?mst_city_order_id=1", Sent("=> Post /api/trade_ship/city_order/receive"));
+			Open<CityOrderDetailWindow>();
+
+			Assert.Equal(1, ship.CityOrder.Value.MstCityOrder.Id);
+			Assert.Equal(250, ship.CurrentMoney);
+			Assert.Equal(5, ship.Cities.Find(c => c.MstCity.Id == 1).TrustPoint);
+			Assert.Empty(Exceptions);
+		}
 	}
 
 	[Fact]
