@@ -334,19 +334,37 @@ public class TradeTests : SceneTest, System.IDisposable
 	}
 
 	[Fact]
-	public void SingleCrewMemberMarriesAtACityParty()
+	public void SingleCrewMemberMarriesAtAPortParty()
 	{
-		var user = LoadGame();
-		var single = user.Avatars.Find(a => a.id == 401);
-		var cityParty = user.TradeShip.CurrentCityParty;
-		Assert.Equal(CityPartyModel.AvatarState.None, cityParty.GetAvatarState(single));
+		// The ship's purse 1000, enough for the party.
+		using (ShipInPort(ship => ship["tradeShipStatus"]["money"] = 1000))
+		{
+			// Edmund, single, sent to the port's party.
+			OpenPort().OnPartyButton();
+			Open<CityPartyAvatarSelectWindow>();
+			var crew = Open<CityPartyAvatarSelectView>();
+			CityPartyAvatarSelectItem edmund = null;
+			Until(() => (edmund = Object.FindObjectsOfType<CityPartyAvatarSelectItem>().FirstOrDefault(i => i.Container.AvatarId == 401)) != null, "the crew is listed");
+			edmund.OnSelect();
+			crew.OnJoinParty();
+			Assert.Contains("avatar_id=401", Sent("=> Get /api/trade_ship/city_party/candidates"));
 
-		var party = GameHarness.Await(user.CityPartyAction.Candidates(single.id.Value, single.Age, false));
-		Assert.Equal(CityPartyModel.AvatarState.Participated, cityParty.GetAvatarState(single));
-		var spouse = GameHarness.Await(user.CityPartyAction.Propose(party.candidates[0].hashCode));
+			// He proposes to Dolores with the plain ring, and she says yes.
+			Open<CityPartyPartnerView>();
+			CityPartyPartnerItem dolores = null;
+			Until(() => (dolores = Object.FindObjectsOfType<CityPartyPartnerItem>().FirstOrDefault()) != null, "the candidates are listed");
+			dolores.OnProposalButton();
+			Open<ProposeApproachWindow>().OnOKButtonClicked();
+			Open<SelectRingWindow>().OnRingButton();
+			Assert.Contains("hash_code=c2f1a9", Sent("=> Post /api/trade_ship/city_party/propose"));
+			Dismiss<CutinAvatarWindow>();
+			AvatarModel spouse = null;
+			Until(() => (spouse = Game.User.Avatars.FindByID(402)) != null, "Dolores joins the family");
 
-		Assert.NotNull(spouse.id);
-		Assert.Equal(single.id, spouse.spouseId);
+			Assert.Equal(401, spouse.spouseId);
+			Assert.Equal(402, Game.User.Avatars.FindByID(401).spouseId);
+			Assert.Empty(Exceptions);
+		}
 	}
 
 	[Fact]
