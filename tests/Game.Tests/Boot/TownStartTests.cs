@@ -5,30 +5,16 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>Jobs 8, 9 and 11: what the home town does once its data is in, read from the game's own log.</summary>
-public class TownStartTests : SceneTest, System.IDisposable
+public class TownStartTests : SceneTest
 {
-	// The requests the game sent (HTTPLogger's "=> Get http://host/api/polling?…" as "GET /api/polling"), the answers it
-	// got ("<= 200 OK http://host/api/polling" as "200 /api/polling") and the calls on the Android stand-in.
-	readonly List<string> sent = new List<string>();
+	// The answers the game got (HTTPLogger's "<= 200 OK http://host/api/polling" as "200 /api/polling") and the calls
+	// on the Android stand-in.
 	readonly List<string> answered = new List<string>();
 	readonly List<string> javaCalls = new List<string>();
 
-	public TownStartTests()
+	protected override void OnLog(string message, string stackTrace, LogType type)
 	{
-		Application.logMessageReceived += Record;
-	}
-
-	void System.IDisposable.Dispose()
-	{
-		Application.logMessageReceived -= Record;
-		Dispose();
-	}
-
-	void Record(string message, string stackTrace, LogType type)
-	{
-		var request = Regex.Match(message, @"^=> (\w+) \w+://[^/]+(/[^?\s]*)");
-		if (request.Success)
-			sent.Add(request.Groups[1].Value.ToUpperInvariant() + " " + request.Groups[2].Value);
+		base.OnLog(message, stackTrace, type);
 		var answer = Regex.Match(message, @"^<= (\d+) .*?\w+://[^/]+(/[^?\s]*)");
 		if (answer.Success)
 			answered.Add(answer.Groups[1].Value + " " + answer.Groups[2].Value);
@@ -45,11 +31,11 @@ public class TownStartTests : SceneTest, System.IDisposable
 		// (the camera no longer fixed), after the user's data, the home data and then the polling.
 		Assert.Null(Object.FindObjectOfType(typeof(AfterLoadFlow)));
 		Assert.Equal(IngameController.SceneState.State.Normal, town.ReactiveState.Value);
-		Assert.True(sent.IndexOf("POST /api/user/modernize") < sent.IndexOf("GET /api/nursery"));
-		Assert.True(sent.IndexOf("GET /api/nursery") < sent.IndexOf("GET /api/polling"));
+		Assert.True(RequestPaths.IndexOf("Post /api/user/modernize") < RequestPaths.IndexOf("Get /api/nursery"));
+		Assert.True(RequestPaths.IndexOf("Get /api/nursery") < RequestPaths.IndexOf("Get /api/polling"));
 		// The polling asks again every PollingInterval (60 s of game time).
 		RunUntil(() => answered.Count(a => a == "200 /api/polling") == 2, "the second polling is answered", 30);
-		Assert.Equal(2, sent.Count(r => r == "GET /api/polling"));
+		Assert.Equal(2, RequestPaths.Count(r => r == "Get /api/polling"));
 		// Its answer flags new proposals: the town reloads them, and Daphne has Gideon's offer besides Felix's.
 		var daphne = Game.User.Avatars.FindByID(301);
 		RunUntil(() => Game.User.Proposals.SelectOfferedModels(daphne).Count == 2, "the proposals are reloaded", 10);
@@ -72,7 +58,7 @@ public class TownStartTests : SceneTest, System.IDisposable
 			ReadyIngame();
 		// Outside the tutorial the boot registers the device for push notices and sends the token to the server.
 		Assert.True(SingletonBehaviour<PushNotification>.Instance.IsRegistered);
-		Assert.Contains("POST /api/user/register_push_token", sent);
+		Assert.Contains("Post /api/user/register_push_token", RequestPaths);
 
 		// The bakery tapped (its baker picked if it has none), a recipe dragged onto a free place of its workbench.
 		var bakery = SingletonBehaviour<FacilityManager>.Instance.FindAll(f => f.MstData.Category == Model.FacilityCategory.Bakery)[0];
@@ -121,7 +107,7 @@ public class TownStartTests : SceneTest, System.IDisposable
 
 			// The calendar claims today's bonus, the fourth day's, and shows it.
 			RunUntil(() => Shown<CalendarCutinWindow>() != null, "the bonus is claimed and shown");
-			Assert.Contains("POST /api/login_bonus/receive", sent);
+			Assert.Contains("Post /api/login_bonus/receive", RequestPaths);
 			Assert.True(Game.User.loginBonus.normalReceived);
 			// Closed, it credits the bonus: one of item 20.
 			var items = Game.User.Items.AmountOfItem(20);
@@ -131,7 +117,7 @@ public class TownStartTests : SceneTest, System.IDisposable
 			Shown<CalendarWindow>().OnCloseButtonClicked();
 
 			// Then the town starts: its polling.
-			RunUntil(() => sent.Contains("GET /api/polling"), "the town starts", 30);
+			RunUntil(() => RequestPaths.Contains("Get /api/polling"), "the town starts", 30);
 		}
 		Assert.Empty(Exceptions);
 	}

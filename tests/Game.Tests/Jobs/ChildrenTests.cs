@@ -7,28 +7,8 @@ using Xunit;
 /// Jobs of the children: a baby, retiring and inheriting, the nursery, school and university, and the gene reference,
 /// each from its entry.
 /// </summary>
-public class ChildrenTests : SceneTest, System.IDisposable
+public class ChildrenTests : SceneTest
 {
-	// The requests sent, as the game logs them ("Post /api/school/attend?avatar_id=3&mst_skill_curriculum_id=21").
-	readonly System.Collections.Generic.List<string> requests = new System.Collections.Generic.List<string>();
-
-	public ChildrenTests()
-	{
-		Application.logMessageReceived += OnRequest;
-	}
-
-	void System.IDisposable.Dispose()
-	{
-		Application.logMessageReceived -= OnRequest;
-		Dispose();
-	}
-
-	void OnRequest(string message, string trace, LogType type)
-	{
-		if (message.StartsWith("=> "))
-			requests.Add(message.Substring(3).Replace("http://localhost:3000", ""));
-	}
-
 	static T Find<T>() where T : Object
 	{
 		return (T)Object.FindObjectOfType(typeof(T));
@@ -37,12 +17,7 @@ public class ChildrenTests : SceneTest, System.IDisposable
 	// Runs frames until done, the user closing the tips of each first visit.
 	static void PastTips(System.Func<bool> done, string what, double seconds = 20)
 	{
-		RunUntil(() =>
-		{
-			foreach (var tip in Object.FindObjectsOfType<SupplementTutorialWindow>().Where(w => w.IsOpen && !w.IsAnimating))
-				tip.OnCloseButtonClicked();
-			return done();
-		}, what, seconds);
+		RunUntil(() => CloseTips() && done(), what, seconds);
 	}
 
 	// The item of that component type that shows the name, once it is there.
@@ -123,8 +98,8 @@ public class ChildrenTests : SceneTest, System.IDisposable
 		Assert.Equal("120", price.text);
 		var money = Game.User.Money;
 		select.OnGoSchool();
-		RunUntil(() => requests.Contains("Delete /api/school/graduate?avatar_id=3"), "Cedric goes to school and graduates");
-		Assert.Contains("Post /api/school/attend?avatar_id=3&mst_skill_curriculum_id=21", requests);
+		RunUntil(() => Requests.Contains("Delete /api/school/graduate?avatar_id=3"), "Cedric goes to school and graduates");
+		Assert.Contains("Post /api/school/attend?avatar_id=3&mst_skill_curriculum_id=21", Requests);
 		Assert.Equal(money - 120, Game.User.Money);
 		RunUntil(() => Game.User.Avatars.FindByID(3).skill.fishingPoint > 0, "Cedric's fishing is raised");
 		Assert.Empty(Exceptions);
@@ -140,7 +115,7 @@ public class ChildrenTests : SceneTest, System.IDisposable
 		Assert.Equal(9, confirm.GetComponentsInChildren<RetireSkillItem>().Length);
 		Assert.Equal(18, confirm.GetComponentsInChildren<SkillStars>().Length);
 		confirm.OnOKButton();
-		TapThroughCutins(() => requests.Contains("Patch /api/avatars/401/retire") && Game.User.Avatars.FindByID(401) == null, "Edmund retires");
+		TapThroughCutins(() => Requests.Contains("Patch /api/avatars/401/retire") && Game.User.Avatars.FindByID(401) == null, "Edmund retires");
 		TapThroughCutins(() => Object.FindObjectsOfType<WindowUI>().All(w => !w.IsOpen), "the windows close");
 
 		// Arthur, the head, retires and Daphne inherits.
@@ -149,7 +124,7 @@ public class ChildrenTests : SceneTest, System.IDisposable
 		Item<InheritAvatarItem>("Daphne").OnInheritButton();
 		Window<ConfirmWindow>().OnOKButtonClicked();
 		TapThroughCutins(() => Game.User.Avatars.FamilyHead.id == 301 && Object.FindObjectsOfType<CutinWindowBase>().Length == 0, "the heir inherits");
-		Assert.Contains("Put /api/avatars/301/inherit", requests);
+		Assert.Contains("Put /api/avatars/301/inherit", Requests);
 		TapThroughCutins(() => Object.FindObjectsOfType<WindowUI>().All(w => !w.IsOpen), "the windows close");
 
 		// The house has room: its list offers a child to adopt.
@@ -187,16 +162,16 @@ public class ChildrenTests : SceneTest, System.IDisposable
 		nursery.OnTap(true);
 		Window<NurseryReportWindow>().Close();
 		RunUntil(() => Object.FindObjectsOfType<NurseryReportWindow>().Length == 0, "the report is closed");
-		Assert.Contains("Patch /api/nursery/reports/receive?nursery_facility_student_ids[]=301", requests);
+		Assert.Contains("Patch /api/nursery/reports/receive?nursery_facility_student_ids[]=301", Requests);
 
 		// The next tap lists the children; the eldest, Cedric, is chosen first, and the user adds Flora.
 		nursery.OnTap(true);
 		var select = Window<AvatarSelectWindow>();
 		Item<AvatarSelectItem>("Flora").OnTap();
 		select.OnDecideButton();
-		RunUntil(() => requests.Count(r => r.StartsWith("Patch /api/nursery/play")) == 2, "the children play");
-		Assert.Contains("Patch /api/nursery/play?avatar_id=3", requests);
-		Assert.Contains("Patch /api/nursery/play?avatar_id=501", requests);
+		RunUntil(() => Requests.Count(r => r.StartsWith("Patch /api/nursery/play")) == 2, "the children play");
+		Assert.Contains("Patch /api/nursery/play?avatar_id=3", Requests);
+		Assert.Contains("Patch /api/nursery/play?avatar_id=501", Requests);
 
 		// The maid calls a tutor: the first one is free, for the short lesson.
 		nursery.MaidAvatar.OnTap(true);
@@ -204,7 +179,7 @@ public class ChildrenTests : SceneTest, System.IDisposable
 		Window<TutorSetPeriodView>().OnShortHourClicked();
 		Window<ConfirmWindow>().OnOKButtonClicked();
 		RunUntil(() => nursery.ExistTutor, "the tutor comes");
-		Assert.Contains("Post /api/tutor?hour=1&category=0", requests);
+		Assert.Contains("Post /api/tutor?hour=1&category=0", Requests);
 
 		// The praise board lists the praise from friends; its rewards are received at once.
 		var intelligence = Game.User.Avatars.FindByID(3).ability.intelligence;
@@ -215,7 +190,7 @@ public class ChildrenTests : SceneTest, System.IDisposable
 		var rewards = Window<NurseryPraiseBulkRewardsWindow>();
 		RunUntil(() => rewards.GetComponentInChildren<NurseryPraiseRewardListItem>() != null, "the rewards are shown");
 		rewards.OnReceiveButtonClicked();
-		Assert.Contains("Post /api/nursery_praise_summaries/receive_reward?nursery_praise_summary_ids[]=301", requests);
+		Assert.Contains("Post /api/nursery_praise_summaries/receive_reward?nursery_praise_summary_ids[]=301", Requests);
 		Assert.Equal(intelligence + 1, Game.User.Avatars.FindByID(3).ability.intelligence);
 		Assert.Empty(Exceptions);
 	}
@@ -240,7 +215,7 @@ public class ChildrenTests : SceneTest, System.IDisposable
 		Window<UseDiamondWindow>().OnOKButtonClicked();
 		// The couple walks to the church first (some 500 frames), then the request goes out.
 		RunUntil(() => Game.User.Avatars.FindByID(313) != null, "the baby is born", 60);
-		Assert.Contains("Post /api/avatars/2/children?crystal=10", requests);
+		Assert.Contains("Post /api/avatars/2/children?crystal=10", Requests);
 		Assert.Equal(crystal - 10, Game.User.Crystal);
 		Assert.Empty(Exceptions);
 	}
@@ -253,7 +228,7 @@ public class ChildrenTests : SceneTest, System.IDisposable
 		PrayForAChild();
 		Window<UseDiamondWindow>().OnOKButtonClicked();
 		Window<CrystalChargeWindow>();
-		Assert.DoesNotContain("Post /api/avatars/2/children", requests);
+		Assert.DoesNotContain("Post /api/avatars/2/children", Requests);
 		Assert.Equal(5, Game.User.Crystal);
 		Assert.Empty(Exceptions);
 	}

@@ -52,12 +52,7 @@ public class EventsTests : JobSceneTest
 		// Once the noble's troops have arrived, the start button starts the parade.
 		RunUntil(() => ParadeManager.Instance.IsTroopsArrived, "the troops arrive");
 		members.OnStartButtonClick();
-		RunUntil(() =>
-		{
-			foreach (var tip in Object.FindObjectsOfType<SupplementTutorialWindow>().Where(w => w.IsOpen && !w.IsAnimating))
-				tip.OnCloseButtonClicked();
-			return Game.User.ParadeBundle.Parade.IsStarted;
-		}, "the parade starts");
+		RunUntil(() => CloseTips() && Game.User.ParadeBundle.Parade.IsStarted, "the parade starts");
 		Assert.Equal(1, Sent("Patch /api/parade/start"));
 		Assert.True(Game.User.ParadeBundle.Parade.SecondsUntilEnd > 0);
 		Assert.Empty(Exceptions);

@@ -1,40 +1,17 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// <summary>
-/// A job's test from its entry in the town, keeping the requests that the game logs as it sends them ("Post
-/// /api/friend_requests?to_user_id=3&amp;category=1").
-/// </summary>
-public abstract class JobSceneTest : SceneTest, IDisposable
+/// <summary>A job's test from its entry in the town, with the helpers that its steps share.</summary>
+public abstract class JobSceneTest : SceneTest
 {
-	readonly List<string> requests = new List<string>();
-
-	protected JobSceneTest()
-	{
-		Application.logMessageReceived += OnRequest;
-	}
-
-	public new void Dispose()
-	{
-		Application.logMessageReceived -= OnRequest;
-		base.Dispose();
-	}
-
-	void OnRequest(string condition, string stackTrace, LogType type)
-	{
-		if (condition.StartsWith("=> "))
-			requests.Add(condition.Substring(3).Replace("http://localhost:3000", ""));
-	}
-
-	/// <summary>How many requests that start so have been sent.</summary>
+	/// <summary>How many requests that start so ("Post /api/friend_requests?to_user_id=3&amp;category=1") have been sent.</summary>
 	protected int Sent(string request)
 	{
-		return requests.Count(r => r.StartsWith(request));
+		return Requests.Count(r => r.StartsWith(request));
 	}
 
 	protected static T Field<T>(object owner, string name)
@@ -63,14 +40,6 @@ public abstract class JobSceneTest : SceneTest, IDisposable
 		T shown = null;
 		RunUntil(() => (shown = Object.FindObjectsOfType<T>().FirstOrDefault(w => w.IsOpen && !w.IsAnimating)) != null, typeof(T).Name + " is shown");
 		return shown;
-	}
-
-	/// <summary>The user reads the tips of a first visit to the end and closes them.</summary>
-	protected static bool CloseTips()
-	{
-		foreach (var tip in Object.FindObjectsOfType<SupplementTutorialWindow>().Where(w => w.IsOpen && !w.IsAnimating))
-			tip.OnCloseButtonClicked();
-		return true;
 	}
 }
 

@@ -4,42 +4,13 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>Jobs 33 to 39, the family's members and their marriages, each from its entry in the town.</summary>
-public class MarriageTests : SceneTest, System.IDisposable
+public class MarriageTests : SceneTest
 {
-	// The requests the game sent, as HTTPLogger writes them ("=> Patch http://localhost:3000/api/avatars/1?…").
-	readonly List<string> sent = new List<string>();
-
-	public MarriageTests()
-	{
-		Application.logMessageReceived += Record;
-	}
-
-	void System.IDisposable.Dispose()
-	{
-		Application.logMessageReceived -= Record;
-		Dispose();
-	}
-
-	void Record(string message, string stackTrace, LogType type)
-	{
-		if (message.StartsWith("=> "))
-			sent.Add(message.Replace("http://localhost:3000", ""));
-	}
-
-	// Runs until a request that starts so ("=> Patch /api/avatars/1") has gone out; returns it.
+	// Runs until a request that starts so ("Patch /api/avatars/1") has gone out; returns it.
 	string Sent(string request)
 	{
-		Until(() => sent.Any(s => s.StartsWith(request)), request);
-		return sent.Last(s => s.StartsWith(request));
-	}
-
-	// The tips that the first time of a step shows, closed once each (a window stays open while its backdrop fades).
-	readonly HashSet<SupplementTutorialWindow> tipsClosed = new HashSet<SupplementTutorialWindow>();
-
-	void CloseTips()
-	{
-		foreach (var tip in Object.FindObjectsOfType<SupplementTutorialWindow>().Where(w => w.IsOpen && !w.IsAnimating && tipsClosed.Add(w)))
-			tip.OnCloseButtonClicked();
+		Until(() => Requests.Any(s => s.StartsWith(request)), request);
+		return Requests.Last(s => s.StartsWith(request));
 	}
 
 	// The windows that the test has used (a window closed stays a while, hidden or fading, then is destroyed).
@@ -103,7 +74,7 @@ public class MarriageTests : SceneTest, System.IDisposable
 		tonic.OnUseAvatarPowerUpItem();
 		items.OnUseButton();
 		Open<AttentionConfirmWindow>().OnOKButtonClicked();
-		Sent("=> Patch /api/avatars/1/power_up?mst_item_id=300");
+		Sent("Patch /api/avatars/1/power_up?mst_item_id=300");
 		RunUntil(() => arthur.ability.vitality == vitality + 3, "Arthur's vitality is up");
 		Assert.Equal(1, tonic.Model.amount);
 
@@ -122,7 +93,7 @@ public class MarriageTests : SceneTest, System.IDisposable
 		Assert.Equal("Cedric", input.GetComponentInChildren<UIInput>().value);
 		input.GetComponentInChildren<UIInput>().value = "Cedric II";
 		input.OnOKButton();
-		Assert.Equal("=> Patch /api/avatars/3?name=Cedric+II", Sent("=> Patch /api/avatars/3?"));
+		Assert.Equal("Patch /api/avatars/3?name=Cedric+II", Sent("Patch /api/avatars/3?"));
 		RunUntil(() => cedric.name == "Cedric II", "Cedric is renamed");
 		Assert.Empty(Exceptions);
 	}
@@ -145,17 +116,17 @@ public class MarriageTests : SceneTest, System.IDisposable
 		// Edmund, single, is offered to be matched; the search finds Gideon and Iris.
 		ChurchRow<ChurchNotApproach>("Edmund").OnArrangedMarriageButton();
 		var list = Open<ChurchListView>();
-		Sent("=> Get /api/avatars/search/suggest");
+		Sent("Get /api/avatars/search/suggest");
 		list.OnSearchButton();
 		Open<ChurchSearchView>().OnSearchButton();
-		Assert.Contains("gender=1", Sent("=> Get /api/avatars/search?"));
+		Assert.Contains("gender=1", Sent("Get /api/avatars/search?"));
 		ChurchSearchResult iris = null;
 		RunUntil(() => (iris = Object.FindObjectsOfType<ChurchSearchResult>().FirstOrDefault(r => r.GetComponentsInChildren<UILabel>().Any(l => l.text == "Iris"))) != null,
 			"the search lists Iris");
 		Assert.Equal(2, Object.FindObjectsOfType<ChurchSearchResult>().Length);
 		iris.OnArrangedMarriageButton();
 		Open<ProposeApproachWindow>().OnOKButtonClicked();
-		Assert.Contains("to_avatar_id=354", Sent("=> Post /api/avatars/401/sent_proposal"));
+		Assert.Contains("to_avatar_id=354", Sent("Post /api/avatars/401/sent_proposal"));
 		// Its notice closed, the church shows Edmund's row as approaching Iris.
 		Open<ProposeRequestSuccessWindow>().Close();
 		ChurchApproaching approaching = null;
@@ -173,7 +144,7 @@ public class MarriageTests : SceneTest, System.IDisposable
 		ChurchRow<ChurchApproaching>("Hal").OnApproachingButton();
 		Open<ProposeApproachWindow>().OnOKButtonClicked();
 		Open<ProposeCancelWindow>().OnCancelButton();
-		Sent("=> Delete /api/avatars/322/sent_proposal/cancel");
+		Sent("Delete /api/avatars/322/sent_proposal/cancel");
 		RunUntil(() => hal.ability.charm == charm - 1, "Hal's charm drops");
 
 		// Gwen's partner hesitates: a ring given, he is asked again and says no: her heart broken, she is cheered up.
@@ -181,13 +152,13 @@ public class MarriageTests : SceneTest, System.IDisposable
 		Open<ProposeApproachWindow>().OnOKButtonClicked();
 		Open<ChurchSelectRingWindow>().OnRingButton();
 		Open<ProposeApproachWindow>().OnOKButtonClicked();
-		Sent("=> Patch /api/avatars/321/sent_proposal/retry");
+		Sent("Patch /api/avatars/321/sent_proposal/retry");
 		Dismiss("CutinProposeFail");
 		ChurchNotApproach heartBroken = null;
 		RunUntil(() => (heartBroken = Object.FindObjectsOfType<ChurchNotApproach>().FirstOrDefault(r => r.avatarModel.name == "Gwen")) != null, "Gwen's heart is broken");
 		var exp = Game.User.ExpPoint;
 		heartBroken.OnHeartBrokenButton();
-		Sent("=> Delete /api/avatars/321/sent_proposal/cheer_up");
+		Sent("Delete /api/avatars/321/sent_proposal/cheer_up");
 		RunUntil(() => Game.User.ExpPoint == exp + 10, "the cheering up brings exp");
 		// The served level (4) lags its exp (70: level 5 by the level table), so the exp brings a level-up.
 		Dismiss("CutinLevelUp");
@@ -199,7 +170,7 @@ public class MarriageTests : SceneTest, System.IDisposable
 		Open<ProposeApproachWindow>().OnOKButtonClicked();
 		Open<ChurchSelectRingWindow>().OnRingButton();
 		Open<ProposeApproachWindow>().OnOKButtonClicked();
-		Sent("=> Patch /api/avatars/301/sent_proposal/retry");
+		Sent("Patch /api/avatars/301/sent_proposal/retry");
 		Dismiss("CutinProposeSuccess");
 		Dismiss("CutinMarriage");
 		var daphne = Game.User.Avatars.FindByID(301);
@@ -225,23 +196,23 @@ public class MarriageTests : SceneTest, System.IDisposable
 		// She looks for a partner, and her marriage link's picture shows her skills.
 		var menu = Open<AvatarMarriageMenuView>();
 		menu.OnMarriageActivityButtonClick();
-		Sent("=> Patch /api/avatars/301/marriage_activation");
+		Sent("Patch /api/avatars/301/marriage_activation");
 		RunUntil(() => daphne.marriageActivity, "her marriage activity is on");
 		menu.OnCopyURLButtonClick();
-		Sent("=> Get /api/avatars/301/marriage_url");
+		Sent("Get /api/avatars/301/marriage_url");
 		var picture = Open<MarriagePictureConfirmWindow>();
 		Assert.Equal(9, picture.GetComponentsInChildren<MarriagePictureSkillItem>().Length);
 		picture.Close();
 
 		// Her offers: Felix's is refused, Gideon's (listed as the refusal reloads them) accepted: she marries into his family.
 		menu.OnMarriageOfferButtonClick();
-		Sent("=> Get /api/avatars/301/received_proposals/friends");
+		Sent("Get /api/avatars/301/received_proposals/friends");
 		Offer("Felix").OnRefuseButton();
 		Open<ProposeRejectWindow>().OnOKButtonClicked();
-		Sent("=> Patch /api/avatars/301/received_proposals/reject");
+		Sent("Patch /api/avatars/301/received_proposals/reject");
 		Offer("Gideon").OnAcceptButton();
 		Open<ConfirmWindow>("ProposeAcceptWindow").OnOKButtonClicked();
-		Assert.Contains("from_avatar_id=353", Sent("=> Patch /api/avatars/301/received_proposals/accept"));
+		Assert.Contains("from_avatar_id=353", Sent("Patch /api/avatars/301/received_proposals/accept"));
 		Dismiss("CutinMarry");
 		RunUntil(() => Game.User.Avatars.FindByID(301) == null, "Daphne leaves the family");
 		Assert.Empty(Exceptions);
@@ -261,7 +232,7 @@ public class MarriageTests : SceneTest, System.IDisposable
 		clothes.OnTapItem(items.Single(i => i.CostumeItem.MstCostume.Id == 3));
 		Open<CostumeColorPickerItem>().OnTap();
 		clothes.OnDecidedButton();
-		Assert.Contains("mst_costume_id=3", Sent("=> Patch /api/costumes/change"));
+		Assert.Contains("mst_costume_id=3", Sent("Patch /api/costumes/change"));
 		RunUntil(() => arthur.costume.Mst.Id == 3, "Arthur wears work clothes");
 
 		// The costume donation in the town: one of the work clothes is given for exp.
@@ -274,7 +245,7 @@ public class MarriageTests : SceneTest, System.IDisposable
 		donation.OnMinusButtonClicked(0);
 		donation.OnDonateButtonClicked();
 		Open<CostumeDonationConfirmWindow>().OnOKButton();
-		Assert.Contains("amount=1", Sent("=> Post /api/costume_donations"));
+		Assert.Contains("amount=1", Sent("Post /api/costume_donations"));
 		RunUntil(() => Game.User.ExpPoint == exp + 1, "the gift brings exp");
 		Assert.Empty(Exceptions);
 	}
@@ -288,13 +259,13 @@ public class MarriageTests : SceneTest, System.IDisposable
 		OpenMember("Daphne");
 		Open<AvatarOperationMyHouseWidget>().OnBringFriendButtonClick();
 		Open<AvatarConfirmWindow>().OnOKButtonClicked();
-		Sent("=> Get /api/npc_spouse_schedules/301/candidates");
+		Sent("Get /api/npc_spouse_schedules/301/candidates");
 		BringFriendItem quentin = null;
 		Until(() => (quentin = Object.FindObjectsOfType<BringFriendItem>().FirstOrDefault(i => i.GetComponentsInChildren<UILabel>().Any(l => l.text == "Quentin"))) != null, "Quentin is a candidate");
 		quentin.OnProposalButton();
 		Open<ProposeApproachWindow>().OnOKButtonClicked();
 		Open<SelectRingWindow>().OnRingButton();
-		Sent("=> Post /api/npc_spouse_schedules/301/propose");
+		Sent("Post /api/npc_spouse_schedules/301/propose");
 		Dismiss("CutinProposeSuccess");
 		Dismiss("CutinMarriage");
 		RunUntil(() => daphne.spouseId == 312 && Game.User.Avatars.FindByID(312) != null, "Quentin joins the family");
@@ -316,7 +287,7 @@ public class MarriageTests : SceneTest, System.IDisposable
 		Until(() => (term = Object.FindObjectsOfType<AvatarPeriodItem>().SingleOrDefault()) != null, "the terms are offered");
 		term.OnClicked();
 		Open<ConfirmWindow>().OnOKButtonClicked();
-		Sent("=> Patch /api/bonus_expansions/house_bonus_expand");
+		Sent("Patch /api/bonus_expansions/house_bonus_expand");
 		RunUntil(() => Game.User.HouseCapacityWithBonus == capacity + 2, "the house takes two more");
 
 		// Again the butler, his menu closed before, its fiancé button: Edmund picked, the butler paid, Olive proposed to.
@@ -333,13 +304,13 @@ public class MarriageTests : SceneTest, System.IDisposable
 		select.OnDecideButton();
 		Assert.Equal(new long?[] { 401 }, ((List<AvatarModel>)typeof(AvatarSelectWindow).GetField("selectAvatars", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(select)).Select(a => (long?)a.id));
 		Open<ButlerUseCrystalWindow>().OnOKButtonClicked();
-		Sent("=> Patch /api/avatars/fiance/candidates");
+		Sent("Patch /api/avatars/fiance/candidates");
 		ButlerBringFriendItem olive = null;
 		Until(() => (olive = Object.FindObjectsOfType<ButlerBringFriendItem>().FirstOrDefault(i => i.GetComponentsInChildren<UILabel>().Any(l => l.text == "Olive"))) != null, "Olive is a candidate");
 		olive.OnProposalButton();
 		Open<ProposeApproachWindow>().OnOKButtonClicked();
 		Open<ButlerBringFriendSelectRingWindow>().OnRingButton();
-		Sent("=> Post /api/avatars/fiance/propose");
+		Sent("Post /api/avatars/fiance/propose");
 		Dismiss("CutinProposeSuccess");
 		Dismiss("CutinMarriage");
 		var edmundModel = Game.User.Avatars.FindByID(401);

@@ -10,12 +10,8 @@ public class ShopsTests : SceneTest
 	static T Shown<T>() where T : BaseUI
 	{
 		T shown = null;
-		RunUntil(() =>
-		{
-			foreach (var tip in Object.FindObjectsOfType<SupplementTutorialWindow>().Where(w => w.IsOpen && !w.IsAnimating))
-				tip.OnCloseButtonClicked();
-			return (shown = Object.FindObjectsOfType<T>().FirstOrDefault(w => w.IsOpen && !w.IsAnimating)) != null;
-		}, typeof(T).Name + " is shown");
+		RunUntil(() => CloseTips() && (shown = Object.FindObjectsOfType<T>().FirstOrDefault(w => w.IsOpen && !w.IsAnimating)) != null,
+			typeof(T).Name + " is shown");
 		return shown;
 	}
 
@@ -25,24 +21,15 @@ public class ShopsTests : SceneTest
 		SingletonBehaviour<FacilityManager>.Instance.Find(f => f is T).OnTap(SceneContext.IsHome);
 	}
 
-	// The requests to paths under that one that went out while the action ran, once that many went out, as the log shows
-	// them (the town's polling goes on meanwhile).
-	static List<string> Requests(string path, int count, System.Action action)
+	// The requests to paths under that one that went out while the action ran, once that many went out (the town's
+	// polling goes on meanwhile).
+	List<string> RequestsWhile(string path, int count, System.Action action)
 	{
-		var requests = new List<string>();
-		Application.LogCallback logged = (message, trace, type) =>
-		{
-			if (message.StartsWith("=> ") && message.Contains(" http://localhost:3000" + path))
-				requests.Add(message.Substring(3).Replace("http://localhost:3000", ""));
-		};
-		Application.logMessageReceived += logged;
-		try {
-			action();
-			RunUntil(() => requests.Count >= count, count + " requests to " + path);
-		} finally {
-			Application.logMessageReceived -= logged;
-		}
-		return requests;
+		var before = Requests.Count;
+		System.Func<List<string>> requests = () => Requests.Skip(before).Where(r => r.Contains(" " + path)).ToList();
+		action();
+		RunUntil(() => requests().Count >= count, count + " requests to " + path);
+		return requests();
 	}
 
 	[Fact]
@@ -57,7 +44,7 @@ public class ShopsTests : SceneTest
 		RunUntil(() => (items = window.GetComponentsInChildren<HarborItem>()).Length == 2, "the ship's patterns are listed");
 
 		// The sailor pattern for 4 wheat and 2 corn; the straw hat pattern for 15 crystals, after a confirmation.
-		var requests = Requests("/api/harbor", 2, () =>
+		var requests = RequestsWhile("/api/harbor", 2, () =>
 		{
 			items[0].OnTap();
 			window.OnPurchaseButton();
@@ -86,7 +73,7 @@ public class ShopsTests : SceneTest
 
 		// Basket 1 is empty: of the barn's goods the bread and the chicken feed sell (its nail, axe, tonic and coal do not);
 		// the user lists both breads (one more than the 1 offered) at 12 each (10 and 2 more).
-		var requests = Requests("/api/kiosks", 2, () =>
+		var requests = RequestsWhile("/api/kiosks", 2, () =>
 		{
 			baskets[1].OnTap();
 			var select = Shown<KioskItemSelectWindow>();
@@ -136,7 +123,7 @@ public class ShopsTests : SceneTest
 		var orders = board.GetComponentsInChildren<OrderBoardItem>(true);
 		Assert.Equal(12, orders.Length);
 
-		var requests = Requests("/api/orders", 3, () =>
+		var requests = RequestsWhile("/api/orders", 3, () =>
 		{
 			// Nothing picked: the truck and the dust box send nothing.
 			board.OnTruck();
@@ -166,7 +153,7 @@ public class ShopsTests : SceneTest
 		// The princess wants a shirt (the user has one): her order is taken on after a confirmation, goes on the truck, and
 		// the truck back, her reward is received.
 		var rankPoint = Game.User.RankPoint;
-		requests = Requests("/api/princess_order", 3, () =>
+		requests = RequestsWhile("/api/princess_order", 3, () =>
 		{
 			Tap<OrderBoardFacility>();
 			board = Shown<OrderBoardWindow>();
@@ -200,7 +187,7 @@ public class ShopsTests : SceneTest
 		Assert.Empty(Exceptions);
 	}
 
-	static void BuysInVisitedKiosk(IngameController town)
+	void BuysInVisitedKiosk(IngameController town)
 	{
 		RunUntil(() => IngameController.Instance != town && IngameController.Instance != null && IngameController.Instance.Loaded, "Beatrice's town is loaded", 60);
 		Tap<KioskFacillity>();
@@ -211,7 +198,7 @@ public class ShopsTests : SceneTest
 		var bread = Game.User.Items.FindByMstID(4).amount;
 
 		// Basket 3 holds two breads for 40 (the server stand-in answers her kiosk's products with the one list it has).
-		var requests = Requests("/api/kiosks", 1, () =>
+		var requests = RequestsWhile("/api/kiosks", 1, () =>
 		{
 			baskets[3].OnTap();
 			RunUntil(() => baskets[3].Kiosk.IsSold, "the bread is bought");
@@ -239,7 +226,7 @@ public class ShopsTests : SceneTest
 		RunUntil(() => (carts = Object.FindObjectsOfType<ShoppingCartItem>()).Length == 4, "the four carts are listed");
 		var free = carts.Single(c => c.cart.Model.IsFreeCart);
 
-		var requests = Requests("/api/shopping_carts", 2, () =>
+		var requests = RequestsWhile("/api/shopping_carts", 2, () =>
 		{
 			free.OnButtonTap();
 			Shown<RentalCartWindow>().GetComponentsInChildren<RentalCartButton>()[0].OnButtonTap();
@@ -256,7 +243,7 @@ public class ShopsTests : SceneTest
 		// Her trip takes ten minutes of the game's clock: past them, she is back with the bread, which a tap on the cart
 		// collects into the barn.
 		var bread = Game.User.Items.FindByMstID(4).amount;
-		requests = Requests("/api/shopping_carts", 2, () =>
+		requests = RequestsWhile("/api/shopping_carts", 2, () =>
 		{
 			GameTime.BaseTime = GameTime.Now.DateTimeOffset.AddMinutes(11);
 			RunUntil(() => free.cart.HasFieldProduct, "she is back with the bread");
@@ -267,7 +254,7 @@ public class ShopsTests : SceneTest
 
 		// Beatrice, tapped, asks for her two breads at 8 each: the user sells them.
 		var money = Game.User.Money;
-		requests = Requests("/api/shopping_carts", 1, () =>
+		requests = RequestsWhile("/api/shopping_carts", 1, () =>
 		{
 			((VisitedShoppingAvatar)Object.FindObjectOfType(typeof(VisitedShoppingAvatar))).OnTap(true);
 			Shown<ShoppingAvatarWindow>().OnButtonTap();
@@ -288,7 +275,7 @@ public class ShopsTests : SceneTest
 		RunUntil(() => (products = Object.FindObjectsOfType<CrystalChargeContent>()).Length == 2, "the crystal shop lists its two products");
 
 		// The store's purchase flow ends unpaid (the billing stand-in): the game says so and credits nothing.
-		var requests = Requests("/api/game", 1, () =>
+		var requests = RequestsWhile("/api/game", 1, () =>
 		{
 			products.Single(p => p.Product.productId == "com.example.game.crystal50").OnButtonClicked();
 			Shown<ConfirmWindow>().OnOKButtonClicked();

@@ -1,7 +1,5 @@
-using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -9,34 +7,12 @@ using Xunit;
 /// Town and production jobs (19 to 26), each from its entry in the town: a facility tapped or the HUD's handler
 /// called, through the windows it opens, to the request sent and what the user gets.
 /// </summary>
-public class TownTests : SceneTest, System.IDisposable
+public class TownTests : SceneTest
 {
-	// The requests the game sent (HTTPLogger's "=> Patch http://host/api/facilities/3/expand" as "PATCH /api/facilities/3/expand").
-	readonly List<string> sent = new List<string>();
-
-	public TownTests()
-	{
-		Application.logMessageReceived += Record;
-	}
-
-	void System.IDisposable.Dispose()
-	{
-		Application.logMessageReceived -= Record;
-		Dispose();
-	}
-
-	void Record(string message, string stackTrace, LogType type)
-	{
-		var request = Regex.Match(message, @"^=> (\w+) \w+://[^/]+(/[^?\s]*)");
-		if (request.Success)
-			lock (sent)
-				sent.Add(request.Groups[1].Value.ToUpperInvariant() + " " + request.Groups[2].Value);
-	}
-
+	// Whether a request of that method and path ("Patch /api/facilities/3/expand") has gone out.
 	bool Sent(string request)
 	{
-		lock (sent)
-			return sent.Contains(request);
+		return RequestPaths.Contains(request);
 	}
 
 	static T Tap<T>(int facilityId) where T : FacilityBase
@@ -52,8 +28,7 @@ public class TownTests : SceneTest, System.IDisposable
 		T window = null;
 		RunUntil(() =>
 		{
-			foreach (var tip in Object.FindObjectsOfType<SupplementTutorialWindow>().Where(w => w.IsOpen && !w.IsAnimating))
-				tip.OnCloseButtonClicked();
+			CloseTips();
 			window = Object.FindObjectsOfType<T>().FirstOrDefault(w => w.GetType() == typeof(T) && w.IsOpen && !w.IsAnimating);
 			return window != null;
 		}, typeof(T).Name + " is open");
@@ -72,14 +47,14 @@ public class TownTests : SceneTest, System.IDisposable
 		plank.GetComponentInChildren<UseDiamondButton>().OnUseCrystal();
 		Opened<UseDiamondWindow>().OnOKButtonClicked();
 		RunUntil(() => Game.User.Crystal == 25, "the plank is paid for");
-		Assert.True(Sent("POST /api/items/vend"));
+		Assert.True(Sent("Post /api/items/vend"));
 		Assert.Equal(1, Game.User.Items.FindByMstID(11).amount);
 
 		extension.onExpandButton();
 		Opened<ConfirmWindow>().OnOKButtonClicked();
 		var silo = Game.User.Facilities.Silo;
 		RunUntil(() => silo.Capacity == 75, "the silo is expanded");
-		Assert.True(Sent("PATCH /api/facilities/3/expand"));
+		Assert.True(Sent("Patch /api/facilities/3/expand"));
 		Assert.Equal(0, Game.User.Items.FindByMstID(11).amount);
 
 		Tap<InventoryFacility>(2);
@@ -102,13 +77,13 @@ public class TownTests : SceneTest, System.IDisposable
 		Opened<UseDiamondWindow>().OnOKButtonClicked();
 		Opened<AvatarConfirmWindow>().OnOKButtonClicked();
 		RunUntil(() => Game.User.Crystal == 10, "the slot is paid for");
-		Assert.True(Sent("POST /api/layouts/expand"));
+		Assert.True(Sent("Post /api/layouts/expand"));
 
 		// Spring is copied onto it.
 		item(1).OnOwnedContentClicked();
 		window.OnCopyButtonClicked();
 		item(2).OnCopyToButtonClicked();
-		RunUntil(() => Sent("PATCH /api/layouts/copy") && !IngameController.Layout.Layouts[1].IsDummy, "the layout is copied");
+		RunUntil(() => Sent("Patch /api/layouts/copy") && !IngameController.Layout.Layouts[1].IsDummy, "the layout is copied");
 
 		// A blank name is refused without a request; "Summer" is sent.
 		item(2).OnOwnedContentClicked();
@@ -116,16 +91,16 @@ public class TownTests : SceneTest, System.IDisposable
 		name.value = "  ";
 		item(2).OnSubmit();
 		Opened<ConfirmWindow>().OnOKButtonClicked();
-		Assert.False(Sent("PATCH /api/layouts/change_name"));
+		Assert.False(Sent("Patch /api/layouts/change_name"));
 		name.value = "Summer";
 		item(2).OnSubmit();
 		RunUntil(() => IngameController.Layout.Layouts[1].Name == "Summer", "the layout is renamed");
-		Assert.True(Sent("PATCH /api/layouts/change_name"));
+		Assert.True(Sent("Patch /api/layouts/change_name"));
 
 		// Used: activated, and the town loads anew.
 		var user = Game.User;
 		window.OnUseButtonClicked();
-		RunUntil(() => Sent("PATCH /api/layouts/activate") && IngameController.Instance != null && IngameController.Instance.Loaded
+		RunUntil(() => Sent("Patch /api/layouts/activate") && IngameController.Instance != null && IngameController.Instance.Loaded
 			&& Game.User != user, "the town is loaded anew", 60);
 		Assert.Empty(Exceptions);
 	}
@@ -149,7 +124,7 @@ public class TownTests : SceneTest, System.IDisposable
 		var seeds = Opened<ItemChooseDialog>().GetComponentsInChildren<ItemChooseContent>();
 		Assert.Equal(new[] { 1, 2 }, seeds.Select(s => s.Recipe.Id));
 		Drag(seeds[1], field.gameObject);
-		RunUntil(() => Sent("POST /api/slots/utilize"), "the corn is sown");
+		RunUntil(() => Sent("Post /api/slots/utilize"), "the corn is sown");
 		Assert.Equal(2, field.FacilitySlot.SlotModel.mstItemRecipeId);
 		Assert.Equal(5, Game.User.Items.FindByMstID(2).amount);
 
@@ -173,7 +148,7 @@ public class TownTests : SceneTest, System.IDisposable
 		var wheat = Game.User.Items.FindByMstID(1).amount;
 		var ripe = Tap<PlowFieldFacility>(11);
 		Drag(Opened<SickleDialog>().GetComponentInChildren<CollectContent>(), ripe.gameObject);
-		RunUntil(() => Sent("DELETE /api/slots/collect") && SlotRequestQueue.RequestCount == 0, "the wheat is reaped");
+		RunUntil(() => Sent("Delete /api/slots/collect") && SlotRequestQueue.RequestCount == 0, "the wheat is reaped");
 		Assert.Equal(wheat + 2, Game.User.Items.FindByMstID(1).amount);
 		Assert.Empty(Exceptions);
 	}
@@ -186,21 +161,21 @@ public class TownTests : SceneTest, System.IDisposable
 		var tree = Object.FindObjectsOfType<ObstacleObject>().Single(o => o.name.StartsWith("BroadleafTree"));
 		tree.OnTap(true);
 		Drag(Opened<DestructionDialog>().GetComponentInChildren<CollectContent>(), tree.gameObject);
-		RunUntil(() => Sent("DELETE /api/obstacles/remove"), "the tree is felled");
+		RunUntil(() => Sent("Delete /api/obstacles/remove"), "the tree is felled");
 		Assert.Equal(1, Game.User.Items.FindByMstID(20).amount);
 
 		// The weed that has grown: pulled with the other axe.
 		var weed = Object.FindObjectsOfType<WeedObject>().Single();
 		weed.OnTap(true);
 		Drag(Opened<DestructionDialog>().GetComponentInChildren<CollectContent>(), weed.gameObject);
-		RunUntil(() => Sent("DELETE /api/weeds/7001/remove"), "the weed is pulled");
+		RunUntil(() => Sent("Delete /api/weeds/7001/remove"), "the weed is pulled");
 		Assert.Equal(0, Game.User.Items.FindByMstID(20).amount);
 
 		// The untapped block of land: it takes no items, so a yes opens it.
 		Object.FindObjectsOfType<UntappedLandBlock>().Single().OnTap(true);
 		Opened<TappedLandWindow>().OnTappedLandButton();
 		Opened<ConfirmWindow>().OnOKButtonClicked();
-		RunUntil(() => Sent("POST /api/lands"), "the land is opened");
+		RunUntil(() => Sent("Post /api/lands"), "the land is opened");
 		Assert.Empty(Exceptions);
 	}
 
@@ -216,20 +191,20 @@ public class TownTests : SceneTest, System.IDisposable
 		select.GetComponentsInChildren<AvatarSelectItem>().Single(i => i.avatar != null && i.avatar.id == 3).OnTap();
 		select.OnDecideButtonTap();
 		Opened<ExplorationWindow>().OnOKButtonClicked();
-		RunUntil(() => Sent("POST /api/facilities/8001/explorers") && mountain.Model.explorers.Single().id == 1, "Cedric sets off");
+		RunUntil(() => Sent("Post /api/facilities/8001/explorers") && mountain.Model.explorers.Single().id == 1, "Cedric sets off");
 
 		// Tapped again while he explores: he is called back with crystals.
 		mountain.OnTap(true);
 		RunUntil(() => Object.FindObjectsOfType<RemainingTime>().Any(), "the time left is shown");
 		Object.FindObjectsOfType<RemainingTime>().Single().OnShortenButton();
 		Opened<UseDiamondWindow>().OnOKButtonClicked();
-		RunUntil(() => Sent("PATCH /api/facilities/8001/explorers/force_return") && mountain.GetComponentsInChildren<FacilityProduct>().Any(), "Cedric is called back");
+		RunUntil(() => Sent("Patch /api/facilities/8001/explorers/force_return") && mountain.GetComponentsInChildren<FacilityProduct>().Any(), "Cedric is called back");
 
 		// Back home: a tap collects his find, two of item 130.
 		var found = Game.User.Items.FindByMstID(130);
 		var had = found == null ? 0 : found.amount;
 		mountain.OnTap(true);
-		RunUntil(() => Sent("PATCH /api/facilities/8001/explorers/1/collect"), "his find is collected");
+		RunUntil(() => Sent("Patch /api/facilities/8001/explorers/1/collect"), "his find is collected");
 		Assert.Equal(had + 2, Game.User.Items.FindByMstID(130).amount);
 
 		Assert.Empty(Exceptions);
@@ -244,18 +219,18 @@ public class TownTests : SceneTest, System.IDisposable
 		var select = Opened<AvatarSelectWindow>();
 		select.GetComponentsInChildren<AvatarSelectItem>().Single(i => i.avatar != null && i.avatar.id == 2).OnTap();
 		select.OnDecideButton();
-		RunUntil(() => Sent("POST /api/facilities/9001/builders"), "the builders start");
+		RunUntil(() => Sent("Post /api/facilities/9001/builders"), "the builders start");
 		Assert.Equal(new[] { 1, 2 }, construction.Model.builders.Select(b => b.avatarId).OrderBy(id => id));
 
 		// Tapped while they build: the work is cut short with crystals.
 		construction.OnTap(true);
 		Opened<ConstructingView>().OnShortenButtonTap();
 		Opened<UseDiamondWindow>().OnOKButtonClicked();
-		RunUntil(() => Sent("POST /api/facilities/9001/builders/reduce") && construction.Model.IsBuildEnded && !construction.Model.IsConnectingCompleteBuilders, "the work is cut short");
+		RunUntil(() => Sent("Post /api/facilities/9001/builders/reduce") && construction.Model.IsBuildEnded && !construction.Model.IsConnectingCompleteBuilders, "the work is cut short");
 
 		// Tapped once built: the feed mill is opened.
 		construction.OnTap(true);
-		RunUntil(() => Sent("PATCH /api/facilities/9001/activate")
+		RunUntil(() => Sent("Patch /api/facilities/9001/activate")
 			&& SingletonBehaviour<FacilityManager>.Instance.FindAll<ManufacturerFacility>().Any(f => f.Model.id == 9001), "the feed mill is opened");
 		Assert.Empty(Exceptions);
 	}
@@ -279,7 +254,7 @@ public class TownTests : SceneTest, System.IDisposable
 		town.IngameUIRoot.IngamePanel.OnShopButtonClicked();
 		DragOut(fieldIcon(Opened<Shop>()));
 		Opened<TransferUI>().OnMoveEnd();
-		RunUntil(() => Sent("POST /api/facilities"), "the field is bought");
+		RunUntil(() => Sent("Post /api/facilities"), "the field is bought");
 		Assert.Equal(money - 10, Game.User.Money);
 		Assert.Equal(4, Game.User.Facilities.Count(f => f.mstFacilityId == 111));
 
@@ -321,13 +296,13 @@ public class TownTests : SceneTest, System.IDisposable
 		var bed = SingletonBehaviour<FacilityManager>.Instance.Find(f => f.Model.id == 14);
 		LongPress(bed);
 		Opened<TransferUI>().OnMoveEnd();
-		RunUntil(() => Sent("PATCH /api/facilities/14/move"), "the bed is moved");
+		RunUntil(() => Sent("Patch /api/facilities/14/move"), "the bed is moved");
 
 		// Held again and put back: it is stored.
 		var stood = bed.Position;
 		LongPress(bed);
 		Opened<TransferUI>().OnPutBack();
-		RunUntil(() => Sent("PATCH /api/facilities/14/unset") && IngameController.Instance.IsNormalState, "the bed is stored");
+		RunUntil(() => Sent("Patch /api/facilities/14/unset") && IngameController.Instance.IsNormalState, "the bed is stored");
 
 		// Dragged out of the shop again, the stored bed is set, not bought.
 		var money = Game.User.Money;
@@ -337,7 +312,7 @@ public class TownTests : SceneTest, System.IDisposable
 		var transfer = Opened<TransferUI>();
 		Object.FindObjectsOfType<FacilityShopMockup>().Single().Position = stood;
 		transfer.OnMoveEnd();
-		RunUntil(() => Sent("PATCH /api/facilities/set") && Game.User.Facilities.Any(f => f.mstFacilityId == 151 && f.u != null), "the bed is set");
+		RunUntil(() => Sent("Patch /api/facilities/set") && Game.User.Facilities.Any(f => f.mstFacilityId == 151 && f.u != null), "the bed is set");
 		Assert.Equal(money, Game.User.Money);
 
 		Assert.Empty(Exceptions);

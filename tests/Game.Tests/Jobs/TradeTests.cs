@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>Trade ship jobs: 56 and 57 from the harbor's tap in the town; the others run the step their window calls, through the game's actions and API, against the server stand-in.</summary>
-public class TradeTests : SceneTest, System.IDisposable
+public class TradeTests : SceneTest
 {
 	static UserModel LoadGame()
 	{
@@ -13,31 +13,11 @@ public class TradeTests : SceneTest, System.IDisposable
 		return Game.User;
 	}
 
-	// The requests the game sent, as HTTPLogger writes them ("=> Patch /api/trade_ship/charge_fuel?…").
-	readonly List<string> sent = new List<string>();
-
-	public TradeTests()
-	{
-		Application.logMessageReceived += Record;
-	}
-
-	void System.IDisposable.Dispose()
-	{
-		Application.logMessageReceived -= Record;
-		Dispose();
-	}
-
-	void Record(string message, string stackTrace, LogType type)
-	{
-		if (message.StartsWith("=> "))
-			sent.Add(message.Replace("http://localhost:3000", ""));
-	}
-
-	// Runs until a request that starts so has gone out; returns it.
+	// Runs until a request that starts so ("Patch /api/trade_ship/charge_fuel") has gone out; returns it.
 	string Sent(string request)
 	{
-		Until(() => sent.Any(s => s.StartsWith(request)), request);
-		return sent.Last(s => s.StartsWith(request));
+		Until(() => Requests.Any(s => s.StartsWith(request)), request);
+		return Requests.Last(s => s.StartsWith(request));
 	}
 
 	// The windows that the test has used.
@@ -118,7 +98,7 @@ public class TradeTests : SceneTest, System.IDisposable
 			Object.FindObjectsOfType<TradeShipAvatarSelectElement>().First(e => e.gameObject.activeInHierarchy && e.Container != null && e.Container.AvatarId == 1).OnSelect();
 			captain.OnDecide();
 			Assert.Contains("add_containers[0][avatar_id]=401&add_containers[1][is_captain]=true&add_containers[1][avatar_id]=1",
-				Sent("=> Patch /api/trade_ship/avatar_containers/edit"));
+				Sent("Patch /api/trade_ship/avatar_containers/edit"));
 
 			// Cargo: a loaf of bread from the barn. (The cargo view, back, stays "animating": its buttons' handlers are called.)
 			Until(() => cargo.gameObject.activeInHierarchy && ship.CaptainAvatarId == 1, "the crew is on board");
@@ -127,15 +107,15 @@ public class TradeTests : SceneTest, System.IDisposable
 			Object.FindObjectsOfType<TradeShipUserInventoryElement>().First(e => e.StagingProductContainer != null && e.StagingProductContainer.ProductId == 4).SendMessage("OnSelect");
 			goods.GetComponentInChildren<SetAmountView>().OnTapPlusAmountButton(0);
 			goods.OnUpdateContainer();
-			Assert.Equal("=> Patch /api/trade_ship/product_containers/edit?add_containers[0][category]=0&add_containers[0][product_id]=4",
-				Sent("=> Patch /api/trade_ship/product_containers/edit"));
+			Assert.Equal("Patch /api/trade_ship/product_containers/edit?add_containers[0][category]=0&add_containers[0][product_id]=4",
+				Sent("Patch /api/trade_ship/product_containers/edit"));
 			Until(() => cargo.gameObject.activeInHierarchy && ship.ProductContainers.Count == 1, "the bread is on board");
 
 			// Fuel: a coal from the barn.
 			var panel = Tab<TradeShipHomeChargeView>(view, TradeShipView.Tab.Charge).GetComponentInChildren<TradeShipHomeChargeFuelPanel>();
 			panel.GetComponentInChildren<SetAmountView>().OnTapPlusAmountButton(0);
 			panel.OnChargeFuelButtonClick();
-			Assert.Equal("=> Patch /api/trade_ship/charge_fuel?coal_amount=1&refined_coal_amount=0&crystal_amount=0", Sent("=> Patch /api/trade_ship/charge_fuel"));
+			Assert.Equal("Patch /api/trade_ship/charge_fuel?coal_amount=1&refined_coal_amount=0&crystal_amount=0", Sent("Patch /api/trade_ship/charge_fuel"));
 			Until(() => ship.CurrentFuel == 100, "the ship is fuelled");
 
 			Assert.Equal(new[] { 1, 401 }, ship.AvatarContainers.Select(c => c.AvatarId).OrderBy(i => i));
@@ -158,7 +138,7 @@ public class TradeTests : SceneTest, System.IDisposable
 			var map = Tab<TradeSelectCityView>(view, TradeShipView.Tab.Destination);
 			map.WorldMapView.CityIcons.Single(c => c.MstCity.Id == 2).OnClicked();
 			Open<TradeCitySelectPanel>().OnDecide();
-			Assert.Equal("=> Patch /api/trade_ship/select_destination?mst_city_id=2", Sent("=> Patch /api/trade_ship/select_destination"));
+			Assert.Equal("Patch /api/trade_ship/select_destination?mst_city_id=2", Sent("Patch /api/trade_ship/select_destination"));
 			Until(() => ship.DestinationCity != null && ship.DestinationCity.Id == 2, "the destination is set");
 
 			// Set sail: the captain's two warnings (fuel short of the route, no cargo) accepted.
@@ -169,7 +149,7 @@ public class TradeTests : SceneTest, System.IDisposable
 				Assert.Contains(confirm.GetComponentsInChildren<UILabel>(), l => l.text == warning);
 				confirm.OnOKButtonClicked();
 			}
-			Sent("=> Post /api/trade_ship/voyage");
+			Sent("Post /api/trade_ship/voyage");
 			Until(() => ship.IsVoyaging && !view, "the ship sets off and the trade window closes");
 
 			Assert.Equal(2, ship.Voyage.ToCity.Id);

@@ -13,8 +13,7 @@ public class DNAManipulateSceneTests : SceneTest
 		AvatarListItem flora = null;
 		RunUntil(() =>
 		{
-			foreach (var tip in Object.FindObjectsOfType<SupplementTutorialWindow>().Where(w => w.IsOpen && !w.IsAnimating))
-				tip.OnCloseButtonClicked();
+			CloseTips();
 			flora = Object.FindObjectsOfType<AvatarListItem>().FirstOrDefault(i => i.GetComponentsInChildren<UILabel>().Any(l => l.text == "Flora"));
 			return flora != null;
 		}, "the house lists Flora");
@@ -28,19 +27,12 @@ public class DNAManipulateSceneTests : SceneTest
 		var face = Object.FindObjectsOfType<DNATrait>().Single(t => t.MstData.Id == 2);
 		face.OnClicked();
 		((DNAManipulate)SingletonBehaviour<DNACommon>.Instance).OnDecidedButton();
-		string saved = null;
-		Application.LogCallback request = (message, trace, type) =>
-		{
-			if (message.StartsWith("=> Patch http://localhost:3000/api/avatars/501/traits/manipulate"))
-				saved = message;
-		};
-		Application.logMessageReceived += request;
 		var crystal = Game.User.Crystal;
 		((DNAManipulateConfirmWindow)Object.FindObjectOfType(typeof(DNAManipulateConfirmWindow))).OnOKButtonClicked();
 
 		// The save sends her traits with face 2 first; once it is answered, the crystal is charged.
 		RunUntil(() => Game.User.Crystal < crystal, "the edit is saved and charged");
-		Application.logMessageReceived -= request;
+		var saved = Requests.Last(r => r.StartsWith("Patch /api/avatars/501/traits/manipulate"));
 		Assert.StartsWith("trait[]=2&", saved.Split('?')[1]);
 		// One part edited: one edit's price.
 		Assert.Equal(crystal - CrystalCalculator.ManipulateTrait, Game.User.Crystal);

@@ -37,8 +37,7 @@ public class IngameSceneTests : SceneTest
 		DestructionDialog dialog = null;
 		RunUntil(() =>
 		{
-			foreach (var tip in Object.FindObjectsOfType<SupplementTutorialWindow>().Where(w => w.IsOpen && !w.IsAnimating))
-				tip.OnCloseButtonClicked();
+			CloseTips();
 			dialog = Object.FindObjectsOfType<DestructionDialog>().FirstOrDefault();
 			return dialog != null;
 		}, "the obstacle's dialog is open");

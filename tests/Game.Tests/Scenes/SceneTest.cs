@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -15,6 +16,19 @@ public abstract class SceneTest : IDisposable
 {
 	protected readonly List<string> Exceptions = new List<string>();
 
+	// The requests the game sent, as HTTPLogger logs them less its arrow and host: "=> Patch
+	// http://localhost:3000/api/avatars/1?name=…" as "Patch /api/avatars/1?name=…".
+	protected readonly List<string> Requests = new List<string>();
+
+	// The requests sent, each as its method and path without the query ("Patch /api/avatars/1").
+	protected List<string> RequestPaths
+	{
+		get { return Requests.Select(r => r.Split('?')[0]).ToList(); }
+	}
+
+	// The tips that the first time of a step shows, closed once each (a window stays open while its backdrop fades).
+	static readonly HashSet<SupplementTutorialWindow> tipsClosed = new HashSet<SupplementTutorialWindow>();
+
 	// The game's caches of assets that outlive scenes, as on a device; a test's engine starts without those assets.
 	static readonly Type[] AssetCaches = { typeof(AssetPool), typeof(TradeShipResources) };
 
@@ -27,6 +41,7 @@ public abstract class SceneTest : IDisposable
 		typeof(SceneController).GetProperty("Current").SetValue(null, null);
 		// The last test's error window, left open, would hold every later scene (SceneController.Start waits on it).
 		typeof(ErrorHandler).GetProperty("Showing").SetValue(null, false);
+		tipsClosed.Clear();
 		Application.logMessageReceived += OnLog;
 	}
 
@@ -36,10 +51,20 @@ public abstract class SceneTest : IDisposable
 		Engine.Reset();
 	}
 
-	void OnLog(string condition, string stackTrace, LogType type)
+	protected virtual void OnLog(string condition, string stackTrace, LogType type)
 	{
 		if (type == LogType.Exception)
 			Exceptions.Add(condition + "\n" + stackTrace);
+		if (condition.StartsWith("=> "))
+			Requests.Add(condition.Substring(3).Replace("http://localhost:3000", ""));
+	}
+
+	/// <summary>The user reads the tips of a first visit to the end and closes them; true, to run before a condition.</summary>
+	protected static bool CloseTips()
+	{
+		foreach (var tip in UnityEngine.Object.FindObjectsOfType<SupplementTutorialWindow>().Where(w => w.IsOpen && !w.IsAnimating && tipsClosed.Add(w)))
+			tip.OnCloseButtonClicked();
+		return true;
 	}
 
 	protected static void StartScene(string scene)
