@@ -65,9 +65,10 @@ public class FriendsTests : JobSceneTest
 		refused.OnOKButtonClicked();
 		Field<UIInput>(search, "userIdInput").value = "CD3R1C9X";
 		search.OnSearchButtonClicked();
+		var confirm = Shown<FriendRequestConfirmWindow>();
 		Assert.Equal(0, Sent("Get /api/friends/search?user_code=" + Game.User.UserCode));
 		Assert.Equal(1, Sent("Get /api/friends/search?user_code=CD3R1C9X"));
-		Shown<FriendRequestConfirmWindow>().OnOKButtonClicked();
+		confirm.OnOKButtonClicked();
 		RunUntil(() => Sent("Get /api/friend_requests/sent") == 2, "the request is sent and the sent list reloaded");
 		Assert.Equal(1, Sent("Post /api/friend_requests?to_user_id=3&category=1"));
 
