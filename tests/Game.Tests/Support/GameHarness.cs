@@ -40,6 +40,9 @@ public static class GameHarness
 		BestHTTP.HTTPManager.Hosts[new Uri(OfficialSite.TermOfServiceURL).Authority] = api.Authority;
 		BestHTTP.HTTPManager.Hosts[new Uri(SocketConfig.BaseUrl).Authority] = api.Host + ":" + (api.Port + 1);
 		ServerApi.Clear();
+		// The game's file queue outlives the engine: a read or write of the last test, whose answer on the main thread
+		// went with the engine, would hold every later one (avatars' atlases read from the disk cache never ready).
+		IODispatcher.Reset();
 		if (server == null) {
 			StartServer();
 		}
