@@ -3,16 +3,9 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Trade ship jobs: 56 and 57 from the harbor's tap in the town; the others run the step their window calls, through the game's actions and API, against the server stand-in.</summary>
+/// <summary>Trade ship jobs 56 to 62, each from the harbor's tap in the town, the ship at home, at sea or in port as the served user gives it.</summary>
 public class TradeTests : SceneTest
 {
-	static UserModel LoadGame()
-	{
-		GameHarness.LoadGame();
-		LocalStorage.Initialize();
-		return Game.User;
-	}
-
 	// Runs until a request that starts so ("Patch /api/trade_ship/charge_fuel") has gone out; returns it.
 	string Sent(string request)
 	{
@@ -35,20 +28,11 @@ public class TradeTests : SceneTest
 		return found;
 	}
 
-	// The tips that the first time of a step shows, closed once each (a window stays open while its backdrop fades).
-	readonly HashSet<SupplementTutorialWindow> tipsClosed = new HashSet<SupplementTutorialWindow>();
-
-	void CloseTips()
-	{
-		foreach (var tip in Object.FindObjectsOfType<SupplementTutorialWindow>().Where(w => w.IsOpen && !w.IsAnimating && tipsClosed.Add(w)))
-			tip.OnCloseButtonClicked();
-	}
-
 	// RunUntil with the tips closed, its failure telling the windows open and the exceptions logged.
 	void Until(System.Func<bool> done, string what)
 	{
 		try {
-			RunUntil(() => { CloseTips(); return done(); }, what);
+			RunUntil(() => CloseTips() && done(), what);
 		} catch (Xunit.Sdk.XunitException e) {
 			throw new Xunit.Sdk.XunitException(e.Message + " [" + string.Join("; ", Object.FindObjectsOfType<BaseUI>()
 				.Where(w => w.gameObject.activeInHierarchy).Select(w => w.name)) + "] " + string.Join("\n", Exceptions));
@@ -198,8 +182,8 @@ public class TradeTests : SceneTest
 
 			// The crew weathers it.
 			storm.OnPositiveDecideButton();
-			Assert.Equal("=> Patch /api/trade_ship/voyage/event_action_decide?voyage_event_id=31&voyage_event_selection=" + (int)VoyageEventSelection.Positive,
-				Sent("=> Patch /api/trade_ship/voyage/event_action_decide"));
+			Assert.Equal("Patch /api/trade_ship/voyage/event_action_decide?voyage_event_id=31&voyage_event_selection=" + (int)VoyageEventSelection.Positive,
+				Sent("Patch /api/trade_ship/voyage/event_action_decide"));
 			// Its result seen and closed, the event's window closes on the voyage's map.
 			var window = Object.FindObjectsOfType<TradeVoyageHappeningWindow>().Single();
 			Open<TradeVoyageEventResultView>().CloseView();
@@ -245,7 +229,7 @@ public class TradeTests : SceneTest
 			Object.FindObjectsOfType<TradeCityProductElement>().First(e => e.MstCityProduct.Id == 2).GetComponentInChildren<SelectionMark>().OnClicked();
 			shop.GetComponentInChildren<CoinShopTransactContent>().OnBuyButton();
 			Open<ConfirmWindow>().OnOKButtonClicked();
-			Assert.Equal("=> Patch /api/trade_ship/product_containers/buy?mst_city_product_id=2&amount=1", Sent("=> Patch /api/trade_ship/product_containers/buy"));
+			Assert.Equal("Patch /api/trade_ship/product_containers/buy?mst_city_product_id=2&amount=1", Sent("Patch /api/trade_ship/product_containers/buy"));
 			Until(() => ship.ProductContainers.Count == 1 && ship.CurrentMoney == 82, "the bread is on board");
 
 			// The hold: the bread sold for half its price here (20).
@@ -257,7 +241,7 @@ public class TradeTests : SceneTest
 			Object.FindObjectsOfType<TradeShipContainerShopItem>().Single().GetComponentInChildren<SelectionMark>().OnClicked();
 			hold.OnSellButton();
 			Open<ConfirmWindow>().OnOKButtonClicked();
-			Assert.Equal("=> Patch /api/trade_ship/product_containers/sell?sell_container_ids[]=41", Sent("=> Patch /api/trade_ship/product_containers/sell"));
+			Assert.Equal("Patch /api/trade_ship/product_containers/sell?sell_container_ids[]=41", Sent("Patch /api/trade_ship/product_containers/sell"));
 			Until(() => ship.CurrentMoney == 82 + 10, "the bread is sold");
 			Assert.Empty(ship.ProductContainers);
 			Assert.Empty(Exceptions);
@@ -296,14 +280,14 @@ public class TradeTests : SceneTest
 			var menu = OpenPort();
 			var ship = Game.User.TradeShip;
 			OrderPanel<TradeShipCityOrderDeliverPanel, TradeShipCityOrderReceivePanel>(menu, "the order to deliver").OnDeliverButton();
-			Sent("=> Patch /api/trade_ship/city_order/deliver");
+			Sent("Patch /api/trade_ship/city_order/deliver");
 			Dismiss<CutinOrderSuccess>();
 			Until(() => ship.CityOrder.Value == null && ship.CurrentMoney == 300, "the reward is paid");
 
 			// The port's own order (to the home port) taken, its compensation paid.
 			OrderPanel<TradeShipCityOrderReceivePanel, TradeShipCityOrderDeliverPanel>(menu, "the port's orders").OnReceiveButton();
 			Open<AttentionConfirmWindow>().OnOKButtonClicked();
-			Assert.Equal("=> Post /api/trade_ship/city_order/receive?mst_city_order_id=1", Sent("=> Post /api/trade_ship/city_order/receive"));
+			Assert.Equal("Post /api/trade_ship/city_order/receive?mst_city_order_id=1", Sent("Post /api/trade_ship/city_order/receive"));
 			Open<CityOrderDetailWindow>();
 
 			Assert.Equal(1, ship.CityOrder.Value.MstCityOrder.Id);
@@ -327,7 +311,7 @@ public class TradeTests : SceneTest
 			Until(() => (edmund = Object.FindObjectsOfType<CityPartyAvatarSelectItem>().FirstOrDefault(i => i.Container.AvatarId == 401)) != null, "the crew is listed");
 			edmund.OnSelect();
 			crew.OnJoinParty();
-			Assert.Contains("avatar_id=401", Sent("=> Get /api/trade_ship/city_party/candidates"));
+			Assert.Contains("avatar_id=401", Sent("Get /api/trade_ship/city_party/candidates"));
 
 			// He proposes to Dolores with the plain ring, and she says yes.
 			Open<CityPartyPartnerView>();
@@ -336,7 +320,7 @@ public class TradeTests : SceneTest
 			dolores.OnProposalButton();
 			Open<ProposeApproachWindow>().OnOKButtonClicked();
 			Open<SelectRingWindow>().OnRingButton();
-			Assert.Contains("hash_code=c2f1a9", Sent("=> Post /api/trade_ship/city_party/propose"));
+			Assert.Contains("hash_code=c2f1a9", Sent("Post /api/trade_ship/city_party/propose"));
 			Dismiss<CutinAvatarWindow>();
 			AvatarModel spouse = null;
 			Until(() => (spouse = Game.User.Avatars.FindByID(402)) != null, "Dolores joins the family");
@@ -348,23 +332,40 @@ public class TradeTests : SceneTest
 	}
 
 	[Fact]
-	public void ArrivalRewardRepairAndUpgrade()
+	public void VoyageRewardedAtHomeThenRepairStarted()
 	{
-		var user = LoadGame();
-		var ship = user.TradeShip;
-		var nails = user.Items.AmountOfItem(10);
+		// Back home from Hilminer (the voyage's reward not received yet), the hull worn (85 of 100).
+		using (ShipInHarbor(ship =>
+		{
+			var voyage = Answer("api/user/states/ship_in_port.json")["tradeShip"]["tradeShipVoyage"];
+			voyage["fromMstCityId"] = 2;
+			voyage["toMstCityId"] = 1;
+			voyage["isRewardReceived"] = false;
+			ship["tradeShipVoyage"] = voyage;
+			ship["tradeShipStatus"]["durability"] = 85;
+			ship["tradeShipStatus"]["voyageCount"] = 1;
+		}))
+		{
+			// The harbor tapped: the voyage's reward received, its diary shown.
+			var view = OpenHarbor();
+			var ship = Game.User.TradeShip;
+			Sent("Patch /api/trade_ship/voyage/receive_reward");
+			Until(() => ship.Voyage.IsRewardReceived, "the reward is received");
+			Dismiss<CutinLevelUpWindow>();
+			var diary = Open<TradeVoyageDiaryWindow>();
+			Sent("Get /api/trade_ship/voyage/diaries");
+			Until(() => Object.FindObjectsOfType<TradeVoyageCompleteView>().Any(), "the diary shows the voyage's end");
+			diary.Close();
 
-		GameHarness.Await(user.TradeShipAction.VoyageComplete());
-		var city = ship.CurrentCity;
-		GameHarness.Await(user.TradeShipVoyageAction.RewardReceive());
-		GameHarness.Await(user.TradeShipAction.Upgrade(UpgradeCategory.Velocity));
-		GameHarness.Await(user.TradeShipRepairAction.CreateRepair(new List<int> { 2 }));
-
-		Assert.Equal(2, city.MstCity.Id);
-		Assert.Equal(1, city.ArrivalCount);
-		Assert.Equal(20, city.FriendshipPoint);
-		Assert.True(ship.IsRepairing.Value);
-		Assert.Equal(2, ship.VelocityLevel);
-		Assert.Equal(nails - 1, user.Items.AmountOfItem(10));
+			// The hull repaired at home.
+			view.GetComponentInChildren<TradeShipStatusView>().OnRepairButton();
+			var select = Open<AvatarSelectWindow>();
+			// Arthur, the first, is picked as the window opens.
+			Until(() => Object.FindObjectsOfType<AvatarSelectItem>().Any(i => i.IsSelect && i.avatar.id == 1), "Arthur is picked");
+			select.OnDecideButton();
+			Assert.Equal("Post /api/trade_ship/repair?add_avatar_ids[]=1", Sent("Post /api/trade_ship/repair"));
+			Until(() => ship.IsRepairing.Value, "the repair is under way");
+			Assert.Empty(Exceptions);
+		}
 	}
 }
