@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -167,6 +169,21 @@ public class MarriageTests : SceneTest, System.IDisposable
 	public void ProposalsAreFollowedUpAtChurch()
 	{
 		ReadyIngame();
+		// Iris has said yes to Edmund's proposal (job 35's): the church, opened, plays their wedding and sends it; she joins.
+		var proposals = JArray.Parse(File.ReadAllText(Path.Combine(GameHarness.ServerData, "api", "avatars", "proposals.json")));
+		var accepted = JObject.Parse(File.ReadAllText(Path.Combine(GameHarness.ServerData, "api", "avatars", "401", "sent_proposal.POST.json")));
+		accepted["state"] = "Accepted";
+		proposals.Add(accepted);
+		using (new ServedAnswer("api/avatars/proposals.GET.json", proposals.ToString()))
+		{
+			SingletonBehaviour<FacilityManager>.Instance.Find<ChurchFacility>().OnTap(true);
+			Dismiss("CutinProposeSuccess");
+			Dismiss("CutinMarriage");
+			Sent("=> Delete /api/avatars/401/sent_proposal/wedded");
+		}
+		var edmund = Game.User.Avatars.FindByID(401);
+		RunUntil(() => edmund.spouseId == 354 && Game.User.Avatars.FindByID(354) != null, "Iris joins the family");
+
 		// Hal gives up his proposal without paying: it costs him a point of charm.
 		var hal = Game.User.Avatars.FindByID(322);
 		var charm = hal.ability.charm;
