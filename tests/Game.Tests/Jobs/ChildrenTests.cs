@@ -104,10 +104,19 @@ public class ChildrenTests : SceneTest, System.IDisposable
 	}
 
 	[Fact]
-	public void ChildGoesToSchoolAndGraduates()
+	public void ChildGoesToSchoolAndGraduatesAndAnAdultPassesUniversity()
 	{
+		// A player of rank 3 (the university opens from there); the tip of the rank reached is closed as it comes.
+		using (new ServedUser(u =>
+		{
+			u["user"]["status"]["mstRankId"] = 3;
+			u["user"]["status"]["rankPoint"] = 300;
+		}))
+		{
+			StartScene("Ingame");
+			PastTips(() => IngameController.Instance != null && IngameController.Instance.Loaded && Game.User.popularity.visitorCount == 1, "the town is ready", 60);
+		}
 		// The school lists who may attend; the user picks Cedric.
-		ReadyIngame();
 		Find<SchoolFacility>().OnTap(true);
 		SchoolAvatarItem cedric = null;
 		RunUntil(() => (cedric = Object.FindObjectsOfType<SchoolAvatarItem>().FirstOrDefault(i => i.GetComponentsInChildren<UILabel>().Any(l => l.text == "Cedric"))) != null, "the school lists Cedric");
@@ -127,6 +136,40 @@ public class ChildrenTests : SceneTest, System.IDisposable
 		Assert.Contains("Post /api/school/attend?avatar_id=3&mst_skill_curriculum_id=21", requests);
 		Assert.Equal(money - 120, Game.User.Money);
 		RunUntil(() => Game.User.Avatars.FindByID(3).skill.fishingPoint > 0, "Cedric's fishing is raised");
+
+		// The university lists Daphne; she sits the exam of its one college, paid in coins.
+		var university = FarmRoot.FixedObjects.GetUniversity();
+		var daphne = Game.User.Avatars.FindByID(301);
+		university.OnTap(true);
+		Item<UniversityAvatarItem>("Daphne").OnAvatarSelect();
+		var colleges = Window<SelectUniversityView>();
+		PastTips(() => Object.FindObjectsOfType<SelectUniversityItem>().Any(), "the colleges are listed");
+		Object.FindObjectsOfType<SelectUniversityItem>().Single(i => i.MstUniversity.Id == 301).OnTap();
+		money = Game.User.Money;
+		colleges.OnExaminationButton();
+		Window<ButlerUseMoneyWindow>().OnOKButtonClicked();
+		RunUntil(() => IngameController.Instance.Universities.ExistEntryingAvatar(daphne), "Daphne sits the exam");
+		Assert.Contains("Post /api/universities/301/entry?avatar_id=301", requests);
+		Assert.Equal(money - 500, Game.User.Money);
+		var window = Find<UniversityWindow>();
+		window.Close();
+		RunUntil(() => window == null, "the university's window is closed");
+
+		// Days later (the term judged, ended): the university, tapped, gives her pass and she graduates; a tap receives her report.
+		using (new ServedAnswer("api/universities.GET.json", @"[{ ""id"": 301, ""mstUniversityId"": 301, ""annualNumber"": 1, ""entryStartAt"": ""{now-5d}"",
+			""entryEndAt"": ""{now-4d}"", ""enrollAt"": ""{now-3d}"", ""graduateAt"": ""{now-1h}"", ""batchEndedAt"": ""{now-3d}"", ""entryCount"": 4,
+			""enrolledCount"": 3, ""entries"": [{ ""id"": 301, ""avatarId"": 301, ""lastConcentration"": 80, ""lastConcentratedAt"": ""{now-4d}"",
+			""concentrationDecayMultiplier"": 1.0, ""rank"": 1, ""accepted"": true }] }]"))
+		{
+			university.OnTap(true);
+			TapThroughCutins(() => requests.Contains("Delete /api/university_entries/301/confirm"), "the exam is judged");
+		}
+		TapThroughCutins(() => daphne.universityDegree != null && daphne.universityDegree.state == UniversityDegreeModel.State.Graduated, "Daphne graduates");
+		university.OnTap(true);
+		Window<UniversityReportWindow>();
+		Assert.Contains("Patch /api/universities/301/avatars/301/receive", requests);
+		Assert.Equal(22, daphne.ability.intelligence);
+		Assert.Equal(UniversityDegreeModel.State.Received, daphne.universityDegree.state);
 		Assert.Empty(Exceptions);
 	}
 

@@ -7,25 +7,6 @@ using Xunit;
 public class FamilyTests
 {
 	[Fact]
-	public void AnAdultPassesUniversity()
-	{
-		GameHarness.LoadGame();
-		var daphne = Game.User.Avatars.FindByID(301);
-		// This term of the town's university, as the boot lists it.
-		var university = new UniversityModel { id = 301, mstUniversityId = 301 };
-
-		var entry = GameHarness.Await(university.Entry(daphne));
-		var result = GameHarness.Await(entry.Confirm());
-		// The judgement hands the degree to the avatar that passed.
-		daphne.universityDegree = result.universityDegree;
-		var report = GameHarness.Await(university.Receive(daphne));
-
-		Assert.Contains(entry, university.entries);
-		Assert.Equal(report.afterIntelligence, daphne.ability.intelligence);
-		Assert.Equal(UniversityDegreeModel.State.Received, daphne.universityDegree.state);
-	}
-
-	[Fact]
 	public void FamilyTreeIsBuiltFromTheServersRecords()
 	{
 		GameHarness.LoadGame();
