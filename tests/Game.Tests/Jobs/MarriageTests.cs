@@ -233,9 +233,28 @@ public class MarriageTests : SceneTest, System.IDisposable
 	}
 
 	[Fact]
-	public void OffersAreAnsweredFromTheMarriageMenu()
+	public void ALinkProposesAndOffersAreAnsweredFromTheMarriageMenu()
 	{
 		ReadyIngame();
+		// A marriage link to Iris opened while the game is in the background: back, it finds her, and Edmund proposes to her.
+		var iris = JArray.Parse(File.ReadAllText(Path.Combine(GameHarness.ServerData, "api", "avatars", "search.json"))).Single(a => (int)a["id"] == 354);
+		using (new ServedAnswer("api/avatars/code_search.GET.json", iris.ToString()))
+		{
+			Engine.Pause(true);
+			URLSchemeHandler.OnOpenURL(new System.Uri("town://marriage/IRIS0354"));
+			Engine.Pause(false);
+			Assert.Equal("=> Get /api/avatars/code_search?code=IRIS0354", Sent("=> Get /api/avatars/code_search"));
+			Open<AvatarConfirmWindow>().OnOKButtonClicked();
+		}
+		Open<AvatarOperationURLProposalWidget>().OnSendProposal();
+		AvatarOperationSendProposal edmund = null;
+		Until(() => (edmund = Object.FindObjectsOfType<SendProposalAvatarSelectItem>().Where(i => i.GetComponentsInChildren<UILabel>().Any(l => l.text == "Edmund"))
+			.Select(i => i.GetComponentInChildren<AvatarOperationSendProposal>()).FirstOrDefault()) != null, "Edmund may propose");
+		edmund.OnSendProposal();
+		Open<ProposeApproachWindow>().OnOKButtonClicked();
+		Assert.Contains("to_avatar_id=354", Sent("=> Post /api/avatars/401/sent_proposal"));
+		Open<ProposeRequestSuccessWindow>().Close();
+
 		var daphne = Game.User.Avatars.FindByID(301);
 		OpenMember("Daphne");
 		Open<AvatarOperationMyHouseWidget>().OnMarriageButtonClick();
