@@ -2,7 +2,7 @@ using System.Linq;
 using Xunit;
 
 /// <summary>
-/// Jobs of the family: members, clothes, proposals and marriage, children, school, and the family scenes.
+/// Job 44, the family tree: its couples built from the server's records, generation by generation.
 /// </summary>
 public class FamilyTests
 {
