@@ -124,7 +124,7 @@ public class ChildrenTests : SceneTest
 		colleges.OnExaminationButton();
 		Window<ButlerUseMoneyWindow>().OnOKButtonClicked();
 		RunUntil(() => IngameController.Instance.Universities.ExistEntryingAvatar(daphne), "Daphne sits the exam");
-		Assert.Contains("Post /api/universities/301/entry?avatar_id=301", requests);
+		Assert.Contains("Post /api/universities/301/entry?avatar_id=301", Requests);
 		Assert.Equal(money - 500, Game.User.Money);
 		var window = Find<UniversityWindow>();
 		window.Close();
@@ -137,12 +137,12 @@ public class ChildrenTests : SceneTest
 			""concentrationDecayMultiplier"": 1.0, ""rank"": 1, ""accepted"": true }] }]"))
 		{
 			university.OnTap(true);
-			TapThroughCutins(() => requests.Contains("Delete /api/university_entries/301/confirm"), "the exam is judged");
+			TapThroughCutins(() => Requests.Contains("Delete /api/university_entries/301/confirm"), "the exam is judged");
 		}
 		TapThroughCutins(() => daphne.universityDegree != null && daphne.universityDegree.state == UniversityDegreeModel.State.Graduated, "Daphne graduates");
 		university.OnTap(true);
 		Window<UniversityReportWindow>();
-		Assert.Contains("Patch /api/universities/301/avatars/301/receive", requests);
+		Assert.Contains("Patch /api/universities/301/avatars/301/receive", Requests);
 		Assert.Equal(22, daphne.ability.intelligence);
 		Assert.Equal(UniversityDegreeModel.State.Received, daphne.universityDegree.state);
 		Assert.Empty(Exceptions);

@@ -150,7 +150,7 @@ public class MarriageTests : SceneTest
 			SingletonBehaviour<FacilityManager>.Instance.Find<ChurchFacility>().OnTap(true);
 			Dismiss("CutinProposeSuccess");
 			Dismiss("CutinMarriage");
-			Sent("=> Delete /api/avatars/401/sent_proposal/wedded");
+			Sent("Delete /api/avatars/401/sent_proposal/wedded");
 		}
 		var edmund = Game.User.Avatars.FindByID(401);
 		RunUntil(() => edmund.spouseId == 354 && Game.User.Avatars.FindByID(354) != null, "Iris joins the family");
@@ -214,7 +214,7 @@ public class MarriageTests : SceneTest
 			Engine.Pause(true);
 			URLSchemeHandler.OnOpenURL(new System.Uri("town://marriage/IRIS0354"));
 			Engine.Pause(false);
-			Assert.Equal("=> Get /api/avatars/code_search?code=IRIS0354", Sent("=> Get /api/avatars/code_search"));
+			Assert.Equal("Get /api/avatars/code_search?code=IRIS0354", Sent("Get /api/avatars/code_search"));
 			Open<AvatarConfirmWindow>().OnOKButtonClicked();
 		}
 		Open<AvatarOperationURLProposalWidget>().OnSendProposal();
@@ -223,7 +223,7 @@ public class MarriageTests : SceneTest
 			.Select(i => i.GetComponentInChildren<AvatarOperationSendProposal>()).FirstOrDefault()) != null, "Edmund may propose");
 		edmund.OnSendProposal();
 		Open<ProposeApproachWindow>().OnOKButtonClicked();
-		Assert.Contains("to_avatar_id=354", Sent("=> Post /api/avatars/401/sent_proposal"));
+		Assert.Contains("to_avatar_id=354", Sent("Post /api/avatars/401/sent_proposal"));
 		Open<ProposeRequestSuccessWindow>().Close();
 
 		var daphne = Game.User.Avatars.FindByID(301);
