@@ -2,22 +2,9 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Title jobs: device transfer, title settings (the new player's scenes: TutorialSceneTests).</summary>
+/// <summary>Title jobs: title settings (device transfer: SettingsTests; the new player's scenes: TutorialSceneTests).</summary>
 public class OnboardingTests : SceneTest
 {
-	[Fact]
-	public void DeviceTransferLinksWithTheCodesTheOldDeviceShowed()
-	{
-		GameHarness.LoadGame();
-		GameHarness.Await(SettingModel.LinkingCode());
-		var linked = false;
-		string conflict = null;
-		Api.GameApi.LinkDevice(ModelChangeData.LinkingData.changeCode, ModelChangeData.LinkingData.passCode,
-			() => linked = true, message => conflict = message);
-		GameHarness.RunUntil(() => linked || conflict != null, 5000);
-		Assert.True(linked, conflict);
-	}
-
 	[Fact]
 	public void TitleSettingsClearTheCachesAndTheAdminGestureOpensTheEnvironmentSwitch()
 	{

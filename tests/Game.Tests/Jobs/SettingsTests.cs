@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 68: settings and profile, from the HUD's setting button.</summary>
+/// <summary>Jobs 17 and 68 from the HUD's setting button: device transfer; settings and profile.</summary>
 public class SettingsTests : SceneTest
 {
 	// The open window of that class, once it has appeared.
@@ -20,6 +20,49 @@ public class SettingsTests : SceneTest
 		var confirm = Shown<ConfirmWindow>();
 		confirm.OnOKButtonClicked();
 		RunUntil(() => confirm == null, "the confirmation is closed");
+	}
+
+	[Fact]
+	public void DeviceTransferShowsTheCodesInTheTownAndTheTitleLinksWithThem()
+	{
+		// The old device: the settings' device transfer shows the codes that the server hands out.
+		ReadyIngame().IngameUIRoot.IngamePanel.Menu.OnSettingButtonClicked();
+		Shown<SettingView>().OnModelChangeButtonClicked();
+		Shown<ModelChangeMenuView>().OnCordConfirmationButton();
+		var codes = Shown<CodeCheckView>();
+		var changeCode = codes.transform.Find("changeCodeLabel").GetComponent<UILabel>();
+		RunUntil(() => changeCode.text == "LK4Q8ZP2", "the codes are shown");
+		Assert.Equal("7351", codes.transform.Find("passCodeLabel").GetComponent<UILabel>().text);
+
+		// The new device's title: its settings' device transfer takes the codes (a blank pass is refused without a request).
+		var log = new List<string>();
+		Application.LogCallback logged = (message, trace, type) => log.Add(message);
+		Application.logMessageReceived += logged;
+		StartScene("Title");
+		RunUntil(() => SceneController.Current is TitleController && SceneController.Current.Loaded, "the title is loaded");
+		var title = SceneController.Current;
+		((TitleController)title).OnTitleSettingButton();
+		Shown<TitleSettingView>().OnModelChangeButton();
+		var input = Shown<ModelChangeCodeInputView>();
+		input.transform.Find("changeCodeInput").GetComponent<UIInput>().value = "LK4Q8ZP2";
+		var pass = input.transform.Find("passCodeInput").GetComponent<UIInput>();
+		pass.value = " ";
+		input.OnDecideButton();
+		Assert.Equal("ModelChangeCodeInputView.NoInput", Shown<ConfirmWindow>().DescriptionLabel.text);
+		Confirm();
+		pass.value = "7351";
+		input.OnDecideButton();
+		var signIns = log.Count(m => m.StartsWith("=> Post http://localhost:3000/authenticator/sign_in"));
+		Shown<ColorMessageConfirmWindow>().OnOKButtonClicked();
+		RunUntil(() => Object.FindObjectsOfType<ConfirmWindow>().Any(w => w.IsOpen && !w.IsAnimating && w.DescriptionLabel.text == "ModelChangeCodeInputView.ModelChange.Complete"),
+			"the account is moved");
+		Assert.True(log.Count(m => m.StartsWith("=> Post http://localhost:3000/authenticator/sign_in")) > signIns);
+
+		// Its OK goes back to the title, under the account moved here.
+		Confirm();
+		RunUntil(() => SceneController.Current != title && SceneController.Current is TitleController && SceneController.Current.Loaded, "back to the title");
+		Application.logMessageReceived -= logged;
+		Assert.Empty(Exceptions);
 	}
 
 	[Fact]
