@@ -21,8 +21,8 @@ namespace UnityEngine
 			}
 		}
 
-		// Nothing runs shaders here, as nothing runs image effects (SystemInfo.supportsImageEffects).
-		public bool isSupported { get { return false; } }
+		// The device runs the game's shaders (nothing draws here; image effects stay off: SystemInfo.supportsImageEffects).
+		public bool isSupported { get { return true; } }
 
 		// The same Shader for the same name.
 		public static Shader Find(string name)

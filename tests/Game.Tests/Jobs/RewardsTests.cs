@@ -1,9 +1,10 @@
 using System.Linq;
+using UniRx;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// <summary>Jobs 51-55 from their entries: login bonus, achievements, social missions, mailbox, roulette, slot machine and lucky bag.</summary>
+/// <summary>Jobs 51-55 from their entries: login bonus, achievements, social missions, mailbox, video-ad reward, roulette, slot machine and lucky bag.</summary>
 public class RewardsTests : JobSceneTest
 {
 	[Fact]
@@ -133,6 +134,60 @@ public class RewardsTests : JobSceneTest
 		Assert.Empty(Exceptions);
 	}
 
+	// The ad network that a device holds (the game's own DummyVideoRewardAd never loads): this test's video loads on the
+	// next frame, and plays to its end when shown.
+	class PlayedAd : IVideoRewardAd
+	{
+		public System.Action OnLoad { get; set; }
+		public System.Action OnFailToLoad { get; set; }
+		public System.Action OnStart { get; set; }
+		public System.Action OnComplete { get; set; }
+		public System.Action OnCancel { get; set; }
+		public System.Action OnClose { get; set; }
+		public void SetMediaUserID(string mediaUserID) { }
+		public string GetMediaUserID() { return null; }
+		public void Init(string media, int spot) { }
+		public void Pause() { }
+		public void Resume() { }
+		public void Load() { Observable.NextFrame().Subscribe(_ => OnLoad()); }
+		public void Show() { OnComplete(); OnClose(); }
+		public bool CanShow() { return true; }
+	}
+
+	[Fact]
+	public void VideoAdsMushroomIsTappedTheVideoWatchedAndItsCrystalsReceived()
+	{
+		// Video ads on, as the environment says for this test.
+		var environment = Newtonsoft.Json.Linq.JObject.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(GameHarness.ServerData, "api/game/environment.json")));
+		environment["videoAdEnabled"] = true;
+		using (new ServedAnswer("api/game/environment.GET.json", environment.ToString()))
+			ReadyIngame();
+		var crystal = Game.User.Crystal;
+		// The manager waits for its ad's load; the device's ad takes its place, with the manager's callbacks, and loads.
+		var manager = Single<VideoRewardManager>();
+		var placeholder = Field<IVideoRewardAd>(manager, "videoRewardAd");
+		var ad = new PlayedAd { OnLoad = placeholder.OnLoad, OnFailToLoad = placeholder.OnFailToLoad };
+		typeof(VideoRewardManager).GetField("videoRewardAd", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(manager, ad);
+		ad.OnLoad();
+		var mushroom = Single<VideoRewardMushroom>();
+		RunUntil(() => mushroom.GetComponent<Collider2D>().enabled, "the mushroom grows");
+		Assert.Equal(1, Sent("Post /api/video_rewards"));
+
+		// Tapped: the user agrees to watch, the video plays to its end, and its reward is put by the mushroom.
+		mushroom.OnTap(true);
+		Shown<VideoRewardConfirmWindow>().OnOKButtonClicked();
+		FacilityProduct reward = null;
+		RunUntil(() => (reward = mushroom.GetComponentInChildren<FacilityProduct>()) != null && !SequenceVideoReward.InFlow, "the video's reward is put", 60);
+		Assert.Equal(1, Sent("Patch /api/video_rewards/41/complete"));
+
+		// The reward tapped: two crystals; the next video's mushroom grows.
+		reward.OnTap(true);
+		RunUntil(() => Game.User.Crystal == crystal + 2, "the crystals are received");
+		Assert.Equal(1, Sent("Patch /api/video_rewards/41/receive"));
+		RunUntil(() => Sent("Post /api/video_rewards") == 2 && mushroom.GetComponent<Collider2D>().enabled, "the next mushroom grows");
+		Assert.Empty(Exceptions);
+	}
+
 	[Fact]
 	public void DaysLoginBonusIsClaimedOnLoadAndTheCalendarShownFromTheSettings()
 	{
@@ -156,24 +211,5 @@ public class RewardsTests : JobSceneTest
 		Shown<CalendarView>();
 		RunUntil(() => Object.FindObjectsOfType<CalendarItem>().Length == Game.Opr.normalLoginBonus.rewards.Count, "the month's days are shown");
 		Assert.Empty(Exceptions);
-	}
-}
-
-/// <summary>Job 54 at its model step.</summary>
-public class RewardsModelTests
-{
-	[Fact]
-	public void VideoRewardIsCompletedAndReceived()
-	{
-		GameHarness.LoadGame();
-		var reward = GameHarness.Await(Game.User.PrepareVideoReward());
-		Assert.Same(reward, Game.User.VideoReward);
-
-		GameHarness.Await(reward.Complete());
-		GameHarness.Await(reward.Receive());
-
-		Assert.True(reward.IsReceived);
-		Assert.True(reward.IsCrystalReward);
-		Assert.Equal(2, reward.CrystalAmount);
 	}
 }
