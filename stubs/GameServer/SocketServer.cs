@@ -1,5 +1,6 @@
 // Stand-in for the game's socket server (Sails over Socket.IO 1, Engine.IO 3, on a WebSocket): answers the rooms' requests plainly.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -14,12 +15,18 @@ namespace GameServer
 	/// <summary>
 	/// Takes WebSocket connections on its port (the HTTP listener of the server stand-in cannot, under Mono), opens the
 	/// Engine.IO session and the "/" namespace, answers pings, and acknowledges each Sails request ("42n["put",{method,
-	/// url, data}]") with status 200: a room joined (PUT /socket/rooms/{id}) holds the user after the room's host, any other
-	/// request's body is what it sent. It holds no rooms and no rules. Prints each request.
+	/// url, data}]") with status 200. It keeps the rooms, as a Sails room does: a room created (POST /socket/rooms) holds its
+	/// creator as its host; a room joined (PUT /socket/rooms/{id}) holds the user after its host (a room it does not hold has
+	/// a host who is not connected here, id 0) and its members hear the join; what a member locks, broadcasts or leaves with
+	/// (POST /socket/rooms/{id}/lock, /broadcast, /leave) the others hear, what it emits all hear, as "room" events
+	/// ({verb: "messaged", id, data}). Any other request's body is what it sent. It holds no rules. Prints each request.
 	/// </summary>
 	public class SocketServer
 	{
 		readonly TcpListener listener;
+		// Each room's members, its host first: their connections and user ids.
+		readonly Dictionary<int, List<KeyValuePair<Stream, int>>> rooms = new Dictionary<int, List<KeyValuePair<Stream, int>>>();
+		int lastRoom = 100;
 
 		public SocketServer(int port)
 		{
@@ -50,7 +57,7 @@ namespace GameServer
 			}
 		}
 
-		static void Serve(TcpClient client)
+		void Serve(TcpClient client)
 		{
 			using (client)
 			using (var stream = client.GetStream()) {
@@ -77,24 +84,62 @@ namespace GameServer
 				} catch (IOException) {
 				} catch (ObjectDisposedException) {
 				}
+				lock (rooms)
+					foreach (var room in rooms.Values)
+						room.RemoveAll(m => m.Key == stream);
 			}
 		}
 
 		// "n["verb",{"method":…,"url":…,"data":…}]" acknowledged as "43n[{"statusCode":200,"body":…,"headers":{}}]".
-		static void Answer(Stream stream, string packet)
+		void Answer(Stream stream, string packet)
 		{
 			var bracket = packet.IndexOf('[');
 			var ack = packet.Substring(0, bracket);
 			var request = (JObject)JArray.Parse(packet.Substring(bracket))[1];
 			var url = (string)request["url"];
-			Console.WriteLine("SOCKET " + ((string)request["method"]).ToUpperInvariant() + " " + url);
+			var method = (string)request["method"];
+			Console.WriteLine("SOCKET " + method.ToUpperInvariant() + " " + url);
 			var body = request["data"] ?? new JObject();
-			var room = url.Split('/');
-			if ((string)request["method"] == "put" && room.Length == 4) {
-				body = new JObject { { "id", int.Parse(room[3]) }, { "userIds", new JArray(0, body["userId"] ?? body["senderId"]) } };
+			var path = url.Split('/');
+			var user = (int?)(body["userId"] ?? body["senderId"]) ?? 0;
+			lock (rooms) {
+				List<KeyValuePair<Stream, int>> members;
+				if (method == "post" && path.Length == 3) {
+					rooms[++lastRoom] = new List<KeyValuePair<Stream, int>> { new KeyValuePair<Stream, int>(stream, user) };
+					body = new JObject { { "id", lastRoom }, { "userIds", new JArray(user) } };
+				} else if (method == "put" && path.Length == 4) {
+					var id = int.Parse(path[3]);
+					if (!rooms.TryGetValue(id, out members))
+						rooms[id] = members = new List<KeyValuePair<Stream, int>> { new KeyValuePair<Stream, int>(null, 0) };
+					members.Add(new KeyValuePair<Stream, int>(stream, user));
+					body = body.DeepClone();
+					body["id"] = id;
+					body["userIds"] = new JArray(members.Select(m => m.Value));
+					Tell(members, stream, id, body);
+				} else if (path.Length == 5 && rooms.TryGetValue(int.Parse(path[3]), out members)) {
+					if (path[4] == "leave")
+						members.RemoveAll(m => m.Key == stream);
+					if (path[4] == "lock" || path[4] == "broadcast" || path[4] == "leave")
+						Tell(members, stream, int.Parse(path[3]), body);
+					if (path[4] == "emit")
+						Tell(members, null, int.Parse(path[3]), body);
+				}
 			}
 			if (ack.Length > 0) {
 				Send(stream, "43" + ack + new JArray(new JObject { { "statusCode", 200 }, { "body", body }, { "headers", new JObject() } }).ToString(Newtonsoft.Json.Formatting.None));
+			}
+		}
+
+		// A room event for its members but one (the one whose request it is).
+		static void Tell(List<KeyValuePair<Stream, int>> members, Stream but, int room, JToken data)
+		{
+			var message = "42" + new JArray("room", new JObject { { "verb", "messaged" }, { "id", room }, { "data", data } }).ToString(Newtonsoft.Json.Formatting.None);
+			foreach (var member in members.Where(m => m.Key != null && m.Key != but)) {
+				try {
+					Send(member.Key, message);
+				} catch (IOException) {
+				} catch (ObjectDisposedException) {
+				}
 			}
 		}
 

@@ -418,9 +418,8 @@ namespace ZaldeTia
 
 
       var settings = new JsonSerializerSettings();
-      settings.TypeNameHandling = TypeNameHandling.None;
+      settings.TypeNameHandling = TypeNameHandling.Auto;
 
-      // Any $type property in the message is ignored.
       var MessageData = JsonConvert.DeserializeObject<MessageWrapper<T>>(data, settings); //Deseriliaze Message;
 
       return MessageData;

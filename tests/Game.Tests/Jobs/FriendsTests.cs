@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using UniRx;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -190,25 +191,63 @@ public class FriendsTests : JobSceneTest
 	}
 
 	[Fact]
-	public void NearbyMatchingConnectsItsSocketAndListsAPlayerFound()
+	public void NearbyMatchingFindsBeatriceInTheUsersRoomAndEdmundMarriesHerIris()
 	{
 		// The menu shows the button in Japanese only (IngameMenuWidget.Initialize); its handler is the tap.
 		ReadyIngame().IngameUIRoot.IngamePanel.Menu.OnLocationMatchingButtonClicked();
 		var view = Shown<LocationSearchMatchingView>();
 		RunUntil(() => Field<GameObject>(view, "contents").activeSelf, "the socket is connected");
 
-		// Looking for a partner: the search finds Beatrice, listed to be picked.
-		view.OnSenderButton();
+		// Waiting for a partner: the user's room is made, and the search finds Beatrice.
+		view.OnReceiverButton();
 		RunUntil(() => Find<LocationMatchingSelectItem>() != null, "the players found are listed");
-		Assert.Equal(1, Sent("Post /api/location_matchings"));
+		var room = Field<SocketEventHandler>(Field<LocationMatchingUserSelectModel>(view, "matching"), "room");
+		Assert.Equal(1, Sent("Post /api/location_matchings?role=receiver&"));
 		Assert.Equal(1, Sent("Get /api/location_matchings/search?location_matching_id=3"));
 
-		// Beatrice picked: her room (12) joined over the socket, the user waiting for her to lock it.
-		Find<LocationMatchingSelectItem>().OnSelectButton();
-		var room = Field<SocketEventHandler>(Field<LocationMatchingUserSelectModel>(view, "matching"), "room");
-		RunUntil(() => room.IsConnected, "the room is joined");
-		Assert.Equal(12, room.Id);
-		Assert.True(Shown<LocationWaitPanel>().IsOpen);
+		// Beatrice's device, nearby, on the same socket server: the user picks her, she joins his room, he locks it.
+		var her = new ZaldeTia.SailsIO(new Uri(SocketConfig.BaseUrl), new Dictionary<string, string> { { "userId", "2" } });
+		her.Connect();
+		RunUntil(() => her.IsConnected, "her socket is connected");
+		var hers = new SocketEventHandler(her, 2);
+		var heard = new List<SocketIO.SocketEvent>();
+		hers.MessageAsObservable().Subscribe(heard.Add);
+		try {
+			Find<LocationMatchingSelectItem>().OnSelectButton();
+			hers.Join(room.Id);
+			RunUntil(() => heard.OfType<SocketIO.LockedRoomSocketEvent>().Any(), "the room is locked");
+			Assert.Equal(1, Sent("Get /api/location_matchings/is_first_marriage"));
+
+			// Each side has the other's avatars: the user picks Edmund, she confirms Iris.
+			RunUntil(() => heard.OfType<AvatarListReceivedSocketEvent>().Any(), "the user has her avatars");
+			hers.Broadcast(new AvatarListReceivedSocketEvent(2));
+			LocationAvatarSelectItem edmund = null;
+			RunUntil(() => (edmund = Object.FindObjectsOfType<LocationAvatarSelectItem>().FirstOrDefault(i => Field<AvatarModel>(i, "avatar").id == 401)) != null,
+				"the user's unmarried men are listed");
+			edmund.OnSelectButton();
+			hers.Broadcast(new AvatarSelectedSocketEvent(2, 611));
+			hers.Broadcast(new AvatarConfirmedSocketEvent(2, 611));
+			hers.Broadcast(new AvatarProposedSocketEvent(2));
+			var select = Single<LocationAvatarSelectView>();
+			RunUntil(() => Field<AvatarModel>(select, "theirSelectedAvatar") != null, "her Iris is shown");
+
+			// The user marries them: his room's proposal is sent, and Iris joins his family as Edmund's wife.
+			select.OnMarriageButton();
+			Shown<ProposeApproachWindow>().OnOKButtonClicked();
+			RunUntil(() => Sent("Post /api/location_matchings/proposals?from_avatar_id=401&to_avatar_id=611") == 1, "the proposal is sent");
+			// Each cut-in tapped away once it has played (for a second: a tap before that is dropped).
+			foreach (var cutin in new[] { "CutinProposeSuccess", "CutinMarriage" }) {
+				CutinWindowBase window = null;
+				RunUntil(() => (window = Object.FindObjectsOfType<CutinWindowBase>().FirstOrDefault(w => w.name == cutin + "(Clone)" && w.IsOpen && !w.IsAnimating)) != null, cutin + " is shown");
+				var shown = Time.time;
+				RunUntil(() => Time.time > shown + 1, cutin + " has played");
+				window.Close();
+			}
+			RunUntil(() => Game.User.Avatars.Any(a => a.id == 611 && a.spouseId == 401) && !SingletonBehaviour<SequenceManager>.Instance.IsStarted, "Iris joins the family");
+		} finally {
+			hers.Dispose();
+			her.Disconnect();
+		}
 		Assert.Empty(Exceptions);
 	}
 
