@@ -23,13 +23,13 @@ public static class GoogleIAB
 		GoogleIABManager.Raise(() => GoogleIABManager.OnBillingSupported());
 	}
 
-	// The store lists each product asked for, named after it (its price blank); the paid, unconsumed
-	// purchases are listed.
+	// The store lists each product asked for, named after it, at a price of 0 (the store's own prices are not
+	// here); the paid, unconsumed purchases are listed.
 	public static void queryInventory(string[] skus)
 	{
 		Debug.Log("GoogleIAB.queryInventory: " + string.Join(", ", skus));
 		var owned = purchases.ToList();
-		var products = skus.Select(s => new GoogleSkuInfo { productId = s, title = s, description = "", price = "", priceCurrencyCode = "" }).ToList();
+		var products = skus.Select(s => new GoogleSkuInfo { productId = s, title = s, description = "", price = "0", priceCurrencyCode = "" }).ToList();
 		GoogleIABManager.Raise(() => GoogleIABManager.OnQueryInventorySucceeded(owned, products));
 	}
 

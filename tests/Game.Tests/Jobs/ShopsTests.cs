@@ -279,7 +279,7 @@ public class ShopsTests : SceneTest
 	}
 
 	[Fact]
-	public void CrystalShopListsItsProductsAPurchaseLeftUnpaidCreditsNothingAndTheHistoryShows()
+	public void CrystalShopCreditsNothingForAPurchaseLeftUnpaidThenAPaidOnesCrystalsAndTheHistoryShows()
 	{
 		var town = ReadyIngame();
 		var crystal = Game.User.Crystal;
@@ -295,7 +295,13 @@ public class ShopsTests : SceneTest
 		});
 		Assert.Equal(new[] { "Get /api/game/ping" }, requests);
 		Assert.Equal(crystal, Game.User.Crystal);
-		Shown<CrystalChargeWindow>().OnCloseButtonClicked();
+
+		// Paid for in the store (this test's own purchase): its receipt goes to the server, which credits 50 crystals and 5
+		// more; the shop closes.
+		GoogleIAB.SetPurchase(new GooglePurchase { productId = "com.example.game.crystal50", orderId = "GPA.0001", originalJson = "{}", signature = "signed" });
+		requests = Requests("/in_app_purchase", 1, () => products.Single(p => p.Product.productId == "com.example.game.crystal50").OnButtonClicked());
+		RunUntil(() => Game.User.Crystal == crystal + 55 && Object.FindObjectOfType(typeof(CrystalChargeWindow)) == null, "the crystals are credited");
+		Assert.Equal(new[] { "Post /in_app_purchase/dispense.json?platform=google_play&receipt={}&signature=signed" }, requests);
 
 		// The purchase history from the settings: paid and free crystals (the string tables are not in the sources: this
 		// entry stands for the game's own).
