@@ -66,7 +66,7 @@ public class SettingsTests : SceneTest
 	}
 
 	[Fact]
-	public void NotificationHoursNicknameAndContactAreSaved()
+	public void NotificationHoursAndNicknameAreSavedAndTheContactFormAndTheLineInvitationOpen()
 	{
 		ReadyIngame().IngameUIRoot.IngamePanel.Menu.OnSettingButtonClicked();
 		var setting = Shown<SettingView>();
@@ -111,6 +111,11 @@ public class SettingsTests : SceneTest
 		setting.OnQuestionButtonClicked();
 		Confirm();
 		RunUntil(() => log.Any(m => m.StartsWith("Application.OpenURL: ") && m.EndsWith("&user_name=Merlin&contact_id=C1024")), "the contact form opens");
+
+		// The invitation by LINE: the user's invitation code fetched, LINE's message page opened.
+		setting.OnInviteInLine();
+		RunUntil(() => log.Any(m => m.StartsWith("Application.OpenURL: http://line.me/R/msg/text/?")), "the invitation opens in LINE");
+		Assert.Contains(log, m => m.StartsWith("=> Get http://localhost:3000/api/setting/invitation_code"));
 		Application.logMessageReceived -= logged;
 		Assert.Empty(Exceptions);
 	}
