@@ -46,7 +46,7 @@ public class ShopsTests : SceneTest
 	}
 
 	[Fact]
-	public void HarborTradesAPatternForItemsAndOneForCrystals()
+	public void HarborTradesAPatternForItemsAndOneForCrystalsAndItsShipIsCalledBack()
 	{
 		ReadyIngame();
 		var crystal = Game.User.Crystal;
@@ -71,6 +71,27 @@ public class ShopsTests : SceneTest
 		Assert.Equal(new[] { "Post /api/harbor/trade?costume_pattern_lineup_id=1", "Post /api/harbor/trade_by_crystal?costume_pattern_lineup_id=2" }, requests);
 		Assert.Equal(wheat - 4, Game.User.Items.FindByMstID(1).amount);
 		Assert.Equal(crystal - 15, Game.User.Crystal);
+
+		// The window closed, the ship's eight hours' stay end on the game's clock and it sails (its animation, not here,
+		// ends with its event, OnLeft). The harbor tapped while it is away shows the time to its return, cut short with
+		// crystals: the ship is called back.
+		window.OnCloseButtonClicked();
+		var harbor = (HarborFacility)SingletonBehaviour<FacilityManager>.Instance.Find(f => f is HarborFacility);
+		var ship = (Ship)typeof(HarborFacility).GetField("ship", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(harbor);
+		GameTime.BaseTime = GameTime.Now.DateTimeOffset.AddHours(7.5);
+		RunUntil(() => ship.ActionState == Ship.ActionStateType.Leaving, "the ship sails");
+		ship.OnLeft();
+		crystal = Game.User.Crystal;
+		requests = Requests("/api/harbor/ship", 1, () =>
+		{
+			Tap<HarborFacility>();
+			RemainingTime time = null;
+			RunUntil(() => (time = Object.FindObjectsOfType<VoyagingView>().Select(v => v.RemainingTime).FirstOrDefault(t => t != null)) != null, "the time to its return is shown");
+			time.OnShortenButton();
+			Shown<UseDiamondWindow>().OnOKButtonClicked();
+		});
+		RunUntil(() => ship.gameObject.activeSelf && ship.ActionState == Ship.ActionStateType.Entering && Game.User.Crystal < crystal, "the ship is called back");
+		Assert.Equal(new[] { "Patch /api/harbor/ship/force_enter" }, requests);
 		Assert.Empty(Exceptions);
 	}
 
