@@ -35,9 +35,6 @@ public class SettingsTests : SceneTest
 		Assert.Equal("7351", codes.transform.Find("passCodeLabel").GetComponent<UILabel>().text);
 
 		// The new device's title: its settings' device transfer takes the codes (a blank pass is refused without a request).
-		var log = new List<string>();
-		Application.LogCallback logged = (message, trace, type) => log.Add(message);
-		Application.logMessageReceived += logged;
 		StartScene("Title");
 		RunUntil(() => SceneController.Current is TitleController && SceneController.Current.Loaded, "the title is loaded");
 		var title = SceneController.Current;
@@ -52,16 +49,15 @@ public class SettingsTests : SceneTest
 		Confirm();
 		pass.value = "7351";
 		input.OnDecideButton();
-		var signIns = log.Count(m => m.StartsWith("=> Post http://localhost:3000/authenticator/sign_in"));
+		var signIns = RequestPaths.Count(r => r == "Post /authenticator/sign_in");
 		Shown<ColorMessageConfirmWindow>().OnOKButtonClicked();
 		RunUntil(() => Object.FindObjectsOfType<ConfirmWindow>().Any(w => w.IsOpen && !w.IsAnimating && w.DescriptionLabel.text == "ModelChangeCodeInputView.ModelChange.Complete"),
 			"the account is moved");
-		Assert.True(log.Count(m => m.StartsWith("=> Post http://localhost:3000/authenticator/sign_in")) > signIns);
+		Assert.True(RequestPaths.Count(r => r == "Post /authenticator/sign_in") > signIns);
 
 		// Its OK goes back to the title, under the account moved here.
 		Confirm();
 		RunUntil(() => SceneController.Current != title && SceneController.Current is TitleController && SceneController.Current.Loaded, "back to the title");
-		Application.logMessageReceived -= logged;
 		Assert.Empty(Exceptions);
 	}
 
@@ -115,7 +111,7 @@ public class SettingsTests : SceneTest
 		// The invitation by LINE: the user's invitation code fetched, LINE's message page opened.
 		setting.OnInviteInLine();
 		RunUntil(() => log.Any(m => m.StartsWith("Application.OpenURL: http://line.me/R/msg/text/?")), "the invitation opens in LINE");
-		Assert.Contains(log, m => m.StartsWith("=> Get http://localhost:3000/api/setting/invitation_code"));
+		Assert.Contains("Get /api/setting/invitation_code", RequestPaths);
 		Application.logMessageReceived -= logged;
 		Assert.Empty(Exceptions);
 	}

@@ -69,7 +69,7 @@ public class ShopsTests : SceneTest
 		RunUntil(() => ship.ActionState == Ship.ActionStateType.Leaving, "the ship sails");
 		ship.OnLeft();
 		crystal = Game.User.Crystal;
-		requests = Requests("/api/harbor/ship", 1, () =>
+		requests = RequestsWhile("/api/harbor/ship", 1, () =>
 		{
 			Tap<HarborFacility>();
 			RemainingTime time = null;
@@ -307,7 +307,7 @@ public class ShopsTests : SceneTest
 		// Paid for in the store (this test's own purchase): its receipt goes to the server, which credits 50 crystals and 5
 		// more; the shop closes.
 		GoogleIAB.SetPurchase(new GooglePurchase { productId = "com.example.game.crystal50", orderId = "GPA.0001", originalJson = "{}", signature = "signed" });
-		requests = Requests("/in_app_purchase", 1, () => products.Single(p => p.Product.productId == "com.example.game.crystal50").OnButtonClicked());
+		requests = RequestsWhile("/in_app_purchase", 1, () => products.Single(p => p.Product.productId == "com.example.game.crystal50").OnButtonClicked());
 		RunUntil(() => Game.User.Crystal == crystal + 55 && Object.FindObjectOfType(typeof(CrystalChargeWindow)) == null, "the crystals are credited");
 		Assert.Equal(new[] { "Post /in_app_purchase/dispense.json?platform=google_play&receipt={}&signature=signed" }, requests);
 
