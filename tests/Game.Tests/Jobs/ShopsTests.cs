@@ -195,9 +195,31 @@ public class ShopsTests : SceneTest
 	}
 
 	[Fact]
-	public void VisitedTownsKioskSellsItsBread()
+	public void BookmarkedAndVisitedTownsKioskSellsItsBread()
 	{
 		var town = ReadyIngame();
+		// At home, the own kiosk's bookmarks: Beatrice's kiosk, bookmarked, sells two breads for 40 in its first basket.
+		var money = Game.User.Money;
+		var bread = Game.User.Items.FindByMstID(4).amount;
+		Tap<KioskFacillity>();
+		var own = Shown<KioskView>();
+		var bookmarkButton = (UIButton)typeof(KioskView).GetField("bookmarkKioskButton", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(own);
+		RunUntil(() => bookmarkButton.enabled, "the bookmarks are in");
+		KioskBasket basket = null;
+		var requests = RequestsWhile("/api/kiosks", 2, () =>
+		{
+			own.OpenBookmarkKiosk();
+			RunUntil(() => (basket = Object.FindObjectsOfType<KioskSlideView>().SelectMany(v => v.GetComponentsInChildren<KioskBasket>())
+				.FirstOrDefault(b => b.Kiosk != null && b.Kiosk.mstItemId == 4)) != null, "her kiosk's baskets are shown");
+			basket.OnTap();
+			RunUntil(() => basket.Kiosk.IsSold, "the bread is bought");
+		});
+		Assert.Equal(new[] { "Get /api/kiosks/neighbor_kiosk_products?owner_user_id=2",
+			"Patch /api/kiosks/21/purchase?mst_item_id=4&mst_costume_id=0&mst_costume_color_id=0&amount=2&price=40" }, requests);
+		Assert.Equal(bread + 2, Game.User.Items.FindByMstID(4).amount);
+		Assert.Equal(money - 40, Game.User.Money);
+
+		// Visiting her town, the same from her kiosk.
 		town.VisitFriend(Game.User.Avatars.First(), 2);
 		try {
 			BuysInVisitedKiosk(town);
