@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 68: settings and profile, from the HUD's setting button.</summary>
+/// <summary>Jobs 17 and 68 from the HUD's setting button: device transfer; settings and profile.</summary>
 public class SettingsTests : SceneTest
 {
 	// The open window of that class, once it has appeared.
@@ -23,7 +23,46 @@ public class SettingsTests : SceneTest
 	}
 
 	[Fact]
-	public void NotificationHoursNicknameAndContactAreSaved()
+	public void DeviceTransferShowsTheCodesInTheTownAndTheTitleLinksWithThem()
+	{
+		// The old device: the settings' device transfer shows the codes that the server hands out.
+		ReadyIngame().IngameUIRoot.IngamePanel.Menu.OnSettingButtonClicked();
+		Shown<SettingView>().OnModelChangeButtonClicked();
+		Shown<ModelChangeMenuView>().OnCordConfirmationButton();
+		var codes = Shown<CodeCheckView>();
+		var changeCode = codes.transform.Find("changeCodeLabel").GetComponent<UILabel>();
+		RunUntil(() => changeCode.text == "LK4Q8ZP2", "the codes are shown");
+		Assert.Equal("7351", codes.transform.Find("passCodeLabel").GetComponent<UILabel>().text);
+
+		// The new device's title: its settings' device transfer takes the codes (a blank pass is refused without a request).
+		StartScene("Title");
+		RunUntil(() => SceneController.Current is TitleController && SceneController.Current.Loaded, "the title is loaded");
+		var title = SceneController.Current;
+		((TitleController)title).OnTitleSettingButton();
+		Shown<TitleSettingView>().OnModelChangeButton();
+		var input = Shown<ModelChangeCodeInputView>();
+		input.transform.Find("changeCodeInput").GetComponent<UIInput>().value = "LK4Q8ZP2";
+		var pass = input.transform.Find("passCodeInput").GetComponent<UIInput>();
+		pass.value = " ";
+		input.OnDecideButton();
+		Assert.Equal("ModelChangeCodeInputView.NoInput", Shown<ConfirmWindow>().DescriptionLabel.text);
+		Confirm();
+		pass.value = "7351";
+		input.OnDecideButton();
+		var signIns = RequestPaths.Count(r => r == "Post /authenticator/sign_in");
+		Shown<ColorMessageConfirmWindow>().OnOKButtonClicked();
+		RunUntil(() => Object.FindObjectsOfType<ConfirmWindow>().Any(w => w.IsOpen && !w.IsAnimating && w.DescriptionLabel.text == "ModelChangeCodeInputView.ModelChange.Complete"),
+			"the account is moved");
+		Assert.True(RequestPaths.Count(r => r == "Post /authenticator/sign_in") > signIns);
+
+		// Its OK goes back to the title, under the account moved here.
+		Confirm();
+		RunUntil(() => SceneController.Current != title && SceneController.Current is TitleController && SceneController.Current.Loaded, "back to the title");
+		Assert.Empty(Exceptions);
+	}
+
+	[Fact]
+	public void NotificationHoursAndNicknameAreSavedAndTheContactFormAndTheLineInvitationOpen()
 	{
 		ReadyIngame().IngameUIRoot.IngamePanel.Menu.OnSettingButtonClicked();
 		var setting = Shown<SettingView>();
@@ -68,6 +107,11 @@ public class SettingsTests : SceneTest
 		setting.OnQuestionButtonClicked();
 		Confirm();
 		RunUntil(() => log.Any(m => m.StartsWith("Application.OpenURL: ") && m.EndsWith("&user_name=Merlin&contact_id=C1024")), "the contact form opens");
+
+		// The invitation by LINE: the user's invitation code fetched, LINE's message page opened.
+		setting.OnInviteInLine();
+		RunUntil(() => log.Any(m => m.StartsWith("Application.OpenURL: http://line.me/R/msg/text/?")), "the invitation opens in LINE");
+		Assert.Contains("Get /api/setting/invitation_code", RequestPaths);
 		Application.logMessageReceived -= logged;
 		Assert.Empty(Exceptions);
 	}
