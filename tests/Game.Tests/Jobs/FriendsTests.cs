@@ -187,7 +187,7 @@ public class FriendsTests : JobSceneTest
 			Find<LocationMatchingSelectItem>().OnSelectButton();
 			hers.Join(room.Id);
 			RunUntil(() => heard.OfType<SocketIO.LockedRoomSocketEvent>().Any(), "the room is locked");
-			Assert.Equal(1, Sent("Get /api/location_matchings/is_first_marriage"));
+			RunUntil(() => Sent("Get /api/location_matchings/is_first_marriage") == 1, "the user's side asks whether it is a first marriage");
 
 			// Each side has the other's avatars: the user picks Edmund, she confirms Iris.
 			RunUntil(() => heard.OfType<AvatarListReceivedSocketEvent>().Any(), "the user has her avatars");
