@@ -16,6 +16,15 @@ public class EventsTests : JobSceneTest
 		return Shown<T>();
 	}
 
+	// The user taps the level-up cut-ins until they close (taps during their opening animation are dropped) and reads
+	// their tips.
+	static bool TapCutinsAway()
+	{
+		foreach (var cutin in Object.FindObjectsOfType<CutinLevelUpWindow>().Where(w => w.IsOpen))
+			cutin.Close();
+		return CloseTips();
+	}
+
 	[Fact]
 	public void ParadeIsOrganisedFromTheKnightAndStarted()
 	{
@@ -189,15 +198,27 @@ public class EventsTests : JobSceneTest
 		Opened<ConfirmWindow>().OnOKButtonClicked();
 		RunUntil(() => demand.IsCompleted, "the demand is met");
 		Assert.Equal(1, Sent("Patch /api/parade/noble/demand/deliver?amount=2"));
-		var cutin = Opened<CutinLevelUpWindow>();
-		// The user taps it until it closes (taps during its opening animation are dropped), then reads its tips.
-		RunUntil(() => { if (cutin != null) cutin.Close(); return cutin == null; }, "the cut-in is closed");
-		RunUntil(() => CloseTips() && Find<SequenceLevelUp>() == null, "the level-up's tips are closed");
+		Opened<CutinLevelUpWindow>();
+		RunUntil(() => TapCutinsAway() && Find<SequenceLevelUp>() == null, "the level-up's cut-in and tips are closed");
 
 		// Her finish button: the troops march past the cheering (none cheered), her parade is finished and its result shown.
 		panel.OnFinishButtonTap();
-		Opened<ParadeResultWindow>();
+		var result = Opened<ParadeResultWindow>();
 		Assert.Equal(1, Sent("Patch /api/parade/noble/finish?cheer_point=0"));
+
+		// Its close button hands out the parade's rewards: 200 money, 30 exp, 20 rank points, 10 parade points.
+		var money = Game.User.Money;
+		var exp = Game.User.ExpPoint;
+		var rankPoint = Game.User.RankPoint;
+		var points = Game.User.ParadeBundle.Summary.TotalPoint;
+		result.OnCloseButtonClicked();
+		RunUntil(() => result == null, "the result is closed");
+		Assert.Equal(money + 200, Game.User.Money);
+		Assert.Equal(exp + 30, Game.User.ExpPoint);
+		Assert.Equal(rankPoint + 20, Game.User.RankPoint);
+		Assert.Equal(points + 10, Game.User.ParadeBundle.Summary.TotalPoint);
+		// The exp brings the next level: its cut-in is tapped away, and the parade reloaded.
+		RunUntil(() => TapCutinsAway() && Single<SequenceParadeFinishResult>().IsFlowEnded, "the parade is reloaded");
 		Assert.Empty(Exceptions);
 	}
 
