@@ -243,11 +243,29 @@ public class EventsTests : JobSceneTest
 		}
 		Assert.Equal(1, Sent("Patch /api/balloons/cargos/11/pack"));
 		Assert.Equal(1, Sent("Patch /api/balloons/cargos/12/pack"));
+		RunUntil(() => TapCutinsAway() && Find<SequenceLevelUp>() == null, "the packing's level-up is shown and closed");
 
-		// Both packed: the flight button ships the balloon; the view closes and the balloon takes off.
+		// Both packed: the flight button ships the balloon; the view closes, the balloon takes off and the user gets its
+		// reward: 60 money, 6 exp, 6 rank points.
+		var money = Game.User.Money;
+		var exp = Game.User.ExpPoint;
+		var rankPoint = Game.User.RankPoint;
 		detail.OnFlightBalloonButton();
 		RunUntil(() => view == null && Single<Balloon>().IsMoving, "the balloon takes off");
 		Assert.Equal(1, Sent("Patch /api/balloons/1/shipping"));
+		Assert.Equal(money + 60, Game.User.Money);
+		Assert.Equal(exp + 6, Game.User.ExpPoint);
+		Assert.Equal(rankPoint + 6, Game.User.RankPoint);
+
+		// The help board lists Matilda's cargo; the ranking board the two shippers.
+		Single<BalloonHelpBoard>().OnTap(true);
+		var helps = Opened<BalloonHelpView>();
+		RunUntil(() => helps.GetComponentsInChildren<BalloonHelpListItem>().Length == 1, "Matilda's cargo is listed");
+		Find<BalloonHelpWindow>().Close();
+		RunUntil(() => Find<BalloonHelpWindow>() == null, "the helps are closed");
+		Single<BalloonRankingBoard>().OnTap(true);
+		var ranking = Opened<BalloonRankingView>();
+		RunUntil(() => ranking.GetComponentsInChildren<BalloonRankingListItem>().Length == 2, "the ranking is listed");
 		Assert.Empty(Exceptions);
 	}
 }
