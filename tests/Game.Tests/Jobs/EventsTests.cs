@@ -173,9 +173,28 @@ public class EventsTests : JobSceneTest
 	}
 
 	[Fact]
-	public void NobleDemandIsMetWithFriendsHelpAskedAndCancelled()
+	public void FriendsAndOwnNobleDemandsAreMetAndTheParadeEndsWithItsRewards()
 	{
 		ReadyIngame();
+		// The parade menu lists the friends' nobles' demands: two of the four wheat that Matilda's noble still asks for
+		// are handed over for 40 money.
+		Object.FindObjectsOfType<ParadeKnightControl>().First().OnTap(true);
+		Opened<ParadeMenuView>().OnFriendParadeNobleDemandButtonTap();
+		var demands = Opened<ParadeFriendNobleDemandView>();
+		RunUntil(() => demands.GetComponentsInChildren<ParadeFriendNobleDemandItem>().Length == 1, "Matilda's noble's demand is listed");
+		demands.GetComponentsInChildren<ParadeFriendNobleDemandItem>()[0].OnSelectButton();
+		var handOver = Opened<ParadeFriendNobleDemandConfirmWindow>();
+		var money = Game.User.Money;
+		var wheat = Game.User.Items.AmountOfItem(1);
+		handOver.OnAmountPlusButton(0);
+		handOver.OnDeliverButtonClicked();
+		RunUntil(() => Game.User.Money == money + 40, "the wheat is handed over");
+		Assert.Equal(1, Sent("Patch /api/friend_parade_noble_demands/8/deliver?mst_item_id=1&amount=2"));
+		Assert.Equal(wheat - 2, Game.User.Items.AmountOfItem(1));
+		RunUntil(() => TapCutinsAway() && Find<SequenceLevelUp>() == null, "the level-up's cut-in and tips are closed");
+		Find<ParadeMenuWindow>().Close();
+		RunUntil(() => Find<ParadeMenuWindow>() == null, "the parade menu is closed");
+
 		// The noble at the head of her troops: help asked and cancelled, the friends' deliveries listed.
 		Object.FindObjectsOfType<ParadeAvatarControl>().First(c => c.name == "Minister").OnTap(true);
 		Opened<ParadeDeliverWindow>();
@@ -192,14 +211,12 @@ public class EventsTests : JobSceneTest
 		deliveries.Close();
 		RunUntil(() => deliveries == null, "the deliveries are closed");
 
-		// Both items she asks for delivered: her exp brings the level-up cut-in, which closes.
+		// Both items she asks for delivered.
 		panel.OnPlusButtonTap(0);
 		panel.OnDeliverButtonTap();
 		Opened<ConfirmWindow>().OnOKButtonClicked();
 		RunUntil(() => demand.IsCompleted, "the demand is met");
 		Assert.Equal(1, Sent("Patch /api/parade/noble/demand/deliver?amount=2"));
-		Opened<CutinLevelUpWindow>();
-		RunUntil(() => TapCutinsAway() && Find<SequenceLevelUp>() == null, "the level-up's cut-in and tips are closed");
 
 		// Her finish button: the troops march past the cheering (none cheered), her parade is finished and its result shown.
 		panel.OnFinishButtonTap();
@@ -207,7 +224,7 @@ public class EventsTests : JobSceneTest
 		Assert.Equal(1, Sent("Patch /api/parade/noble/finish?cheer_point=0"));
 
 		// Its close button hands out the parade's rewards: 200 money, 30 exp, 20 rank points, 10 parade points.
-		var money = Game.User.Money;
+		money = Game.User.Money;
 		var exp = Game.User.ExpPoint;
 		var rankPoint = Game.User.RankPoint;
 		var points = Game.User.ParadeBundle.Summary.TotalPoint;
