@@ -47,16 +47,27 @@ public class EventsTests : JobSceneTest
 		RunUntil(() => assign == null && !members.IsAnimating, "the seats are shown again");
 		Assert.Equal(1, Sent("Patch /api/parade/assign_members?is_mandatory=true&add_avatar_ids[]=1&add_avatar_ids[]=2"));
 
-		// An optional seat: Cedric.
+		// An optional seat: Edmund, weary of parades, is picked once his weariness is paid away (100 money).
 		RunUntil(() => members.GetComponentsInChildren<ParadeMemberItem>().Length == 4
 			&& !members.GetComponentsInChildren<ParadeMemberItem>()[1].IsEmpty(), "the mandatory seats are taken");
 		members.GetComponentsInChildren<ParadeMemberItem>()[2].OnClick();
 		assign = Opened<ParadeAssignView>();
 		RunUntil(() => assign.GetComponentsInChildren<ParadeAssignItem>().Length > 0, "the free avatars are listed");
-		assign.GetComponentsInChildren<ParadeAssignItem>().Single(i => i.Member.AvatarId == 3).OnSelect();
+		var edmund = assign.GetComponentsInChildren<ParadeAssignItem>().Single(i => i.Member.AvatarId == 401);
+		edmund.OnSelect();
+		Assert.False(edmund.Selection, "a weary avatar is not picked");
+		Opened<ParadeManneriReduceWindow>().OnMoneyButtonClicked();
+		var money = Game.User.Money;
+		Opened<ConfirmWindow>().OnOKButtonClicked();
+		RunUntil(() => Find<ParadeManneriReduceWindow>() == null, "the weariness is paid away");
+		Assert.Equal(1, Sent("Patch /api/parade/reduce_manneri?avatar_id=401"));
+		Assert.Equal(money - 100, Game.User.Money);
+		edmund = assign.GetComponentsInChildren<ParadeAssignItem>().Single(i => i.Member.AvatarId == 401);
+		edmund.OnSelect();
+		Assert.True(edmund.Selection);
 		assign.OnDecideButtonClick();
 		RunUntil(() => assign == null && !members.IsAnimating, "the seats are shown again");
-		Assert.Equal(1, Sent("Patch /api/parade/assign_members?add_avatar_ids[]=3"));
+		Assert.Equal(1, Sent("Patch /api/parade/assign_members?add_avatar_ids[]=401"));
 
 		// Once the noble's troops have arrived, the start button starts the parade.
 		RunUntil(() => ParadeManager.Instance.IsTroopsArrived, "the troops arrive");
