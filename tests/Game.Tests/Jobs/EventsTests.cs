@@ -16,6 +16,15 @@ public class EventsTests : JobSceneTest
 		return Shown<T>();
 	}
 
+	// The user taps the level-up cut-ins until they close (taps during their opening animation are dropped) and reads
+	// their tips.
+	static bool TapCutinsAway()
+	{
+		foreach (var cutin in Object.FindObjectsOfType<CutinLevelUpWindow>().Where(w => w.IsOpen))
+			cutin.Close();
+		return CloseTips();
+	}
+
 	[Fact]
 	public void ParadeIsOrganisedFromTheKnightAndStarted()
 	{
@@ -38,16 +47,27 @@ public class EventsTests : JobSceneTest
 		RunUntil(() => assign == null && !members.IsAnimating, "the seats are shown again");
 		Assert.Equal(1, Sent("Patch /api/parade/assign_members?is_mandatory=true&add_avatar_ids[]=1&add_avatar_ids[]=2"));
 
-		// An optional seat: Cedric.
+		// An optional seat: Edmund, weary of parades, is picked once his weariness is paid away (100 money).
 		RunUntil(() => members.GetComponentsInChildren<ParadeMemberItem>().Length == 4
 			&& !members.GetComponentsInChildren<ParadeMemberItem>()[1].IsEmpty(), "the mandatory seats are taken");
 		members.GetComponentsInChildren<ParadeMemberItem>()[2].OnClick();
 		assign = Opened<ParadeAssignView>();
 		RunUntil(() => assign.GetComponentsInChildren<ParadeAssignItem>().Length > 0, "the free avatars are listed");
-		assign.GetComponentsInChildren<ParadeAssignItem>().Single(i => i.Member.AvatarId == 3).OnSelect();
+		var edmund = assign.GetComponentsInChildren<ParadeAssignItem>().Single(i => i.Member.AvatarId == 401);
+		edmund.OnSelect();
+		Assert.False(edmund.Selection, "a weary avatar is not picked");
+		Opened<ParadeManneriReduceWindow>().OnMoneyButtonClicked();
+		var money = Game.User.Money;
+		Opened<ConfirmWindow>().OnOKButtonClicked();
+		RunUntil(() => Find<ParadeManneriReduceWindow>() == null, "the weariness is paid away");
+		Assert.Equal(1, Sent("Patch /api/parade/reduce_manneri?avatar_id=401"));
+		Assert.Equal(money - 100, Game.User.Money);
+		edmund = assign.GetComponentsInChildren<ParadeAssignItem>().Single(i => i.Member.AvatarId == 401);
+		edmund.OnSelect();
+		Assert.True(edmund.Selection);
 		assign.OnDecideButtonClick();
 		RunUntil(() => assign == null && !members.IsAnimating, "the seats are shown again");
-		Assert.Equal(1, Sent("Patch /api/parade/assign_members?add_avatar_ids[]=3"));
+		Assert.Equal(1, Sent("Patch /api/parade/assign_members?add_avatar_ids[]=401"));
 
 		// Once the noble's troops have arrived, the start button starts the parade.
 		RunUntil(() => ParadeManager.Instance.IsTroopsArrived, "the troops arrive");
@@ -159,9 +179,28 @@ public class EventsTests : JobSceneTest
 	}
 
 	[Fact]
-	public void NobleDemandIsMetWithFriendsHelpAskedAndCancelled()
+	public void FriendsAndOwnNobleDemandsAreMetAndTheParadeEndsWithItsRewards()
 	{
 		ReadyIngame();
+		// The parade menu lists the friends' nobles' demands: two of the four wheat that Matilda's noble still asks for
+		// are handed over for 40 money.
+		Object.FindObjectsOfType<ParadeKnightControl>().First().OnTap(true);
+		Opened<ParadeMenuView>().OnFriendParadeNobleDemandButtonTap();
+		var demands = Opened<ParadeFriendNobleDemandView>();
+		RunUntil(() => demands.GetComponentsInChildren<ParadeFriendNobleDemandItem>().Length == 1, "Matilda's noble's demand is listed");
+		demands.GetComponentsInChildren<ParadeFriendNobleDemandItem>()[0].OnSelectButton();
+		var handOver = Opened<ParadeFriendNobleDemandConfirmWindow>();
+		var money = Game.User.Money;
+		var wheat = Game.User.Items.AmountOfItem(1);
+		handOver.OnAmountPlusButton(0);
+		handOver.OnDeliverButtonClicked();
+		RunUntil(() => Game.User.Money == money + 40, "the wheat is handed over");
+		Assert.Equal(1, Sent("Patch /api/friend_parade_noble_demands/8/deliver?mst_item_id=1&amount=2"));
+		Assert.Equal(wheat - 2, Game.User.Items.AmountOfItem(1));
+		RunUntil(() => TapCutinsAway() && Find<SequenceLevelUp>() == null, "the level-up's cut-in and tips are closed");
+		Find<ParadeMenuWindow>().Close();
+		RunUntil(() => Find<ParadeMenuWindow>() == null, "the parade menu is closed");
+
 		// The noble at the head of her troops: help asked and cancelled, the friends' deliveries listed.
 		Object.FindObjectsOfType<ParadeAvatarControl>().First(c => c.name == "Minister").OnTap(true);
 		Opened<ParadeDeliverWindow>();
@@ -178,21 +217,31 @@ public class EventsTests : JobSceneTest
 		deliveries.Close();
 		RunUntil(() => deliveries == null, "the deliveries are closed");
 
-		// Both items she asks for delivered: her exp brings the level-up cut-in, which closes.
+		// Both items she asks for delivered.
 		panel.OnPlusButtonTap(0);
 		panel.OnDeliverButtonTap();
 		Opened<ConfirmWindow>().OnOKButtonClicked();
 		RunUntil(() => demand.IsCompleted, "the demand is met");
 		Assert.Equal(1, Sent("Patch /api/parade/noble/demand/deliver?amount=2"));
-		var cutin = Opened<CutinLevelUpWindow>();
-		// The user taps it until it closes (taps during its opening animation are dropped), then reads its tips.
-		RunUntil(() => { if (cutin != null) cutin.Close(); return cutin == null; }, "the cut-in is closed");
-		RunUntil(() => CloseTips() && Find<SequenceLevelUp>() == null, "the level-up's tips are closed");
 
 		// Her finish button: the troops march past the cheering (none cheered), her parade is finished and its result shown.
 		panel.OnFinishButtonTap();
-		Opened<ParadeResultWindow>();
+		var result = Opened<ParadeResultWindow>();
 		Assert.Equal(1, Sent("Patch /api/parade/noble/finish?cheer_point=0"));
+
+		// Its close button hands out the parade's rewards: 200 money, 30 exp, 20 rank points, 10 parade points.
+		money = Game.User.Money;
+		var exp = Game.User.ExpPoint;
+		var rankPoint = Game.User.RankPoint;
+		var points = Game.User.ParadeBundle.Summary.TotalPoint;
+		result.OnCloseButtonClicked();
+		RunUntil(() => result == null, "the result is closed");
+		Assert.Equal(money + 200, Game.User.Money);
+		Assert.Equal(exp + 30, Game.User.ExpPoint);
+		Assert.Equal(rankPoint + 20, Game.User.RankPoint);
+		Assert.Equal(points + 10, Game.User.ParadeBundle.Summary.TotalPoint);
+		// The exp brings the next level: its cut-in is tapped away, and the parade reloaded.
+		RunUntil(() => TapCutinsAway() && Single<SequenceParadeFinishResult>().IsFlowEnded, "the parade is reloaded");
 		Assert.Empty(Exceptions);
 	}
 
@@ -217,11 +266,29 @@ public class EventsTests : JobSceneTest
 		}
 		Assert.Equal(1, Sent("Patch /api/balloons/cargos/11/pack"));
 		Assert.Equal(1, Sent("Patch /api/balloons/cargos/12/pack"));
+		RunUntil(() => TapCutinsAway() && Find<SequenceLevelUp>() == null, "the packing's level-up is shown and closed");
 
-		// Both packed: the flight button ships the balloon; the view closes and the balloon takes off.
+		// Both packed: the flight button ships the balloon; the view closes, the balloon takes off and the user gets its
+		// reward: 60 money, 6 exp, 6 rank points.
+		var money = Game.User.Money;
+		var exp = Game.User.ExpPoint;
+		var rankPoint = Game.User.RankPoint;
 		detail.OnFlightBalloonButton();
 		RunUntil(() => view == null && Single<Balloon>().IsMoving, "the balloon takes off");
 		Assert.Equal(1, Sent("Patch /api/balloons/1/shipping"));
+		Assert.Equal(money + 60, Game.User.Money);
+		Assert.Equal(exp + 6, Game.User.ExpPoint);
+		Assert.Equal(rankPoint + 6, Game.User.RankPoint);
+
+		// The help board lists Matilda's cargo; the ranking board the two shippers.
+		Single<BalloonHelpBoard>().OnTap(true);
+		var helps = Opened<BalloonHelpView>();
+		RunUntil(() => helps.GetComponentsInChildren<BalloonHelpListItem>().Length == 1, "Matilda's cargo is listed");
+		Find<BalloonHelpWindow>().Close();
+		RunUntil(() => Find<BalloonHelpWindow>() == null, "the helps are closed");
+		Single<BalloonRankingBoard>().OnTap(true);
+		var ranking = Opened<BalloonRankingView>();
+		RunUntil(() => ranking.GetComponentsInChildren<BalloonRankingListItem>().Length == 2, "the ranking is listed");
 		Assert.Empty(Exceptions);
 	}
 }

@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -138,6 +140,21 @@ public class MarriageTests : SceneTest
 	public void ProposalsAreFollowedUpAtChurch()
 	{
 		ReadyIngame();
+		// Iris has said yes to Edmund's proposal (job 35's): the church, opened, plays their wedding and sends it; she joins.
+		var proposals = JArray.Parse(File.ReadAllText(Path.Combine(GameHarness.ServerData, "api", "avatars", "proposals.json")));
+		var accepted = JObject.Parse(File.ReadAllText(Path.Combine(GameHarness.ServerData, "api", "avatars", "401", "sent_proposal.POST.json")));
+		accepted["state"] = "Accepted";
+		proposals.Add(accepted);
+		using (new ServedAnswer("api/avatars/proposals.GET.json", proposals.ToString()))
+		{
+			SingletonBehaviour<FacilityManager>.Instance.Find<ChurchFacility>().OnTap(true);
+			Dismiss("CutinProposeSuccess");
+			Dismiss("CutinMarriage");
+			Sent("Delete /api/avatars/401/sent_proposal/wedded");
+		}
+		var edmund = Game.User.Avatars.FindByID(401);
+		RunUntil(() => edmund.spouseId == 354 && Game.User.Avatars.FindByID(354) != null, "Iris joins the family");
+
 		// Hal gives up his proposal without paying: it costs him a point of charm.
 		var hal = Game.User.Avatars.FindByID(322);
 		var charm = hal.ability.charm;
@@ -187,9 +204,28 @@ public class MarriageTests : SceneTest
 	}
 
 	[Fact]
-	public void OffersAreAnsweredFromTheMarriageMenu()
+	public void ALinkProposesAndOffersAreAnsweredFromTheMarriageMenu()
 	{
 		ReadyIngame();
+		// A marriage link to Iris opened while the game is in the background: back, it finds her, and Edmund proposes to her.
+		var iris = JArray.Parse(File.ReadAllText(Path.Combine(GameHarness.ServerData, "api", "avatars", "search.json"))).Single(a => (int)a["id"] == 354);
+		using (new ServedAnswer("api/avatars/code_search.GET.json", iris.ToString()))
+		{
+			Engine.Pause(true);
+			URLSchemeHandler.OnOpenURL(new System.Uri("town://marriage/IRIS0354"));
+			Engine.Pause(false);
+			Assert.Equal("Get /api/avatars/code_search?code=IRIS0354", Sent("Get /api/avatars/code_search"));
+			Open<AvatarConfirmWindow>().OnOKButtonClicked();
+		}
+		Open<AvatarOperationURLProposalWidget>().OnSendProposal();
+		AvatarOperationSendProposal edmund = null;
+		Until(() => (edmund = Object.FindObjectsOfType<SendProposalAvatarSelectItem>().Where(i => i.GetComponentsInChildren<UILabel>().Any(l => l.text == "Edmund"))
+			.Select(i => i.GetComponentInChildren<AvatarOperationSendProposal>()).FirstOrDefault()) != null, "Edmund may propose");
+		edmund.OnSendProposal();
+		Open<ProposeApproachWindow>().OnOKButtonClicked();
+		Assert.Contains("to_avatar_id=354", Sent("Post /api/avatars/401/sent_proposal"));
+		Open<ProposeRequestSuccessWindow>().Close();
+
 		var daphne = Game.User.Avatars.FindByID(301);
 		OpenMember("Daphne");
 		Open<AvatarOperationMyHouseWidget>().OnMarriageButtonClick();

@@ -33,7 +33,7 @@ public class ShopsTests : SceneTest
 	}
 
 	[Fact]
-	public void HarborTradesAPatternForItemsAndOneForCrystals()
+	public void HarborTradesAPatternForItemsAndOneForCrystalsAndItsShipIsCalledBack()
 	{
 		ReadyIngame();
 		var crystal = Game.User.Crystal;
@@ -58,6 +58,27 @@ public class ShopsTests : SceneTest
 		Assert.Equal(new[] { "Post /api/harbor/trade?costume_pattern_lineup_id=1", "Post /api/harbor/trade_by_crystal?costume_pattern_lineup_id=2" }, requests);
 		Assert.Equal(wheat - 4, Game.User.Items.FindByMstID(1).amount);
 		Assert.Equal(crystal - 15, Game.User.Crystal);
+
+		// The window closed, the ship's eight hours' stay end on the game's clock and it sails (its animation, not here,
+		// ends with its event, OnLeft). The harbor tapped while it is away shows the time to its return, cut short with
+		// crystals: the ship is called back.
+		window.OnCloseButtonClicked();
+		var harbor = (HarborFacility)SingletonBehaviour<FacilityManager>.Instance.Find(f => f is HarborFacility);
+		var ship = (Ship)typeof(HarborFacility).GetField("ship", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(harbor);
+		GameTime.BaseTime = GameTime.Now.DateTimeOffset.AddHours(7.5);
+		RunUntil(() => ship.ActionState == Ship.ActionStateType.Leaving, "the ship sails");
+		ship.OnLeft();
+		crystal = Game.User.Crystal;
+		requests = RequestsWhile("/api/harbor/ship", 1, () =>
+		{
+			Tap<HarborFacility>();
+			RemainingTime time = null;
+			RunUntil(() => (time = Object.FindObjectsOfType<VoyagingView>().Select(v => v.RemainingTime).FirstOrDefault(t => t != null)) != null, "the time to its return is shown");
+			time.OnShortenButton();
+			Shown<UseDiamondWindow>().OnOKButtonClicked();
+		});
+		RunUntil(() => ship.gameObject.activeSelf && ship.ActionState == Ship.ActionStateType.Entering && Game.User.Crystal < crystal, "the ship is called back");
+		Assert.Equal(new[] { "Patch /api/harbor/ship/force_enter" }, requests);
 		Assert.Empty(Exceptions);
 	}
 
@@ -174,9 +195,31 @@ public class ShopsTests : SceneTest
 	}
 
 	[Fact]
-	public void VisitedTownsKioskSellsItsBread()
+	public void BookmarkedAndVisitedTownsKioskSellsItsBread()
 	{
 		var town = ReadyIngame();
+		// At home, the own kiosk's bookmarks: Beatrice's kiosk, bookmarked, sells two breads for 40 in its first basket.
+		var money = Game.User.Money;
+		var bread = Game.User.Items.FindByMstID(4).amount;
+		Tap<KioskFacillity>();
+		var own = Shown<KioskView>();
+		var bookmarkButton = (UIButton)typeof(KioskView).GetField("bookmarkKioskButton", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(own);
+		RunUntil(() => bookmarkButton.enabled, "the bookmarks are in");
+		KioskBasket basket = null;
+		var requests = RequestsWhile("/api/kiosks", 2, () =>
+		{
+			own.OpenBookmarkKiosk();
+			RunUntil(() => (basket = Object.FindObjectsOfType<KioskSlideView>().SelectMany(v => v.GetComponentsInChildren<KioskBasket>())
+				.FirstOrDefault(b => b.Kiosk != null && b.Kiosk.mstItemId == 4)) != null, "her kiosk's baskets are shown");
+			basket.OnTap();
+			RunUntil(() => basket.Kiosk.IsSold, "the bread is bought");
+		});
+		Assert.Equal(new[] { "Get /api/kiosks/neighbor_kiosk_products?owner_user_id=2",
+			"Patch /api/kiosks/21/purchase?mst_item_id=4&mst_costume_id=0&mst_costume_color_id=0&amount=2&price=40" }, requests);
+		Assert.Equal(bread + 2, Game.User.Items.FindByMstID(4).amount);
+		Assert.Equal(money - 40, Game.User.Money);
+
+		// Visiting her town, the same from her kiosk.
 		town.VisitFriend(Game.User.Avatars.First(), 2);
 		try {
 			BuysInVisitedKiosk(town);
@@ -266,7 +309,7 @@ public class ShopsTests : SceneTest
 	}
 
 	[Fact]
-	public void CrystalShopListsItsProductsAPurchaseLeftUnpaidCreditsNothingAndTheHistoryShows()
+	public void CrystalShopCreditsNothingForAPurchaseLeftUnpaidThenAPaidOnesCrystalsAndTheHistoryShows()
 	{
 		var town = ReadyIngame();
 		var crystal = Game.User.Crystal;
@@ -282,7 +325,13 @@ public class ShopsTests : SceneTest
 		});
 		Assert.Equal(new[] { "Get /api/game/ping" }, requests);
 		Assert.Equal(crystal, Game.User.Crystal);
-		Shown<CrystalChargeWindow>().OnCloseButtonClicked();
+
+		// Paid for in the store (this test's own purchase): its receipt goes to the server, which credits 50 crystals and 5
+		// more; the shop closes.
+		GoogleIAB.SetPurchase(new GooglePurchase { productId = "com.example.game.crystal50", orderId = "GPA.0001", originalJson = "{}", signature = "signed" });
+		requests = RequestsWhile("/in_app_purchase", 1, () => products.Single(p => p.Product.productId == "com.example.game.crystal50").OnButtonClicked());
+		RunUntil(() => Game.User.Crystal == crystal + 55 && Object.FindObjectOfType(typeof(CrystalChargeWindow)) == null, "the crystals are credited");
+		Assert.Equal(new[] { "Post /in_app_purchase/dispense.json?platform=google_play&receipt={}&signature=signed" }, requests);
 
 		// The purchase history from the settings: paid and free crystals (the string tables are not in the sources: this
 		// entry stands for the game's own).
