@@ -109,14 +109,7 @@ namespace UnityEngine
 			// A [Serializable] struct of the game's is copied field by field as well (its boxed copy).
 			if (SerializedFields.IsSerializableStruct(vt) && nesting < MaxNesting)
 			{
-				var copy = System.Runtime.CompilerServices.RuntimeHelpers.GetObjectValue(value);
-				foreach (var f in SerializedFields.Of(vt))
-				{
-					object e;
-					if (TryCopy(f.GetValue(value), f.FieldType, map, nesting + 1, copyAll, out e))
-						f.SetValue(copy, e);
-				}
-				result = copy;
+				result = CopyFields(value, System.Runtime.CompilerServices.RuntimeHelpers.GetObjectValue(value), map, nesting, copyAll);
 				return true;
 			}
 			if (vt.IsValueType || value is string)
@@ -152,16 +145,22 @@ namespace UnityEngine
 			if (SerializedFields.IsSerializableClass(vt) || vt.IsClass && vt.IsDefined(typeof(SerializableAttribute), false) && !(value is Delegate))
 			{
 				var copy = SerializedFields.IsSerializableClass(vt) ? Activator.CreateInstance(vt, true) : System.Runtime.Serialization.FormatterServices.GetUninitializedObject(vt);
-				foreach (var f in SerializedFields.Of(vt))
-				{
-					object e;
-					if (TryCopy(f.GetValue(value), f.FieldType, map, nesting + 1, copyAll, out e))
-						f.SetValue(copy, e);
-				}
-				result = copy;
+				result = CopyFields(value, copy, map, nesting, copyAll);
 				return true;
 			}
 			return copyAll;
+		}
+
+		// Copies each serialized field of value into copy (a struct's boxed copy is filled in place); returns copy.
+		static object CopyFields(object value, object copy, Dictionary<Object, Object> map, int nesting, bool copyAll)
+		{
+			foreach (var f in SerializedFields.Of(value.GetType()))
+			{
+				object e;
+				if (TryCopy(f.GetValue(value), f.FieldType, map, nesting + 1, copyAll, out e))
+					f.SetValue(copy, e);
+			}
+			return copy;
 		}
 
 		// A copy of a non-scene object (ScriptableObject, asset): same field values, new identity.
