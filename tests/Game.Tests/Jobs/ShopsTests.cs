@@ -21,6 +21,15 @@ public class ShopsTests : SceneTest
 		SingletonBehaviour<FacilityManager>.Instance.Find(f => f is T).OnTap(SceneContext.IsHome);
 	}
 
+	// The truck drives off with its cargo; its animation (not here) ends with its event, ShipComplete.
+	static void TruckDrivesOffAndComesBack()
+	{
+		var truck = (Truck)Object.FindObjectOfType(typeof(Truck));
+		var drive = truck.GetComponentsInChildren<Animator>().Single(a => a.name == "trunkAnimator");
+		RunUntil(() => drive.GetInteger("State") == (int)Truck.ActionStateType.Ship, "the truck drives off");
+		truck.ShipComplete();
+	}
+
 	// The requests to paths under that one that went out while the action ran, once that many went out (the town's
 	// polling goes on meanwhile).
 	List<string> RequestsWhile(string path, int count, System.Action action)
@@ -159,12 +168,8 @@ public class ShopsTests : SceneTest
 			board.OnSelectItem(orders.Single(o => o.Order.Id == 1));
 			board.OnTruck();
 			RunUntil(() => board == null, "the order is delivered");
-			// The truck drives off with its cargo; its animation (not here) ends with its event, ShipComplete. Back, it is
-			// tapped through the board, and the order's reward is received.
-			var truck = (Truck)Object.FindObjectOfType(typeof(Truck));
-			var drive = truck.GetComponentsInChildren<Animator>().Single(a => a.name == "trunkAnimator");
-			RunUntil(() => drive.GetInteger("State") == (int)Truck.ActionStateType.Ship, "the truck drives off");
-			truck.ShipComplete();
+			// Back, the truck is tapped through the board, and the order's reward is received.
+			TruckDrivesOffAndComesBack();
 			Tap<OrderBoardFacility>();
 			RunUntil(() => Game.User.Money == money + 60, "the reward is received");
 		});
@@ -182,10 +187,7 @@ public class ShopsTests : SceneTest
 			Shown<ConfirmWindow>().OnOKButtonClicked();
 			board.OnTruck();
 			RunUntil(() => board == null, "her order is delivered");
-			var truck = (Truck)Object.FindObjectOfType(typeof(Truck));
-			var drive = truck.GetComponentsInChildren<Animator>().Single(a => a.name == "trunkAnimator");
-			RunUntil(() => drive.GetInteger("State") == (int)Truck.ActionStateType.Ship, "the truck drives off");
-			truck.ShipComplete();
+			TruckDrivesOffAndComesBack();
 			Tap<OrderBoardFacility>();
 			RunUntil(() => Game.User.RankPoint == rankPoint + 5, "her reward is received");
 		});
