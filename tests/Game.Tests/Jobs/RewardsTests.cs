@@ -19,6 +19,7 @@ public class RewardsTests : JobSceneTest
 		// The unread letter's gift: money and two nails.
 		Object.FindObjectsOfType<MailboxItem>().Single(i => Field<UILabel>(i, "titleLabel").text == "Welcome").OnTap();
 		RunUntil(() => Game.User.Money == money + 500, "the gift is received");
+		RunUntilIconsLanded();
 		Assert.Equal(nails + 2, Game.User.Items.AmountOfItem(10));
 		Assert.Equal(1, Sent("Get /api/letters/31/receive"));
 		Shown<MessageDialog>().OnOKButton();
@@ -83,6 +84,7 @@ public class RewardsTests : JobSceneTest
 		// The wheel stops at the prize the server drew (wheel index 2, a plank), whose result the user closes.
 		Shown<RouletteResultView>().OnClick();
 		RunUntil(() => Game.User.Items.AmountOfItem(11) == planks + 1, "the prize is credited");
+		RunUntilIconsLanded();
 		Assert.Equal(1, Sent("Post /api/roulette/play"));
 		Assert.Equal(crystal - 10, Game.User.Crystal);
 		Assert.Equal(30, Game.User.GetRoulettePrice(OprRoulette.ActiveCrystalRoulettes.Single()));
@@ -105,6 +107,7 @@ public class RewardsTests : JobSceneTest
 		// The reels stop at the prize the server drew (prize 2, a sailor dress pattern), whose result the user closes.
 		Shown<SlotMachineResultView>().OnClick();
 		RunUntil(() => Game.User.Items.AmountOfItem(520) == patterns + 1, "the prize is credited");
+		RunUntilIconsLanded();
 		Assert.Equal(1, Sent("Post /api/slot_machine/play"));
 		Assert.Equal(crystal - 5, Game.User.Crystal);
 		Assert.Empty(Exceptions);
@@ -129,6 +132,7 @@ public class RewardsTests : JobSceneTest
 		cutin.OnSkipAllResult();
 		cutin.OnCloseButtonClicked();
 		RunUntil(() => Game.User.Costumes.AmountOfColor(workClothes, workClothes.Colors.First()) == owned + 1, "the costumes are credited");
+		RunUntilIconsLanded();
 		Assert.Equal(1, Sent("Post /api/lucky_bags/draw"));
 		Assert.Equal(crystal - 20, Game.User.Crystal);
 		Assert.Empty(Exceptions);
@@ -200,6 +204,7 @@ public class RewardsTests : JobSceneTest
 		var axes = Game.User.Items.AmountOfItem(20);
 		Shown<CalendarCutinWindow>().OnCloseButtonClicked();
 		RunUntil(() => Game.User.Items.AmountOfItem(20) == axes + 1, "the day's axe is credited");
+		RunUntilIconsLanded();
 		Shown<CalendarWindow>().OnCloseButtonClicked();
 		RunUntil(() => IngameController.Instance.Loaded && Game.User.popularity.visitorCount == 1, "the town is ready", 60);
 		Assert.Equal(1, Sent("Post /api/login_bonus/receive"));

@@ -129,7 +129,7 @@ public class TownTests : SceneTest
 		Assert.Equal(5, Game.User.Items.FindByMstID(2).amount);
 
 		// The feed mill: Arthur, picked first, grinds chicken feed from a corn, dropped on a free place of its bench.
-		Tap<ManufacturerFacility>(9002);
+		var mill = Tap<ManufacturerFacility>(9002);
 		Opened<AvatarSelectWindow>().OnDecideButton();
 		var produce = Opened<ProduceItemChooseView>();
 		var feed = produce.GetComponentsInChildren<ProduceItemContent>().Single();
@@ -137,6 +137,11 @@ public class TownTests : SceneTest
 		feed.SendMessage("OnDragStart");
 		feed.StopDragging(produce.GetComponentsInChildren<ProduceStock>().First(s => s.slot.IsWaiting).gameObject);
 		Assert.Equal(4, Game.User.Items.FindByMstID(2).amount);
+		// Its work is cut short with crystals.
+		RunUntil(() => produce.GetComponentInChildren<RemainingTime>() != null, "the grinding's time left is shown");
+		produce.GetComponentInChildren<RemainingTime>().OnShortenButton();
+		Opened<UseDiamondWindow>().OnOKButtonClicked();
+		RunUntil(() => Sent("Patch /api/slots/900201/chop_time") && mill.GetComponentsInChildren<FacilityProduct>().Any(), "the grinding is cut short");
 
 		// The poultry farm's hungry hens: one is fed.
 		var poultry = Tap<StockFarmFacility>(9003);
@@ -150,6 +155,11 @@ public class TownTests : SceneTest
 		Drag(Opened<SickleDialog>().GetComponentInChildren<CollectContent>(), ripe.gameObject);
 		RunUntil(() => Sent("Delete /api/slots/collect") && SlotRequestQueue.RequestCount == 0, "the wheat is reaped");
 		Assert.Equal(wheat + 2, Game.User.Items.FindByMstID(1).amount);
+
+		// The feed mill tapped: its three chicken feed are collected.
+		mill.OnTap(true);
+		RunUntil(() => Game.User.Items.FindByMstID(5).amount == 4 && SlotRequestQueue.RequestCount == 0, "the chicken feed is collected");
+		RunUntilIconsLanded();
 		Assert.Empty(Exceptions);
 	}
 
@@ -162,6 +172,7 @@ public class TownTests : SceneTest
 		tree.OnTap(true);
 		Drag(Opened<DestructionDialog>().GetComponentInChildren<CollectContent>(), tree.gameObject);
 		RunUntil(() => Sent("Delete /api/obstacles/remove"), "the tree is felled");
+		RunUntilIconsLanded();
 		Assert.Equal(1, Game.User.Items.FindByMstID(20).amount);
 
 		// The weed that has grown: pulled with the other axe.
@@ -206,6 +217,7 @@ public class TownTests : SceneTest
 		mountain.OnTap(true);
 		RunUntil(() => Sent("Patch /api/facilities/8001/explorers/1/collect"), "his find is collected");
 		Assert.Equal(had + 2, Game.User.Items.FindByMstID(130).amount);
+		RunUntilIconsLanded();
 
 		Assert.Empty(Exceptions);
 	}

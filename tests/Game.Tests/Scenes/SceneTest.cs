@@ -84,6 +84,12 @@ public abstract class SceneTest : IDisposable
 		return IngameController.Instance;
 	}
 
+	/// <summary>Runs frames until the icons that fly to the HUD (a reward, goods collected) have landed.</summary>
+	protected static void RunUntilIconsLanded()
+	{
+		RunUntil(() => UnityEngine.Object.FindObjectsOfType<HomingIcon>().Length == 0, "the icons have landed");
+	}
+
 	/// <summary>
 	/// Runs frames until done is true; fails once the seconds have passed both in the game's time and on the clock (the
 	/// server answers in real time; a slow machine runs fewer frames a second).
