@@ -126,6 +126,16 @@ public class ChildrenTests : SceneTest
 		RunUntil(() => IngameController.Instance.Universities.ExistEntryingAvatar(daphne), "Daphne sits the exam");
 		Assert.Contains("Post /api/universities/301/entry?avatar_id=301", Requests);
 		Assert.Equal(money - 500, Game.User.Money);
+
+		// Tapped, the entrant shows her rank and her gift: the bread, given, raises her intelligence.
+		Item<UniversityAvatarItem>("Daphne").OnAvatarSelect();
+		Window<UniversityEntryView>();
+		RunUntil(() => Requests.Contains("Get /api/universities/latest_ranks?entry_ids[]=301"), "her rank is asked");
+		PastTips(() => Find<UniversityGiftItem>() != null, "her gift is listed");
+		Find<UniversityGiftItem>().OnTap();
+		Find<UniversityGift>().OnGift();
+		RunUntil(() => daphne.ability.intelligence == 15, "the gift is given");
+		Assert.Contains("Patch /api/university_entries/301/gift?gift_id=301", Requests);
 		var window = Find<UniversityWindow>();
 		window.Close();
 		RunUntil(() => window == null, "the university's window is closed");

@@ -158,12 +158,12 @@ public class ShopsTests : SceneTest
 			// Nothing picked: the truck and the dust box send nothing.
 			board.OnTruck();
 			board.OnDustBox();
-			// The second order goes to the dust box, after a confirmation; a new one takes its place.
-			var second = orders.Single(o => o.Order.Id == 2);
-			board.OnSelectItem(second);
+			// The third order goes to the dust box, after a confirmation; a new one takes its place.
+			var third = orders.Single(o => o.Order.Id == 3);
+			board.OnSelectItem(third);
 			board.OnDustBox();
 			Shown<ConfirmWindow>().OnOKButtonClicked();
-			RunUntil(() => second.Order.Id == 12, "the order is deleted");
+			RunUntil(() => third.Order.Id == 14, "the order is deleted");
 			// The first order (3 wheat) goes on the truck.
 			board.OnSelectItem(orders.Single(o => o.Order.Id == 1));
 			board.OnTruck();
@@ -173,7 +173,7 @@ public class ShopsTests : SceneTest
 			Tap<OrderBoardFacility>();
 			RunUntil(() => Game.User.Money == money + 60, "the reward is received");
 		});
-		Assert.Equal(new[] { "Delete /api/orders/2", "Patch /api/orders/1/complete", "Patch /api/orders/receive" }, requests);
+		Assert.Equal(new[] { "Delete /api/orders/3", "Patch /api/orders/1/complete", "Patch /api/orders/receive" }, requests);
 		Assert.Equal(wheat - 3, Game.User.Items.FindByMstID(1).amount);
 
 		// The princess wants a shirt (the user has one): her order is taken on after a confirmation, goes on the truck, and
