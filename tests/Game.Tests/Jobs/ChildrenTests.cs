@@ -1,5 +1,4 @@
 using System.Linq;
-using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -194,18 +193,18 @@ public class ChildrenTests : SceneTest
 	[Fact]
 	public void NurseryReportIsReceivedChildrenPlayATutorComesAndPraiseIsRewarded()
 	{
-		// A player of rank 6 (the praise board shows from there) who has met the maid, short of level 5 by more than
-		// the report and the praise give.
+		// A player of rank 13 (the nursery's maid comes from there), short of level 5 by more than the report and the
+		// praise give.
 		using (new ServedUser(u =>
 		{
-			u["user"]["status"]["mstRankId"] = 6;
-			u["user"]["status"]["rankPoint"] = 6000;
+			u["user"]["status"]["mstRankId"] = 13;
+			u["user"]["status"]["rankPoint"] = 512000;
 			u["user"]["status"]["expPoint"] = 40;
-			u["user"]["supplementalTutorials"] = JArray.FromObject(new[] { new { category = "MaidAppeared" } });
 		}))
 		{
-			// The town loads, given as long as ReadyIngame gives it (the load alone passes 20 s on a slow machine); the tip
-			// of the rank reached (the university's) is closed as it comes, and the first polling is answered after it.
+			// The town loads, given as long as ReadyIngame gives it (the load alone passes 20 s on a slow machine); the tips
+			// of the rank reached (the maid's, who walks in, and the university's) are closed as they come, and the first
+			// polling is answered after them.
 			StartScene("Ingame");
 			PastTips(() => IngameController.Instance != null && IngameController.Instance.Loaded && Game.User.popularity.visitorCount == 1, "the town is ready", 60);
 		}
