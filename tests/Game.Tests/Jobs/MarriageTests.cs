@@ -346,7 +346,7 @@ public class MarriageTests : SceneTest
 		olive.OnProposalButton();
 		Open<ProposeApproachWindow>().OnOKButtonClicked();
 		Open<ButlerBringFriendSelectRingWindow>().OnRingButton();
-		Sent("Post /api/avatars/fiance/propose");
+		Assert.Equal("Post /api/avatars/fiance/propose?avatar_id=401&hash_code=f301a", Sent("Post /api/avatars/fiance/propose"));
 		Dismiss("CutinProposeSuccess");
 		Dismiss("CutinMarriage");
 		var edmundModel = Game.User.Avatars.FindByID(401);
