@@ -259,17 +259,17 @@ public class TownTests : SceneTest
 		Assert.Equal(4, Game.User.Facilities.Count(f => f.mstFacilityId == 111));
 
 		// With 5 coins left, another field, dragged out of the shop that is open again and on beside the first (placed at
-		// 30,42, 2 by 2), is refused: crystals are offered instead, and a no buys nothing.
+		// 30,42, 2 by 2), is refused: its 2 crystals are offered instead, and taken.
 		Game.User.Money = 5;
 		DragOut(fieldIcon(Opened<Shop>()));
 		var transfer = Opened<TransferUI>();
 		Object.FindObjectsOfType<FacilityShopMockup>().Single().Position = FarmRoot.Territory.Tiles.UVToWorld(new GridUV(30, 45));
 		transfer.OnMoveEnd();
-		Opened<UseDiamondWindow>().OnCancelButtonClicked();
-		RunUntil(() => !Object.FindObjectsOfType<FacilityShopMockup>().Any(), "the purchase is called off");
+		Opened<UseDiamondWindow>().OnOKButtonClicked();
+		RunUntil(() => Requests.Any(r => r.StartsWith("Post /api/facilities?") && r.Contains("pay_with=crystal")), "the field is bought with crystals");
 		Assert.Equal(5, Game.User.Money);
-		Assert.Equal(4, Game.User.Facilities.Count(f => f.mstFacilityId == 111));
-		Assert.Equal(30, Game.User.Crystal);
+		Assert.Equal(5, Game.User.Facilities.Count(f => f.mstFacilityId == 111));
+		Assert.Equal(28, Game.User.Crystal);
 
 		Assert.Empty(Exceptions);
 	}
