@@ -1,5 +1,4 @@
 using System.Linq;
-using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -126,6 +125,16 @@ public class ChildrenTests : SceneTest
 		RunUntil(() => IngameController.Instance.Universities.ExistEntryingAvatar(daphne), "Daphne sits the exam");
 		Assert.Contains("Post /api/universities/301/entry?avatar_id=301", Requests);
 		Assert.Equal(money - 500, Game.User.Money);
+
+		// Tapped, the entrant shows her rank and her gift: the bread, given, raises her intelligence.
+		Item<UniversityAvatarItem>("Daphne").OnAvatarSelect();
+		Window<UniversityEntryView>();
+		RunUntil(() => Requests.Contains("Get /api/universities/latest_ranks?entry_ids[]=301"), "her rank is asked");
+		PastTips(() => Find<UniversityGiftItem>() != null, "her gift is listed");
+		Find<UniversityGiftItem>().OnTap();
+		Find<UniversityGift>().OnGift();
+		RunUntil(() => daphne.ability.intelligence == 15, "the gift is given");
+		Assert.Contains("Patch /api/university_entries/301/gift?gift_id=301", Requests);
 		var window = Find<UniversityWindow>();
 		window.Close();
 		RunUntil(() => window == null, "the university's window is closed");
@@ -184,18 +193,18 @@ public class ChildrenTests : SceneTest
 	[Fact]
 	public void NurseryReportIsReceivedChildrenPlayATutorComesAndPraiseIsRewarded()
 	{
-		// A player of rank 6 (the praise board shows from there) who has met the maid, short of level 5 by more than
-		// the report and the praise give.
+		// A player of rank 13 (the nursery's maid comes from there), short of level 5 by more than the report and the
+		// praise give.
 		using (new ServedUser(u =>
 		{
-			u["user"]["status"]["mstRankId"] = 6;
-			u["user"]["status"]["rankPoint"] = 6000;
+			u["user"]["status"]["mstRankId"] = 13;
+			u["user"]["status"]["rankPoint"] = 512000;
 			u["user"]["status"]["expPoint"] = 40;
-			u["user"]["supplementalTutorials"] = JArray.FromObject(new[] { new { category = "MaidAppeared" } });
 		}))
 		{
-			// The town loads, given as long as ReadyIngame gives it (the load alone passes 20 s on a slow machine); the tip
-			// of the rank reached (the university's) is closed as it comes, and the first polling is answered after it.
+			// The town loads, given as long as ReadyIngame gives it (the load alone passes 20 s on a slow machine); the tips
+			// of the rank reached (the maid's, who walks in, and the university's) are closed as they come, and the first
+			// polling is answered after them.
 			StartScene("Ingame");
 			PastTips(() => IngameController.Instance != null && IngameController.Instance.Loaded && Game.User.popularity.visitorCount == 1, "the town is ready", 60);
 		}
