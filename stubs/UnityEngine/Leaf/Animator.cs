@@ -1,6 +1,7 @@
 // Stands in for UnityEngine.Animator: keeps the state it is put in and the parameters it is given. Play changes the
 // state at once; a trigger that the controller has a transition for is taken on a later frame, while the animator is
-// enabled on an active object; the events of the clip that the controller's state plays fire as its time passes them.
+// enabled on an active object; the events of the clip that the controller's state plays fire as its time passes them,
+// and once the state has played, the controller's transition on exit time takes it to the next.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -77,10 +78,7 @@ namespace UnityEngine
 		void Advance()
 		{
 			if (isActiveAndEnabled && runtimeAnimatorController != null && m_FullPathHash == 0 && runtimeAnimatorController.m_States.Count > 0) {
-				string first = runtimeAnimatorController.m_States[0].Key;
-				m_FullPathHash = StringToHash(first);
-				m_ShortNameHash = StringToHash(first.Substring(first.LastIndexOf('.') + 1));
-				m_StateTime = 0f;
+				Go(runtimeAnimatorController.m_States[0].Key);
 				m_LastTime = Time.time;
 			}
 			float from = m_StateTime;
@@ -88,8 +86,24 @@ namespace UnityEngine
 			m_LastTime = Time.time;
 			if (isActiveAndEnabled && runtimeAnimatorController != null) {
 				Fire(from, m_StateTime);
+				Exit();
 				Transit();
 			}
+		}
+
+		// A state that has played through goes on to the state that the controller's transition on exit time names.
+		void Exit()
+		{
+			string next;
+			if (m_StateTime >= StateLength && runtimeAnimatorController.m_Exits.TryGetValue(m_FullPathHash, out next))
+				Go(next);
+		}
+
+		void Go(string full)
+		{
+			m_FullPathHash = StringToHash(full);
+			m_ShortNameHash = StringToHash(full.Substring(full.LastIndexOf('.') + 1));
+			m_StateTime = 0f;
 		}
 
 		void Fire(float from, float to)
@@ -111,10 +125,7 @@ namespace UnityEngine
 					if (transition.Key != trigger.Key) continue;
 					ResetTrigger(trigger.Key);
 					string full = transition.Value;
-					if (StringToHash(full) == m_FullPathHash) return;
-					m_FullPathHash = StringToHash(full);
-					m_ShortNameHash = StringToHash(full.Substring(full.LastIndexOf('.') + 1));
-					m_StateTime = 0f;
+					if (StringToHash(full) != m_FullPathHash) Go(full);
 					return;
 				}
 			}

@@ -1,5 +1,6 @@
 // Stands in for UnityEngine.RuntimeAnimatorController: a controller asset whose clips are kept, the states that play
-// them and the transitions that its triggers start (the scene builder gives them, as the controller file held them).
+// them, the transitions that its triggers start and those taken once a state has played (the scene builder gives them,
+// as the controller file held them).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -28,6 +29,16 @@ namespace UnityEngine
 		public void AddTransition(string trigger, string stateName)
 		{
 			m_Transitions.Add(new KeyValuePair<int, string>(Animator.StringToHash(trigger), stateName));
+		}
+
+		// Full path hash of a state to the full path of the state it goes on to once it has played.
+		internal readonly Dictionary<int, string> m_Exits = new Dictionary<int, string>();
+
+		// Not Unity's: the builder's way to give a controller a transition on exit time ("Base Layer.Leave" to
+		// "Base Layer.Wait").
+		public void AddExitTransition(string stateName, string nextStateName)
+		{
+			m_Exits[Animator.StringToHash(stateName)] = nextStateName;
 		}
 	}
 }

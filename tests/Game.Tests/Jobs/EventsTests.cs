@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -175,6 +176,13 @@ public class EventsTests : JobSceneTest
 		RunUntil(() => !train.IsIdling && !train.IsWaitStaring, "the train leaves", 60);
 		Assert.Equal(1, Sent("Patch /api/businesses/1/start"));
 		Assert.True(town.Business.IsDispatching);
+
+		// The server holds the business dispatched (as its start answered); the station's polling finds its end time
+		// passed: the train comes back and the business, completed with no helpers' trophies to collect, is finished.
+		using (new ServedAnswer("api/businesses.GET.json", File.ReadAllText(Path.Combine(GameHarness.ServerData, "api", "businesses", "1", "start.json"))))
+			RunUntil(() => town.Business.state == BusinessModel.State.Finished, "the train is back and the business finished", 120);
+		Assert.True(train.IsIdling);
+		Assert.Equal(1, Sent("Patch /api/businesses/1/complete"));
 		Assert.Empty(Exceptions);
 	}
 
@@ -289,6 +297,23 @@ public class EventsTests : JobSceneTest
 		Single<BalloonRankingBoard>().OnTap(true);
 		var ranking = Opened<BalloonRankingView>();
 		RunUntil(() => ranking.GetComponentsInChildren<BalloonRankingListItem>().Length == 2, "the ranking is listed");
+		Find<BalloonRankingWindow>().Close();
+
+		// Landed, the balloon is loaded with the next cargos, packed and shipped again.
+		RunUntil(() => Find<BalloonRankingWindow>() == null && !Single<Balloon>().IsMoving, "the balloon lands");
+		Single<BalloonPort>().OnTap(true);
+		view = Opened<BalloonView>();
+		RunUntil(() => view.GetComponentsInChildren<CargoItem>().Length == 2, "the next cargos are listed");
+		detail = Find<BalloonViewDetail>();
+		foreach (var cargo in view.GetComponentsInChildren<CargoItem>())
+		{
+			cargo.OnTap();
+			detail.OnPackButton();
+			RunUntil(() => TapCutinsAway() && cargo.Model.IsPacked && !UIManager.Instance.IsLocked, "the cargo is packed");
+		}
+		detail.OnFlightBalloonButton();
+		RunUntil(() => view == null && Single<Balloon>().IsMoving, "the balloon takes off again");
+		Assert.Equal(2, Sent("Patch /api/balloons/1/shipping"));
 		Assert.Empty(Exceptions);
 	}
 }
