@@ -1,5 +1,8 @@
-// Stand-in for UnityEngine.Resources: the assets built into the game, here blank placeholders.
+// Stand-in for UnityEngine.Resources: the assets built into the game, here blank placeholders; a data file that ships with
+// the game (Resources/<path>.<extension> in the player's folder) is a text asset of its bytes.
 using System;
+using System.IO;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -14,6 +17,11 @@ namespace UnityEngine
 
 		public static Object Load(string path, Type systemTypeInstance)
 		{
+			var file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources", path);
+			var shipped = systemTypeInstance == typeof(TextAsset) && Directory.Exists(Path.GetDirectoryName(file))
+				? Directory.GetFiles(Path.GetDirectoryName(file), Path.GetFileName(file) + ".*").FirstOrDefault() : null;
+			if (shipped != null)
+				return new TextAsset(File.ReadAllBytes(shipped)) { name = Path.GetFileName(path) };
 			return s_Cache.Load(path, systemTypeInstance);
 		}
 

@@ -335,16 +335,13 @@ public class ShopsTests : SceneTest
 		RunUntil(() => Game.User.Crystal == crystal + 55 && Object.FindObjectOfType(typeof(CrystalChargeWindow)) == null, "the crystals are credited");
 		Assert.Equal(new[] { "Post /in_app_purchase/dispense.json?platform=google_play&receipt={}&signature=signed" }, requests);
 
-		// The purchase history from the settings: paid and free crystals (the string tables are not in the sources: this
-		// entry stands for the game's own).
-		Localization.dictionary["PurchaseHistoryView.CrystalAmount"] = new[] { "{0} crystals" };
+		// The purchase history from the settings: paid and free crystals, in the localization table's format.
 		town.IngameUIRoot.IngamePanel.Menu.OnSettingButtonClicked();
 		Shown<SettingView>().OnPurchaseHistoryButtonClicked();
 		var history = Shown<PurchaseHistoryView>();
 		var paid = history.transform.Find("purchaseCrystalLabel").GetComponent<UILabel>();
 		var free = history.transform.Find("freeCrystalLabel").GetComponent<UILabel>();
 		RunUntil(() => paid.text != "", "the history is shown");
-		Localization.dictionary.Remove("PurchaseHistoryView.CrystalAmount");
 		Assert.Equal("10 crystals", paid.text);
 		Assert.Equal("20 crystals", free.text);
 		Assert.Empty(Exceptions);

@@ -176,7 +176,7 @@ public class TradeTests : SceneTest
 			// The harbor tapped: the voyage's map, and the storm that the ship meets.
 			ReadyIngame();
 			Object.FindObjectsOfType<TradeShipHarbor>().Single().OnTap(true);
-			Open<TradeVoyageView>();
+			var map = Open<TradeVoyageView>();
 			var storm = Open<TradeVoyageEventView>();
 			var ship = Game.User.TradeShip;
 
@@ -189,6 +189,17 @@ public class TradeTests : SceneTest
 			Open<TradeVoyageEventResultView>().CloseView();
 			Until(() => !window, "the event's window is closed");
 
+			// The ship's diary from its status, read to its end: its second page the quiet days after the storm, with a tip.
+			map.OnMyShipButton();
+			Open<TradeShipStatusView>().OnVoyageDiaryButton();
+			var diary = Open<TradeVoyageDiaryWindow>();
+			Until(() => Object.FindObjectsOfType<TradeVoyageCompleteView>().Any(), "the diary is shown");
+			diary.NextDiaryButton();
+			var tip = Object.FindObjectsOfType<TradeVoyageDiaryView>().Single().transform.Find("diaryTextLabel").GetComponent<UILabel>().text;
+			for (var next = diary.transform.Find("nextDiaryButton").gameObject; next.activeSelf; )
+				diary.NextDiaryButton();
+
+			Assert.Equal("The sea was calm all day.", tip);
 			Assert.True(ship.Voyage.SearchEvent(31).IsUserSelected);
 			Assert.True(ship.Voyage.SearchEvent(31).IsPositiveSelected);
 			Assert.Empty(Exceptions);
