@@ -10,6 +10,6 @@ public enum TradeMessageType
 	Happening,
 	Captain,
 	RepairComplete,
-	RepairShipComplete,
+	RepairShipComplete = RepairComplete,
 	SkipToAllRead,
 }

@@ -376,6 +376,19 @@ public class TradeTests : SceneTest
 			select.OnDecideButton();
 			Assert.Equal("Post /api/trade_ship/repair?add_avatar_ids[]=1", Sent("Post /api/trade_ship/repair"));
 			Until(() => ship.IsRepairing.Value, "the repair is under way");
+
+			// Half an hour on, the repair done: the ship's speed upgraded (to the next grade's level) with the nail it takes.
+			GameTime.BaseTime = GameTime.Now.DateTimeOffset.AddMinutes(31);
+			Sent("Patch /api/trade_ship/repair_complete");
+			Until(() => !ship.IsRepairing.Value, "the repair is done");
+			view.GetComponentInChildren<TradeShipStatusView>().OnEnhanceButton();
+			var menu = Open<TradeShipEnhanceMenuView>();
+			menu.OnClickVelocity();
+			Open<TradeShipEnhanceWindow>().OnEnhance();
+			Open<ConfirmWindow>().OnOKButtonClicked();
+			Assert.Equal("Patch /api/trade_ship/upgrade?category=" + (int)UpgradeCategory.Velocity, Sent("Patch /api/trade_ship/upgrade"));
+			Until(() => ship.VelocityLevel == 2 && !menu, "the ship is upgraded");
+			Assert.Equal(0, Game.User.Items.AmountOfItem(10));
 			Assert.Empty(Exceptions);
 		}
 	}
