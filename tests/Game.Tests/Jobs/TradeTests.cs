@@ -176,7 +176,7 @@ public class TradeTests : SceneTest
 			// The harbor tapped: the voyage's map, and the storm that the ship meets.
 			ReadyIngame();
 			Object.FindObjectsOfType<TradeShipHarbor>().Single().OnTap(true);
-			Open<TradeVoyageView>();
+			var map = Open<TradeVoyageView>();
 			var storm = Open<TradeVoyageEventView>();
 			var ship = Game.User.TradeShip;
 
@@ -189,6 +189,17 @@ public class TradeTests : SceneTest
 			Open<TradeVoyageEventResultView>().CloseView();
 			Until(() => !window, "the event's window is closed");
 
+			// The ship's diary from its status, read to its end: its second page the quiet days after the storm, with a tip.
+			map.OnMyShipButton();
+			Open<TradeShipStatusView>().OnVoyageDiaryButton();
+			var diary = Open<TradeVoyageDiaryWindow>();
+			Until(() => Object.FindObjectsOfType<TradeVoyageCompleteView>().Any(), "the diary is shown");
+			diary.NextDiaryButton();
+			var tip = Object.FindObjectsOfType<TradeVoyageDiaryView>().Single().transform.Find("diaryTextLabel").GetComponent<UILabel>().text;
+			for (var next = diary.transform.Find("nextDiaryButton").gameObject; next.activeSelf; )
+				diary.NextDiaryButton();
+
+			Assert.Equal("The sea was calm all day.", tip);
 			Assert.True(ship.Voyage.SearchEvent(31).IsUserSelected);
 			Assert.True(ship.Voyage.SearchEvent(31).IsPositiveSelected);
 			Assert.Empty(Exceptions);
@@ -365,6 +376,19 @@ public class TradeTests : SceneTest
 			select.OnDecideButton();
 			Assert.Equal("Post /api/trade_ship/repair?add_avatar_ids[]=1", Sent("Post /api/trade_ship/repair"));
 			Until(() => ship.IsRepairing.Value, "the repair is under way");
+
+			// Half an hour on, the repair done: the ship's speed upgraded (to the next grade's level) with the nail it takes.
+			GameTime.BaseTime = GameTime.Now.DateTimeOffset.AddMinutes(31);
+			Sent("Patch /api/trade_ship/repair_complete");
+			Until(() => !ship.IsRepairing.Value, "the repair is done");
+			view.GetComponentInChildren<TradeShipStatusView>().OnEnhanceButton();
+			var menu = Open<TradeShipEnhanceMenuView>();
+			menu.OnClickVelocity();
+			Open<TradeShipEnhanceWindow>().OnEnhance();
+			Open<ConfirmWindow>().OnOKButtonClicked();
+			Assert.Equal("Patch /api/trade_ship/upgrade?category=" + (int)UpgradeCategory.Velocity, Sent("Patch /api/trade_ship/upgrade"));
+			Until(() => ship.VelocityLevel == 2 && !menu, "the ship is upgraded");
+			Assert.Equal(0, Game.User.Items.AmountOfItem(10));
 			Assert.Empty(Exceptions);
 		}
 	}
