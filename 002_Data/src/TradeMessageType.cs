@@ -7,9 +7,9 @@ public enum TradeMessageType
 	EventStart,
 	EventDecide,
 	EventEnd,
-	Happening,
-	Captain,
 	RepairComplete,
+	Happening = EventStart,
+	Captain = EventDecide,
 	RepairShipComplete = RepairComplete,
-	SkipToAllRead,
+	SkipToAllRead = EventEnd,
 }
