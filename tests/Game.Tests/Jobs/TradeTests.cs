@@ -222,7 +222,8 @@ public class TradeTests : SceneTest
 		using (ShipInPort())
 		{
 			// The coin shop: a loaf of bread bought (20, 10 % off at the port's friendship level 1).
-			OpenPort().OnExchangeButton();
+			var menu = OpenPort();
+			menu.OnExchangeButton();
 			var ship = Game.User.TradeShip;
 			var shop = Open<TradeShipCoinShopView>();
 			Until(() => Object.FindObjectsOfType<TradeCityProductElement>().Any(e => e.MstCityProduct.Id == 2), "the shop lists bread");
@@ -244,6 +245,24 @@ public class TradeTests : SceneTest
 			Assert.Equal("Patch /api/trade_ship/product_containers/sell?sell_container_ids[]=41", Sent("Patch /api/trade_ship/product_containers/sell"));
 			Until(() => ship.CurrentMoney == 82 + 10, "the bread is sold");
 			Assert.Empty(ship.ProductContainers);
+
+			// The souvenir shop: two of the decoration (souvenir 1, 2 crystals each) bought from its decorations' tab.
+			var crystals = Game.User.Crystal;
+			var tables = Game.User.StoredFacilities.AmountOfFacility(151);
+			menu.OnSouvenirShop();
+			var souvenirs = Open<TradeShipSouvenirShopView>();
+			souvenirs.GetComponentInChildren<UITabBar>().TabBarElements[1].SendMessage("OnClick");
+			TradeShipSouvenirShopElement table = null;
+			Until(() => (table = Object.FindObjectsOfType<TradeShipSouvenirShopElement>().FirstOrDefault(e => e.gameObject.activeInHierarchy && e.MstCitySouvenir.Id == 1)) != null, "the shop lists the decoration");
+			table.SelectIcon.OnClicked();
+			var panel = table.GetComponentInParent<TradeShipSouvenirShopPanel>();
+			panel.GetComponentInChildren<SetAmountView>().OnTapPlusAmountButton(0);
+			panel.OnPurchase();
+			Open<CommonIconCrystalRequestConfirmWindow>().OnOKButtonClicked();
+			Assert.Equal("Post /api/trade_ship/city/purchase_souvenir?mst_city_souvenir_id=1&amount=2", Sent("Post /api/trade_ship/city/purchase_souvenir"));
+			Open<ButlerMessagePopup>().OnCloseButttonTap();
+			Until(() => Game.User.Crystal == crystals - 4, "the decoration is paid");
+			Assert.Equal(tables + 2, Game.User.StoredFacilities.AmountOfFacility(151));
 			Assert.Empty(Exceptions);
 		}
 	}
