@@ -265,6 +265,48 @@ public class TradeTests : SceneTest
 			Assert.Equal(tables + 2, Game.User.StoredFacilities.AmountOfFacility(151));
 			Assert.Empty(Exceptions);
 		}
+
+		// Later, in the port of Gullwick (city 3), that trades by barter and bakes wheat into bread: a sack of wheat in the hold.
+		using (ShipInPort(ship =>
+		{
+			ship["tradeShipVoyage"]["toMstCityId"] = ship["tradeShipStatus"]["currentMstCityId"] = 3;
+			ship["productContainers"] = Newtonsoft.Json.Linq.JArray.Parse("[{ \"id\": 43, \"tradeShipId\": 1, \"category\": \"Item\", \"productId\": 1, \"productSubId\": null, \"locked\": false }]");
+		}))
+		{
+			// The game started again: the town loaded anew (the first visit's town is the current one until then).
+			var town = IngameController.Instance;
+			StartScene("Ingame");
+			RunUntil(() => IngameController.Instance != town && IngameController.Instance.Loaded && Game.User.popularity.visitorCount == 1, "the town is loaded anew", 60);
+			Object.FindObjectsOfType<TradeShipHarbor>().Single().OnTap(true);
+			Open<TradeVoyageView>().WorldMapView.CityIcons.Single(c => c.MstCity.Id == 3).OnClicked();
+			var menu = Open<TradeVoyageCityMenuView>();
+			var ship = Game.User.TradeShip;
+
+			// The city's enhance: the wheat picked and baked into bread.
+			menu.OnModifyButton();
+			var enhance = Open<CityProductEnhanceView>();
+			enhance.OnMaterialSelectButton();
+			Open<CityProductEnhanceMaterialSelectWindow>().GetComponentInChildren<CityProductEnhanceElementButton>().OnTap();
+			enhance.OnEnhanceButton();
+			Open<CityProductEnhanceConfirmWindow>().OnOKButtonClicked();
+			Assert.Equal("Patch /api/trade_ship/city/enhance?mst_enhance_product_id=1&amount=1", Sent("Patch /api/trade_ship/city/enhance"));
+			Open<CityProductEnhanceResultWindow>().Close();
+			Until(() => ship.ProductContainers.Single().ProductId == 4, "the bread is in the hold");
+
+			// The exchange: the bread given for an egg.
+			menu.OnExchangeButton();
+			var exchange = Open<TradeExchangeView>();
+			TradeCityProductElement egg = null;
+			Until(() => (egg = Object.FindObjectsOfType<TradeCityProductElement>().FirstOrDefault(e => e.MstCityProduct.Id == 3)) != null, "the port offers an egg");
+			egg.SelectIcon.OnClicked();
+			Object.FindObjectsOfType<TradeExhangeContainerElement>().Single().GetComponentInChildren<SelectionMark>().OnClicked();
+			exchange.GetComponentInChildren<TradeExchangeProductAmountView>().OnDecideExchange();
+			Open<TradeExchangeConfirmWindow>().OnOKButtonClicked();
+			Assert.Equal("Patch /api/trade_ship/product_containers/exchange?mst_city_product_id=3&amount=1&exchange_container_ids[]=43&money=0&crystal=0",
+				Sent("Patch /api/trade_ship/product_containers/exchange"));
+			Until(() => ship.ProductContainers.Single().ProductId == 3, "the egg is in the hold");
+			Assert.Empty(Exceptions);
+		}
 	}
 
 	// A cut-in tapped away once it has played (for a second: a tap before that is dropped), and gone.
