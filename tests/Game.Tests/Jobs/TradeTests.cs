@@ -291,7 +291,7 @@ public class TradeTests : SceneTest
 			Open<CityProductEnhanceConfirmWindow>().OnOKButtonClicked();
 			Assert.Equal("Patch /api/trade_ship/city/enhance?mst_enhance_product_id=1&amount=1", Sent("Patch /api/trade_ship/city/enhance"));
 			Open<CityProductEnhanceResultWindow>().Close();
-			Until(() => ship.ProductContainers.Single().ProductId == 4, "the bread is in the hold");
+			Until(() => !enhance && ship.ProductContainers.Single().ProductId == 4, "the bread is in the hold, the enhance closed");
 
 			// The exchange: the bread given for an egg.
 			menu.OnExchangeButton();
