@@ -233,7 +233,8 @@ public class TradeTests : SceneTest
 		using (ShipInPort())
 		{
 			// The coin shop: a loaf of bread bought (20, 10 % off at the port's friendship level 1).
-			OpenPort().OnExchangeButton();
+			var menu = OpenPort();
+			menu.OnExchangeButton();
 			var ship = Game.User.TradeShip;
 			var shop = Open<TradeShipCoinShopView>();
 			Until(() => Object.FindObjectsOfType<TradeCityProductElement>().Any(e => e.MstCityProduct.Id == 2), "the shop lists bread");
@@ -255,6 +256,66 @@ public class TradeTests : SceneTest
 			Assert.Equal("Patch /api/trade_ship/product_containers/sell?sell_container_ids[]=41", Sent("Patch /api/trade_ship/product_containers/sell"));
 			Until(() => ship.CurrentMoney == 82 + 10, "the bread is sold");
 			Assert.Empty(ship.ProductContainers);
+
+			// The souvenir shop: two of the decoration (souvenir 1, 2 crystals each) bought from its decorations' tab.
+			var crystals = Game.User.Crystal;
+			var tables = Game.User.StoredFacilities.AmountOfFacility(151);
+			menu.OnSouvenirShop();
+			var souvenirs = Open<TradeShipSouvenirShopView>();
+			souvenirs.GetComponentInChildren<UITabBar>().TabBarElements[1].SendMessage("OnClick");
+			TradeShipSouvenirShopElement table = null;
+			Until(() => (table = Object.FindObjectsOfType<TradeShipSouvenirShopElement>().FirstOrDefault(e => e.gameObject.activeInHierarchy && e.MstCitySouvenir.Id == 1)) != null, "the shop lists the decoration");
+			table.SelectIcon.OnClicked();
+			var panel = table.GetComponentInParent<TradeShipSouvenirShopPanel>();
+			panel.GetComponentInChildren<SetAmountView>().OnTapPlusAmountButton(0);
+			panel.OnPurchase();
+			Open<CommonIconCrystalRequestConfirmWindow>().OnOKButtonClicked();
+			Assert.Equal("Post /api/trade_ship/city/purchase_souvenir?mst_city_souvenir_id=1&amount=2", Sent("Post /api/trade_ship/city/purchase_souvenir"));
+			Open<ButlerMessagePopup>().OnCloseButttonTap();
+			Until(() => Game.User.Crystal == crystals - 4, "the decoration is paid");
+			Assert.Equal(tables + 2, Game.User.StoredFacilities.AmountOfFacility(151));
+			Assert.Empty(Exceptions);
+		}
+
+		// Later, in the port of Gullwick (city 3), that trades by barter and bakes wheat into bread: a sack of wheat in the hold.
+		using (ShipInPort(ship =>
+		{
+			ship["tradeShipVoyage"]["toMstCityId"] = ship["tradeShipStatus"]["currentMstCityId"] = 3;
+			ship["productContainers"] = Newtonsoft.Json.Linq.JArray.Parse("[{ \"id\": 43, \"tradeShipId\": 1, \"category\": \"Item\", \"productId\": 1, \"productSubId\": null, \"locked\": false }]");
+		}))
+		{
+			// The game started again: the town loaded anew (the first visit's town is the current one until then).
+			var town = IngameController.Instance;
+			StartScene("Ingame");
+			RunUntil(() => IngameController.Instance != town && IngameController.Instance.Loaded && Game.User.popularity.visitorCount == 1, "the town is loaded anew", 60);
+			Object.FindObjectsOfType<TradeShipHarbor>().Single().OnTap(true);
+			Open<TradeVoyageView>().WorldMapView.CityIcons.Single(c => c.MstCity.Id == 3).OnClicked();
+			var menu = Open<TradeVoyageCityMenuView>();
+			var ship = Game.User.TradeShip;
+
+			// The city's enhance: the wheat picked and baked into bread.
+			menu.OnModifyButton();
+			var enhance = Open<CityProductEnhanceView>();
+			enhance.OnMaterialSelectButton();
+			Open<CityProductEnhanceMaterialSelectWindow>().GetComponentInChildren<CityProductEnhanceElementButton>().OnTap();
+			enhance.OnEnhanceButton();
+			Open<CityProductEnhanceConfirmWindow>().OnOKButtonClicked();
+			Assert.Equal("Patch /api/trade_ship/city/enhance?mst_enhance_product_id=1&amount=1", Sent("Patch /api/trade_ship/city/enhance"));
+			Open<CityProductEnhanceResultWindow>().Close();
+			Until(() => !enhance && ship.ProductContainers.Single().ProductId == 4, "the bread is in the hold, the enhance closed");
+
+			// The exchange: the bread given for an egg.
+			menu.OnExchangeButton();
+			var exchange = Open<TradeExchangeView>();
+			TradeCityProductElement egg = null;
+			Until(() => (egg = Object.FindObjectsOfType<TradeCityProductElement>().FirstOrDefault(e => e.MstCityProduct.Id == 3)) != null, "the port offers an egg");
+			egg.SelectIcon.OnClicked();
+			Object.FindObjectsOfType<TradeExhangeContainerElement>().Single().GetComponentInChildren<SelectionMark>().OnClicked();
+			exchange.GetComponentInChildren<TradeExchangeProductAmountView>().OnDecideExchange();
+			Open<TradeExchangeConfirmWindow>().OnOKButtonClicked();
+			Assert.Equal("Patch /api/trade_ship/product_containers/exchange?mst_city_product_id=3&amount=1&exchange_container_ids[]=43&money=0&crystal=0",
+				Sent("Patch /api/trade_ship/product_containers/exchange"));
+			Until(() => ship.ProductContainers.Single().ProductId == 3, "the egg is in the hold");
 			Assert.Empty(Exceptions);
 		}
 	}
