@@ -7,8 +7,8 @@ public enum CityEnhanceGroup
 	Normal,
 	Unique,
 	Pill,
-	Process,
-	Advance,
 	Awabi,
 	Okinawa,
+	Process = Normal,
+	Advance = Unique,
 }

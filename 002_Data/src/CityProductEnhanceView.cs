@@ -116,7 +116,6 @@ public class CityProductEnhanceView : NavigationUI
 	void ApplyLabels()
 	{
 		switch (this.city.MstCity.EnhanceGroup) {
-		case CityEnhanceGroup.Unique:
 		case CityEnhanceGroup.Process: {
 			var category = TradeDecorator.EnhanceCategoryToText(this.city.MstCity.EnhanceCategory);
 			this.titleLabel.text = Localization.Format("TradeShip.CityEnhance.Title", category);
@@ -128,8 +127,8 @@ public class CityProductEnhanceView : NavigationUI
 			this.requireUnitCrystalAmount = Game.Mst.TradeSetting.EnhanceAdvanceCrystalAmount;
 			break;
 		default:
-			// Any group other than Unique, Process or Advance stops initialization here; no unit
-			// crystal amount exists for it.
+			// Any group other than Process or Advance stops initialization here; no unit crystal
+			// amount exists for it.
 			throw new NotSupportedException(this.city.MstCity.EnhanceGroup.ToString());
 		}
 
