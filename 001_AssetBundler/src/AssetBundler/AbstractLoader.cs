@@ -63,7 +63,7 @@ namespace AssetBundler{
 
     protected virtual void InstantiateLoadingView(){
       var gameObject = Instantiate(loadingViewPrefab, Vector3.zero, Quaternion.identity) as GameObject;
-      loading = gameObject.GetComponent<AbstractLoadingView>();
+      Loading = gameObject.GetComponent<AbstractLoadingView>();
       loading.transform.SetParent(transform);
     }
 
