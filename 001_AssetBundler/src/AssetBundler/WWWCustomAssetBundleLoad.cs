@@ -93,7 +93,10 @@ namespace AssetBundler
                         
                     }, (exception) => {
                         CustomCaching.CleanCache(url.LocalPath);
-                        throw exception;
+                        if (isDisposed) return;
+                        UnityEngine.Debug.LogWarningFormat("[caching] failed ReadCacheAsync() {0} : {1}", url, exception.Message);
+                        isCached = false;
+                        this.www = new WWW(url.ToString());
                     });
                 }
                 else
@@ -142,9 +145,9 @@ namespace AssetBundler
         void UpdateForUncached()
         {
             if (downloadOrReadDone) return;
-            // Only WWW completion is checked, so a failed request still counts as done and passes
-            // its bytes on.
+            // A failed request holds no bytes, so Error can report it and nothing is cached.
             if (!www.isDone) return;
+            if (www.error != null) return;
             downloadOrReadDone = true;
             bytes = www.bytes;
             // Download alone never writes the cache, since it sets no version hash.
@@ -183,7 +186,8 @@ namespace AssetBundler
         {
             get
             {
-                return downloadOrReadDone || loaded;
+                // A failed download also ends the wait, so callers see its Error.
+                return downloadOrReadDone || loaded || Error != null;
             }
         }
 
@@ -191,7 +195,7 @@ namespace AssetBundler
         {
             get
             {
-                return downloadOrReadDone;
+                return downloadOrReadDone || Error != null;
             }
         }
 
@@ -264,6 +268,12 @@ namespace AssetBundler
                 return;
             }
 
+
+            if (Error != null)
+            {
+                onErrorLoadFromMemoryAsync(new Exception(Error));
+                return;
+            }
 
             // IsDone also counts loaded, so this call is rejected until bytes are held.
             if (!IsDone)
