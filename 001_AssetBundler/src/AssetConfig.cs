@@ -45,7 +45,7 @@ class AssetConfigHostChinese : AssetConfigHost {
         get {
             switch ( AppConfig.Environment.Current ) {
                 case AppEnvironment.Option.Review: return "https://";
-                case AppEnvironment.Option.Production: return "http://asset.tw-game.example";
+                case AppEnvironment.Option.Production: return "https://asset.tw-game.example";
                 case AppEnvironment.Option.Staging: return "http://stg-asset.tw-game.example";
                 case AppEnvironment.Option.Development: return "https://dev-asset.tw-game.example";
                 case AppEnvironment.Option.Local: return "https://dev-asset.tw-game.example";
