@@ -25,7 +25,7 @@ public class AssetHTTPRequest : HTTPRequest
       progress = this.ObserveEveryValueChanged(n => n.Progress).Subscribe(p => onProgress(p));
     }
 
-    this.onSuccess = res => onSuccess(res.Data);
+    this.onSuccess = res => { if (onSuccess != null) onSuccess(res.Data); };
 
     this.onComplete = res => 
     {
