@@ -560,9 +560,9 @@ public class BaseUI : MonoBehaviour
 		}
 
 		var index = navigation.UIs.IndexOf(this);
-		// Index 0 and 1 never inherit; only the third entry or later takes the previous UI's
+		// Index 0 never inherits; the second entry or later takes the previous UI's
 		// theme.
-		if (index < 2) {
+		if (index < 1) {
 			return;
 		}
 
