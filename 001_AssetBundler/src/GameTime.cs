@@ -443,7 +443,9 @@ public struct GameTime : IComparable, IComparable<GameTime>, IEquatable<GameTime
     /// <returns></returns>
     public GameTime ToLocalTime()
     {
-        return new GameTime( this.DateTimeOffset.ToLocalTime() );
+        var result = this;
+        result.DateTimeOffset = this.DateTimeOffset.ToLocalTime();
+        return result;
     }
 
     public long ToFileTime( TimeSpan timeSpan )
@@ -457,7 +459,9 @@ public struct GameTime : IComparable, IComparable<GameTime>, IEquatable<GameTime
     /// </summary>
     public GameTime ToOffset( TimeSpan timeSpan )
     {
-        return new GameTime( this.DateTimeOffset.ToOffset( timeSpan ) );
+        var result = this;
+        result.DateTimeOffset = this.DateTimeOffset.ToOffset( timeSpan );
+        return result;
     }
 
     public string ToString( string format )
@@ -472,7 +476,9 @@ public struct GameTime : IComparable, IComparable<GameTime>, IEquatable<GameTime
     /// <returns></returns>
     public GameTime ToUniversalTime()
     {
-        return new GameTime( this.DateTimeOffset.ToUniversalTime() );
+        var result = this;
+        result.DateTimeOffset = this.DateTimeOffset.ToUniversalTime();
+        return result;
     }
 
     #endregion Methods
