@@ -24,12 +24,17 @@ namespace LocalDataBase {
 
 				count++;
 				action.Invoke ();
-				// Skipped on exception; the catch resets the depth to zero.
+				// Skipped on exception; the catch restores the depth.
 				count--;
 
 				if(count == 0)
 					DataService.Commit();
 			} catch (Exception e) {
+				if (count > 1) {
+					// Nested call: leave rollback and reporting to the outermost call.
+					count--;
+					throw;
+				}
 				try {
 					count = 0;
 					DataService.Rollback();
@@ -39,7 +44,7 @@ namespace LocalDataBase {
 					Debug.LogError (el.Message + "\n" + e.Message);
 				}
 
-				// Exceptions are not rethrown; without onError they are only logged.
+				// The outermost call does not rethrow; without onError exceptions are only logged.
 				if (onError == null)
 					Debug.LogError (e.Message);
 				else
