@@ -187,6 +187,10 @@ public class NavigationController
             if (uis[i] == destoryUI) break;
             removeUIs.Add(uis[i]);
         }
+        if (removeUIs.Count == 0)
+        {
+            return;
+        }
         // The top is left for PopUI so it closes with its own animation; the rest are destroyed at
         // once.
         removeUIs.Remove(TopUI);
