@@ -272,7 +272,10 @@ public class ServerApi {
         authPendingRequestQueue.ForEach(req => req.RetryWithNewAccessToken(accessToken, null));
         authPendingRequestQueue.Clear();
       },
-      res => OnErrorGlobal((HTTPErrorResponse)res),
+      res => {
+        isAuthenticating = false;
+        OnErrorGlobal((HTTPErrorResponse)res);
+      },
       null
     );
     request.Send();
