@@ -79,10 +79,10 @@ public class SpreadsheetWorkbook : MonoBehaviour {
     /// </summary>
     SpreadsheetCell GetCell(SpreadsheetSheet s, int row, int cell)
     {
-        // A row is found only when FirstRowNum <= row < LastRowNum. Rows starts at FirstRowNum, so
+        // A row is found only when FirstRowNum <= row <= LastRowNum. Rows starts at FirstRowNum, so
         // with FirstRowNum 2, row 5 reads Rows[3]. Anything outside the range gives null, and each
         // getter turns null into its default value.
-        if (s.FirstRowNum <= row && row < s.LastRowNum)
+        if (s.FirstRowNum <= row && row <= s.LastRowNum)
         {
             SpreadsheetRow r = s.Rows[row - s.FirstRowNum];
             // Cells are offset the same way by FirstCellNum. Because empty cells are cut off, each
