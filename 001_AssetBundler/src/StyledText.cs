@@ -10,6 +10,7 @@ public class StyledText : MonoBehaviour
 {
 	public Action onApply;
 
+	[SerializeField]
 	List<TextMesh> textMeshes = new List<TextMesh>();
 
 	public List<TextMesh> textMeshList
