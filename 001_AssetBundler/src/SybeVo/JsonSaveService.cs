@@ -33,6 +33,7 @@ namespace SybeVo
         public static void WriteFile<T>(string directoryPath, string fileName, T data) where T : class
         {
             var path = directoryPath + fileName;
+            var writeStarted = false;
             try
             {
                 if (!Directory.Exists(directoryPath))
@@ -43,11 +44,12 @@ namespace SybeVo
                 string bData = Newtonsoft.Json.JsonConvert.SerializeObject(data);
                 string bDataEncrypt = AESEncryption.Encrypt(bData);
 
+                writeStarted = true;
                 File.WriteAllText(path, bDataEncrypt);
             }
             catch
             {
-                if (File.Exists(path))
+                if (writeStarted && File.Exists(path))
                 {
                     File.Delete(path);
                 }
