@@ -61,6 +61,9 @@ public class WebViewHandler : WebViewObject {
 				yield return www;
 				result = www.bytes;
 			} else {
+				if (!File.Exists(src)) {
+					continue;
+				}
 				result = File.ReadAllBytes(src);
 			}
 			File.WriteAllBytes(dst, result);
