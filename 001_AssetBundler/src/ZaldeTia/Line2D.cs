@@ -21,8 +21,7 @@ namespace ZaldeTia
 			// Vector2.Angle gives 0 to 180 degrees, so directions below the x axis get the same
 			// angle as their mirror above it.
 			this.angle = (direction.magnitude < Geometry.epsilon) ? 0 : Vector2.Angle(Vector2.right, direction);
-			// Direction is kept unnormalized; GetNearestPoint is only correct when it has unit
-			// length.
+			// Direction is kept unnormalized; GetNearestPoint normalizes it before projecting.
 			this.Direction = direction;
 		}
 		
@@ -34,8 +33,9 @@ namespace ZaldeTia
 			Vector2 toPointVec = point - this.Origin;
 			// Signed distance along the line; it may be negative, since the line extends both
 			// ways.
-			float projectionLength = Vector2.Dot(toPointVec, this.Direction);
-			return this.Origin + projectionLength * this.Direction;
+			Vector2 unitDirection = this.Direction.normalized;
+			float projectionLength = Vector2.Dot(toPointVec, unitDirection);
+			return this.Origin + projectionLength * unitDirection;
 		}
 	}
 }

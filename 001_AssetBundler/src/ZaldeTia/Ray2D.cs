@@ -31,10 +31,10 @@ namespace ZaldeTia
 				return this.Origin;
 			}
 			Vector2 toPointVec = point - this.Origin;
-			// Correct only for a unit Direction, since the direction constructor does not
-			// normalize.
-			float projectionLength = Vector2.Dot(toPointVec, this.Direction);
-			return this.Origin + projectionLength * this.Direction;
+			// The direction constructor does not normalize, so Direction is normalized here.
+			Vector2 unitDirection = this.Direction.normalized;
+			float projectionLength = Vector2.Dot(toPointVec, unitDirection);
+			return this.Origin + projectionLength * unitDirection;
 		}
 	}
 }
