@@ -3,8 +3,7 @@ using UnityEngine;
 namespace ZaldeTia
 {
 	/// <summary>
-	/// An infinite line through Origin. Angle from a direction vector is unsigned degrees, but from
-	/// the float constructor it is radians.
+	/// An infinite line through Origin. Angle is in signed radians from either constructor.
 	/// </summary>
 	public struct Line2D : LineBase<Vector2>
 	{
@@ -18,9 +17,7 @@ namespace ZaldeTia
 		
 		public Line2D(Vector2 origin, Vector2 direction) : this() {
 			this.origin = origin;
-			// Vector2.Angle gives 0 to 180 degrees, so directions below the x axis get the same
-			// angle as their mirror above it.
-			this.angle = (direction.magnitude < Geometry.epsilon) ? 0 : Vector2.Angle(Vector2.right, direction);
+			this.angle = (direction.magnitude < Geometry.epsilon) ? 0 : Mathf.Atan2(direction.y, direction.x);
 			// Direction is kept unnormalized; GetNearestPoint normalizes it before projecting.
 			this.Direction = direction;
 		}

@@ -17,7 +17,7 @@ namespace ZaldeTia
 		
 		public Ray2D(Vector2 origin, Vector2 direction) : this() {
 			this.origin = origin;
-			this.angle = (direction.magnitude < Geometry.epsilon) ? 0 : Vector2.Angle(Vector2.right, direction);
+			this.angle = (direction.magnitude < Geometry.epsilon) ? 0 : Mathf.Atan2(direction.y, direction.x);
 			this.Direction = direction;
 		}
 		
