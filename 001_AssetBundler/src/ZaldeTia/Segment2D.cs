@@ -22,8 +22,8 @@ namespace ZaldeTia
 		public Segment2D(Vector2 start, Vector2 end) : this() {
 			Vector2 toEnd = end - start;
 			this.origin = start;
-			// Angle is in degrees here but in radians in the angle constructor.
-			this.angle = (toEnd.magnitude < Geometry.epsilon) ? 0 : Vector2.Angle(Vector2.right, toEnd);
+			// Angle is in signed radians here, as in the angle constructor.
+			this.angle = (toEnd.magnitude < Geometry.epsilon) ? 0 : Mathf.Atan2(toEnd.y, toEnd.x);
 			this.length = toEnd.magnitude;
 			this.Direction = toEnd.normalized;
 			this.End = end;
