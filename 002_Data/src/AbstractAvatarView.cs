@@ -98,6 +98,9 @@ public abstract class AbstractAvatarView : MonoBehaviour
         Control = GenerateNGUIControl( this.Avatar, atlasOption );
         SetAnimation(currentAnimRequest);
 
+        if ( control == null )
+            return;
+
         // If the atlas is still packing, OnReady runs from its callback; otherwise it runs now.
         if ( !control.Atlas.IsReady )
         {
@@ -111,8 +114,8 @@ public abstract class AbstractAvatarView : MonoBehaviour
     }
 
     /// <summary>
-    /// Returns null for a parade character while ParadeAvatars is null, and Load then fails when it
-    /// reads control.Atlas.
+    /// Returns null for a parade character while ParadeAvatars is null, and Load then leaves the
+    /// view without a control.
     /// </summary>
     private NGUIAvatarBase GenerateNGUIControl( AvatarModel avatar, AtlasOption atlasOption )
     {
