@@ -144,13 +144,14 @@ public class AdoptedChildSelectView : BaseUI
     /// </summary>
     private void OnForceAdoptedChildOK(NpcAvatarModel npcAvatar, AdoptedChildItem selectItem, System.Action<int, Vector3> applyMethod)
     {
+        var payCounter = this.counter;
         Game.User.AdoptAvatar(npcAvatar, true)
             .Done(avatar =>
             {
                 IngameController.Instance.Achieve(Model.MstAchievement.Categories.AdoptAvatar);
-                // The counter must still be set here; it is cleared only when the timer completes
-                // or the view closes.
-                applyMethod.Invoke(counter.CalculateAmountOfCrystal(), Vector3.zero);
+                // The counter taken when the request started is used here, since the field is
+                // cleared when the timer completes or the view closes.
+                applyMethod.Invoke(payCounter.CalculateAmountOfCrystal(), Vector3.zero);
                 AdoptedSelectButtonOff();
                 AvatarManager.Instance.RegisterNewAvatar(avatar);
 
