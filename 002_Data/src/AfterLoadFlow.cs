@@ -353,7 +353,7 @@ public class AfterLoadFlow : MonoBehaviour
 
 	/// <summary>
 	/// Waits until the sequence queue reports empty. ObserveEveryValueChanged emits the current
-	/// value first, so this waits for the first value it emits.
+	/// value first, so this waits for the first true value it emits.
 	/// </summary>
 	Promise<Unit> WaitForEventToEnd()
 	{
@@ -361,6 +361,7 @@ public class AfterLoadFlow : MonoBehaviour
 
 		return SingletonBehaviour<SequenceManager>.Instance.
 			ObserveEveryValueChanged(m => m.Empty).
+			Where(empty => empty).
 			PromiseOnNext().
 			AsUnit().
 			AddTo(this);
