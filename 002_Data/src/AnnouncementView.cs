@@ -129,10 +129,13 @@ public class AnnouncementView : BaseUI
 		if (announcements.Count > 0) {
 			// ランダムに情報を表示するため、情報の並びをランダムにする
 			var randAnnouncements = SortRandomAnnouncement (announcements);
-			// The filter runs after shuffling, so an Event view can end up with no items while the
-			// "nothing" label stays hidden.
+			// The filter runs after shuffling, so an Event view can end up with no items, in which
+			// case the "nothing" label is shown.
 			if (this.filter == DisplayFilter.Event) {
 				randAnnouncements = randAnnouncements.FindAll (m => m.eventFlg);
+			}
+			if (randAnnouncements.Count == 0) {
+				nothingLabel.gameObject.SetActive (true);
 			}
 			BuildItems (randAnnouncements);
 		} else {
