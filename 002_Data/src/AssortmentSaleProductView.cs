@@ -34,7 +34,9 @@ public class AssortmentSaleProductView : ProductListView {
 		InAppPurchase.ProductList(list => {
 			if(AlreadyDestroyed()) return;
 			products = list;
-		}, null);
+		}, delegate {
+			products = new List<InAppProduct>();
+		});
 
 		// Polls each frame until the product list callback fires; if it never fires, or the view
 		// is destroyed first, this loop never ends.

@@ -49,6 +49,8 @@ public class TimeSaleProductListView : ProductListView
 			{
 				products = list;
 			}
+		}, delegate {
+			products = new List<InAppProduct>();
 		});
 
 		// Waits until the store list arrives; if the view was destroyed first, products stays null
