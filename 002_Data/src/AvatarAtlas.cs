@@ -270,6 +270,10 @@ public class AvatarAtlas
 
 		for (int i = 0; i < l; i++)
 		{
+            if (onPacked.Count <= 0)
+            {
+                break;
+            }
             var callback = onPacked[0];
 			onPacked.Remove (callback);
             if (callback != null)
