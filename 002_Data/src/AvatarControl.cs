@@ -4686,7 +4686,7 @@ public class AvatarControl : FieldAvatarBase {
             Vector2 dir = toTarget.normalized;
             return AvatarManager.Avatars.Controllers.Exists((other) => {
                 Vector2 diff = other.Position - this.avatar.Position;
-                return diff.magnitude < distInterval && Vector2.Angle(dir, diff) < angleMoveDir;
+                return other != this.avatar && diff.magnitude < distInterval && Vector2.Angle(dir, diff) < angleMoveDir;
             });
         }
 
