@@ -386,7 +386,7 @@ public class AvatarDescriptionWidget : MonoBehaviour
         {
             // 持ち主ボタンを出して良い場面は自分以外のユーザの場合
             // ハウスの持ち主とアバターの持ち主が異なる場合
-            isButton = avatar.familyId != Game.User.Id || avatar.familyId == null;
+            isButton = avatar.familyId != null && avatar.familyId != Game.User.Id;
         }
         else if (isNeigbor)
         {
