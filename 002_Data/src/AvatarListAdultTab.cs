@@ -24,6 +24,8 @@ public class AvatarListAdultTab : AvatarListTab
 
     private Action onBonusExpandFinish;
 
+    private IDisposable remainTimeTimer;
+
     public void Initialize(Action onSelect, Action onBonusExpandFinish)
     {
         this.Initialize(onSelect);
@@ -73,7 +75,11 @@ public class AvatarListAdultTab : AvatarListTab
             // Refreshes every second until targetAt. Then TakeWhile completes the stream and
             // OnBonusExpandFinish runs. AddTo ends the subscription when this component is
             // destroyed.
-            Observable.Interval(TimeSpan.FromSeconds(1))
+            if (this.remainTimeTimer != null)
+            {
+                this.remainTimeTimer.Dispose();
+            }
+            this.remainTimeTimer = Observable.Interval(TimeSpan.FromSeconds(1))
                 .TakeWhile(_ => GameTime.Now < targetAt)
                 .Subscribe(_ => remainTimeLabel.text = RemainTimeText(targetAt), OnBonusExpandFinish).AddTo(this);
         }
