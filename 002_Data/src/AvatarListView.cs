@@ -296,7 +296,11 @@ public class AvatarListView : BaseUI {
                     }
                     // The slot may have held an adult item before recycling, so that item is
                     // hidden under the button.
-                    transforms[i].GetComponentInChildren<AvatarListItem>().gameObject.SetActive(false);
+                    AvatarListItem slotItem = transforms[i].GetComponentInChildren<AvatarListItem>();
+                    if (slotItem != null)
+                    {
+                        slotItem.gameObject.SetActive(false);
+                    }
                     this.adoptedbuttonObject.SetActive(true);
                 }
                 else
