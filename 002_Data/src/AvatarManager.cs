@@ -561,8 +561,9 @@ public class AvatarManager : SingletonBehaviour<AvatarManager>
 
         model.DestroyRecord();
 
-        // Only the workers group is updated here; unworkers and unborns keep their entries.
+        // The workers and unworkers groups are updated here; unborns keep their entries.
         workCollection.Remove(model);
+        unworkCollection.Remove(model);
 
         //DBから削除
         Game.User.Avatars.Remove(model);
