@@ -1285,9 +1285,10 @@ public class AvatarModel
 		{
 			foreach (Protocol v in Enum.GetValues(typeof(Protocol)))
 			{
-				Model.MstAvatarTrait newTrait = Model.MstAvatarTrait.FindByID(parent.trait[(int)v]);
+				// Colour slots hold colour ids, so only trait slots are looked up as traits.
+				Model.MstAvatarTrait newTrait = v < Protocol.FaceColor ? Model.MstAvatarTrait.FindByID(parent.trait[(int)v]) : null;
 
-				if (!IsDifferentPart(beforeAvatarModel, newTrait))
+				if (v < Protocol.FaceColor && !IsDifferentPart(beforeAvatarModel, newTrait))
 				{
 					continue;
 				}
