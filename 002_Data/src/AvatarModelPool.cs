@@ -117,11 +117,18 @@ public class AvatarModelPool
         {
             foreach (AvatarModel avatar in list)
             {
-                // Add throws if the id is already cached, and an id the server does not return
-                // leaves its deferred unresolved.
-                avatars.Add(avatar.id.Value, avatar);
+                // A re-fetched id overwrites its cached entry; an id the server does not return
+                // is rejected below.
+                avatars[avatar.id.Value] = avatar;
                 requests[avatar.id.Value].Resolve(avatar);
+                requests.Remove(avatar.id.Value);
             }
+            foreach (Deferred<AvatarModel> deferred in requests.Values)
+                deferred.Reject(new System.Exception("Avatar was not returned."));
+        }).Fail(e =>
+        {
+            foreach (Deferred<AvatarModel> deferred in requests.Values)
+                deferred.Reject(e);
         }).AddTo(disposable);
     }
 
