@@ -230,10 +230,13 @@ public class BalloonCargoModel : BaseModel
             msg =>
             {
                 var conflict = ParseConflict(msg);
-                // A help conflict means someone else already packed this cargo, so it is marked
-                // packed under their name.
-                packed = true;
-                packedUserName = conflict.nickname;
+                // A non-common help conflict means someone else already packed this cargo, so it
+                // is marked packed under their name.
+                if (!conflict.IsCommon)
+                {
+                    packed = true;
+                    packedUserName = conflict.nickname;
+                }
                 onConflict(conflict);
             }
         );
