@@ -95,15 +95,18 @@ public class BalloonHelpView : BaseUI
 		LoadingIcon.InstantiateTo (loadingIconPos, false, LoadingIcon.Type.Default);
 
 		// 荷物のリストの取得
-		BalloonHelpModel.Index (currentHelpType, helpList => {
+		var requestType = currentHelpType;
+		BalloonHelpModel.Index (requestType, helpList => {
 			Util.DeleteAllChildren (loadingIconPos.transform);
 
 			// An empty first fetch falls through to a shuffle so the list gets filled.
 			if (helpList.Count <= 0) {
 				// リストが取れなかったらシャッフルする。
-				OnShuffle ();
+				if (requestType == currentHelpType) {
+					OnShuffle ();
+				}
 			} else {
-				SetupHelpModelList (helpList);
+				StoreHelpModelList (requestType, helpList);
 			}
 		});
 	}
@@ -120,10 +123,11 @@ public class BalloonHelpView : BaseUI
 
 		// shuffleのクールタイム中に画面のロックを行う
 		SingletonBehaviour<UIManager>.Instance.Lock (UIManager.LockType.Transparent);
-		BalloonHelpModel.Shuffle (currentHelpType, helpList => {
+		var requestType = currentHelpType;
+		BalloonHelpModel.Shuffle (requestType, helpList => {
 			SingletonBehaviour<UIManager>.Instance.Unlock ();
 			// 一旦削除する、かつ読み込んだリストを更新
-			SetupHelpModelList (helpList);
+			StoreHelpModelList (requestType, helpList);
 		}, message => {
 			// エラー内容を表示
 			SingletonBehaviour<UIManager>.Instance.Unlock ();
@@ -152,10 +156,19 @@ public class BalloonHelpView : BaseUI
 	{
 		Util.DeleteAllChildren (loadingIconPos.transform);
 
-		// Stored under the type current when the reply lands, so switching tabs mid-request files
-		// it under the new tab.
+		// Stored under the current type; callers pass only replies for the current type.
 		helpModelList [currentHelpType] = helpList;
 		UpdateView ();
+	}
+
+	void StoreHelpModelList (BalloonCargoModel.HelpType helpType, List<BalloonHelpModel> helpList)
+	{
+		// A reply for a tab that is no longer shown is cached without redrawing.
+		if (helpType != currentHelpType) {
+			helpModelList [helpType] = helpList;
+			return;
+		}
+		SetupHelpModelList (helpList);
 	}
 
 	/// <summary>
