@@ -190,7 +190,10 @@ public class BalloonViewDetail : MonoBehaviour
 		{
 			this.helperLabel.enabled = false;
 			this.sellbutton.gameObject.SetActive(true);
-			this.sellbutton.isEnabled = true;
+			this.sellbutton.isEnabled = !cargoModel.IsPacked
+				&& cargoModel.helpType != BalloonCargoModel.HelpType.NoHelp
+				&& (cargoModel.helpType == BalloonCargoModel.HelpType.GlobalHelp || player.IsFriend)
+				&& cargoModel.RequiredLevel <= Game.User.Level;
 			this.selectingDetail.SetActive(true);
 			this.neighborHelpLabel.enabled = true;
 			SetItemIcon(cargoModel);
