@@ -75,6 +75,8 @@ public class BgmManager : SingletonBehaviour<BgmManager>
 
 		LoadBgmAsset(path, (PlayInfo info) =>
 		{
+			if (currentPath != path)
+				return;
 			request = info;
 			request.Fade = fade;
 			PlayRequest();
@@ -95,7 +97,7 @@ public class BgmManager : SingletonBehaviour<BgmManager>
 
 	public void PlayPreloadedBgm(bool fade = true)
 	{
-		StartCoroutine(PlayPreloadedBgmRoutine(fade));
+		StartCoroutine("PlayPreloadedBgmRoutine", fade);
 	}
 
 	/// <summary>
@@ -161,7 +163,7 @@ public class BgmManager : SingletonBehaviour<BgmManager>
 	private void PlayRequest()
 	{
 		request.isUsing = true;
-		StartCoroutine(PlayRequestRoutine());
+		StartCoroutine("PlayRequestRoutine");
 	}
 
 	/// <summary>
@@ -185,7 +187,8 @@ public class BgmManager : SingletonBehaviour<BgmManager>
 
 	public void Stop()
 	{
-		StartCoroutine(StopRoutine());
+		StopFadeCoroutines();
+		StartCoroutine("StopRoutine");
 		// Cleared at once, not after the fade, so a Play of the old path right after Stop is not
 		// ignored.
 		currentPath = String.Empty;
@@ -201,16 +204,22 @@ public class BgmManager : SingletonBehaviour<BgmManager>
 		mAudio.volume = SoundVolume;
 	}
 
+	/// <summary>
+	/// Only the fades of Suspend and Resume are stopped; a switch or stop under way finishes, since
+	/// Resume could not start it again.
+	/// </summary>
 	public void Suspend(float fadeTime = 0.5f)
 	{
-		StopFadeCoroutines();
-		StartCoroutine(FadeOut(fadeTime));
+		StopCoroutine("FadeIn");
+		StopCoroutine("FadeOut");
+		StartCoroutine("FadeOut", fadeTime);
 	}
 
 	public void Resume(float fadeTime = 0.5f)
 	{
-		StopFadeCoroutines();
-		StartCoroutine(FadeIn(fadeTime));
+		StopCoroutine("FadeIn");
+		StopCoroutine("FadeOut");
+		StartCoroutine("FadeIn", fadeTime);
 	}
 
 	/// <summary>
@@ -316,8 +325,7 @@ public class BgmManager : SingletonBehaviour<BgmManager>
 
     private void StopFadeCoroutines()
 	{
-		// These stop by name only, so coroutines started with StartCoroutine(IEnumerator) as in
-		// this class are not matched by them.
+		// These stop by name only, so they match the coroutines this class starts by name.
 		StopCoroutine("FadeIn");
 		StopCoroutine("FadeOut");
 		StopCoroutine("StopRoutine");
