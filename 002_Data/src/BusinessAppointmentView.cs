@@ -113,11 +113,10 @@ public class BusinessAppointmentView : BaseUI
       bool isSelectSameAvatarAndAssigned = false;
       // 担当者
       if(requestModel.userId == business.userId){
-      // This line is reached only when the list is non-empty, because an assigned request avatar
-      // is always kept in the list.
-      isSelectSameAvatarAndAssigned = (selectingItem.avatar.id == requestModel.Avatar.id);
+      // With an empty list nothing is selected, so nothing counts as the same assigned avatar.
+      isSelectSameAvatarAndAssigned = selectingItem != null && (selectingItem.avatar.id == requestModel.Avatar.id);
       }else{// ヘルパー
-        isSelectSameAvatarAndAssigned = business.myHelpers.Exists(helper=>helper.friendBusinessRequestId == requestModel.id && helper.Avatar.id == selectingItem.avatar.id);
+        isSelectSameAvatarAndAssigned = selectingItem != null && business.myHelpers.Exists(helper=>helper.friendBusinessRequestId == requestModel.id && helper.Avatar.id == selectingItem.avatar.id);
       }
       // Show the cancel button and hide the appointment button if they are the same.
       cancelButton.gameObject.SetActive(isSelectSameAvatarAndAssigned);
@@ -273,7 +272,7 @@ public class BusinessAppointmentView : BaseUI
       return;
     }
     // 選択状態を更新する
-    scrollView.Objects.ForEach(g => {g.GetComponentInChildren<BusinessAppointmentListItem>().SetActiveCursor(false);});
+    scrollView.Objects.ForEach(g => {var li = g.GetComponentInChildren<BusinessAppointmentListItem>(true); if (li != null) { li.SetActiveCursor(false); }});
     avatarItems.ForEach(a=>{a.isSelecting=false;});
     item.SetActiveCursor(true);
     // The selection is looked up by avatar id. If no item matches, the next line throws.
