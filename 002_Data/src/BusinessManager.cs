@@ -28,7 +28,7 @@ public class BusinessManager : MonoBehaviour {
 			{
 				return false;
 			}
-			if (!EvtBusiness.Current.IsDisplay)
+			if (EvtBusiness.Current == null || !EvtBusiness.Current.IsDisplay)
 			{
 				return false;
 			}
