@@ -55,10 +55,10 @@ public class BusinessModel : BaseModel {
 
     public GameTime LastRequestEndAt {
         get {
-            // This throws if businessRequests is empty. The scan starts from the first own
-            // request's end time, or the default time if it has none. It then keeps the latest end
+            // The scan starts from the first own request's end time, or the default time if
+            // there is no own request or it has none. It then keeps the latest end
             // time among own and friend requests.
-            var result = businessRequests[0].endAt.GetValueOrDefault();
+            var result = businessRequests.Count > 0 ? businessRequests[0].endAt.GetValueOrDefault() : default(GameTime);
             foreach (var model in UniteRequests) {
                 if (model.endAt == null) continue;
                 if (model.endAt != null && result < model.endAt) {
