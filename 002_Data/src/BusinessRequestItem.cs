@@ -180,10 +180,10 @@ public class BusinessRequestItem : MonoBehaviour
             frameSprite.gameObject.SetActive(requestModel.IsEnable);
         }
 
-        // These visibility settings run after the IsDispatching ones and overwrite stateBaseObj,
+        // These visibility settings run after the IsDispatching ones and narrow stateBaseObj,
         // so a disabled request hides its state even while dispatching.
         businessLabel.gameObject.SetActive(requestModel.IsEnable);
-        stateBaseObj.SetActive(requestModel.IsEnable);
+        stateBaseObj.SetActive(requestModel.IsEnable && requestModel.IsDispatching);
         starBaseObj.SetActive(requestModel.IsEnable);
         starBgBaseObj.SetActive(requestModel.IsEnable);
 
