@@ -135,9 +135,8 @@ public class BusinessRewardPointView : BaseUI
 				var item = pointRewards[listIndex];
 				var listItem = listItems[0];
 
-				// Unlike InitializeListItem this reads point.Value directly, so a reward with a
-				// null point throws here.
-				bool isComplete = businessPoint >= item.point.Value;
+				// As in InitializeListItem, a tier with no point threshold never counts as reached.
+				bool isComplete = item.point != null && businessPoint >= (int)item.point;
 				bool isReceive = receivedItemIndexList.IndexOf(item.id) != -1;
 
 				listItem.gameObject.name = $"item{listIndex:000}";
