@@ -166,7 +166,7 @@ public class BusinessRewardRankingListItem : MonoBehaviour
 			if (reward.category == rankingType)
 			{
 				// ランク外の報酬
-				if (isAfter)
+				if (isAfter && reward.rankingUpper == null && reward.rankingLower == null)
 				{
 					childItemList.Add(InstantiateChildItem(reward, countIndex));
 					countIndex++;
