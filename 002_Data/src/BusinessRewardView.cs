@@ -247,8 +247,8 @@ public class BusinessRewardView : BaseUI
 
     /// <summary>
     /// Input stays locked until the new child view reports that it has appeared. Data is fetched
-    /// after the view opens, and onLoad is skipped if either this UI or the child was destroyed
-    /// before the reply arrived.
+    /// after the view opens, and onLoad is skipped if this UI or the child was destroyed, or another
+    /// tab replaced the child, before the reply arrived.
     /// </summary>
     private void OpenView(string generatingViewName, bool isChange, System.Action<BusinessRewardModel.CurrentState> onLoad)
     {
@@ -266,7 +266,7 @@ public class BusinessRewardView : BaseUI
 
         BusinessRewardModel.Index().Done(cs =>
         {
-            if (!AlreadyDestroyed() && !currentView.AlreadyDestroyed())
+            if (!AlreadyDestroyed() && currentView == childView && !childView.AlreadyDestroyed())
             {
                 onLoad(cs);
             }
