@@ -122,11 +122,11 @@ public class BusinessView : BaseUI
 		BusinessManager.Instance.LoadBusiness()
 			.Done(_ => {
 				var business = IngameController.Instance.Business;
-				// business.RemainStartCount is read before the null test below, so a null business
-				// throws here rather than reaching CreateBusiness.
+				// A null business skips the remaining count test below and goes on to
+				// CreateBusiness.
 				if (SceneContext.IsHome 
 					&& EvtBusiness.Current.IsActive 
-					&& business.RemainStartCount > 0) {
+					&& (business == null || business.RemainStartCount > 0)) {
 					if (business == null || business.IsNew || business.state == BusinessModel.State.Finished) {
 						IngameController.Instance.CreateBusiness()
 							.Done(d => {
