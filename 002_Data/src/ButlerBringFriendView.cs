@@ -251,6 +251,8 @@ public class ButlerBringFriendView : BaseUI
                 {
                     SingletonBehaviour<UIManager>.Instance.Unlock();
 
+                    var conflictShown = false;
+
                     // 承諾されていたら、返答イベントを表示
                     foreach (var tmpModel in collection)
                     {
@@ -272,8 +274,14 @@ public class ButlerBringFriendView : BaseUI
                                 OnMarryRequestSuccsess(myAvatar, reloadedModel);
                             };
 
+                            conflictShown = true;
                             OnMarryRequestConflict(msg, callback);
                         }
+                    }
+
+                    if (!conflictShown)
+                    {
+                        OnMarryRequestConflict(msg);
                     }
                 });
             });
