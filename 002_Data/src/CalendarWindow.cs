@@ -58,12 +58,12 @@ public class CalendarWindow : WindowUI {
   }
 
   void AttendNormalLoginBonus() {
-    // Input stays locked until the claim succeeds. The Conflict path does not unlock, and if
-    // already received the lock is left as it is.
+    // Input stays locked until the claim completes. The Conflict path also unlocks, and if
+    // already received the lock is released at once.
     SingletonBehaviour<UIManager>.Instance.Lock(UIManager.LockType.Normal);
     normalView.OnAppeared = () => {
       // Claiming waits until the view has appeared, so the cut-in shows over the calendar.
-      if (Game.User.loginBonus.normalReceived) { return; }
+      if (Game.User.loginBonus.normalReceived) { SingletonBehaviour<UIManager>.Instance.Unlock(); return; }
       Game.User.loginBonus.AttendNormalLogin()
         .Done(history => {      
           var rewardId = history.oprLoginBonusRewardId;
@@ -81,6 +81,7 @@ public class CalendarWindow : WindowUI {
             };
           }
         }).Conflict(msg => {
+          SingletonBehaviour<UIManager>.Instance.Unlock();
           ConfirmWindow.GenerateOK(msg, null);
         }).AddTo(this);
     };
@@ -89,7 +90,7 @@ public class CalendarWindow : WindowUI {
   void AttendSpecialLoginBonus() {
     SingletonBehaviour<UIManager>.Instance.Lock(UIManager.LockType.Normal);
     specialView.OnAppeared = () => {
-      if (Game.User.loginBonus.specialReceived) { return; }
+      if (Game.User.loginBonus.specialReceived) { SingletonBehaviour<UIManager>.Instance.Unlock(); return; }
       Game.User.loginBonus.AttendSpecialLogin()
         .Done(history => {
           var rewardId = history.oprLoginBonusRewardId;
@@ -99,6 +100,7 @@ public class CalendarWindow : WindowUI {
           specialView.UpdateItemView(rewardId);
           SingletonBehaviour<UIManager>.Instance.Unlock();
       }).Conflict(msg => {
+        SingletonBehaviour<UIManager>.Instance.Unlock();
         ConfirmWindow.GenerateOK(msg, null);
       }).AddTo(this);
     };
