@@ -120,6 +120,7 @@ public class ChurchListView : BaseUI
 	protected override void OnAppear()
 	{
 		base.OnAppear();
+		detailView = null;
 		// Set only after a proposal succeeds, so coming back to this screen from a pushed view
 		// after success leaves it as well.
 		if (proposalFinished)
