@@ -15,6 +15,8 @@ public abstract class CityProductEnhanceElement : MonoBehaviour
 	[SerializeField] UILabel crystalAmountLabel;
 
 	[SerializeField] UILabel noToolLabel;
+
+	CityProductEnhanceSuccessWidget spawnedSuccessWidget;
 	
 
 	/// <summary>Initializes an element.</summary>
@@ -62,6 +64,7 @@ public abstract class CityProductEnhanceElement : MonoBehaviour
 
 		this.productIcon.Load(crystalItem.ImagePath);
 		var successWidget = this.successWidgetPrefab.InstantiateTo<CityProductEnhanceSuccessWidget>(this.successWidgetPosition);
+		this.spawnedSuccessWidget = successWidget;
 		// A crystal selection always shows as a guaranteed 100 percent.
 		successWidget.Initialize(100);
 	}
@@ -92,6 +95,7 @@ public abstract class CityProductEnhanceElement : MonoBehaviour
 		var instantiated = (percentage > 0);
 		if (instantiated) {
 			var widget = this.successWidgetPrefab.InstantiateTo<CityProductEnhanceSuccessWidget>(this.successWidgetPosition);
+			this.spawnedSuccessWidget = widget;
 			widget.Initialize(percentage);
 		}
 	}
@@ -102,6 +106,11 @@ public abstract class CityProductEnhanceElement : MonoBehaviour
 		this.containerAmountView.gameObject.SetActive(false);
 		this.crystalAmountView.gameObject.SetActive(false);
 		this.noToolLabel.gameObject.SetActive(false);
+		this.productIcon.gameObject.SetActive(true);
+		if (this.spawnedSuccessWidget != null) {
+			Destroy(this.spawnedSuccessWidget.gameObject);
+			this.spawnedSuccessWidget = null;
+		}
 	}
 }
 
