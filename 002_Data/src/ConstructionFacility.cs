@@ -745,14 +745,15 @@ public class ConstructionFacility : FacilityBase
         if (entrance != null)
         {
             int index = avatarControls.IndexOf(avatar);
+            assignEntranceTile.Remove(avatar.ModelData);
+            assignEntrancePath.Remove(avatar.ModelData);
             // The first linked avatar (index 0) and any beyond the entrance lists get no entry and
             // fall back to entrance tile and path 0.
             if (index > 0)
             {
                 if (index < entrance.LocalTiles.Length)
                 {
-                    // Add throws if this avatar already has an entry, so each avatar model is
-                    // linked only once per facility.
+                    // Any earlier entry for this avatar was removed above, so Add starts fresh.
                     assignEntranceTile.Add(avatar.ModelData, entrance.LocalTiles[index]);
                 }
                 if (index < entrance.LocalPathes.Count)
