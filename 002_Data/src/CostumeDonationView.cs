@@ -381,6 +381,7 @@ public class CostumeDonationView : BaseUI
         // Clearing the colour here keeps a stale colour from being donated after the picker is
         // gone.
         currentCostumeColor = null;
+        isSelectingColor = false;
     }
 
     void OpenCostumeDetailView(CostumeDonationListItem listItem)
