@@ -154,6 +154,7 @@ public class CostumeView : InventoryBase
             return;
         }
         currentGender = newGender;
+        SetCurrentItem(null);
         InitializeCostumeContents();
     }
 
