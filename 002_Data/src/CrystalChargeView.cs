@@ -544,7 +544,7 @@ public class CrystalChargeView : BaseUI
             break;
         }
 
-        disposable = Observable.FromCoroutine (observer => CountDown (observer))
+        disposable = Observable.FromCoroutine<Unit> (observer => CountDown (observer))
             .Subscribe (_ => {
                 if (onUpdateTimeLabel != null) {
                     onUpdateTimeLabel();
