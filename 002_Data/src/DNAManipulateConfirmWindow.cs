@@ -155,8 +155,8 @@ public class DNAManipulateConfirmWindow : ConfirmWindow
 		var gene = genes.Find (g => g.option == option);
 		var avatarParts = partsImage.InstantiateTo<UI2DSpriteLoader> (item.genderView.transform);
 
-		// Gender is taken from the before model on both sides.
-		if (beforModel.IsMale) {
+		// Gender is taken from the model being shown on each side.
+		if (avatarModel.IsMale) {
 			avatarParts.Load (gene.MstAvatarTrait.ThumbnailMaleResourcePath);
 		} else if(item.category != Model.MstAvatarTrait.Categories.Beard) {
 			avatarParts.Load (gene.MstAvatarTrait.ThumbnailFeMaleResourcePath);
