@@ -187,7 +187,9 @@ public class DecoSortWindow : BaseUI
 	/// </summary>
 	public void OnReset()
 	{
+		ShopDecorator.SortInfo keepInfo = originInfo;
 		Initialize(new ShopDecorator.SortInfo());
+		originInfo = keepInfo;
 	}
 
 	public void OnSeriesButton()
