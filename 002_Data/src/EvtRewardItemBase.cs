@@ -58,6 +58,11 @@ public abstract class EvtRewardItemBase : MonoBehaviour
 
 	    if(costumeItem == null)
 	    {
+	        costumeItem = costumeItemPos.GetComponentInChildren<InventoryCostumeItem>(true);
+	    }
+
+	    if(costumeItem == null)
+	    {
 	        costumeItem = Util.InstantiateTo<InventoryCostumeItem> (costumeItemPos, costumeIconPrefab);
 	    }
 
