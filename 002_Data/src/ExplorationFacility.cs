@@ -223,6 +223,11 @@ public class ExplorationFacility : FacilityBase
         isChopTime = true;
         Model.ForceReturnExplorers().Done(_ => {
             applyMethod(needCrystal, Vector3.zero);
+            if (counter != null)
+            {
+                RemainingTimeExecuter.StopTimer(counter);
+                Completed();
+            }
             CompleteSlots();
         });
 
