@@ -420,6 +420,7 @@ public class FacilitiesDragLineGenerator
         var removeUVList = dragLineFacilities.Where((k) => !uvSaveList.Contains(k.Key)).Select((k) => k.Key).ToList();
         foreach (var key in removeUVList)
         {
+            if (dragLineFacilities[key] == null) continue;
             // 屋上配置係数を減算する
             SingletonBehaviour<FacilityManager>.Instance.RemoveFromField(dragLineFacilities[key].facility);
 
@@ -630,8 +631,8 @@ public class FacilitiesDragLineGenerator
         setPromise = setPromise != null ? setPromise : new ResolvedPromise<List<FacilityModel>>(null);
         buyPromise = buyPromise != null ? buyPromise : new ResolvedPromise<List<FacilityModel>>(null);
 
-        // Input stays locked from the request until the final step; the unlock is only chained on
-        // success.
+        // Input stays locked from the request until the final step; it is unlocked on success or
+        // failure.
         SingletonBehaviour<UIManager>.Instance.Lock(UIManager.LockType.Normal);
         // Placing from stock runs before buying, and each later step runs only when the earlier
         // one succeeded.
@@ -661,6 +662,7 @@ public class FacilitiesDragLineGenerator
             {
                 SingletonBehaviour<UIManager>.Instance.Unlock();
             })
+            .Fail(_ => SingletonBehaviour<UIManager>.Instance.Unlock())
             .AsUnit()
             .AddTo(SingletonBehaviour<FacilityManager>.Instance);
     }
