@@ -71,17 +71,21 @@ public class FacilityCollection : List<FacilityModel>
             return;
         }
         // Models with an id are matched by id, so a different instance with the same id is dropped
-        // from the list. The index removes only by reference and only under the new model's
-        // mstFacilityId, so a stale instance or a changed mstFacilityId can leave the index out of
-        // step.
+        // from the list and from every bucket of the index.
         if (model.id != null)
         {
-            var models = GetOrCreateFacilities(model.mstFacilityId);
-            models.Remove(model);
+            foreach (var models in dictionary.Values)
+            {
+                models.RemoveAll(m => m.id == model.id);
+            }
             RemoveAll(m => m.id == model.id);
         }
         else
         {
+            foreach (var models in dictionary.Values)
+            {
+                models.Remove(model);
+            }
             base.Remove(model);
         }
     }
