@@ -397,9 +397,8 @@ public class FacilityModel : BaseModel
 		return Api.FacilityApi.BulkSet(mstFacilityId, facilities)
 			.Done(models =>
 			{
-				// Each returned model updates itself from its own data, so the facilities passed
-				// in are not changed here.
-				models.ForEach(facility => facility.UpdateFacility(facility));
+				// Each facility passed in is updated from the returned model at the same position.
+				for (int i = 0; i < Math.Min(models.Count, facilities.Count); i++) facilities[i].UpdateFacility(models[i]);
 			});
 	}
 
@@ -408,7 +407,7 @@ public class FacilityModel : BaseModel
 		return Api.FacilityApi.BulkBuyAndSet(mstFacilityId, facilities, isCrystal, false)
 			.Done(models =>
 				{
-					models.ForEach(facility => facility.UpdateFacility(facility));
+					for (int i = 0; i < Math.Min(models.Count, facilities.Count); i++) facilities[i].UpdateFacility(models[i]);
 				});
 	}
 
@@ -417,7 +416,7 @@ public class FacilityModel : BaseModel
 		return Api.FacilityApi.BulkBuyAndSet(mstFacilityId, facilities, isCrystal, true)
 			.Done(models =>
 			{
-				models.ForEach(facility => facility.UpdateFacility(facility));
+				for (int i = 0; i < Math.Min(models.Count, facilities.Count); i++) facilities[i].UpdateFacility(models[i]);
 			});
 	}
 
