@@ -31,9 +31,9 @@ public class FacilitySlotModel
         endAt = other.endAt;
         completed = other.completed;
 
-        // A fresh model takes the other's supplement object itself; an existing one copies values
-        // so outside references to it stay valid.
-        if (supplement == null) {
+        // A fresh model, or one whose source has none, takes the other's supplement object itself;
+        // an existing one copies values so outside references to it stay valid.
+        if (supplement == null || other.supplement == null) {
             supplement = other.supplement;
         } else {
             supplement.Overwrite(other.supplement);
