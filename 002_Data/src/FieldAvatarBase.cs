@@ -230,8 +230,10 @@ public class FieldAvatarBase : FieldObject
 		this.modelData = model;
         this.replaceWithEffect = withEffect;
 
-		this.replaceTempAtlas = AtlasManager.Instance.GetAvatarAtlas(this.modelData);
-		this.replaceTempAtlas.Retain();
+		var newTempAtlas = AtlasManager.Instance.GetAvatarAtlas(this.modelData);
+		newTempAtlas.Retain();
+		ReleaseRepalaceTempAtlas();
+		this.replaceTempAtlas = newTempAtlas;
 
 		if(this.replaceTempAtlas.IsReady)
 		{
@@ -261,6 +263,7 @@ public class FieldAvatarBase : FieldObject
 			return;
 		replaceTempAtlas.RemovePackedCallback(OnControlReloadReady);
 		replaceTempAtlas.Release();
+		replaceTempAtlas = null;
 	}
 	
 	protected virtual void OnDestroy()
