@@ -10,6 +10,8 @@ public class FollowCamera : CameraBase
 	private float focusStartZoom;
 	private Vector3 idealPos;
 	private bool isAiming;
+	private Coroutine waitForArriveRoutine;
+	private System.Action arriveCallback;
 
 	public bool IsAiming { get { return isAiming; } }
 
@@ -100,7 +102,14 @@ public class FollowCamera : CameraBase
 		focusStartZoom = ZoomAmount;
 		IdealZoomAmount = idealZoom;
 
-		SingletonBehaviour<IngameCamera>.Instance.StartCoroutine(WaitForArrive(callback));
+		if(waitForArriveRoutine != null)
+		{
+			SingletonBehaviour<IngameCamera>.Instance.StopCoroutine(waitForArriveRoutine);
+			// The stopped wait's callback runs once the new focus arrives, so its caller still goes on.
+			callback = arriveCallback + callback;
+		}
+		arriveCallback = callback;
+		waitForArriveRoutine = SingletonBehaviour<IngameCamera>.Instance.StartCoroutine(WaitForArrive(callback));
 	}
 
 	private IEnumerator WaitForArrive(System.Action callback)
@@ -157,6 +166,7 @@ public class FollowCamera : CameraBase
 		}
 
 		isAiming = false;
+		arriveCallback = null;
 		if(callback != null)
 		{
 			callback();
