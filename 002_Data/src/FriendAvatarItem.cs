@@ -158,6 +158,7 @@ public class FriendAvatarItem : MonoBehaviour
 		this.lastAccessedAtLabel.text = GameTimeHelper.GetAboutTimeText(seconds);
 		// Must run before the home check, because the child icon is shown in both branches.
 		this.childIconObject.SetActive(this.isExistChildAndFriend(status));
+		Util.DeleteAllChildren(this.exchangedAvatarListButtonPos.transform);
 		// Away from home, every action button is hidden and only the exchanged avatar list can
 		// still appear.
 		if (!SceneContext.IsHome)
