@@ -860,6 +860,7 @@ public class FriendListView : BaseUI
             () =>
             {
                 if (AlreadyDestroyed()) {
+                    SingletonBehaviour<UIManager>.Instance.Unlock();
                     return;
                 }
                 realModels.Clear();
@@ -885,6 +886,7 @@ public class FriendListView : BaseUI
             () =>
             {
                 if (AlreadyDestroyed()) {
+                    SingletonBehaviour<UIManager>.Instance.Unlock();
                     return;
                 }
                 // The request is already settled, so the current lists are only redrawn, with no
