@@ -1610,8 +1610,11 @@ public class IngameController : SceneController
     SingletonBehaviour<UIManager>.Instance.OnUIOpen += this.OnUIOpen;
     SingletonBehaviour<UIManager>.Instance.OnUIClose += this.OnUIClose;
 
-    IngameController.Layout.OnLayoutEditStart += this.OnLayoutEditStart;
-    IngameController.Layout.OnLayoutEditEnd += this.OnLayoutEditEnd;
+    if (IngameController.Layout != null)
+    {
+      IngameController.Layout.OnLayoutEditStart += this.OnLayoutEditStart;
+      IngameController.Layout.OnLayoutEditEnd += this.OnLayoutEditEnd;
+    }
 
     SingletonBehaviour<IngameCamera>.Instance.OnDrag = this.OnCameraDrag;
 
@@ -1860,7 +1863,7 @@ public class IngameController : SceneController
     {
       this.state.Change(SceneState.State.UI);
     }
-    else if (IngameController.Layout.EditTarget != null)
+    else if (IngameController.Layout != null && IngameController.Layout.EditTarget != null)
     {
       this.state.Change(SceneState.State.LayoutEdit);
     }
