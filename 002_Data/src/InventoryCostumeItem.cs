@@ -247,13 +247,14 @@ public class InventoryCostumeItem : MonoBehaviour
 
     int colorCount = CostumeItem.MstCostume.Colors.Count;
     // The pattern badge is hidden when the costume already has at least as many colors as the
-    // master list, or when it is a default costume. This method never turns the badge back on.
+    // master list, or when it is a default costume. Otherwise this method turns the badge back on.
     if (colorCount >= Game.Mst.CostumeColors.Count || CostumeItem.MstCostume.IsDefaultCostume)
     {
       EnabledColorPattern = false;
       return;
     }
 
+    EnabledColorPattern = true;
     this.colorPatternLabel.text = Localization.Format(
             "InventoryCostumeItem.ColorCount", colorCount);
   }
