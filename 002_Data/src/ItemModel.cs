@@ -89,8 +89,8 @@ public class ItemModel : BaseModel
     /// <param name="avatar">The avatar model.</param>
     public bool IsAvailable(AvatarModel avatar)
 	{
-		// Reads the cached field, so this returns false until Mst has been accessed at least once.
-		if (avatar == null || _mstItem == null) {
+		// Loads the master record through Mst, so the cached field below is populated.
+		if (avatar == null || Mst == null) {
 			return false;
 		}
 
