@@ -134,13 +134,12 @@ public class KioskItemSelectDetails : MonoBehaviour
 
 	public void OnTapMinusAmountButton(float pressedTime)
 	{
-		// Only runs while above 1, but one large step can still bring the amount to 0, the lowest
-		// value it is held to.
+		// Only runs while above 1; one large step is held at the exhibition minimum.
 		if(this.numCount > 1)
 		{
 			numCount -= TimeToAmount(pressedTime);
-			if (numCount < 0) {
-				numCount = 0;
+			if (numCount < KioskProductModel.ExhibitionItemAmountMin) {
+				numCount = KioskProductModel.ExhibitionItemAmountMin;
 			}
 			UpdateTextView();
 		}
