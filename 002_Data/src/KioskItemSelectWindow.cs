@@ -68,6 +68,7 @@ public class KioskItemSelectWindow : WindowUI
         details.ResetView();
         ClearSelectItem();
         friendOnly = false;
+        checkIcon.SetActive(friendOnly);
     }
 
     /// <summary>
