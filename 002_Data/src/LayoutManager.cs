@@ -200,8 +200,9 @@ public class LayoutManager : MonoBehaviour
                         var layoutCutWeedsRewardWindow = UIManager.Instance.PresentUI<LayoutCutWeedsRewardWindow>();
                         layoutCutWeedsRewardWindow.Initialize(disturbWeedIds.Count);
 
-                        deferred.Reject(new CancelException());
+                        deferred.Resolve(Unit.Default);
                     })
+                    .Fail(e => deferred.Reject(e))
                     .AddTo(this);
             };
 
