@@ -16,8 +16,9 @@ public class LevelIcon : MonoBehaviour {
         get {
             return this.level; 
         }
-        // The setter only changes icon visibility and does not update the stored level.
+        // The setter stores the level and updates icon visibility.
         set {
+            this.level = value;
             for (int i = 0; i < icons.Length; i++) {
                 // For example value 2 shows the first two icons and hides the rest.
                 this.icons[i].SetActive(i + 1 <= value);
