@@ -44,6 +44,7 @@ public class LocationMatchingAvatarSelectModel : LocationMatchingModel
         DisconfirmedAsObservable ()
             .Subscribe ( _ => {
                 matchConfirmedAvatar = null;
+                wasProposed = false;
                 confirmationDisposables.Clear ();
             } )
             .AddTo ( disposables );
