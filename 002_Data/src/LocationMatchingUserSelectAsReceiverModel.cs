@@ -30,6 +30,8 @@ public class LocationMatchingUserSelectAsReceiverModel : LocationMatchingUserSel
 	{
 		LocationMatchingApi.CreateAsReceiver(dateTime, roomId).Done ((createResult) => {
 			deferred.Resolve(createResult);
+		}).Fail((e) => {
+			deferred.Reject(e);
 		}).AddTo(disposables);
 
 		return deferred;
