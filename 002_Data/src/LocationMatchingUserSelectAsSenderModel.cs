@@ -26,6 +26,8 @@ public class LocationMatchingUserSelectAsSenderModel : LocationMatchingUserSelec
 	{
 		LocationMatchingApi.CreateAsSender(dateTime).Done ((createResult) => {
 			deferred.Resolve(createResult);
+		}).Fail ((e) => {
+			deferred.Reject(e);
 		}).AddTo(disposables);;
 
 		return deferred;
