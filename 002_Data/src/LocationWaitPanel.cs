@@ -124,6 +124,7 @@ public class LocationWaitPanel : WindowUI
 
 	public void OnCancelButton()
 	{
+		disposables.Clear();
 		base.Close();
 		if (onCancel != null)
 		{
