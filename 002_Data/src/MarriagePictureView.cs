@@ -142,6 +142,7 @@ public class MarriagePictureView : BaseUI {
 	/// </summary>
 	public void SetScale(float scale)
 	{
+		var ratio = scale / this.scale;
 		this.scale = scale;
 
 		var localScale = contents.localScale;
@@ -151,10 +152,10 @@ public class MarriagePictureView : BaseUI {
 
 		if (MainPanel.clipping != UIDrawCall.Clipping.None) {
 			var clipRegion = MainPanel.baseClipRegion;
-			// The clip size is multiplied on every call, so repeated calls compound; for example
-			// 0.5 then 2 returns to the start size.
-			clipRegion.z = clipRegion.z * scale;
-			clipRegion.w = clipRegion.w * scale;
+			// The clip size follows the change from the previous scale, so it always matches the
+			// absolute contents scale; for example 0.5 then 2 gives twice the start size.
+			clipRegion.z = clipRegion.z * ratio;
+			clipRegion.w = clipRegion.w * ratio;
 			MainPanel.baseClipRegion = clipRegion;
 		}
 	}
