@@ -11,10 +11,10 @@ namespace Model {
     }
 
     /// <summary>
-    /// The setters write through data, which this constructor never assigns, so setting the ids
-    /// here reads and writes a null field.
+    /// The setters write through data, which this constructor assigns before setting the ids.
     /// </summary>
     public LuckyBagResultModel(Data.LuckyBagResult data) {
+      this.data = data;
       MstCostumeId = data.mstCostumeId;
       MstCostumeColorId = data.mstCostumeColorId;
     }
