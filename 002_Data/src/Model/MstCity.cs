@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Collections.Generic;
+using System.Globalization;
 using Data;
 using UnityEngine;
 
@@ -169,9 +170,9 @@ namespace Model
         
         public float moneyRate{
             get{
-                // Parsed on every read with the current culture; a non-numeric string throws
+                // Parsed on every read with the invariant culture; a non-numeric string throws
                 // FormatException.
-                return float.Parse(data.moneyRate);
+                return float.Parse(data.moneyRate, CultureInfo.InvariantCulture);
             }
         }
 
