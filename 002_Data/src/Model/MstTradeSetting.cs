@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 
 using UnityEngine;
 
@@ -146,9 +147,9 @@ namespace Model
 
 		float VoyageRepairCrystalRate {
 			get {
-				// Parsed with the current culture on every read; a comma-decimal locale reads the
-				// string differently.
-				return float.Parse(data.voyageRepairCrystalRateFloatString);
+				// Parsed with the invariant culture on every read, so the device locale does not
+				// change how the string is read.
+				return float.Parse(data.voyageRepairCrystalRateFloatString, CultureInfo.InvariantCulture);
 			}
 		}
 
@@ -174,7 +175,7 @@ namespace Model
 
 		float CityRepairCrystalRate {
 			get {
-				return float.Parse(data.cityRepairCrystalRateFloatString);
+				return float.Parse(data.cityRepairCrystalRateFloatString, CultureInfo.InvariantCulture);
 			}
 		}
 
