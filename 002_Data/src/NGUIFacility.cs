@@ -220,7 +220,8 @@ public class NGUIFacility : NGUIOverlapLeaf
 		Bounds bounds = new Bounds ();
 		List<SpriteRenderer> renderers = new List<SpriteRenderer> (gameObject.GetComponentsInChildren<SpriteRenderer> (true));
 		foreach (var spr in renderers) {
-			bounds.Encapsulate (spr.bounds);
+			bounds.Encapsulate (transform.InverseTransformPoint (spr.bounds.min));
+			bounds.Encapsulate (transform.InverseTransformPoint (spr.bounds.max));
 		}
 		foreach (var avatarPos in avatarPositions) {
 			bounds.Encapsulate (GetAvatarDummyBounds(avatarPos));
@@ -370,9 +371,13 @@ public class NGUIFacility : NGUIOverlapLeaf
 			this.playingAvatars[unusedIndex] = avatar;
 		}
 
-		VertexProperty ver = GetVertexProperty(avatar);
-		bool isFront = GetAvatarFront (ver);
-		bool isLeft = GetAvatarLeft (ver);
+		bool isFront = true;
+		bool isLeft = true;
+		if (GetComponent<PathWithDirection> () != null) {
+			VertexProperty ver = GetVertexProperty(avatar);
+			isFront = GetAvatarFront (ver);
+			isLeft = GetAvatarLeft (ver);
+		}
 
 		NGUIAvatarControl control = AvatarManager.Avatars.GenerateNGUIControl (avatar, this.gameObject);
 		this.controls.Add (control);
