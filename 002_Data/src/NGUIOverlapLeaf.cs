@@ -95,6 +95,9 @@ public abstract class NGUIOverlapLeaf : NGUIOverlapNode {
 	/// </summary>
 	void ClearCache () {
 		cachedRenderers.Clear ();
+		foreach (var m in cachedMaterials) {
+			Destroy (m);
+		}
 		cachedMaterials.Clear ();
 		cachedAlpha = 1;
 		cachedRenderQueue = defaultRenderQueue;
