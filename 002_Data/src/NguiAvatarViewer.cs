@@ -88,6 +88,11 @@ public class NguiAvatarViewer : MonoBehaviour {
 	/// were set and parts that were skipped.
 	/// </summary>
 	[SerializeField] int loadCount;
+	/// <summary>
+	/// Raised by each UpdateView call. Runs and loader callbacks started for an older value do nothing.
+	/// </summary>
+	private int loadGeneration;
+	private int finishedGeneration;
 	#endregion
 
 	/// <summary>
@@ -181,8 +186,15 @@ public class NguiAvatarViewer : MonoBehaviour {
 			oldAvatar = null;
 		}
 
-		// Each call starts a separate coroutine. Overlapping calls share loadCount, which is reset
-		// at the start of each run.
+		// A run that has not finished may have applied only some parts, so everything reloads.
+		if (finishedGeneration != loadGeneration)
+		{
+			oldAvatar = null;
+		}
+
+		// Each call starts a separate coroutine. Older runs and their callbacks stop once a newer
+		// call is made, and loadCount is reset at the start of each run.
+		loadGeneration++;
 		StartCoroutine(LoadAvatarView());
 	}
 
@@ -190,7 +202,12 @@ public class NguiAvatarViewer : MonoBehaviour {
 	{
 		// Waits one frame before counting, so the reset and the part requests happen on the next
 		// frame, not in the caller's frame.
+		int generation = loadGeneration;
 		yield return null;
+		if (generation != loadGeneration)
+		{
+			yield break;
+		}
 
 		// Must be reset before any Load call, because callbacks and skipped sections add to it.
 		loadCount = 0;
@@ -204,11 +221,16 @@ public class NguiAvatarViewer : MonoBehaviour {
 		while (!IsLoadEnd())
 		{
 			yield return null;
+			if (generation != loadGeneration)
+			{
+				yield break;
+			}
 		}
 
 		// The snapshot is taken only after every part has arrived, so an interrupted load is fully
 		// retried next time.
 		oldAvatar = avatar.Clone();
+		finishedGeneration = generation;
 
 		Debug.Log("viewer load end");
 	}
@@ -217,6 +239,7 @@ public class NguiAvatarViewer : MonoBehaviour {
 	{
 		// The direction is always forced to Front here, whatever value was set in the inspector.
 		display = AvatarModel.Resource.DisplayDirection.Front;
+		int generation = loadGeneration;
 
 		#region Face
 		// Body and head reload together under the Face category.
@@ -227,6 +250,7 @@ public class NguiAvatarViewer : MonoBehaviour {
 			// texture is applied.
 			loader.Load<BindAsset>(bodyBindAssetPath.assetPath, bindAsset =>
 				{
+					if (generation != loadGeneration) return;
 					var paths = bodyBindAssetPath.partsPathList;
 					// The hint names the asset path whose bind data is missing a part key.
 					string message = ErrorHint(bodyBindAssetPath.assetPath);
@@ -248,6 +272,7 @@ public class NguiAvatarViewer : MonoBehaviour {
 			BindAssetPath headBindAssetPath = avatar.resource.HeadBindAssetPath();
 			loader.Load<BindAsset>(headBindAssetPath.assetPath, bindAsset =>
 				{
+					if (generation != loadGeneration) return;
 					var paths = headBindAssetPath.partsPathList;
 					string message = ErrorHint(headBindAssetPath.assetPath);
 
@@ -268,6 +293,7 @@ public class NguiAvatarViewer : MonoBehaviour {
 			BindAssetPath eyeLBindAssetPath = avatar.resource.EyeLBindAssetPath();
 			loader.Load<BindAsset>(eyeLBindAssetPath.assetPath, bindAsset =>
 				{
+					if (generation != loadGeneration) return;
 					var paths = eyeLBindAssetPath.partsPathList;
 					string message = ErrorHint(eyeLBindAssetPath.assetPath);
 
@@ -277,6 +303,7 @@ public class NguiAvatarViewer : MonoBehaviour {
 			BindAssetPath eyeRBindAssetPath = avatar.resource.EyeRBindAssetPath();
 			loader.Load<BindAsset>(eyeRBindAssetPath.assetPath, bindAsset =>
 				{
+					if (generation != loadGeneration) return;
 					var paths = eyeRBindAssetPath.partsPathList;
 					string message = ErrorHint(eyeRBindAssetPath.assetPath);
 
@@ -296,6 +323,7 @@ public class NguiAvatarViewer : MonoBehaviour {
 			BindAssetPath eyebrowBindAssetPath = avatar.resource.EyebrowAssetPath();
 			loader.Load<BindAsset>(eyebrowBindAssetPath.assetPath, bindAsset =>
 				{
+					if (generation != loadGeneration) return;
 					var paths = eyebrowBindAssetPath.partsPathList;
 					string message = ErrorHint(eyebrowBindAssetPath.assetPath);
 
@@ -314,6 +342,7 @@ public class NguiAvatarViewer : MonoBehaviour {
 			BindAssetPath mouthBindAssetPath = avatar.resource.MouthAssetPath();
 			loader.Load<BindAsset>(mouthBindAssetPath.assetPath, bindAsset =>
 				{
+					if (generation != loadGeneration) return;
 					var paths = mouthBindAssetPath.partsPathList;
 					string message = ErrorHint(mouthBindAssetPath.assetPath);
 
@@ -327,8 +356,8 @@ public class NguiAvatarViewer : MonoBehaviour {
 		#endregion
 
 		#region Beard
-		// Non-male avatars never load a beard. Their slots are counted as done and the front beard
-		// is cleared.
+		// Non-male avatars never load a beard. Their slots are counted as done and both beard
+		// sprites are cleared.
 		if (avatar.IsMale)
 		{
 			if (avatar.traits.IsChangedPart(oldAvatar, Model.MstAvatarTrait.Categories.Beard))
@@ -336,6 +365,7 @@ public class NguiAvatarViewer : MonoBehaviour {
 				BindAssetPath beardBindAssetPath = avatar.resource.BeardBindAssetPath();
 				loader.Load<BindAsset>(beardBindAssetPath.assetPath, bindAsset =>
 					{
+						if (generation != loadGeneration) return;
 						var paths = beardBindAssetPath.partsPathList;
 						string message = ErrorHint(beardBindAssetPath.assetPath);
 
@@ -350,8 +380,9 @@ public class NguiAvatarViewer : MonoBehaviour {
 		}
 		else
 		{
-			// Only the front beard is cleared here. bbeard keeps whatever sprite it had before.
+			// Both the front and the back beard are cleared here.
 			beard.sprite2D = null;
+			bbeard.sprite2D = null;
 			loadCount += 2;
 		}
 		#endregion
@@ -366,6 +397,7 @@ public class NguiAvatarViewer : MonoBehaviour {
 			BindAssetPath frontHairBindAssetPath = avatar.resource.FrontHairBindAssetPath();
 			loader.Load<BindAsset>(frontHairBindAssetPath.assetPath, bindAsset =>
 				{
+					if (generation != loadGeneration) return;
 					var paths = frontHairBindAssetPath.partsPathList;
 					string message = ErrorHint(frontHairBindAssetPath.assetPath);
 
@@ -376,6 +408,7 @@ public class NguiAvatarViewer : MonoBehaviour {
 			BindAssetPath backHairBindAssetPath = avatar.resource.BackHairBindAssetPath();
 			loader.Load<BindAsset>(backHairBindAssetPath.assetPath, bindAsset =>
 				{
+					if (generation != loadGeneration) return;
 					var paths = backHairBindAssetPath.partsPathList;
 					string message = ErrorHint(backHairBindAssetPath.assetPath);
 
@@ -388,6 +421,7 @@ public class NguiAvatarViewer : MonoBehaviour {
 			BindAssetPath frontHairBindAssetPath = avatar.resource.FrontHairBindAssetPath();
 			loader.Load<BindAsset>(frontHairBindAssetPath.assetPath, bindAsset =>
 				{
+					if (generation != loadGeneration) return;
 					var paths = frontHairBindAssetPath.partsPathList;
 					string message = ErrorHint(frontHairBindAssetPath.assetPath);
 
@@ -403,6 +437,7 @@ public class NguiAvatarViewer : MonoBehaviour {
 			BindAssetPath backHairBindAssetPath = avatar.resource.BackHairBindAssetPath();
 			loader.Load<BindAsset>(backHairBindAssetPath.assetPath, bindAsset =>
 				{
+					if (generation != loadGeneration) return;
 					var paths = backHairBindAssetPath.partsPathList;
 					string message = ErrorHint(backHairBindAssetPath.assetPath);
 
@@ -424,6 +459,7 @@ public class NguiAvatarViewer : MonoBehaviour {
 	{
 		// Captured before the async load, so the callback reads the costume master from call time.
 		var mc = avatar.costume.Mst;
+		int generation = loadGeneration;
 		if (!IsChangeCostume())
 		{
 			// Covers all costume slots: ten pairs of 2 plus 3 hood sprites.
@@ -434,6 +470,7 @@ public class NguiAvatarViewer : MonoBehaviour {
 		BindAssetPath bindAssetPath = avatar.resource.CostumeBindAssetPath();
 		loader.Load<BindAsset>(bindAssetPath.assetPath, bindAsset =>
 			{
+				if (generation != loadGeneration) return;
 				var paths = bindAssetPath.partsPathList;
 				string message = ErrorHint(bindAssetPath.assetPath);
 
@@ -570,8 +607,8 @@ public class NguiAvatarViewer : MonoBehaviour {
 					SetSprite(hoodBF, BindAssetUtil.GetAsset(bindAsset, paths["m_0_hood_000_00_B"], message) as Texture2D);
 					SetSprite(hoodBB, BindAssetUtil.GetAsset(bindAsset, paths["m_1_hood_000_00_B"], message) as Texture2D);
 
-					// The hood covers the hair, so all four hair sprites are disabled. This code
-					// never re-enables them.
+					// The hood covers the hair, so all four hair sprites are disabled. They are
+					// enabled again when a costume hides the hood.
 					this.frontHair.enabled = false;
 					this.backHair.enabled = false;
 					this.bfrontHair.enabled = false;
@@ -583,6 +620,11 @@ public class NguiAvatarViewer : MonoBehaviour {
 					hoodBF.sprite2D = null;
 					hoodBB.sprite2D = null;
 					loadCount += 3;
+
+					this.frontHair.enabled = true;
+					this.backHair.enabled = true;
+					this.bfrontHair.enabled = true;
+					this.bbackHair.enabled = true;
 				}
 			});
 	}
