@@ -297,8 +297,8 @@ public class NurseryChild : FieldObject
     }
 
     /// <summary>
-    /// Polls once a second. Adult children are sent home as soon as a tutor appears; StopCoroutine
-    /// by name stops it because it was started through the iterator, so it may keep looping.
+    /// Polls once a second. Adult children are sent home as soon as a tutor appears; the loop then
+    /// ends with yield break, since it was started through the iterator.
     /// </summary>
     private IEnumerator CheckExistTutorRoutine()
     {
@@ -315,6 +315,7 @@ public class NurseryChild : FieldObject
                     ForceReturnExistTutor(true);
                     const string corutineName = "CheckExistTutorRoutine";
                     StopCoroutine(corutineName);
+                    yield break;
                 }
             }
             yield return new WaitForSeconds(1.0f);
