@@ -184,15 +184,17 @@ public class NurseryFacility : RankUpFacilityBase
         {
             // Unlink comes first so the model is unassigned before LinkAvatar assigns it to this
             // facility.
-            bakeryFacility.UnlinkAvatar(control, false, 0f);
-            LinkAvatar(control.ModelData, true, null, 0f);
-
             var child = control.GetComponent<NurseryChild>();
-            if (child != null)
+            var student = child != null ? child.Model : null;
+
+            bakeryFacility.UnlinkAvatar(control, false, 0f);
+            var linked = LinkAvatar(control.ModelData, true, null, 0f);
+
+            if (student != null && linked != null)
             {
                 // Each child is re-pointed at this facility and its return-home handler, so a
                 // later return updates this facility's student list.
-                child.OnSwitchFacility(this, OnReturnHome);
+                ApplyNurseryChild(linked, student);
             }
         }
 
