@@ -41,7 +41,7 @@ public class NurseryPraiseUnreceivedContents : MonoBehaviour
 		// back one; receiving on page 3 of 3 reloads page 2.
 		var nextPage = page.CurrentPage != page.TotalPages
 							? page.CurrentPage
-							: page.CurrentPage - 1;
+							: Math.Max(1, page.CurrentPage - 1);
 		LoadPage(nextPage);
 	}
 
