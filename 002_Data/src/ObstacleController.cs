@@ -235,10 +235,10 @@ public class ObstacleController : MonoBehaviour
 		}
 
 		weedCreateFlg = false;
+		loopErr = 0;
 		WeedModel weedmodel = null;
 		// The search retries every 0.5 seconds for a model that is due and unplaced. loopErr is
-		// never reset, so after 100 tries in total across all runs, every later run ends here and
-		// weedmodel may still be null.
+		// reset for each run, and after 100 tries the run gives up and reopens the gate.
 		while (weedmodel == null) {
 			weedmodel = weedModels.Find (
 				model => GameTime.Now >= GameTime.Parse (model.GrowAt) && model.U == null && model.V == null
@@ -246,8 +246,8 @@ public class ObstacleController : MonoBehaviour
 		
 			if (loopErr >= 100) {
 				Debug.LogWarning ("weed model null err");
-				base.StopCoroutine ("WeedPositionSet");
-				break;
+				weedCreateFlg = true;
+				yield break;
 			}
 
 			loopErr++;
@@ -266,10 +266,10 @@ public class ObstacleController : MonoBehaviour
 			// stops and the gate reopens so other placements can go ahead.
 			this.CreateWeed (weedmodel, uvPosition.u, uvPosition.v);//1個ずつでは駆除したときに生成時間が0;
 		} else {
-			base.StopCoroutine ("WeedPositionSet");
 			StopTimerCount (weedmodel.Counter);
 			weedCreateFlg = true;
 			Debug.Log ("weed model Not UV Positon");
+			yield break;
 		}
 	}
 	/// <summary>
