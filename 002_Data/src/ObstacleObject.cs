@@ -212,9 +212,8 @@ public class ObstacleObject : TileObject
 				applyMethod ((int)needCrystal, Vector3.zero);
 			}
 
-			// The drop id comes from the server result, and its Value is read unchecked, so a
-			// missing drop id throws here.
-			var mstObstacleDrop = Game.Mst.ObstacleDrops.FetchById (model.MstObstacleDropId.Value);
+			// The drop id comes from the server result; when it is missing, no drop is granted.
+			var mstObstacleDrop = model.MstObstacleDropId != null ? Game.Mst.ObstacleDrops.FetchById (model.MstObstacleDropId.Value) : null;
 			this.GainDropItem (mstObstacleDrop, pos);
 
 			FarmRoot.Obstacle.AddRemovedObstacleModel (model);
