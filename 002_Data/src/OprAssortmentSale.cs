@@ -34,6 +34,7 @@ public class OprAssortmentSale
 	/// </summary>
 	public static int MaxDiscount() {
 		var assortmentDiscount = 0;
+		if (Game.Opr.assortmentSales == null) { return assortmentDiscount; }
 		foreach (var assortment in Game.Opr.assortmentSales) {
 			//productIdをもとにInAppProductをとってくる
 			var mstProduct = Model.MstInAppProduct.FindByProductID(assortment.productId);
