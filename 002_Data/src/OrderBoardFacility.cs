@@ -12,6 +12,7 @@ public class OrderBoardFacility : FacilityBase, ILayoutBehaviour
 
     private Truck truck;
     private OrderBoardWindow window;
+    private bool isReplacingPrincessOrder;
 
     [System.Serializable]
     public struct Sheet
@@ -142,11 +143,15 @@ public class OrderBoardFacility : FacilityBase, ILayoutBehaviour
             return;
         }
         order.resetTodayDeliveredCountInChangeDay();
-        if (order.IsFailedToRecover) {
+        if (order.IsFailedToRecover && !isReplacingPrincessOrder) {
+            isReplacingPrincessOrder = true;
             PrincessOrderModel.Create().Done(newOrder => {
                 OrderBoardManager.Instance.ChangeOrder(order, newOrder);
+                isReplacingPrincessOrder = false;
             }).Done(_ => {
                 LocalNotificationManager.CancelNotification(order.Id);
+            }).Fail(_ => {
+                isReplacingPrincessOrder = false;
             }).AddTo(this);
         }
     }
