@@ -164,6 +164,7 @@ public class ParadeAngryNoblePanel : MonoBehaviour {
 
     friendHelpButton.gameObject.SetActive(true);
     friendHelpCancelButton.gameObject.SetActive(false);
+    friendHelpButton.isEnabled = true;
     // The icon colour is reset here because an earlier completed state may have left it grey.
     friendIcon.color = Color.white;
   }
