@@ -78,6 +78,7 @@ public class ParadeAssignItem : MonoBehaviour
     SetActiveAvatar (false);
 
     member.Avatar.Done (m => {
+      if (this.member != member) return;
       SetActiveAvatar (true);
       InitializeAvatar(m);
     })
