@@ -23,7 +23,7 @@ public class ParadeAssignViewController : AbstractParadeAssignViewController
 			isMandatory: isMandatory,
 			isPrince2: parade.IsPrince2,
 			maxAvailableAvatarCount: maxAvailableAvatarCount,
-			currentNobleType: parade.CurrentNoble.NobleType,
+			currentNobleType: parade.CurrentNoble != null ? parade.CurrentNoble.NobleType : default(ParadeNobleType),
 			currentMembers: parade.Members
 		);
 
