@@ -161,6 +161,7 @@ public class ParadeAvatarControl : FieldAvatarBase
 			yield return new WaitForSeconds(waitSeconds);
 
 			this.ChangeAnimation(idle1);
+			yield return null;
 			while (!this.animControl.IsPlayOneLoop) {
 				yield return null;
 			}
