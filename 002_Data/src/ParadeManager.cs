@@ -393,9 +393,9 @@ public class ParadeManager : MonoBehaviour
 
 	private void ClearMembers()
 	{
-		if (MembersController != null)
+		if (membersController != null)
 		{
-			MembersController.Clear();
+			membersController.Clear();
 		}
 		membersController = null;
 	}
