@@ -81,7 +81,14 @@ public class ParadeMemberItem : MonoBehaviour
 		avatarPanelRoot.transform.DeleteAllChildren ();
 		emptyObj.SetActive (false);
 
-		// A fresh panel is built each time so a late avatar load lands on the current panel.
+		if (model == null) {
+			panel = null;
+			userLabel.IsActive = false;
+			emptyObj.SetActive (true);
+			return;
+		}
+
+		// A fresh panel is built each time; a late avatar load for an earlier model is ignored.
 		panel = avatarPanelPrefab.InstantiateTo<AvatarPanel> (avatarPanelRoot.transform);
 		var option = AvatarPanel.IconOption.None;
 		option.ob = true;
@@ -93,7 +100,12 @@ public class ParadeMemberItem : MonoBehaviour
 		}
 		else {
 			panel.Prepare ();
-			model.Avatar.Done (m => InitializeAvatar (m)).AddTo (this);
+			var loadingPanel = panel;
+			model.Avatar.Done (m => {
+				if (object.ReferenceEquals (panel, loadingPanel)) {
+					InitializeAvatar (m);
+				}
+			}).AddTo (this);
 		}
 	}
 }
