@@ -165,7 +165,7 @@ public class ParadeNobleModel {
 			var span = (TimeSpan)(GameTime.Now - this.data.startedAt);
 			int elapsedTime = (int)span.TotalSeconds;
 
-			if (Demand.IsCompleted) {
+			if (Demand != null && Demand.IsCompleted) {
 				if (elapsedTime <= ParadeNobleResultModel.GoodLimitSeconds) {
 					return Emotion.Happy;
 				}
