@@ -256,7 +256,7 @@ public class PlowFieldSlot : FacilitySlot
 							// tutorial cannot skip ahead before the slot exists server-side.
 							SingletonBehaviour<UIManager>.Instance.Lock(UIManager.LockType.Transparent);
 					}
-					while (!isUtilizeSuccess && IsCompleted)
+					while (!isUtilizeSuccess && IsUtilizing)
 					{
 							yield return null;
 					}
