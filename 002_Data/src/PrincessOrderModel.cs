@@ -255,7 +255,7 @@ public class PrincessOrderModel : OrderModel
         // fails.
         pdata.activatedAt = GameTime.Now;
         pdata.princessOrderState = States.Activated;
-        pdata.todayDeliveredCount--;
+        pdata.todayDeliveredCount++;
         return Api.PrincessOrderApi.Activate();
     }
 
