@@ -47,12 +47,15 @@ public abstract class ProductListView : BaseUI
     protected virtual IObservable<Unit> LoadSaleOpr()
     {
         return Observable.Create<Unit>(observer => {
-            // A failed request never emits, because only Done is handled.
+            // A failed request is passed on to the observer as an error.
             Api.OprApi.UpdateSale()
             .Done(delegate(Model.Opr opr) {
                 SceneController.Current.OnUpdatedOperationData();
                 observer.OnNext(Unit.Default);
                 observer.OnCompleted();
+            })
+            .Fail(delegate {
+                observer.OnError(new Exception("UpdateSale failed"));
             });
             return Disposable.Empty;
         });
