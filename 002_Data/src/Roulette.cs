@@ -18,15 +18,17 @@ public class Roulette : TileObject
 			PreloadShopItemIcon();
 		}
 
-		var resetDictionary = new Dictionary<GameTime, int>();
-		// Only future reset times are kept; two roulettes with an equal reset time make Add throw.
+		// Only future reset times are kept; each roulette waits on its own reset times.
 		foreach(var r in OprRoulette.ActiveCrystalRoulettes.Where(r => r.Sale != null))
-		foreach(var resetAt in r.Sale.resetAts.Where(t => t > GameTime.Now))
 		{
-			resetDictionary.Add(resetAt, r.id);
+			var resetDictionary = new Dictionary<GameTime, int>();
+			foreach(var resetAt in r.Sale.resetAts.Where(t => t > GameTime.Now))
+			{
+				resetDictionary[resetAt] = r.id;
+			}
+			// The coroutine needs an active object, and Start may deactivate the roulette afterwards.
+			if(resetDictionary.Count > 0) StartCoroutine(WaitReset(resetDictionary));
 		}
-		// The coroutine needs an active object, and Start may deactivate the roulette afterwards.
-		if(resetDictionary.Count > 0) StartCoroutine(WaitReset(resetDictionary));
 	}
 
 	public override void Start()
