@@ -80,7 +80,7 @@ public class RouletteWheel : MonoBehaviour {
 			// Idle spin speed is one full turn every loopSpeed seconds.
 			float endlessLoopZ = (float)(MaxRot) / option.loopSpeed * Time.deltaTime;
 			//ルーレットが動いて
-			transform.eulerAngles = transform.eulerAngles + new Vector3(0, 0, -moveRotationZ);
+			transform.eulerAngles = new Vector3(0, 0, -moveRotationZ);
 			moveRotationZ = moveRotationZ + endlessLoopZ;
 
 			SEPlay();
