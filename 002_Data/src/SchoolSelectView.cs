@@ -419,7 +419,7 @@ public class SchoolSelectView : BaseUI
         /// </summary>
         private void ChangeSelectAvatar()
         {
-                UpdateAvatarModel(avatars[listIndex], avatars);
+                UpdateAvatarModel(listIndex < 0 ? avatar : avatars[listIndex], avatars);
                 if (facility.AvatarControls.Exists(c => c.ModelData == avatar))
                 {
                         OnSchoolButton(FindSchoolButtonContentsByType(selectedMstSkillCurriculum.SkillType));
