@@ -27,11 +27,12 @@ public class SequenceForceRetire : SequenceBase
     {
         bool finish = false;
         // The server retire call runs inside the cut-in callback, so rank points arrive only after
-        // both succeed; a failed request leaves the sequence waiting.
+        // both succeed; a failed request ends the wait without rank points.
         SingletonBehaviour<AvatarManager>.Instance.Retire(retireAvatar, true, working =>
         {
             retireAvatar.Retire()
              .WithLock(UIManager.LockType.Normal)
+             .Fail(_ => finish = true)
              .Done(increaseRankPoint =>
              {
                  IngameController.Instance.AddRankPoint(increaseRankPoint, Vector3.zero, IconLauncher.Type.Homing);

@@ -21,7 +21,7 @@ public class SequenceRetire : SequenceBase
 
     /// <summary>
     /// Runs the retire step in the AvatarManager, then the server retire call, and waits until the
-    /// rank points are granted.
+    /// rank points are granted or the call fails.
     /// </summary>
     IEnumerator PlayRetireCutin()
     {
@@ -32,10 +32,9 @@ public class SequenceRetire : SequenceBase
             retireAvatar
                 .Retire()
                 .WithLock(UIManager.LockType.Normal)
+                .Fail(_ => finish = true)
                 .Done(increaseRankPoint =>
                 {
-                    // Waits only for Done; if the server call fails, finish is never set and the
-                    // sequence keeps waiting.
                     IngameController.Instance.AddRankPoint(increaseRankPoint, Vector3.zero, IconLauncher.Type.Homing);
                     finish = true;
                 })
