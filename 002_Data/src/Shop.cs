@@ -354,9 +354,9 @@ public class Shop : BaseUI
                 {
                     continue;
                 }
-                // This sums the stored stock for every master row in the tab, keyed by
+                // This sums the stored stock for every non-null master row in the tab, keyed by
                 // MstFacility.Id.
-                var amount = content.mstShopList.Sum(i => IngameController.Layout.EditTarget.FindStocks(i.MstFacility.Id).Count);
+                var amount = content.mstShopList.Sum(i => i == null ? 0 : IngameController.Layout.EditTarget.FindStocks(i.MstFacility.Id).Count);
                 if (amount > 0)
                 {
                     content.countIconInTab.SetActive(true);
