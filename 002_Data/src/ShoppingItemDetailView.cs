@@ -66,7 +66,15 @@ public class ShoppingItemDetailView : MonoBehaviour
 	public void SetAvatar(AvatarModel avatar)
 	{
 		this.avatar = avatar;
+		bool clamped = itemAmount > GetMaxAmount();
+		if (clamped)
+		{
+			itemAmount = GetMaxAmount();
+			UpdateAmountLabel();
+			UpdateMoneyLabel();
+		}
 		UpdateAvatarDetail();
+		if (clamped && OnAmountChange != null) { OnAmountChange(); }
 	}
 
 	public void SetItem(Model.MstItem mstItem)
