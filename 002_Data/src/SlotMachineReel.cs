@@ -108,6 +108,12 @@ public class SlotMachineReel : MonoBehaviour
 	{
 		evtSlotMachine = slotMachine.Evt;
 		evtPrizes.Clear();
+		remainPrizeIds.Clear();
+		foreach (SlotMachinePrize displayingPrize in displayingPrizes)
+		{
+			pool.Return(displayingPrize);
+		}
+		displayingPrizes.Clear();
 		lastIndex = 0;
 		if (!slotMachine.ExistsPrize)
 		{
