@@ -106,11 +106,13 @@ public class StockSlot : FacilitySlot {
 
                 UpdateOrders();
 
-                // Arrival is checked only after a move step, so a walker starting on its target is
-                // never moved to Idle.
+                // Arrival after a move step switches the walker to Idle.
                 if (move2d.IsArrivedTarget) {
                     SetStatus(StockStatus.Idle);
                 }
+            } else {
+                // A walker already on its target goes straight to Idle.
+                SetStatus(StockStatus.Idle);
             }
         } else if (stockStatus == StockStatus.Idle) {
             idleTimer -= Time.deltaTime;
