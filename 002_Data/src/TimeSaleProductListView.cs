@@ -129,9 +129,8 @@ public class TimeSaleProductListView : ProductListView
 		// 並べ替え
 		grid.Reposition();
 
-		// currentContent is the first one created, not the first after sorting, so paging starts
-		// from its sorted position.
-		OnSliderOnCenter(currentContent.gameObject);
+		// Paging starts from the first content after sorting.
+		OnSliderOnCenter(grid.GetChildList()[0].gameObject);
 	}
 
 
