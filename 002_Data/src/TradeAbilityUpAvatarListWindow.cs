@@ -85,6 +85,10 @@ public class TradeAbilityUpAvatarListWindow : WindowUI {
 
     // Prefixes the zero-padded id, e.g. 7 gives "0007_", so the grid sorts items by id.
     item.gameObject.name = string.Format("{0:0000}_{1}", id, item.gameObject.name);
+    item.gameObject.SetActive(avatar != null);
+    if (avatar == null) {
+      return;
+    }
     item.Initialize(avatar, vitality, intelligence, charm);
   }
 
