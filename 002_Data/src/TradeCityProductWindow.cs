@@ -57,6 +57,7 @@ public class TradeCityProductWindow : WindowUI
 
     public void InitializeForUnavailable(Model.MstCity mstCity)
     {
+        this.city = null;
         InitializeCommon(mstCity);
     }
 
