@@ -33,6 +33,7 @@ public class TradeManager : MonoBehaviour
     private static TradeState state;
     private static TradeTutorial tutorial;
     private static TradeBGM bgm;
+    private bool isHomeInitialized;
 
     private void Awake()
     {
@@ -47,6 +48,7 @@ public class TradeManager : MonoBehaviour
         // Away from home only the harbor is set up; the static controllers stay as they were,
         // possibly null from before.
         if(!isHome) return;
+        isHomeInitialized = true;
 
         tradeShipController = new TradeShipController();
         ShipController.Initialize(user);
@@ -120,7 +122,8 @@ public class TradeManager : MonoBehaviour
 
     private void OnDestroy()
     {
-        // Assumes Initialize ran with isHome true; otherwise these statics may be null.
+        // Only the instance that set up the static controllers releases them.
+        if(!isHomeInitialized) return;
         VoyageController.OnDestroy();
         RepairController.OnDestroy();
         OrderController.OnDestroy();
