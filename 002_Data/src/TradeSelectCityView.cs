@@ -65,8 +65,11 @@ public class TradeSelectCityView : NavigationUI {
 	}
 
 	void ApplyOrder(TradeShipCityOrderModel order) {
-		// Each non-null order creates a new element without destroying the previous one.
+		// Each non-null order destroys the previous element and creates a new one.
 		if(order != null) {
+			if(element != null) {
+				GameObject.Destroy(element.gameObject);
+			}
 			element = orderSheetElementPrefab.InstantiateTo<TradeShipCityOrderSheetElementInMap>(orderSheetElementPosition);
 			element.Initialize(order, order.ReceivedCity, order.MstCityOrder);
 		}
