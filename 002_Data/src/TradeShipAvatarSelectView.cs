@@ -257,10 +257,16 @@ public class TradeShipAvatarSelectView : NavigationUI {
                         dummyAvatars.Add(am);
                     }
                 }
-                // The sorted containers are passed in as the saved set, so any unsaved picks among
-                // them become saved picks. The original lists are cleared inside this call, so the
-                // lookups above must finish first.
+                // The sorted containers are passed in as the saved set, so the selected and saved
+                // lists are copied first and put back afterwards. The original lists are cleared
+                // inside this call, so the lookups above must finish first.
+                var keepSelected = selectedContainers.ToList();
+                var keepOriginal = originalSelectedContainers.ToList();
                 InitializeContainers(sortedContainers, dummyAvatars);
+                selectedContainers.Clear();
+                selectedContainers.AddRange(keepSelected);
+                originalSelectedContainers.Clear();
+                originalSelectedContainers.AddRange(keepOriginal);
                 RefreshView();
             })
             .AddTo(this);
