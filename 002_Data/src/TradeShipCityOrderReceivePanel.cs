@@ -34,8 +34,8 @@ public class TradeShipCityOrderReceivePanel : MonoBehaviour {
         this.tradeShip = tradeShip;
         this.city = city;
 
-        // A fresh detail widget is instantiated on every call and is not removed, unlike the sheet
-        // elements cleared below.
+        // A fresh detail widget is instantiated on every call; the previous one is destroyed first.
+        if (orderDetailWidget != null) Destroy(orderDetailWidget.gameObject);
         orderDetailWidget = orderDetailWidgetPrefab.InstantiateTo<TradeShipCityOrderDetailWidget>(orderDetailWidgetRoot);
 
         // リストを確保する
@@ -65,7 +65,8 @@ public class TradeShipCityOrderReceivePanel : MonoBehaviour {
         // selected and the detail shows dashes.
         SelectOrderSheet(mstCityOrderSheets.First());
 
-        // With no orders at all, receiving is disabled; the button is never re-enabled here.
+        // With no orders at all, receiving is disabled; otherwise it is enabled.
+        receiveButton.isEnabled = true;
         if(mstCityOrders.Count == 0) {
             receiveButton.isEnabled = false;
         }
