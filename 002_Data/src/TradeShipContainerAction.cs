@@ -163,11 +163,10 @@ public class TradeShipContainerAction
     {
         var sellIds = sellContainers.Select(c => c.Id).ToList();
 
-        // This changes the ship's live list right away, before the server answers, so the
-        // containers stay removed even if the sale fails.
+        // The remaining containers are worked out here, but the ship's list only changes once
+        // the server accepts the sale.
         var pContainers = tradeShip.ProductContainers;
-        pContainers.RemoveAll(c => sellContainers.Contains(c));
-        var remainData = pContainers.Select(r => r.Data).ToList();
+        var remainData = pContainers.Where(c => !sellContainers.Contains(c)).Select(r => r.Data).ToList();
 
         return TradeShipProductContainerApi.Sell(sellIds)
            .Done(_ => tradeShip.SpendMoney(-money))
