@@ -49,11 +49,13 @@ public class TradeShipContainerAvatarElement : TradeShipContainerAvatarBaseEleme
     /// </summary>
     protected override void ToneUp()
     {
+        if (avatarPanel == null) return;
         avatarPanel.Control.SetColor(Color.white);
     }
 
     protected override void ToneDown()
     {
+        if (avatarPanel == null) return;
         avatarPanel.Control.SetColor(Color.gray);
     }
 }
