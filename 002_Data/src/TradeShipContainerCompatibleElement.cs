@@ -127,6 +127,8 @@ public class TradeShipContainerCompatibleElement: MonoBehaviour
     /// </summary>
     public void OnClicked()
     {
-        onClickAvatar(AvatarModel);
+        if (onClickAvatar != null) {
+            onClickAvatar(AvatarModel);
+        }
     }
 }
