@@ -17,6 +17,8 @@ public class TradeShipRepairWidget : MonoBehaviour {
 
 	RemainingTime remainingTime;
 
+	IDisposable repairSubscription;
+
 	Action onRepairBegin;
 	Action onRepairAdd;
 	Action onRepairComplete;
@@ -113,15 +115,20 @@ public class TradeShipRepairWidget : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Each call adds another IsRepairing subscription while a repair runs, so completion handlers
-	/// can fire more than once over repeated calls.
+	/// Each call replaces the previous IsRepairing subscription, so completion handlers
+	/// fire once per repair.
 	/// </summary>
 	void CreateTimer() {
 		TradeShipModel tradeShip = Game.User.TradeShip;
 		UpdateView();
 
+		if (repairSubscription != null) {
+			repairSubscription.Dispose();
+			repairSubscription = null;
+		}
+
 		if (tradeShip.IsRepairing.Value) {
-			tradeShip.IsRepairing
+			repairSubscription = tradeShip.IsRepairing
 				.Where(isRepair => !isRepair)
 				.Subscribe(_ => {
 					OnRepairComplete();
@@ -139,10 +146,11 @@ public class TradeShipRepairWidget : MonoBehaviour {
 	void UpdateView() {
 		TradeShipModel tradeShip = Game.User.TradeShip;
 
-		// Hides the timer when no repair runs, and the counter and add button are then left
+		// Hides the timer and shows the add button when no repair runs; the counter is then left
 		// untouched.
 		if (!tradeShip.IsRepairing.Value) {
 			remainingTimerWidget.gameObject.SetActive(false);
+			addAvatarButton.gameObject.SetActive(true);
 			return;
 		}
 
