@@ -20,6 +20,7 @@ public class TradeShipSouvenirShopPanel : BaseUI
 	private ReactiveProperty<MstCitySouvenir> currentSelect = new ReactiveProperty<MstCitySouvenir>();
 	private CostumeColorPicker colorPicker;
 	private TradeShipSouvenirShopElement currentElement;
+	private TradeShipSouvenirShopElement selectedElement;
 	private MstCostumeColor currentColor;
 
 	/// <summary>
@@ -29,7 +30,7 @@ public class TradeShipSouvenirShopPanel : BaseUI
 	int PurchaseAmount
 	{
 		get {
-			if (!currentSelect.HasValue) {
+			if (currentSelect.Value == null) {
 				return 0;
 			}
 			return currentSelect.Value.IsDecorationFacility ? decoWidget.Amount : 1;
@@ -48,6 +49,7 @@ public class TradeShipSouvenirShopPanel : BaseUI
 		// Pressing outside the list clears both the selection and the colour picker.
 		pressDetector.onPressed = (a, b) => {
 			currentElement = null;
+			selectedElement = null;
 			currentSelect.Value = null;
 			CloseColorPicker();
 		};
@@ -85,8 +87,10 @@ public class TradeShipSouvenirShopPanel : BaseUI
 	void  OnElementSelected(TradeShipSouvenirShopElement element, bool isSelected)
 	{
 		if (isSelected) {
+			selectedElement = element;
 			currentSelect.Value = element.MstCitySouvenir;
 		} else {
+			selectedElement = null;
 			currentSelect.Value = null;
 		}
 	}
@@ -181,7 +185,7 @@ public class TradeShipSouvenirShopPanel : BaseUI
 
 	public void OnPurchase()
 	{
-		if (!currentSelect.HasValue) {
+		if (currentSelect.Value == null) {
 			return;
 		}
 		// The quantity is read once here so the confirm text, server request and flying icon all
@@ -194,8 +198,8 @@ public class TradeShipSouvenirShopPanel : BaseUI
 				.Done(_ => currentSelect.SetValueAndForceNotify(currentSelect.Value))
 				.Then(_ => ShowButlerMessage())
 				.Done(_ => {
-					if (currentElement != null) {
-						currentElement.ShowSoldOutLabel();
+					if (selectedElement != null) {
+						selectedElement.ShowSoldOutLabel();
 					}
 				})
 				.Done(_ => confirmWindow.CrystalRequest.Execute())
@@ -215,7 +219,7 @@ public class TradeShipSouvenirShopPanel : BaseUI
 	void CreateHomingIcon(int amount)
 	{
 		// Falls back to the panel's own position when no element is tracked.
-		var sourcePostion = currentElement != null ? currentElement.transform.position : transform.position;
+		var sourcePostion = selectedElement != null ? selectedElement.transform.position : transform.position;
 		HomingIcon homingIcon;
 		if (currentSelect.Value.IsCostumePattern) {
 			homingIcon = SingletonBehaviour<IconLauncher>.Instance.CreateHomingApparelIcon(sourcePostion, currentSelect.Value.CostumePattern, amount);
