@@ -176,6 +176,13 @@ public class TradeVoyageCompleteView : TradeVoyageDiaryBaseView
     /// </summary>
     private void SetElements()
     {
+        for (int i = resultTextGrid.transform.childCount - 1; i >= 0; i--)
+        {
+            var oldChild = resultTextGrid.transform.GetChild(i);
+            oldChild.SetParent(null);
+            Destroy(oldChild.gameObject);
+        }
+
         //### 喪失したコンテナ数
         var lostContainerCount = tradeShip.Voyage.VoyageEvents.Select(e => e.LostContainerIds.Count).Sum();
 
