@@ -450,9 +450,9 @@ public class TradeVoyageDiaryWindow : WindowUI
 				var count = groupEvents.Where(e => !e.IsPositiveSelected).ToList().Count;
 
 				// Skips the rest of the group's unselected events so the group takes one entry;
-				// the clamp keeps the offset from going negative, but the resulting index is not
-				// bounded by the end of the list.
-				d_i = d_i + Mathf.Clamp(count - 1, 0, diaries.Count - 1);
+				// the clamp keeps the offset from going negative and the resulting index within
+				// the list.
+				d_i = Mathf.Clamp(d_i + count - 1, d_i, diaries.Count - 1);
 				eventModel = diaries[d_i];
 			}
 
