@@ -40,6 +40,11 @@ public class TradeVoyageEventUIPresenter
                        })
             .AddTo(disposer);
 
+        if (disposer.IsDisposed)
+        {
+            return;
+        }
+
         TradeManager.State.IsNormal
             .Where(flg => flg)
             .First()

@@ -51,6 +51,11 @@ namespace UniRx
 			get { return false; }
 		}
 
+		public bool IsDisposed
+		{
+			get { lock (gate) return isDisposed; }
+		}
+
 		public void Add(IDisposable item)
 		{
 			if (item == null)
