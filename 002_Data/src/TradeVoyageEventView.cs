@@ -47,6 +47,7 @@ public class TradeVoyageEventView : NavigationUI
     TradeShipModel tradeShip;
     TradeShipVoyageEventModel voyageEvent;
     bool closable = true;
+    IDisposable waitCountdown;
 
     /// <summary>
     /// Shows the ship's current voyage event.
@@ -413,7 +414,12 @@ public class TradeVoyageEventView : NavigationUI
         }
         else
         {
-            AlrezoObservable.EverySecondUntil(tradeShip.Voyage.ArrivalAt)
+            if (waitCountdown != null)
+            {
+                waitCountdown.Dispose();
+            }
+
+            waitCountdown = AlrezoObservable.EverySecondUntil(tradeShip.Voyage.ArrivalAt)
             .TakeWhile(_ => !updateEvent.IsEnded)
             .Subscribe(_ =>
                 happeningRendition.UpdateRemainedEndTime((int)updateEvent.RemainedEndTime.TotalSeconds)
