@@ -277,6 +277,10 @@ public class TradeVoyageView : NavigationUI
 		if (this.tradeStateDisposable != null) {
 			this.tradeStateDisposable.Dispose();
 		}
+
+		if (this.voyageEventViewDisposable != null) {
+			this.voyageEventViewDisposable.Dispose();
+		}
 	}
 
 	/// <summary>
