@@ -362,8 +362,7 @@ public class TutorialManager : SingletonBehaviour<TutorialManager>
 				IngameController.Instance.LockInput();
 
 				var target = CurrentStepGroup.Target.GetObject();
-				// With no target the method returns without calling BeginTutorialStep, and input
-				// stays locked.
+				// With no target the step begins at once, without moving the camera.
 				if (target != null) {
 
 					var focus = new FollowCamera.Target(target.transform, (Vector3)CurrentStepGroup.CameraOffset);
@@ -375,8 +374,10 @@ public class TutorialManager : SingletonBehaviour<TutorialManager>
 					}
 
 					focused = true;
+				} else {
+					BeginTutorialStep();
 				}
-				// BeginTutorialStep runs later, as the camera-arrival callback.
+				// With a target, BeginTutorialStep runs later, as the camera-arrival callback.
 				return;
 			}
 		}
