@@ -464,7 +464,7 @@ public class UIMultiColumnRollScrollView : UIScrollView
 		else
 		{
 			var max = itemBounds.max;
-			max.x = (cellWidth * columnsCount) - itemOffset - (itemBounds.max.x * columnsCount);
+			max.x = (cellWidth * columnsCount) - itemOffset - itemBounds.max.x;
 
 			mBounds.min = itemBounds.min;
 			mBounds.max = max;
