@@ -131,6 +131,7 @@ public class UIMultiColumnRollScrollView : UIScrollView
 	public void ResetView(int itemCountMax, bool isScrollNotActive = false)
 	{
 		SetItemCounts(itemCountMax, isScrollNotActive);
+		FirstSetup();
 
 		CalculateBounds();
 		ResetPosition();

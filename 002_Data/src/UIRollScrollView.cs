@@ -62,6 +62,7 @@ public class UIRollScrollView : UIScrollView
 	public void ResetView(int itemCountMax)
 	{
 		this.itemCountMax = itemCountMax;
+		FirstSetup();
 
 		CalculateBounds();
 		ResetPosition();
@@ -191,7 +192,7 @@ public class UIRollScrollView : UIScrollView
 			return;
 		}
 		// With no items the start offset is not recorded, so setup is tried again on the next
-		// Initialize or OnEnable.
+		// Initialize, ResetView or OnEnable.
 		if (itemCountMax == 0)
 		{
 			return;
