@@ -39,7 +39,7 @@ public class UITextureLoader : MonoBehaviour
             texture =>
             {
                 // 非同期処理終了時点ですでに削除されていたら読み込まれたアセットを開放
-                if (null == this)
+                if (null == this || loadedPath != path)
                 {
                     // A destroyed component compares equal to null in Unity, so the late asset is
                     // handed back to the bundle loader instead of leaking.
@@ -47,6 +47,7 @@ public class UITextureLoader : MonoBehaviour
                     return;
                 }
 
+                UnloadAsset();
                 this.texture = texture;
                 IsAvailableLoadingIcon = false;
                 uiTexture.mainTexture = texture;
