@@ -238,9 +238,9 @@ public class UniversityGift : MonoBehaviour
                     AfterGiftAction(diff, null);
                 })
                 .Conflict(message => {
-                    // On a conflict the UI is unlocked, but Pending stays as BeforeGiftAction set
-                    // it.
+                    // On a conflict the UI is unlocked and polling resumes.
                     SingletonBehaviour<UIManager>.Instance.Unlock();
+                    updateRunner.Pending = false;
                     ConfirmWindow.GenerateOK(message);
                 });
         };
@@ -274,6 +274,7 @@ public class UniversityGift : MonoBehaviour
                 })
                 .Conflict(message => {
                     SingletonBehaviour<UIManager>.Instance.Unlock();
+                    updateRunner.Pending = false;
                     ConfirmWindow.GenerateOK(message);
                 });
         } else {
@@ -297,6 +298,7 @@ public class UniversityGift : MonoBehaviour
                     })
                     .Conflict(message => {
                         SingletonBehaviour<UIManager>.Instance.Unlock();
+                        updateRunner.Pending = false;
                         ConfirmWindow ok = ConfirmWindow.GenerateOK(message);
                         ok.onOK = delegate (ConfirmWindow d) {
                             if (dialog != null) {
