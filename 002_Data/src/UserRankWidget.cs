@@ -72,6 +72,7 @@ public class UserRankWidget : MonoBehaviour {
 	}
 
 	public void UpdateExpPointLabel(bool animate = true) {
+		expPointSlider.MaxValue = user.Rank.UserLevelLimit;
 		int maxLevelPoint = MstLevel.FindByLevel(user.Level).ExpPoint;
 		int minLevelPoint = MstLevel.FindByLevel(user.Level - 1).ExpPoint;
 
@@ -109,6 +110,7 @@ public class UserRankWidget : MonoBehaviour {
 
 		if (currentRank.Level > beforeRank.Level)
 		{
+			expPointSlider.MaxValue = currentRank.UserLevelLimit;
 			// Facilities that ask for it are told of every rank-level increase, with the old and
 			// new level.
 			var facilities = SingletonBehaviour<FacilityManager>.Instance.FindAll((f) => f.IsCallChangeRankLevel());
