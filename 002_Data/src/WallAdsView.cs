@@ -93,6 +93,7 @@ public class WallAdsView : NavigationUI
 	}
 	public void HideWebView()
 	{
-		webViewHandler.SetVisibility(false);
+		if(webViewHandler != null)
+			webViewHandler.SetVisibility(false);
 	}
 }
