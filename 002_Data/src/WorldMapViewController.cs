@@ -273,9 +273,9 @@ public class WorldMapViewController
     // ScrollViewを船か、アイコンが無い場合ホームに合わせる。
     public void ScrollViewFocusToMyShipOrMyCity(UIScrollView scrollView)
     {
-        // This assumes myShipController was built by the last Refresh while IsShowMyShip holds.
-        // Without a visible ship it falls back to the home city, which must exist.
-        if (IsShowMyShip) {
+        // This uses myShipController only when the last Refresh built it and IsShowMyShip still holds.
+        // Otherwise it falls back to the home city, which must exist.
+        if (IsShowMyShip && myShipController != null) {
             scrollView.MoveRelative(-myShipController.Position);
         }
         else {
