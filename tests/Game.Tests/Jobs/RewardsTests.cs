@@ -217,4 +217,23 @@ public class RewardsTests : JobSceneTest
 		RunUntil(() => Object.FindObjectsOfType<CalendarItem>().Length == Game.Opr.normalLoginBonus.rewards.Count, "the month's days are shown");
 		Assert.Empty(Exceptions);
 	}
+
+	[Fact]
+	public void DaysLoginBonusRefusedOnLoadShowsTheServersMessageAndFreesTheInput()
+	{
+		// The server refuses the claim (received meanwhile on another device): its message, and the input free again.
+		using (new ServedUser(u => u["user"]["loginBonus"]["normalReceived"] = false))
+		using (new ServedAnswer("api/login_bonus/receive.POST.json", "{ \"message\": \"Today's bonus was already received.\" }"))
+		using (new ServedAnswer("api/login_bonus/receive.status.json", "409"))
+		{
+			StartScene("Ingame");
+			RunUntil(() => Find<ConfirmWindow>() != null, "the refusal is shown", 60);
+		}
+		Assert.Equal("Today's bonus was already received.", Shown<ConfirmWindow>().DescriptionLabel.text);
+		Assert.False(SingletonBehaviour<UIManager>.Instance.IsLocked);
+		Shown<ConfirmWindow>().OnOKButtonClicked();
+		Shown<CalendarWindow>().OnCloseButtonClicked();
+		RunUntil(() => IngameController.Instance.Loaded, "the town is ready", 60);
+		Assert.Empty(Exceptions);
+	}
 }
