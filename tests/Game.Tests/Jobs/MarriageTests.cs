@@ -283,6 +283,16 @@ public class MarriageTests : SceneTest
 		Open<CostumeDonationConfirmWindow>().OnOKButton();
 		Assert.Contains("amount=1", Sent("Post /api/costume_donations"));
 		RunUntil(() => Game.User.ExpPoint == exp + 1, "the gift brings exp");
+
+		// The other one's colour picked, then the clothes long-pressed for their detail: the pick is gone, so it is asked for again.
+		CostumeDonationListItem given = null;
+		Until(() => (given = Object.FindObjectsOfType<CostumeDonationListItem>().SingleOrDefault(i => i.CostumeItemModel != null && i.CostumeItemModel.MstCostume.Id == 3)) != null, "the clothes are listed again");
+		given.OnTap();
+		Open<CostumeColorPickerItem>().OnTap();
+		given.OnLongPressEvent(1f);
+		donation.OnDonateButtonClicked();
+		Assert.Equal("CostumeDonationView.Error.Message", Open<ConfirmWindow>().DescriptionLabel.text);
+		Assert.Single(Requests, r => r.StartsWith("Post /api/costume_donations"));
 		Assert.Empty(Exceptions);
 	}
 
