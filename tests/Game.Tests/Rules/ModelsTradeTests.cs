@@ -108,4 +108,20 @@ public class ModelsTradeTests
 		hilminer.FriendshipPoint = 0;
 		Assert.Equal(3, hilminer.FriendshipLevel);
 	}
+
+	[Fact]
+	public void RepairCrystalsAreTheSameOnADeviceThatWritesDecimalsWithAComma()
+	{
+		var ship = GameHarness.LoadGame().TradeShip;
+		ship.UpdateStatus(Status(TradeShipModel.Location.InHarbor, 100, 10));
+		var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+		System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+		try {
+			// The rates are "0.1": a voyage repair mends 10 of the 100 (root of 1), the port's the 90 missing (root of 9).
+			Assert.Equal(1, Game.Mst.TradeSetting.VoyageRepairCrystalCost(ship));
+			Assert.Equal(3, Game.Mst.TradeSetting.CityRepairCrystalCost(ship));
+		} finally {
+			System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+		}
+	}
 }
