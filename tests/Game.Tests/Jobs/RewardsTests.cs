@@ -92,6 +92,20 @@ public class RewardsTests : JobSceneTest
 	}
 
 	[Fact]
+	public void TwoRouletteSalesThatResetAtTheSameHoursAreBothPut()
+	{
+		// A second crystal roulette on sale, whose plays reset at the same hours as the first's.
+		var second = Newtonsoft.Json.Linq.JObject.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(GameHarness.ServerData, "api/operation_data.d/followup.json")))["roulettes"][0];
+		second["id"] = 7002;
+		second["sale"]["id"] = 7002;
+		using (new ServedAnswer("api/operation_data.d/second_roulette.json", new Newtonsoft.Json.Linq.JObject { { "roulettes", new Newtonsoft.Json.Linq.JArray(second) } }.ToString()))
+			ReadyIngame();
+		Assert.Equal(2, OprRoulette.ActiveCrystalRoulettes.Count);
+		Assert.NotNull(SingletonBehaviour<FarmRoot>.Instance.GetComponentInChildren<Roulette>());
+		Assert.Empty(Exceptions);
+	}
+
+	[Fact]
 	public void SlotMachineIsPlayedAndItsPrizeCredited()
 	{
 		ReadyIngame();
