@@ -119,6 +119,29 @@ public class TradeTests : SceneTest
 	}
 
 	[Fact]
+	public void CrewMemberPickedBeforeASortIsTakenOnBoard()
+	{
+		// Arthur on board as captain.
+		using (ShipInHarbor(ship => ship["avatarContainers"] = Newtonsoft.Json.Linq.JArray.Parse("[{ \"id\": 11, \"tradeShipId\": 1, \"avatarId\": 1, \"isCaptain\": true }]")))
+		{
+			var view = OpenHarbor();
+
+			// Edmund picked, the crew sorted by voyaging skill, then decided.
+			Tab<TradeShipContainerView>(view, TradeShipView.Tab.Container).OnAvatarSelectButton();
+			var crew = Open<TradeShipAvatarSelectView>();
+			Object.FindObjectsOfType<TradeShipAvatarSelectElement>().First(e => e.Container != null && e.Container.AvatarId == 401).OnSelect();
+			crew.OnSortButton();
+			var sort = Open<AvatarSortView>();
+			sort.OnVoyaging();
+			sort.OnSort();
+			crew.OnDecide();
+
+			Assert.Contains("add_containers[0][avatar_id]=401", Sent("Patch /api/trade_ship/avatar_containers/edit"));
+			Assert.Empty(Exceptions);
+		}
+	}
+
+	[Fact]
 	public void ShipSetsOffForTheChosenCity()
 	{
 		// Arthur on board as captain, the tank full (100: short of the route's 120), no cargo.
