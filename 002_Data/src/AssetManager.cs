@@ -1,5 +1,5 @@
 using UnityEngine;
-using LorleDexs;
+using PathologicalGames;
 using PoolManagerExtention;
 using System.Collections.Generic;
 using System.Collections;

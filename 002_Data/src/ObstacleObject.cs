@@ -5,7 +5,7 @@ using UnityEngine;
 using UniRx;
 using UniRx.Triggers;
 using UniPromise;
-using LorleDexs;
+using PathologicalGames;
 using PoolManagerExtention;
 
 /// <summary>

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-namespace LorleDexs
+namespace PathologicalGames
 {
 	/// <summary>
 	/// Allows overriding the instantiation and destruction process of pooled objects.

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 
-namespace LorleDexs
+namespace PathologicalGames
 {
 	/// <summary>
 	/// Static class handle access to the actual PoolManager objects.

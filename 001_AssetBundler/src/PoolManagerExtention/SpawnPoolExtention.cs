@@ -5,7 +5,7 @@ namespace PoolManagerExtention
 {
     public static class SpawnPoolExtention
     {
-        public static void DespawnReparentAll(this LorleDexs.SpawnPool pool)
+        public static void DespawnReparentAll(this PathologicalGames.SpawnPool pool)
         {
             var list = new List<Transform>(pool);
             for (int i = 0; i < list.Count; i++)
@@ -15,7 +15,7 @@ namespace PoolManagerExtention
         }
 
         public static void DespawnReparent(
-            this LorleDexs.SpawnPool pool, Transform transform)
+            this PathologicalGames.SpawnPool pool, Transform transform)
         {
             if (pool.IsSpawned(transform))
             {

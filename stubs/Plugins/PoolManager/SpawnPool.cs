@@ -1,10 +1,10 @@
-// Stands in for PoolManager's SpawnPool (PathologicalGames, here namespace LorleDexs): keeps despawned instances of its prefabs to spawn them again.
+// Stands in for PoolManager's SpawnPool (namespace PathologicalGames): keeps despawned instances of its prefabs to spawn them again.
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-namespace LorleDexs
+namespace PathologicalGames
 {
 	public class SpawnPool : MonoBehaviour, IEnumerable<Transform>
 	{

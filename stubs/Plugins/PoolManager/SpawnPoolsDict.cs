@@ -1,7 +1,7 @@
-// Stands in for PoolManager's SpawnPoolsDict: the live spawn pools by name (PoolManager.Pools, in the game's LorleDexs, is one).
+// Stands in for PoolManager's SpawnPoolsDict: the live spawn pools by name (PoolManager.Pools, in the game's PathologicalGames, is one).
 using System.Collections.Generic;
 
-namespace LorleDexs
+namespace PathologicalGames
 {
 	public class SpawnPoolsDict
 	{
