@@ -245,7 +245,7 @@ public class FacilitiesDragLineGenerator
         // ドラッグした時に設置する仮の建物を生成
         foreach (var uv in uvCreateList)
         {
-            // #603 設置予定の該当施設の指定ポイントが既にドラッグ設置予定にある場合はスルー
+            // 設置予定の該当施設の指定ポイントが既にドラッグ設置予定にある場合はスルー
             if (this.dragLineFacilities.Keys.Contains(uv)) continue;
 
             // 施設設置可否
