@@ -15,27 +15,27 @@ public class ProposeWaitTimeLabel : MonoBehaviour
 	{
 		string text = string.Empty;
 		TimeSpan timeSpan = endAt - GameTime.Now;
-		int num = (int)timeSpan.TotalMinutes;
-		int num2 = num / 60;
-		num %= 60;
-		int num3 = num2 / 24;
-		num2 %= 24;
-		if (num3 > 0)
+		int minutes = (int)timeSpan.TotalMinutes;
+		int hours = minutes / 60;
+		minutes %= 60;
+		int days = hours / 24;
+		hours %= 24;
+		if (days > 0)
 		{
-			text = Localization.Format("ProposeWaitTimeLabel.Days", num3);
+			text = Localization.Format("ProposeWaitTimeLabel.Days", days);
 		}
-		else if (num2 > 0)
+		else if (hours > 0)
 		{
-			text += Localization.Format("ProposeWaitTimeLabel.Hours", num2);
-			text += Localization.Format("ProposeWaitTimeLabel.Minutes", num);
+			text += Localization.Format("ProposeWaitTimeLabel.Hours", hours);
+			text += Localization.Format("ProposeWaitTimeLabel.Minutes", minutes);
 		}
 		else
 		{
-			if (num <= 0 && timeSpan.Seconds > 0)
+			if (minutes <= 0 && timeSpan.Seconds > 0)
 			{
-				num = 1;
+				minutes = 1;
 			}
-			text += Localization.Format("ProposeWaitTimeLabel.Minutes", num);
+			text += Localization.Format("ProposeWaitTimeLabel.Minutes", minutes);
 		}
 		label.text = Localization.Format("ProposeWaitTimeLabel.Remaining", text);
 	}
