@@ -21,18 +21,18 @@ public static class AvatarDecorator {
 	/// charm, so keep all three in step.
 	/// </summary>
 	public static string VitalityText(AvatarModel avatar) {
-		int num = avatar.ability.vitality;
-		return num < 200 ? (num < 170 ? (num < 140 ? (num < 110 ? (num < 80 ? (num < 50 ? (num < 20 ? (num < 1 ? Localization.Get("Common.Avatar.Ability.Vitality.Rank1") : Localization.Get("Common.Avatar.Ability.Vitality.Rank2")) : Localization.Get("Common.Avatar.Ability.Vitality.Rank3")) : Localization.Get("Common.Avatar.Ability.Vitality.Rank4")) : Localization.Get("Common.Avatar.Ability.Vitality.Rank5")) : Localization.Get("Common.Avatar.Ability.Vitality.Rank6")) : Localization.Get("Common.Avatar.Ability.Vitality.Rank7")) : Localization.Get("Common.Avatar.Ability.Vitality.Rank8")) : Localization.Get("Common.Avatar.Ability.Vitality.Rank9");
+		int vitality = avatar.ability.vitality;
+		return vitality < 200 ? (vitality < 170 ? (vitality < 140 ? (vitality < 110 ? (vitality < 80 ? (vitality < 50 ? (vitality < 20 ? (vitality < 1 ? Localization.Get("Common.Avatar.Ability.Vitality.Rank1") : Localization.Get("Common.Avatar.Ability.Vitality.Rank2")) : Localization.Get("Common.Avatar.Ability.Vitality.Rank3")) : Localization.Get("Common.Avatar.Ability.Vitality.Rank4")) : Localization.Get("Common.Avatar.Ability.Vitality.Rank5")) : Localization.Get("Common.Avatar.Ability.Vitality.Rank6")) : Localization.Get("Common.Avatar.Ability.Vitality.Rank7")) : Localization.Get("Common.Avatar.Ability.Vitality.Rank8")) : Localization.Get("Common.Avatar.Ability.Vitality.Rank9");
 	}
 
 	public static string IntelligenceText(AvatarModel avatar) {
-		int num = avatar.ability.intelligence;
-		return num < 200 ? (num < 170 ? (num < 140 ? (num < 110 ? (num < 80 ? (num < 50 ? (num < 20 ? (num < 1 ? Localization.Get("Common.Avatar.Ability.Intelligence.Rank1") : Localization.Get("Common.Avatar.Ability.Intelligence.Rank2")) : Localization.Get("Common.Avatar.Ability.Intelligence.Rank3")) : Localization.Get("Common.Avatar.Ability.Intelligence.Rank4")) : Localization.Get("Common.Avatar.Ability.Intelligence.Rank5")) : Localization.Get("Common.Avatar.Ability.Intelligence.Rank6")) : Localization.Get("Common.Avatar.Ability.Intelligence.Rank7")) : Localization.Get("Common.Avatar.Ability.Intelligence.Rank8")) : Localization.Get("Common.Avatar.Ability.Intelligence.Rank9");
+		int intelligence = avatar.ability.intelligence;
+		return intelligence < 200 ? (intelligence < 170 ? (intelligence < 140 ? (intelligence < 110 ? (intelligence < 80 ? (intelligence < 50 ? (intelligence < 20 ? (intelligence < 1 ? Localization.Get("Common.Avatar.Ability.Intelligence.Rank1") : Localization.Get("Common.Avatar.Ability.Intelligence.Rank2")) : Localization.Get("Common.Avatar.Ability.Intelligence.Rank3")) : Localization.Get("Common.Avatar.Ability.Intelligence.Rank4")) : Localization.Get("Common.Avatar.Ability.Intelligence.Rank5")) : Localization.Get("Common.Avatar.Ability.Intelligence.Rank6")) : Localization.Get("Common.Avatar.Ability.Intelligence.Rank7")) : Localization.Get("Common.Avatar.Ability.Intelligence.Rank8")) : Localization.Get("Common.Avatar.Ability.Intelligence.Rank9");
 	}
 
 	public static string CharmText(AvatarModel avatar) {
-		int num = avatar.ability.charm;
-		return num < 200 ? (num < 170 ? (num < 140 ? (num < 110 ? (num < 80 ? (num < 50 ? (num < 20 ? (num < 1 ? Localization.Get("Common.Avatar.Ability.Charm.Rank1") : Localization.Get("Common.Avatar.Ability.Charm.Rank2")) : Localization.Get("Common.Avatar.Ability.Charm.Rank3")) : Localization.Get("Common.Avatar.Ability.Charm.Rank4")) : Localization.Get("Common.Avatar.Ability.Charm.Rank5")) : Localization.Get("Common.Avatar.Ability.Charm.Rank6")) : Localization.Get("Common.Avatar.Ability.Charm.Rank7")) : Localization.Get("Common.Avatar.Ability.Charm.Rank8")) : Localization.Get("Common.Avatar.Ability.Charm.Rank9");
+		int charm = avatar.ability.charm;
+		return charm < 200 ? (charm < 170 ? (charm < 140 ? (charm < 110 ? (charm < 80 ? (charm < 50 ? (charm < 20 ? (charm < 1 ? Localization.Get("Common.Avatar.Ability.Charm.Rank1") : Localization.Get("Common.Avatar.Ability.Charm.Rank2")) : Localization.Get("Common.Avatar.Ability.Charm.Rank3")) : Localization.Get("Common.Avatar.Ability.Charm.Rank4")) : Localization.Get("Common.Avatar.Ability.Charm.Rank5")) : Localization.Get("Common.Avatar.Ability.Charm.Rank6")) : Localization.Get("Common.Avatar.Ability.Charm.Rank7")) : Localization.Get("Common.Avatar.Ability.Charm.Rank8")) : Localization.Get("Common.Avatar.Ability.Charm.Rank9");
 	}
 
 	/// <summary>
@@ -40,8 +40,8 @@ public static class AvatarDecorator {
 	/// 100 and above is Rank6.
 	/// </summary>
 	public static string PersonalityText(AvatarModel avatar) {
-		int num = avatar.ability.personality;
-		return num < 100 ? (num < 90 ? (num < 60 ? (num < 30 ? (num < 1 ? Localization.Get("Common.Avatar.Ability.Personality.Rank1") : Localization.Get("Common.Avatar.Ability.Personality.Rank2")) : Localization.Get("Common.Avatar.Ability.Personality.Rank3")) : Localization.Get("Common.Avatar.Ability.Personality.Rank4")) : Localization.Get("Common.Avatar.Ability.Personality.Rank5")) : Localization.Get("Common.Avatar.Ability.Personality.Rank6");
+		int personality = avatar.ability.personality;
+		return personality < 100 ? (personality < 90 ? (personality < 60 ? (personality < 30 ? (personality < 1 ? Localization.Get("Common.Avatar.Ability.Personality.Rank1") : Localization.Get("Common.Avatar.Ability.Personality.Rank2")) : Localization.Get("Common.Avatar.Ability.Personality.Rank3")) : Localization.Get("Common.Avatar.Ability.Personality.Rank4")) : Localization.Get("Common.Avatar.Ability.Personality.Rank5")) : Localization.Get("Common.Avatar.Ability.Personality.Rank6");
 	}
 
 	public static string AbilityVitalityText() {
