@@ -69,8 +69,8 @@ public class TradeShipContainerStatusView : MonoBehaviour
 		}
 		// TrueForAll is true for an empty crew, so an empty list still starts the timer; ApplySums
 		// then just writes dashes.
-		bool flag = avatarContainers.TrueForAll((TradeShipAvatarContainerModel ac) => ac.Avatar.IsClarified);
-		if (flag)
+		bool allClarified = avatarContainers.TrueForAll((TradeShipAvatarContainerModel ac) => ac.Avatar.IsClarified);
+		if (allClarified)
 		{
 			disposer = new CompositeDisposable();
 			// Ticks every 3 seconds with counts 0, 1, 2 and so on; even ticks show raw sums and
@@ -105,32 +105,32 @@ public class TradeShipContainerStatusView : MonoBehaviour
 	{
 		if (containers.Any())
 		{
-			int num = containers.Select((TradeShipAvatarContainerModel c) => c.Avatar.ability.vitality).Sum();
+			int vitality = containers.Select((TradeShipAvatarContainerModel c) => c.Avatar.ability.vitality).Sum();
 			if (isShowRawValue)
 			{
-				vitalityLabel.text = num.ToString();
+				vitalityLabel.text = vitality.ToString();
 			}
 			else
 			{
-				vitalityLabel.text = TradeDecorator.AvatarAbilityVitalityText(num);
+				vitalityLabel.text = TradeDecorator.AvatarAbilityVitalityText(vitality);
 			}
-			int num2 = containers.Select((TradeShipAvatarContainerModel c) => c.Avatar.ability.intelligence).Sum();
+			int intelligence = containers.Select((TradeShipAvatarContainerModel c) => c.Avatar.ability.intelligence).Sum();
 			if (isShowRawValue)
 			{
-				intelligenceLabel.text = num2.ToString();
+				intelligenceLabel.text = intelligence.ToString();
 			}
 			else
 			{
-				intelligenceLabel.text = TradeDecorator.AvatarAbilityIntelligenceText(num2);
+				intelligenceLabel.text = TradeDecorator.AvatarAbilityIntelligenceText(intelligence);
 			}
-			int num3 = containers.Select((TradeShipAvatarContainerModel c) => c.Avatar.ability.charm).Sum();
+			int charm = containers.Select((TradeShipAvatarContainerModel c) => c.Avatar.ability.charm).Sum();
 			if (isShowRawValue)
 			{
-				charmLabel.text = num3.ToString();
+				charmLabel.text = charm.ToString();
 			}
 			else
 			{
-				charmLabel.text = TradeDecorator.AvatarAbilityCharmText(num3);
+				charmLabel.text = TradeDecorator.AvatarAbilityCharmText(charm);
 			}
 			fishingLabel.text = containers.Select((TradeShipAvatarContainerModel c) => c.Avatar.skill.FishingLevel).Sum().ToString();
 			huntingLabel.text = containers.Select((TradeShipAvatarContainerModel c) => c.Avatar.skill.HuntingLevel).Sum().ToString();
