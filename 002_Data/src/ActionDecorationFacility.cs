@@ -114,10 +114,10 @@ public class ActionDecorationFacility : DecorationFacility
 		}
 		// Takes the first free slot. When none is free the character is still shown but has no
 		// slot, and the lookups that follow clamp to index 0.
-		int num = Array.FindIndex<int?>(this.playingAvatarIDs, (int? id) => id == null);
-		if (num >= 0)
+		int slot = Array.FindIndex<int?>(this.playingAvatarIDs, (int? id) => id == null);
+		if (slot >= 0)
 		{
-			this.playingAvatarIDs[num] = avatar.id;
+			this.playingAvatarIDs[slot] = avatar.id;
 		}
 		AvatarControl avatarControl = base.AppearAvatarControl(avatar, null, restore, delaySeconds);
 		avatarControl.TileObject = this;
@@ -138,10 +138,10 @@ public class ActionDecorationFacility : DecorationFacility
 		base.LeaveAvatar(control, immediate, 0f);
 		this.avatarControls.Remove(control);
 		// Clears only the slot holding this character's id, leaving the others in place.
-		int num = Array.FindIndex<int?>(this.playingAvatarIDs, (int? id) => id != null && id == control.Id);
-		if (num >= 0)
+		int slot = Array.FindIndex<int?>(this.playingAvatarIDs, (int? id) => id != null && id == control.Id);
+		if (slot >= 0)
 		{
-			this.playingAvatarIDs[num] = null;
+			this.playingAvatarIDs[slot] = null;
 		}
 		SingletonBehaviour<FarmRoot>.Instance.Put(control);
 		control.Unassign();
@@ -242,16 +242,16 @@ public class ActionDecorationFacility : DecorationFacility
 		{
 			return base.GetGridPoint();
 		}
-		int num = Array.FindIndex<int?>(this.playingAvatarIDs, (int? id) => id != null && id == avatar.Id);
+		int slot = Array.FindIndex<int?>(this.playingAvatarIDs, (int? id) => id != null && id == avatar.Id);
 		// A character without a slot gets -1, which is clamped to the first entrance tile.
-		int num2 = Mathf.Clamp(num, 0, this.entrance.LocalTiles.Length - 1);
-		return base.GetGridPoint() + base.GetLocalUV(this.entrance.LocalTiles[num2]);
+		int tile = Mathf.Clamp(slot, 0, this.entrance.LocalTiles.Length - 1);
+		return base.GetGridPoint() + base.GetLocalUV(this.entrance.LocalTiles[tile]);
 	}
 
 	public VertexProperty GetVertexProperty(AvatarControl avatar)
 	{
-		int num = Array.FindIndex<int?>(this.playingAvatarIDs, (int? id) => id != null && id == avatar.Id);
-		VertexProperty result = this.vertexes.GetProperty(num);
+		int slot = Array.FindIndex<int?>(this.playingAvatarIDs, (int? id) => id != null && id == avatar.Id);
+		VertexProperty result = this.vertexes.GetProperty(slot);
 		// Facing Back mirrors paths, so left and right facing swap to match.
 		if (base.Direction == FacilityModel.Direction.Back)
 		{
@@ -274,9 +274,9 @@ public class ActionDecorationFacility : DecorationFacility
 		{
 			return;
 		}
-		int num = Array.FindIndex<int?>(this.playingAvatarIDs, (int? id) => id != null && id == avatar.Id);
-		num = Mathf.Clamp(num, 0, this.avatarPositions.Length - 1);
-		GameObject parent = this.avatarPositions[num];
+		int slot = Array.FindIndex<int?>(this.playingAvatarIDs, (int? id) => id != null && id == avatar.Id);
+		slot = Mathf.Clamp(slot, 0, this.avatarPositions.Length - 1);
+		GameObject parent = this.avatarPositions[slot];
 		Util.Reparent(parent, avatar.gameObject);
 	}
 
