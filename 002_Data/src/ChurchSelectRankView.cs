@@ -18,18 +18,18 @@ public class ChurchSelectRankView : ChurchSelectUI
 	public override void Awake()
 	{
 		// Ten categories, 0 to 9, in ascending order; the names count down from 10 to 1.
-		int num = 10;
-		int num2 = 0;
-		// The loop ends on num2; i only numbers the names.
-		for (int i = num; num2 < num; i--)
+		int count = 10;
+		int category = 0;
+		// The loop ends on category; i only numbers the names.
+		for (int i = count; category < count; i--)
 		{
 			ChurchSelectLabelButton churchSelectLabelButton = contentsGrid.gameObject.InstantiateTo<ChurchSelectLabelButton>(labelButtonPrefab);
 			churchSelectLabelButton.name = i.ToString() + churchSelectLabelButton.gameObject.name;
-			churchSelectLabelButton.Initialize((MstRank.Categories)num2);
+			churchSelectLabelButton.Initialize((MstRank.Categories)category);
 			UIButton component = churchSelectLabelButton.gameObject.GetComponent<UIButton>();
-			component.onClick.Add(new EventDelegate(GenerateMethod((MstRank.Categories)num2)));
+			component.onClick.Add(new EventDelegate(GenerateMethod((MstRank.Categories)category)));
 			lockButtons.Add(component);
-			num2++;
+			category++;
 		}
 		contentsGrid.repositionNow = true;
 		scrollView.ResetPosition();
