@@ -311,15 +311,15 @@ public class BalloonRewardShipmentView : BaseUI
         HomingIcon h = null;
         var pos = Vector3.zero;
         // A missing amount becomes 0, so the grant still runs and adds nothing.
-        int num = reward.amount.GetValueOrDefault();
+        int amount = reward.amount.GetValueOrDefault();
         int facilityId = reward.mstDecorationFacilityId.GetValueOrDefault();
 
         // 施設管理に「もらったもの」に追加する
-        SingletonBehaviour<FacilityManager>.Instance.AddPresentDecoration(facilityId, num);
+        SingletonBehaviour<FacilityManager>.Instance.AddPresentDecoration(facilityId, amount);
 
         // もらったものをトーストアニメーションで表示する
         Model.MstShop model = Model.MstShop.FindByFacilityID(facilityId);
-        h = SingletonBehaviour<IconLauncher>.Instance.CreateHomingDecorationIcon(pos, model.ImagePath, num);
+        h = SingletonBehaviour<IconLauncher>.Instance.CreateHomingDecorationIcon(pos, model.ImagePath, amount);
         SetHomingEffect(h);
 
         // ショップストレージに新しい施設を記録する
@@ -337,7 +337,7 @@ public class BalloonRewardShipmentView : BaseUI
     {
         HomingIcon h = null;
         var pos = Vector3.zero;
-        int num = reward.amount.GetValueOrDefault();
+        int amount = reward.amount.GetValueOrDefault();
         int itemId = reward.mstItemId.GetValueOrDefault();
 
         Model.MstItem model = Model.MstItem.FindById(itemId);
@@ -345,15 +345,15 @@ public class BalloonRewardShipmentView : BaseUI
         // user's items the same way.
         if (model.IsCostumePattern == true)
         {
-            h = SingletonBehaviour<IconLauncher>.Instance.CreateHomingApparelIcon(pos, Model.MstItem.FindById(itemId), num);
+            h = SingletonBehaviour<IconLauncher>.Instance.CreateHomingApparelIcon(pos, Model.MstItem.FindById(itemId), amount);
         }
         else
         {
-            h = SingletonBehaviour<IconLauncher>.Instance.CreateHomingProductIcon(pos, Model.MstItem.FindById(itemId), num);
+            h = SingletonBehaviour<IconLauncher>.Instance.CreateHomingProductIcon(pos, Model.MstItem.FindById(itemId), amount);
         }
 
         // ユーザーのアイテムに追加する
-        Game.User.Items.ObtainItem(itemId, num);
+        Game.User.Items.ObtainItem(itemId, amount);
 
         SetHomingEffect(h);
     }
@@ -367,9 +367,9 @@ public class BalloonRewardShipmentView : BaseUI
     {
         HomingIcon h = null;
         var pos = Vector3.zero;
-        int num = reward.money.GetValueOrDefault();
-        Game.User.Money += num;
-        h = SingletonBehaviour<IconLauncher>.Instance.CreateHomingMoneyIcon(pos, num);
+        int money = reward.money.GetValueOrDefault();
+        Game.User.Money += money;
+        h = SingletonBehaviour<IconLauncher>.Instance.CreateHomingMoneyIcon(pos, money);
         SetHomingEffect(h);
     }
 
@@ -382,9 +382,9 @@ public class BalloonRewardShipmentView : BaseUI
     {
         HomingIcon h = null;
         var pos = Vector3.zero;
-        int num = reward.crystal.GetValueOrDefault();
-        Game.User.Crystal += num;
-        h = SingletonBehaviour<IconLauncher>.Instance.CreateHomingCrystalIcon(pos, num);
+        int crystal = reward.crystal.GetValueOrDefault();
+        Game.User.Crystal += crystal;
+        h = SingletonBehaviour<IconLauncher>.Instance.CreateHomingCrystalIcon(pos, crystal);
         SetHomingEffect(h);
     }
 
