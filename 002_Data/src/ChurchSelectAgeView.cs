@@ -20,8 +20,7 @@ public class ChurchSelectAgeView : ChurchSelectUI
 		// are named 6 to 1.
 		ChurchAgeRange[] ageRangeTable = ChurchSearchParameter.ageRangeTable;
 		int num = ageRangeTable.Length;
-		ChurchAgeRange[] array = ageRangeTable;
-		foreach (ChurchAgeRange churchAgeRange in array)
+		foreach (ChurchAgeRange churchAgeRange in ageRangeTable)
 		{
 			ChurchSelectLabelButton churchSelectLabelButton = contentsGrid.gameObject.InstantiateTo<ChurchSelectLabelButton>(labelButtonPrefab);
 			churchSelectLabelButton.name = num.ToString() + churchSelectLabelButton.gameObject.name;
