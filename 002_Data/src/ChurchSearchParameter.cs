@@ -103,8 +103,7 @@ public class ChurchSearchParameter
 
 	public static string AgeRangeText(int min, int max)
 	{
-		ChurchAgeRange[] array = ageRangeTable;
-		foreach (ChurchAgeRange churchAgeRange in array)
+		foreach (ChurchAgeRange churchAgeRange in ageRangeTable)
 		{
 			// The pair must match both ends exactly, so (20, 29) counts as none.
 			if (churchAgeRange.min == min && churchAgeRange.max == max)
