@@ -219,21 +219,21 @@ public class ExplorationSlot {
         MstItemRecipe obtainRecipe = this.Explorer.ObtainRecipe;
         // Gained points come from the recipe's base value adjusted by the avatar's intelligence;
         // the notice and record update run only when SkillPointAddition reports true.
-        int num = Skill.GainedSkillPoint(obtainRecipe.GainedSkillPoint, avatar.ability.intelligence);
+        int gainedPoint = Skill.GainedSkillPoint(obtainRecipe.GainedSkillPoint, avatar.ability.intelligence);
         Skill.Type skillType = obtainRecipe.SkillType;
-        bool flag = avatar.skill.SkillPointAddition(skillType, num);
-        if (flag)
+        bool leveledUp = avatar.skill.SkillPointAddition(skillType, gainedPoint);
+        if (leveledUp)
         {
-            string text = AvatarDecorator.SkillText(skillType);
-            string text2 = Localization.Format("SimpleMessage.SkillUp", new object[]
+            string skillName = AvatarDecorator.SkillText(skillType);
+            string message = Localization.Format("SimpleMessage.SkillUp", new object[]
             {
                 avatar.name,
-                text
+                skillName
             });
-            SingletonBehaviour<SimpleMessageNotifier>.Instance.AddWithAvatarCategory(avatar.id.Value, text2, SimpleMessage.Pattern.Default);
+            SingletonBehaviour<SimpleMessageNotifier>.Instance.AddWithAvatarCategory(avatar.id.Value, message, SimpleMessage.Pattern.Default);
             avatar.UpdateSkillRecord();
         }
-        Debug.Log("SkillPoint(Explorer):" + num);
+        Debug.Log("SkillPoint(Explorer):" + gainedPoint);
     }
 
     public void Clear()

@@ -520,21 +520,21 @@ public class FacilitySlot : FieldObject
             Debug.LogWarning("MstFacility is null!!!!!");
             return;
         }
-        int num = Skill.GainedSkillPoint(recipe.GainedSkillPoint, avatar.ability.intelligence);
+        int gainedPoint = Skill.GainedSkillPoint(recipe.GainedSkillPoint, avatar.ability.intelligence);
         Skill.Type skillType = recipe.SkillType;
-        bool flag = avatar.skill.SkillPointAddition(skillType, num);
-        if (flag)
+        bool leveledUp = avatar.skill.SkillPointAddition(skillType, gainedPoint);
+        if (leveledUp)
         {
-            string text = AvatarDecorator.SkillText(skillType);
-            string text2 = Localization.Format("SimpleMessage.SkillUp", new object[]
+            string skillName = AvatarDecorator.SkillText(skillType);
+            string message = Localization.Format("SimpleMessage.SkillUp", new object[]
             {
                 avatar.name,
-                text
+                skillName
             });
-            SingletonBehaviour<SimpleMessageNotifier>.Instance.AddWithAvatarCategory(avatar.id.Value, text2, SimpleMessage.Pattern.Default);
+            SingletonBehaviour<SimpleMessageNotifier>.Instance.AddWithAvatarCategory(avatar.id.Value, message, SimpleMessage.Pattern.Default);
             avatar.UpdateSkillRecord();
         }
-        Debug.Log("SkillPoint:" + num + " AvatarName:" + avatar.name + " id:" + avatar.id);
+        Debug.Log("SkillPoint:" + gainedPoint + " AvatarName:" + avatar.name + " id:" + avatar.id);
     }
 
     /// <summary>
