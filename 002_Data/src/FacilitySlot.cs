@@ -276,12 +276,12 @@ public class FacilitySlot : FieldObject
             foreach (MstItemRecipeIngredient current in mstItemRecipe.Ingredients)
             {
                 ItemModel itemModel = items.FindByMstID(current.MstItemId);
-                int amount = itemModel.amount;
-                int amount2 = current.Amount;
+                int held = itemModel.amount;
+                int needed = current.Amount;
                 // Uses up only what the player has, capped at the recipe amount (holding 2 of 5
                 // spends 2), since crystal pays for the rest.
-                int num = (amount <= amount2) ? amount : amount2;
-                items.UseItem(current.MstItemId, num);
+                int used = (held <= needed) ? held : needed;
+                items.UseItem(current.MstItemId, used);
             }
             this.SetRemainingTimer();
             this.OnUtilize(mstItemRecipe, avatarModel);
