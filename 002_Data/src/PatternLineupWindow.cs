@@ -213,8 +213,8 @@ public class PatternLineupView : BaseUI
 		}
 		// Items on the lower half of the screen show the details 180 units above, items on the
 		// upper half show them 180 below, keeping the panel on screen.
-		float num = ((!(UIManager.WorldToScreenPoint(listItem.transform.position).y < (float)Screen.height * 0.5f)) ? (-180f) : 180f);
-		detailUI.transform.position = listItem.transform.TransformPoint(new Vector3(0f, num));
+		float offsetY = ((!(UIManager.WorldToScreenPoint(listItem.transform.position).y < (float)Screen.height * 0.5f)) ? (-180f) : 180f);
+		detailUI.transform.position = listItem.transform.TransformPoint(new Vector3(0f, offsetY));
 	}
 
 	private void CloseCostumeDetailView()
