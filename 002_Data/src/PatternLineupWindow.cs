@@ -213,7 +213,7 @@ public class PatternLineupView : BaseUI
 		}
 		// Items on the lower half of the screen show the details 180 units above, items on the
 		// upper half show them 180 below, keeping the panel on screen.
-		float offsetY = ((!(UIManager.WorldToScreenPoint(listItem.transform.position).y < (float)Screen.height * 0.5f)) ? (-180f) : 180f);
+		float offsetY = ((!(UIManager.WorldToScreenPoint(listItem.transform.position).y < Screen.height * 0.5f)) ? (-180f) : 180f);
 		detailUI.transform.position = listItem.transform.TransformPoint(new Vector3(0f, offsetY));
 	}
 
