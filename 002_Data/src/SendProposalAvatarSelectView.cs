@@ -95,7 +95,7 @@ public class SendProposalAvatarSelectView : NavigationUI
 	{
 		LoadingIcon.InstantiateTo(loadingIcon);
 		Util.DeleteAllChildren(grid.gameObject.transform);
-		bool flag = false;
+		bool found = false;
 		using (List<AvatarModel>.Enumerator enumerator = MarriageableAvatars().GetEnumerator())
 		{
 			while (enumerator.MoveNext())
@@ -104,10 +104,10 @@ public class SendProposalAvatarSelectView : NavigationUI
 				SendProposalAvatarSelectItem sendProposalAvatarSelectItem = itemPrefab.InstantiateTo<SendProposalAvatarSelectItem>(grid.gameObject.transform);
 				sendProposalAvatarSelectItem.Initialize(current, avatar, owner, OnProposeSuccess, OnProposeError, OnDetail);
 				grid.AddChild(sendProposalAvatarSelectItem.gameObject.transform);
-				flag = true;
+				found = true;
 			}
 		}
-		if (!flag)
+		if (!found)
 		{
 			notFoundLable.gameObject.SetActive(true);
 		}
