@@ -60,9 +60,9 @@ public class ButlerBringFriendItem : MonoBehaviour
 
         // Newcomers show the campaign banner in place of the normal background, so exactly one of
         // the two is active.
-        bool flag = model.IsNewComer;
-        campaignView.gameObject.SetActive(flag);
-        backGround.SetActive(!flag);
+        bool isNewComer = model.IsNewComer;
+        campaignView.gameObject.SetActive(isNewComer);
+        backGround.SetActive(!isNewComer);
 
         avatarView.Load(avatarModel);
 
