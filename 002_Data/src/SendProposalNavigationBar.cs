@@ -17,14 +17,14 @@ public class SendProposalNavigationBar : UINavigationBar
 		if (Game.User.IsHouseExpanded)
 		{
 			int amount = Game.Mst.Config.HouseBonusExpansion.amount;
-			int num = capacity + amount;
-			string arg = (count < num) ? count.ToString() : Localization.Format("SendProposalNavigationBar.MyHouseFullCount", count);
-			myhouseCapacityLabel.text = Localization.Format("SendProposalNavigationBar.MyHouseExpandedCount", arg, capacity, amount);
+			int expandedCapacity = capacity + amount;
+			string countText = (count < expandedCapacity) ? count.ToString() : Localization.Format("SendProposalNavigationBar.MyHouseFullCount", count);
+			myhouseCapacityLabel.text = Localization.Format("SendProposalNavigationBar.MyHouseExpandedCount", countText, capacity, amount);
 		}
 		else
 		{
-			string arg2 = (count < capacity) ? count.ToString() : Localization.Format("SendProposalNavigationBar.MyHouseFullCount", count);
-			myhouseCapacityLabel.text = Localization.Format("SendProposalNavigationBar.MyHouseCount", arg2, capacity);
+			string countText = (count < capacity) ? count.ToString() : Localization.Format("SendProposalNavigationBar.MyHouseFullCount", count);
+			myhouseCapacityLabel.text = Localization.Format("SendProposalNavigationBar.MyHouseCount", countText, capacity);
 		}
 	}
 }
