@@ -48,15 +48,15 @@ public class TradeShipFuelPresenter
         // held. For example, holding 3 coal and asking for 5 with Crystal 10 gives 20 crystal, and
         // 3 coal is charged.
         if (coal.amount < coalAmount) {
-            var num = coalAmount - coal.amount;
-            crystalAmount += coal.Mst.Crystal * num;
+            var shortage = coalAmount - coal.amount;
+            crystalAmount += coal.Mst.Crystal * shortage;
             coalAmount = coal.amount;
         }
 
         var refinedCoal = user.Items.FindByMstID(mstRefinedCoalFuel.Id);
         if (refinedCoal.amount < refinedCoalAmount) {
-            var num = refinedCoalAmount - refinedCoal.amount;
-            crystalAmount += refinedCoal.Mst.Crystal * num;
+            var shortage = refinedCoalAmount - refinedCoal.amount;
+            crystalAmount += refinedCoal.Mst.Crystal * shortage;
             refinedCoalAmount = refinedCoal.amount;
         }
 
