@@ -164,7 +164,7 @@ public static class TradeDecorator {
 	public static string StatusFuel(int fuel)
 	{
 		// Fuel is counted in minutes here; the helper takes seconds.
-		return GameTimeHelper.GetHourMiniteText(fuel * 60, true);
+		return GameTimeHelper.GetHourMiniteText(fuel * GameTimeHelper.SECONDS_MINUTE, true);
 	}
 
 	public static string StatusVelocityLabel(int velocity)
@@ -223,7 +223,7 @@ public static class TradeDecorator {
 		if (route == null) { return Localization.Get("TradeShip.ChargeFuel.Required.NoDestination"); }
 
 		// Required fuel is in minutes, converted to seconds for display.
-		var seconds = route.RequiredFuel(tradeShip) * 60;
+		var seconds = route.RequiredFuel(tradeShip) * GameTimeHelper.SECONDS_MINUTE;
 		return GameTimeHelper.GetHourMiniteText(seconds, true);
 	}
 

@@ -62,7 +62,7 @@ public class TradeShipFuelPresenter
 
         // The crystal cost is shown as fuel time: crystal times FuelPerCrystal times 60, formatted
         // as hours and minutes.
-        var time = GameTimeHelper.GetHourMiniteText(crystalAmount * Game.Mst.TradeSetting.FuelPerCrystal * 60, true);
+        var time = GameTimeHelper.GetHourMiniteText(crystalAmount * Game.Mst.TradeSetting.FuelPerCrystal * GameTimeHelper.SECONDS_MINUTE, true);
         var message = Localization.Format("TradeShip.ButlerMessage.Fuel.ShortageItem", time);
 
         // The returned task settles only when the server call finishes. If the player cancels a
@@ -80,7 +80,7 @@ public class TradeShipFuelPresenter
     {
         Deferred<Unit> task = new Deferred<Unit>();
 
-        var time = GameTimeHelper.GetHourMiniteText(crystalAmount * Game.Mst.TradeSetting.FuelPerCrystal * 60, true);
+        var time = GameTimeHelper.GetHourMiniteText(crystalAmount * Game.Mst.TradeSetting.FuelPerCrystal * GameTimeHelper.SECONDS_MINUTE, true);
         var message = Localization.Format("TradeShip.ButlerMessage.Fuel.FromCrystal", time);
 
         ConfirmLockedContainer(coalAmount, refinedCoalAmount)
@@ -97,7 +97,7 @@ public class TradeShipFuelPresenter
     {
         Deferred<Unit> task = new Deferred<Unit>();
 
-        var time = GameTimeHelper.GetHourMiniteText(crystalAmount * Game.Mst.TradeSetting.FuelPerCrystal * 60, true);
+        var time = GameTimeHelper.GetHourMiniteText(crystalAmount * Game.Mst.TradeSetting.FuelPerCrystal * GameTimeHelper.SECONDS_MINUTE, true);
         var message = Localization.Format("TradeShip.ButlerMessage.Fuel.FromCrystal", time);
 
         ConfirmLockedContainer(coalAmount, refinedCoalAmount)

@@ -65,7 +65,7 @@ public class TradeShipModel
 	public int MaxFuel { get { return status.MaxFuel; } }
 
 	//燃料の最大値 秒換算
-	public int MaxFuelSeconds { get { return status.MaxFuel * 60; } }
+	public int MaxFuelSeconds { get { return status.MaxFuel * GameTimeHelper.SECONDS_MINUTE; } }
 
 	//耐久の最大値
 	public int MaxDurability { get { return status.MaxDurability; } }
@@ -648,7 +648,7 @@ public class TradeShipModel
 	/// </summary>
 	public int CurrentFuelSeconds {
 		get {
-			return CurrentFuel * 60;
+			return CurrentFuel * GameTimeHelper.SECONDS_MINUTE;
 		}
 	}
 
