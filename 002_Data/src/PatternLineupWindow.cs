@@ -47,8 +47,7 @@ public class PatternLineupView : BaseUI
 	public void Initialize(SlotMachineModel model)
 	{
 		this.model = model;
-		ApparelPressDetector[] array = pressDetectors;
-		foreach (ApparelPressDetector apparelPressDetector in array)
+		foreach (ApparelPressDetector apparelPressDetector in pressDetectors)
 		{
 			apparelPressDetector.onPressed = OnPressOther;
 		}
@@ -248,8 +247,7 @@ public class PatternLineupWindow : WindowUI
 			patternLineupView.Initialize(model);
 			SetRootUI(patternLineupView);
 		}
-		ApparelPressDetector[] array = pressDetectors;
-		foreach (ApparelPressDetector apparelPressDetector in array)
+		foreach (ApparelPressDetector apparelPressDetector in pressDetectors)
 		{
 			apparelPressDetector.onPressed = OnPressOther;
 		}

@@ -159,8 +159,7 @@ public class SlotMachineReel : MonoBehaviour
 
 	public void Grayout(bool gray)
 	{
-		UISprite[] array = grayoutSprites;
-		foreach (UISprite uISprite in array)
+		foreach (UISprite uISprite in grayoutSprites)
 		{
 			if (gray)
 			{
