@@ -104,8 +104,8 @@ public class MstRankDecorator
 	public static string StarText(Model.MstRank mstRank)
 	{
 		string str;
-		int num = MstRank.CalcRankStarValue(mstRank.Level);
-		switch (num)
+		int stars = MstRank.CalcRankStarValue(mstRank.Level);
+		switch (stars)
 		{
 			case 1:
 			{
@@ -134,7 +134,7 @@ public class MstRankDecorator
 			}
 			default:
 			{
-				Debug.LogError(string.Concat("StarValue does not found. : ", num));
+				Debug.LogError(string.Concat("StarValue does not found. : ", stars));
 				return string.Empty;
 			}
 		}
