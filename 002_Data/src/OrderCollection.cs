@@ -71,7 +71,7 @@ public class OrderCollection : List<OrderModel>
     /// <returns>OrderModel</returns>
     public OrderModel FindOrInitializeByIndex(int index)
     {
-        int num = index;
+        int storedNumber = index;
         OrderModel order;
 
         // Slot 0 is the king order and slot 1 the princess order. Ordinary slots below
@@ -85,11 +85,11 @@ public class OrderCollection : List<OrderModel>
         }
         else {
             if(index < OrderModel.lockOrderNumberMin) {
-                num--;
-                order = Find(m => m.Number == num && ! m.IsComplete);
+                storedNumber--;
+                order = Find(m => m.Number == storedNumber && ! m.IsComplete);
             }
             else {
-                order = Find(m => m.Number == num && ! m.IsComplete);
+                order = Find(m => m.Number == storedNumber && ! m.IsComplete);
             }
         }
 
@@ -101,7 +101,7 @@ public class OrderCollection : List<OrderModel>
             }
             else {
                 var originalOrder = new Order();
-                originalOrder.number = num;
+                originalOrder.number = storedNumber;
                 order = new OrderModel(originalOrder);
             }
         }
