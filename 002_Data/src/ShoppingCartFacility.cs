@@ -217,12 +217,12 @@ public class ShoppingCartFacility : FacilityBase
 	{
 		if (carts == null) { return; }
 
-		int num = carts.Length;
+		int cartCount = carts.Length;
 		for (int i = 0; i < shoppingCart.Length; i++)
 		{
 			var cart = shoppingCart[i];
 			// Carts beyond the number of models are hidden. Field slots map to models by index.
-			if (i < num)
+			if (i < cartCount)
 			{
 				cart.gameObject.SetActive(true);
 				cart.Initialize(this, carts[i]);
