@@ -90,15 +90,15 @@ public class ParadeRewardRankingListSubject : MonoBehaviour
 		// none.
 		if (!rankUpper.HasValue && !rankLower.HasValue)
 		{
-			int num = 1;
+			int highestLower = 1;
 			foreach (EvtParadeReward current in evtParade.rewards)
 			{
-				if (current.category == this.rankingType && num < current.rankingLower.GetValueOrDefault())
+				if (current.category == this.rankingType && highestLower < current.rankingLower.GetValueOrDefault())
 				{
-					num = current.rankingLower.GetValueOrDefault();
+					highestLower = current.rankingLower.GetValueOrDefault();
 				}
 			}
-			this.afterForthRankLabel.text = (num + 1).ToString();
+			this.afterForthRankLabel.text = (highestLower + 1).ToString();
 			this.isAfterForthRank = true;
 		}
 		this.firstRank.SetActive(rankUpper.GetValueOrDefault() == 1);
