@@ -160,14 +160,14 @@ public class CutinOrderFailure : CutinWindowBase
 	{
 		// Needs at least two cities in master data; the first acts as received city and the second
 		// as destination.
-		Model.MstCity mstCity = Game.Mst.Cities[0];
-		Model.MstCity mstCity2 = Game.Mst.Cities[1];
-		receivedCityIcon.MstCity = mstCity;
-		receivedCityNameLabel.text = mstCity.Name;
-		destinationCityIcon.MstCity = mstCity2;
-		destinationCityNameLabel.text = mstCity2.Name;
-		titleReceivedCityIcon.MstCity = mstCity;
-		titleReceivedCityName.text = mstCity.Name;
+		Model.MstCity receivedCity = Game.Mst.Cities[0];
+		Model.MstCity destinationCity = Game.Mst.Cities[1];
+		receivedCityIcon.MstCity = receivedCity;
+		receivedCityNameLabel.text = receivedCity.Name;
+		destinationCityIcon.MstCity = destinationCity;
+		destinationCityNameLabel.text = destinationCity.Name;
+		titleReceivedCityIcon.MstCity = receivedCity;
+		titleReceivedCityName.text = receivedCity.Name;
 		downTrustLabel.text = "100%";
 		currentTrustLabel.text = "0%";
 		compensationLabel.text = "-10000";
