@@ -59,19 +59,19 @@ public class ExplorationSlot {
     {
         if (this.explorer.IsExistObtainItem)
         {
-            GameObject gameObject = this.facility.GetEmptyProductionPoint();
-            if (gameObject != null)
+            GameObject productionPoint = this.facility.GetEmptyProductionPoint();
+            if (productionPoint != null)
             {
-                this.obtainProduct = FacilityProduct.InstantiateTo(gameObject.transform, this.facility);
+                this.obtainProduct = FacilityProduct.InstantiateTo(productionPoint.transform, this.facility);
                 this.obtainProduct.Initialize(this.explorer.ObtainMstItem, new System.Action<FacilityProduct>(this.OnProductTapped));
             }
         }
         if (this.explorer.IsExistDropItem)
         {
-            GameObject gameObject2 = this.facility.GetEmptyDropPoint();
-            if (gameObject2 != null)
+            GameObject dropPoint = this.facility.GetEmptyDropPoint();
+            if (dropPoint != null)
             {
-                this.dropProduct = FacilityProduct.InstantiateTo(gameObject2.transform, this.facility);
+                this.dropProduct = FacilityProduct.InstantiateTo(dropPoint.transform, this.facility);
                 // A crystal drop uses a separate initializer with no item record, and
                 // CollectDropItem pays it out by a different path.
                 if (this.explorer.IsDropCrystal)
