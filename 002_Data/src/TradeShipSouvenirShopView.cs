@@ -12,13 +12,13 @@ public class TradeShipSouvenirShopView : NavigationTabUI
 		this.city = city;
 
 		uis = new List<BaseUI>();
-		TradeShipSouvenirShopPanel ui = SingletonBehaviour<UIManager>.Instance.GenerateUI<TradeShipSouvenirShopPanel>();
-		ui.InitializeCostume(this.city, this.city.MstCity.CostumePatternSouvenirs);
-		uis.Add(ui);
+		TradeShipSouvenirShopPanel costumePanel = SingletonBehaviour<UIManager>.Instance.GenerateUI<TradeShipSouvenirShopPanel>();
+		costumePanel.InitializeCostume(this.city, this.city.MstCity.CostumePatternSouvenirs);
+		uis.Add(costumePanel);
 
-		TradeShipSouvenirShopPanel ui2 = SingletonBehaviour<UIManager>.Instance.GenerateUI<TradeShipSouvenirShopPanel>();
-		ui2.InitializeDecoration(this.city, this.city.MstCity.DecorationFacilitySouvenirs);
-		uis.Add(ui2);
+		TradeShipSouvenirShopPanel decorationPanel = SingletonBehaviour<UIManager>.Instance.GenerateUI<TradeShipSouvenirShopPanel>();
+		decorationPanel.InitializeDecoration(this.city, this.city.MstCity.DecorationFacilitySouvenirs);
+		uis.Add(decorationPanel);
 		// Tab content is registered now, but the first tab is selected one frame later, once the
 		// tab bar has set itself up.
 		SetTabUIs(uis, 1);
