@@ -132,52 +132,52 @@ public class HomingIcon : MonoBehaviour
 		else
 		{
 			IngameUIRoot ingameUIRoot = IngameController.Instance.IngameUIRoot;
-			Transform transform = null;
+			Transform target = null;
 			// Modes with no case here leave the target null. SetParameter reads the target's
 			// position, so every mode passed to this method needs a target.
 			switch (this.mode)
 			{
 			case HomingIcon.Mode.Money:
-				transform = ingameUIRoot.moneyIconTransform;
+				target = ingameUIRoot.moneyIconTransform;
 				break;
 			case HomingIcon.Mode.ExpPoint:
-				transform = ingameUIRoot.expSliderTransform;
+				target = ingameUIRoot.expSliderTransform;
 				break;
 			case HomingIcon.Mode.RankPoint:
-				transform = ingameUIRoot.rankSliderTransform;
+				target = ingameUIRoot.rankSliderTransform;
 				break;
 			case HomingIcon.Mode.Crystal:
-				transform = ingameUIRoot.crystalIconTransform;
+				target = ingameUIRoot.crystalIconTransform;
 				break;
 			case HomingIcon.Mode.Product:
-				transform = this.reapUI.ProductionIcon;
+				target = this.reapUI.ProductionIcon;
 				break;
 			case HomingIcon.Mode.Decoration:
-				transform = ingameUIRoot.shopButtonTransform;
+				target = ingameUIRoot.shopButtonTransform;
 				break;
 			case HomingIcon.Mode.PoolingExpPoint:
-				transform = ingameUIRoot.homeButtonTransform;
+				target = ingameUIRoot.homeButtonTransform;
 				break;
 			case HomingIcon.Mode.PoolingRankPoint:
-				transform = ingameUIRoot.homeButtonTransform;
+				target = ingameUIRoot.homeButtonTransform;
 				break;
 			case HomingIcon.Mode.BalloonPoint:
-				transform = ingameUIRoot.rankIconTransform;
+				target = ingameUIRoot.rankIconTransform;
 				break;
 			case HomingIcon.Mode.NeighborBalloonPoint:
-				transform = ingameUIRoot.homeButtonTransform;
+				target = ingameUIRoot.homeButtonTransform;
 				break;
 			case HomingIcon.Mode.BusinessPoint:
-				transform = ingameUIRoot.rankIconTransform;
+				target = ingameUIRoot.rankIconTransform;
 				break;
 			case HomingIcon.Mode.ParadeCheerPoint:
-				transform = ingameUIRoot.rankIconTransform;
+				target = ingameUIRoot.rankIconTransform;
 				break;
 			case HomingIcon.Mode.ParadeBonusCheerPoint:
-				transform = ingameUIRoot.rankIconTransform;
+				target = ingameUIRoot.rankIconTransform;
 				break;
 			case HomingIcon.Mode.BestFriendPoint:
-				transform = ingameUIRoot.rankIconTransform;
+				target = ingameUIRoot.rankIconTransform;
 				break;
 			}
 			// Product mode opens the reap UI for the item's store type, so mstItem must be
@@ -186,7 +186,7 @@ public class HomingIcon : MonoBehaviour
 			{
 				this.reapUI.Open(mstItem.Stored);
 			}
-			this._Initialize(transform, startPosition, mstItem, amount);
+			this._Initialize(target, startPosition, mstItem, amount);
 		}
 		return this;
 	}
