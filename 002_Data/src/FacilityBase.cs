@@ -516,13 +516,13 @@ public abstract class FacilityBase : TileObject
 
 	private void ForceResetColor()
 	{
-		Transform transform = base.transform.Find("facility00");
-		if (transform != null)
+		Transform mainObject = base.transform.Find("facility00");
+		if (mainObject != null)
 		{
-			SpriteRenderer[] componentsInChildren = transform.GetComponentsInChildren<SpriteRenderer>();
-			if (componentsInChildren != null)
+			SpriteRenderer[] spriteRenderers = mainObject.GetComponentsInChildren<SpriteRenderer>();
+			if (spriteRenderers != null)
 			{
-				foreach (SpriteRenderer spriteRenderer in componentsInChildren)
+				foreach (SpriteRenderer spriteRenderer in spriteRenderers)
 				{
 					spriteRenderer.color = Color.white;
 				}
