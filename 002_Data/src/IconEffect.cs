@@ -95,11 +95,11 @@ public abstract class IconEffect : MonoBehaviour
 		// The format shows the sign both ways, for example 5 becomes "+5", -3 becomes "-3" and 0
 		// becomes "+0".
 		amountLabel.text = amount.ToString("+0;-0");
-		GameObject gameObject = SingletonBehaviour<UIManager>.Instance.Camera.transform.parent.gameObject;
+		GameObject uiRoot = SingletonBehaviour<UIManager>.Instance.Camera.transform.parent.gameObject;
 		// Divides by the UI root's scale to turn the passed coordinates into the root's units.
 		// Example: x 1.2 with scale 0.0025 gives 480.
-		position.x /= gameObject.transform.lossyScale.x;
-		position.y /= gameObject.transform.lossyScale.y;
+		position.x /= uiRoot.transform.lossyScale.x;
+		position.y /= uiRoot.transform.lossyScale.y;
 		position.z = 0f;
 		base.transform.position = position;
 		TweenPosition component = base.gameObject.GetComponent<TweenPosition>();
