@@ -102,11 +102,11 @@ public abstract class IconEffect : MonoBehaviour
 		position.y /= uiRoot.transform.lossyScale.y;
 		position.z = 0f;
 		base.transform.position = position;
-		TweenPosition component = base.gameObject.GetComponent<TweenPosition>();
+		TweenPosition tween = base.gameObject.GetComponent<TweenPosition>();
 		// The prefab's tween values are offsets from the start point. Calling this twice on the
 		// same object adds the offset again.
-		component.from += position;
-		component.to += position;
+		tween.from += position;
+		tween.to += position;
 	}
 
 	private void SwitchSprite()
