@@ -25,9 +25,9 @@ public class ChurchSelectAgeView : ChurchSelectUI
 			ChurchSelectLabelButton churchSelectLabelButton = contentsGrid.gameObject.InstantiateTo<ChurchSelectLabelButton>(labelButtonPrefab);
 			churchSelectLabelButton.name = num.ToString() + churchSelectLabelButton.gameObject.name;
 			churchSelectLabelButton.Initialize(churchAgeRange.min, churchAgeRange.max);
-			UIButton component = churchSelectLabelButton.gameObject.GetComponent<UIButton>();
-			component.onClick.Add(new EventDelegate(GenerateMethod(churchAgeRange)));
-			lockButtons.Add(component);
+			UIButton button = churchSelectLabelButton.gameObject.GetComponent<UIButton>();
+			button.onClick.Add(new EventDelegate(GenerateMethod(churchAgeRange)));
+			lockButtons.Add(button);
 			num--;
 		}
 		contentsGrid.repositionNow = true;

@@ -26,9 +26,9 @@ public class ChurchSelectRankView : ChurchSelectUI
 			ChurchSelectLabelButton churchSelectLabelButton = contentsGrid.gameObject.InstantiateTo<ChurchSelectLabelButton>(labelButtonPrefab);
 			churchSelectLabelButton.name = i.ToString() + churchSelectLabelButton.gameObject.name;
 			churchSelectLabelButton.Initialize((MstRank.Categories)category);
-			UIButton component = churchSelectLabelButton.gameObject.GetComponent<UIButton>();
-			component.onClick.Add(new EventDelegate(GenerateMethod((MstRank.Categories)category)));
-			lockButtons.Add(component);
+			UIButton button = churchSelectLabelButton.gameObject.GetComponent<UIButton>();
+			button.onClick.Add(new EventDelegate(GenerateMethod((MstRank.Categories)category)));
+			lockButtons.Add(button);
 			category++;
 		}
 		contentsGrid.repositionNow = true;
