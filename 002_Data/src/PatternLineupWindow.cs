@@ -115,15 +115,15 @@ public class PatternLineupView : BaseUI
 	{
 		for (int i = 0; i < transforms.Count; i++)
 		{
-			int num = index + i;
-			PatternLineupListItem[] componentsInChildren = transforms[i].GetComponentsInChildren<PatternLineupListItem>(true);
-			if (num < avilablePrizes.Count && componentsInChildren.Length > 0)
+			int prizeIndex = index + i;
+			PatternLineupListItem[] listItems = transforms[i].GetComponentsInChildren<PatternLineupListItem>(true);
+			if (prizeIndex < avilablePrizes.Count && listItems.Length > 0)
 			{
 				transforms[i].gameObject.SetActive(value: true);
-				EvtSlotMachinePrize prize = avilablePrizes[num];
+				EvtSlotMachinePrize prize = avilablePrizes[prizeIndex];
 				Model.MstItem item = Model.MstItem.FindById(prize.mstCostumePatternId);
 				bool isHaving = !model.RemainPrizeIds.Exists((int p) => p == prize.id);
-				InitializeViewItem(componentsInChildren[0], item, isHaving, index);
+				InitializeViewItem(listItems[0], item, isHaving, index);
 			}
 			else
 			{
