@@ -45,12 +45,12 @@ public class ActionDecorationFacility : DecorationFacility
 		base.Awake();
 		this.entrance = base.GetComponent<AreaEntrance>();
 		this.vertexes = base.GetComponent<PathWithDirection>();
-		DecoFacilityProperty component = base.GetComponent<DecoFacilityProperty>();
+		DecoFacilityProperty property = base.GetComponent<DecoFacilityProperty>();
 		// Left null when no positions are configured, so IsAnimationWithAvatar is false and
 		// SetPlayingAvatar does not reparent.
-		if (component.avatarPositions.Length > 0)
+		if (property.avatarPositions.Length > 0)
 		{
-			this.avatarPositions = component.avatarPositions;
+			this.avatarPositions = property.avatarPositions;
 		}
 		if (this.entrance != null)
 		{
@@ -58,7 +58,7 @@ public class ActionDecorationFacility : DecorationFacility
 			this.playingAvatarIDs = new int?[this.entrance.LocalTiles.Length];
 		}
 		this.avatarAnimation = null;
-		SingletonBehaviour<AssetManager>.Instance.Get<DynamicAvatarAnimation>(component.GetAvatarAnimationAssetPath(), delegate(DynamicAvatarAnimation anim)
+		SingletonBehaviour<AssetManager>.Instance.Get<DynamicAvatarAnimation>(property.GetAvatarAnimationAssetPath(), delegate(DynamicAvatarAnimation anim)
 			{
 				// The load finishes later, so the object may already be destroyed; until it
 				// arrives, IsStandBy is false and taps do nothing.
