@@ -114,7 +114,7 @@ public class CityProductEnhanceToolSelectWindow : WindowUI {
                 Close();
             });
         }
-        // Moves the grid under a new root object after the buttons are added.
+        // Puts a new empty object under the grid after the buttons are added.
         var temp = new GameObject();
         Util.Reparent(grid.gameObject, temp);
     }

@@ -137,7 +137,7 @@ public class CostumeColorPicker : BaseUI
     /// </summary>
     private void Initialize(List<PickerCostume> pickerCostumes, Transform targetX, Transform targetY, Option option)
     {
-        // With no option given, items are not tappable and show no selection.
+        // With no option given, items are selectable.
         option = option ?? Option.Selectable(false);
         this.targetX = targetX;
         this.targetY = targetY;

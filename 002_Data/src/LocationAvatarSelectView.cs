@@ -267,7 +267,7 @@ public class LocationAvatarSelectView : BaseUI
 
 	private void OpenProposeConfirmWindow()
 	{
-		// The receiver's avatar is the "to" side and the sender's the "from" side, whichever one
+		// The sender's avatar is the "to" side and the receiver's the "from" side, whichever one
 		// is mine.
 		var to = !this.selector.IsSender ? this.theirSelectedAvatar : this.mySelectedAvatar;
 		var from = !this.selector.IsSender? this.mySelectedAvatar : this.theirSelectedAvatar;
