@@ -61,7 +61,7 @@ public class AvatarSelectItem : MonoBehaviour
     /// <summary>
     /// It returns the button's enabled state, so true means the row can be tapped.
     /// </summary>
-    public bool IsDisable
+    public bool IsEnabled
     {
         get
         {

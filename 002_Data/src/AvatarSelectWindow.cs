@@ -499,7 +499,7 @@ public class AvatarSelectWindow : WindowUI
         {
             item.Select(false);
             selectAvatars.Remove(item.avatar);
-            item.IsDisable = false;
+            item.IsEnabled = false;
         }
     }
     #endregion

@@ -38,9 +38,9 @@ public class MarriedCoupleSelectItem : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// The getter returns whether the button is enabled, so true means usable despite the name.
+	/// The getter returns whether the button is enabled, so true means usable.
 	/// </summary>
-	public bool IsDisable {
+	public bool IsEnabled {
 		// Uses the UIButton on this GameObject, which may differ from the serialized button field.
 		get { return GetComponent<UIButton>().enabled; }
 
