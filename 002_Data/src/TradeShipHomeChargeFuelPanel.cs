@@ -46,8 +46,8 @@ public class TradeShipHomeChargeFuelPanel : TradeShipChargeFuelPanel
 
         TradeShipModel tradeShip = user.TradeShip;
         // The free capacity is what the ship still needs to reach full.
-        int sumAlreadyDecidedFuel = tradeShip.MaxFuel - tradeShip.CurrentFuel;
-        fuelAmountView.Initialize(coalNum, refinedCoalNum, isOverRatio, sumAlreadyDecidedFuel, ApplyChargeView);
+        int freeFuelAmount = tradeShip.MaxFuel - tradeShip.CurrentFuel;
+        fuelAmountView.Initialize(coalNum, refinedCoalNum, isOverRatio, freeFuelAmount, ApplyChargeView);
     }
 
     protected override void ChargeFuel()
