@@ -3159,19 +3159,19 @@ public class AvatarControl : FieldAvatarBase {
             }
 
             ++this.currentMoveCount;
-            int num = (this.currentMoveCount >= this.maxMoveCount) ?
+            int nextNumber = (this.currentMoveCount >= this.maxMoveCount) ?
                 this.currentNumber + this.membersCount : this.currentNumber + this.moveAmount;
             // Standing points are numbered 0 to 33 (maxNumber is 34), so a move past the last
             // point is dropped. The avatar then stays waiting at the right edge of the view.
-            if ( num >= 34 ) {
+            if ( nextNumber >= 34 ) {
                 return;
             }
 
             // 移動開始
             this.pathTracer = new ZaldeTia.PathTracer();
-            this.pathTracer.SetPath(null, this.CreateMovePath(this.currentNumber, num));
+            this.pathTracer.SetPath(null, this.CreateMovePath(this.currentNumber, nextNumber));
             this.avatar.moveControl.SetTarget(this.pathTracer.Point, ComStateParadeCheer.moveSpeedScale);
-            this.currentNumber = num;
+            this.currentNumber = nextNumber;
 
             var collider = this.avatar.GetComponent<Collider2D>();
             if ( collider != null ) {
