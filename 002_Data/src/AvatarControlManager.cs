@@ -281,8 +281,8 @@ public class AvatarControlManager : ControlManagerBase {
 	public void DestroyControls(List<AvatarControl> controls) {
 		// Iterates over a copy, because DestroyControl calls Remove, which changes the source list
 		// during the loop.
-		var array = controls.ToArray();
-		foreach(var control in array){
+		var snapshot = controls.ToArray();
+		foreach(var control in snapshot){
 			this.DestroyControl(control);
 		}
 		controls.Clear();
