@@ -140,14 +140,14 @@ public class ManufacturerFacility : UtilityFacilityBase {
 	}
 
 	public int GetVertexPropertyCount() {
-		var component = GetComponent<PathWithDirection>();
-		if (component == null) return 0;
-		return component.Count;
+		var path = GetComponent<PathWithDirection>();
+		if (path == null) return 0;
+		return path.Count;
 	}
 
 	public VertexProperty GetVertexProperty(int index) {
-		var component = GetComponent<PathWithDirection>();
-		var property = component.GetProperty(index);
+		var path = GetComponent<PathWithDirection>();
+		var property = path.GetProperty(index);
 		// A building facing back is mirrored, so left and right are swapped; other horizon values
 		// pass through.
 		if (Direction == FacilityModel.Direction.Back) {
