@@ -172,14 +172,14 @@ public class ExplorationSlot {
         else
         {
             // A non-crystal drop always gives exactly one item.
-            int num = 1;
+            int amount = 1;
             MstItem dropMstItem = this.explorer.DropMstItem;
-            if (!this.CheckInventory(dropMstItem, num))
+            if (!this.CheckInventory(dropMstItem, amount))
             {
                 return false;
             }
             Vector3 p2 = SingletonBehaviour<IconLauncher>.Instance.WorldToUIPoint(facilityProduct.transform);
-            IngameController.Instance.ObtainItemWithHomingIcon(dropMstItem, num, p2);
+            IngameController.Instance.ObtainItemWithHomingIcon(dropMstItem, amount, p2);
         }
         this.explorer.CollectDropItem();
         UnityEngine.Object.Destroy(this.dropProduct.gameObject);
