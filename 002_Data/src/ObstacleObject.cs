@@ -249,9 +249,9 @@ public class ObstacleObject : TileObject
 			SingletonBehaviour<IconLauncher>.Instance.CreateHomingMoneyIcon (pos, mstObstacleDrop.Money.GetValueOrDefault ());
 		}
 		if (mstObstacleDrop.MstItemId != null) {
-			var num = 1;
+			var amount = 1;
 			var mstItem = Game.Mst.Items.FetchById (mstObstacleDrop.MstItemId.Value);
-			IngameController.Instance.ObtainItemWithHomingIcon (mstItem, num, pos);
+			IngameController.Instance.ObtainItemWithHomingIcon (mstItem, amount, pos);
 		}
 	}
 
