@@ -143,13 +143,13 @@ public class SimpleMessageNotifier : SingletonBehaviour<SimpleMessageNotifier> {
 		}
 
 		// 必要なキューを削除
-		var array = entryQueue.ToList();
+		var entries = entryQueue.ToList();
 		string key = Entry.CreateKey(category, contentId);
 		// Queue has no removal by value, so it is rebuilt from the filtered list only when
 		// something matched.
-		if (array.RemoveAll(entry => entry.Key == key) > 0) {
+		if (entries.RemoveAll(entry => entry.Key == key) > 0) {
 			entryQueue.Clear();
-			entryQueue = new Queue<Entry>(array);
+			entryQueue = new Queue<Entry>(entries);
 		}
 	}
 
