@@ -151,10 +151,10 @@ public class AnnouncementView : BaseUI
 		int index = 0;
 
 		foreach (var model in announcements) {
-			var component = Util.InstantiateTo<AnnouncementItem> (itemPosition, itemPrefab);
+			var item = Util.InstantiateTo<AnnouncementItem> (itemPosition, itemPrefab);
 			// Only the first item gets true, marking the top entry after sorting.
-			component.Initialize (model, index == 0);
-			this.announceItems.Add (component);
+			item.Initialize (model, index == 0);
+			this.announceItems.Add (item);
 
 			index++;
 		}
