@@ -19,16 +19,16 @@ public class ChurchSelectAgeView : ChurchSelectUI
 		// Buttons follow the table order; the names count down from the table length, so 6 rows
 		// are named 6 to 1.
 		ChurchAgeRange[] ageRangeTable = ChurchSearchParameter.ageRangeTable;
-		int num = ageRangeTable.Length;
+		int nameNumber = ageRangeTable.Length;
 		foreach (ChurchAgeRange churchAgeRange in ageRangeTable)
 		{
 			ChurchSelectLabelButton churchSelectLabelButton = contentsGrid.gameObject.InstantiateTo<ChurchSelectLabelButton>(labelButtonPrefab);
-			churchSelectLabelButton.name = num.ToString() + churchSelectLabelButton.gameObject.name;
+			churchSelectLabelButton.name = nameNumber.ToString() + churchSelectLabelButton.gameObject.name;
 			churchSelectLabelButton.Initialize(churchAgeRange.min, churchAgeRange.max);
 			UIButton button = churchSelectLabelButton.gameObject.GetComponent<UIButton>();
 			button.onClick.Add(new EventDelegate(GenerateMethod(churchAgeRange)));
 			lockButtons.Add(button);
-			num--;
+			nameNumber--;
 		}
 		contentsGrid.repositionNow = true;
 		scrollView.ResetPosition();
