@@ -181,7 +181,7 @@ public class Indicator : BaseUI
   [ContextMenu("Apply")]
   void ApplyFOOffset()
   {
-    FieldObject component = target.GetComponent<FieldObject>();
-    fieldObjectOffset = component != null ? component.IndicatorPosition() : Vector3.zero;
+    FieldObject fieldObject = target.GetComponent<FieldObject>();
+    fieldObjectOffset = fieldObject != null ? fieldObject.IndicatorPosition() : Vector3.zero;
   }
 }
