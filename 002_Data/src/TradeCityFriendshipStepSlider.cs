@@ -42,9 +42,9 @@ public class TradeCityFriendshipStepSlider : MonoBehaviour
         var target = steps[step - 1];
         target.SetActive(true);
 
-        var component = target.GetComponent<TweenScale>();
-        component.enabled = true;
-        component.PlayForward();
+        var tween = target.GetComponent<TweenScale>();
+        tween.enabled = true;
+        tween.PlayForward();
     }
 
     public IObservable<Unit> OnTweenFinishObservable()
