@@ -51,14 +51,14 @@ public class TradeShipContainerStatusView : MonoBehaviour
 		avatarCountLabel.text = TradeDecorator.AvatarContainerCount(avatarContainers);
 		TradeShipAvatarContainerModel tradeShipAvatarContainerModel = avatarContainers.Find((TradeShipAvatarContainerModel a) => a.IsCaptain);
 		captainCharacterLabel.text = ((tradeShipAvatarContainerModel == null) ? "-" : AvatarDecorator.PersonalityText(tradeShipAvatarContainerModel.Avatar));
-		int text = 0;
+		int averageRarity = 0;
 		if (avatarContainers.Count > 0)
 		{
 			// Average of rarities cast to int truncates, e.g. rarities 3, 4, 4 average 3.67 and
 			// show as 3. Guarded by the count check because Average throws on an empty sequence.
-			text = (int)avatarContainers.Select((TradeShipAvatarContainerModel c) => c.Avatar.costume.Mst.Rarity).Average();
+			averageRarity = (int)avatarContainers.Select((TradeShipAvatarContainerModel c) => c.Avatar.costume.Mst.Rarity).Average();
 		}
-		dressCodeLabel.text = Localization.Format("TradeShip.ContainerView.Status.DressCodeAverage", text);
+		dressCodeLabel.text = Localization.Format("TradeShip.ContainerView.Status.DressCodeAverage", averageRarity);
 		// First pass always shows the decorated ability text; raw numbers only appear through the
 		// timer below.
 		ApplySums(avatarContainers, false);
