@@ -56,8 +56,8 @@ namespace Tutorial
 		{
 			if (dummyTargetObject == null) {
 				dummyTargetObject = new GameObject("TutorialTarget");
-				var component = dummyTargetObject.AddComponent<TutorialFieldTarget>();
-				component.SetGridPoint(uv);
+				var fieldTarget = dummyTargetObject.AddComponent<TutorialFieldTarget>();
+				fieldTarget.SetGridPoint(uv);
 			}
 			return dummyTargetObject;
 		}
