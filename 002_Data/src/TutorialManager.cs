@@ -443,7 +443,7 @@ public class TutorialManager : SingletonBehaviour<TutorialManager>
 	void NextStep()
 	{
 		// 自動進行のフラグを、以降に触るデータを操作してしまう前に控えておく
-		var flag = CurrentStepGroup.IsNextOnComplete;
+		var nextOnComplete = CurrentStepGroup.IsNextOnComplete;
 		// チュートリアルを進める
 		CurrentScene.NextStepGroup();
 
@@ -459,7 +459,7 @@ public class TutorialManager : SingletonBehaviour<TutorialManager>
 		}
 
 		// 必要なら実行
-		if (flag) {
+		if (nextOnComplete) {
 			EnterTutorialStep();
 		}
 	}
