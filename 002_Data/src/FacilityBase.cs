@@ -355,8 +355,8 @@ public abstract class FacilityBase : TileObject
 		// Any leftover effect is destroyed immediately so two blink effects never run at once.
 		this.moveEffect = base.gameObject.AddComponent<MoveBlinkEffect>();
 		this.moveEffect.Play(SingletonBehaviour<FarmRoot>.Instance.MoveEffectParameter);
-		SwingTree[] componentsInChildren = base.gameObject.GetComponentsInChildren<SwingTree>();
-		foreach (SwingTree swingTree in componentsInChildren)
+		SwingTree[] swingTrees = base.gameObject.GetComponentsInChildren<SwingTree>();
+		foreach (SwingTree swingTree in swingTrees)
 		{
 			swingTree.Suspend();
 		}
@@ -366,8 +366,8 @@ public abstract class FacilityBase : TileObject
 	public virtual void MoveEnd()
 	{
 		this.ForceResetColor();
-		SwingTree[] componentsInChildren = base.gameObject.GetComponentsInChildren<SwingTree>();
-		foreach (SwingTree swingTree in componentsInChildren)
+		SwingTree[] swingTrees = base.gameObject.GetComponentsInChildren<SwingTree>();
+		foreach (SwingTree swingTree in swingTrees)
 		{
 			swingTree.Resume();
 		}
