@@ -18,19 +18,19 @@ public class LineDrawer
 
 	public void DrawMarrigeLine(Vector3 start, Vector3 end)
 	{
-		GameObject gameObject = Util.InstantiateTo(SingletonBehaviour<FamilyTreeUIRoot>.Instance.LineSheet, marriageLinePrefab.gameObject);
+		GameObject lineObject = Util.InstantiateTo(SingletonBehaviour<FamilyTreeUIRoot>.Instance.LineSheet, marriageLinePrefab.gameObject);
 		// The line sits at the midpoint between the two partners, so its prefab is expected to be
 		// centred on its own origin.
-		gameObject.transform.localPosition = Vector3.Lerp(start, end, 0.5f);
+		lineObject.transform.localPosition = Vector3.Lerp(start, end, 0.5f);
 	}
 
 	public void DrawChildLine(Vector3 start, float endX, bool isAdopted)
 	{
 		ChildLine original = SelectChildLinePrefab(start, endX, isAdopted);
-		GameObject gameObject = Util.InstantiateTo(SingletonBehaviour<FamilyTreeUIRoot>.Instance.LineSheet, original.gameObject);
-		ChildLine component = gameObject.GetComponent<ChildLine>();
+		GameObject lineObject = Util.InstantiateTo(SingletonBehaviour<FamilyTreeUIRoot>.Instance.LineSheet, original.gameObject);
+		ChildLine childLine = lineObject.GetComponent<ChildLine>();
 		// Layout runs on the new instance, never on the shared prefab.
-		component.Layout(start, endX);
+		childLine.Layout(start, endX);
 	}
 
 	private ChildLine SelectChildLinePrefab(Vector3 start, float endX, bool isAdopted)
