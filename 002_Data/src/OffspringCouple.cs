@@ -99,10 +99,10 @@ public class OffspringCouple : Couple
 
 	private FamilyRecord InstantiateFamilyRecord(GameObject panel, GameObject prefab, FamilyRecordData recordData, FamilyTreeRelationEnum relation)
 	{
-		GameObject gameObject = NGUITools.AddChild(panel, prefab);
-		FamilyRecord component = gameObject.GetComponent<FamilyRecord>();
-		component.Setup(recordData, relation);
-		return component;
+		GameObject recordObject = NGUITools.AddChild(panel, prefab);
+		FamilyRecord record = recordObject.GetComponent<FamilyRecord>();
+		record.Setup(recordData, relation);
+		return record;
 	}
 
 	public override List<OffspringCouple> Children
@@ -120,18 +120,18 @@ public class OffspringCouple : Couple
 	/// </summary>
 	public void ApplyToDescendent(Action<OffspringCouple> action)
 	{
-		List<OffspringCouple> list;
-		List<OffspringCouple> list2;
-		for (list = new List<OffspringCouple>
+		List<OffspringCouple> generation;
+		List<OffspringCouple> nextGeneration;
+		for (generation = new List<OffspringCouple>
 		{
 			this
-		}; list.Count > 0; list = list2)
+		}; generation.Count > 0; generation = nextGeneration)
 		{
 			// The next generation is collected before the action runs on this one, so children the
 			// action adds to a node's data are not visited.
-			list2 = list.Map((OffspringCouple c) => c.Children).Flatten<OffspringCouple, List<OffspringCouple>>().ToList<OffspringCouple>();
-			list.Each(action);
-			list.Clear();
+			nextGeneration = generation.Map((OffspringCouple c) => c.Children).Flatten<OffspringCouple, List<OffspringCouple>>().ToList<OffspringCouple>();
+			generation.Each(action);
+			generation.Clear();
 		}
 	}
 }
