@@ -38,11 +38,11 @@ public class SequenceManager : SingletonBehaviour<SequenceManager>
 	/// </summary>
 	public T Generate<T>(bool isSetTop = false, bool isUpdateCurrent = false) where T : SequenceBase
 	{
-		GameObject gameObject = new GameObject();
-		gameObject.name = "Sequence";
-		gameObject.transform.parent = this.transform;
-		T sequence = gameObject.AddComponent<T>();
-		gameObject.name = sequence.ToString();
+		GameObject sequenceObject = new GameObject();
+		sequenceObject.name = "Sequence";
+		sequenceObject.transform.parent = this.transform;
+		T sequence = sequenceObject.AddComponent<T>();
+		sequenceObject.name = sequence.ToString();
 
 		if (!isSetTop)
 		{ sequenceList.Add(sequence); }
@@ -58,11 +58,11 @@ public class SequenceManager : SingletonBehaviour<SequenceManager>
 
 	public T Interrupt<T>() where T : SequenceBase
 	{
-		GameObject gameObject = new GameObject();
-		gameObject.name = "InterruptSequence";
-		gameObject.transform.parent = this.transform;
-		T sequence = gameObject.AddComponent<T>();
-		gameObject.name = sequence.ToString();
+		GameObject sequenceObject = new GameObject();
+		sequenceObject.name = "InterruptSequence";
+		sequenceObject.transform.parent = this.transform;
+		T sequence = sequenceObject.AddComponent<T>();
+		sequenceObject.name = sequence.ToString();
 
 		interruptList.Add(sequence);
 
