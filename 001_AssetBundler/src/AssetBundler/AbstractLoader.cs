@@ -62,8 +62,8 @@ namespace AssetBundler{
     }
 
     protected virtual void InstantiateLoadingView(){
-      var gameObject = Instantiate(loadingViewPrefab, Vector3.zero, Quaternion.identity) as GameObject;
-      Loading = gameObject.GetComponent<AbstractLoadingView>();
+      var loadingViewObject = Instantiate(loadingViewPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+      Loading = loadingViewObject.GetComponent<AbstractLoadingView>();
       loading.transform.SetParent(transform);
     }
 
