@@ -23,11 +23,11 @@ namespace AssetBundler{
     /// existing manager.
     /// </summary>
     public static AbstractManager Generate<T> () where T : AbstractManager {
-      var gameObject = new GameObject(typeof(T).Name);
-      GameObject.DontDestroyOnLoad(gameObject);
+      var managerObject = new GameObject(typeof(T).Name);
+      GameObject.DontDestroyOnLoad(managerObject);
       // Hidden from the hierarchy window only; it still runs normally.
-      gameObject.hideFlags = HideFlags.HideInHierarchy;
-      return gameObject.AddComponent<T>();
+      managerObject.hideFlags = HideFlags.HideInHierarchy;
+      return managerObject.AddComponent<T>();
     }
   }
 }
