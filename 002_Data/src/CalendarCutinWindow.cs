@@ -131,10 +131,10 @@ public class CalendarCutinWindow : WindowUI
 				namelabel.text = mstShop.Name;
                 break;
             case OprLoginBonusReward.Category.Costume:
-				var mstCostume2 = Game.Mst.Costumes.FetchById(reward.mstCostumeId.Value);
+				var rewardCostume = Game.Mst.Costumes.FetchById(reward.mstCostumeId.Value);
 				var mstCostumeColor = Game.Mst.CostumeColors.FetchById(reward.mstCostumeColorId.Value);
-				path = mstCostume2.ThumbnailPath(mstCostumeColor);
-				namelabel.text = mstCostume2.Name;
+				path = rewardCostume.ThumbnailPath(mstCostumeColor);
+				namelabel.text = rewardCostume.Name;
                 break;
             default:
                 // Unlike the track view, an unknown category throws here.
@@ -194,9 +194,9 @@ public class CalendarCutinWindow : WindowUI
 			ShopStorage.Record (mstShop);
 			break;
 		case OprLoginBonusReward.Category.Costume:
-			var mstCostume2 = Game.Mst.Costumes.FetchById(reward.mstCostumeId.Value);
+			var rewardCostume = Game.Mst.Costumes.FetchById(reward.mstCostumeId.Value);
 			var mstColor = Game.Mst.CostumeColors.FetchById(reward.mstCostumeColorId.Value);
-			icon = IngameController.Instance.ObtainCostumeWithHomingIcon(mstCostume2, mstColor, reward.amount, Vector3.zero);
+			icon = IngameController.Instance.ObtainCostumeWithHomingIcon(rewardCostume, mstColor, reward.amount, Vector3.zero);
 			break;
 		default:
 			throw new System.Exception ("Category not found.");
