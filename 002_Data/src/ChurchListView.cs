@@ -350,11 +350,11 @@ public class ChurchListView : BaseUI
 				})
 				.Conflict(delegate(string err)
 				{
-					Dictionary<string, string> dictionary = ProposalModel.ErrorMassageSplit(err);
+					Dictionary<string, string> comments = ProposalModel.ErrorMassageSplit(err);
 					AvatarCommentWindow avatarCommentWindow = UIManager.Instance.PresentUI<AvatarCommentWindow>("AvatarCommentWindow");
 				    // The conflict message must split into both "AvatarComment" and
 				    // "WindowComment" keys, or the lookup throws with the UI still locked.
-				    avatarCommentWindow.Initialize(avatarModel, dictionary["AvatarComment"], dictionary["WindowComment"], AnimationRequest.Avatar.Hate());
+				    avatarCommentWindow.Initialize(avatarModel, comments["AvatarComment"], comments["WindowComment"], AnimationRequest.Avatar.Hate());
 					avatarCommentWindow.onClose = delegate
 					{
 						UIManager.Instance.Unlock();
