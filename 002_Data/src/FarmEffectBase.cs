@@ -19,13 +19,13 @@ public class FarmEffectBase : MonoBehaviour
 
     protected bool IsIgnoreColor(SpriteRenderer renderer)
     {
-        var gameObject = renderer.gameObject;
+        var rendererObject = renderer.gameObject;
 
         // Noneの名前ならばスルー
-        if (gameObject.name == "None") { return true; }
+        if (rendererObject.name == "None") { return true; }
 
         // Noneで始まる名前ならばスルー
-        if (gameObject.name.StartsWith("None_")) { return true; }
+        if (rendererObject.name.StartsWith("None_")) { return true; }
 
         return false;
     }
