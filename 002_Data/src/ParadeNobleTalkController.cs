@@ -128,8 +128,8 @@ public class ParadeNobleTalkController : MonoBehaviour
             return null;
         }
         // The demand's item name is used for an item demand, otherwise its costume name.
-        string arg = (!paradeNobleDemandModel.IsItem) ? paradeNobleDemandModel.MstCostume.Name : paradeNobleDemandModel.MstItem.Name;
-        return string.Format(text, arg);
+        string demandName = (!paradeNobleDemandModel.IsItem) ? paradeNobleDemandModel.MstCostume.Name : paradeNobleDemandModel.MstItem.Name;
+        return string.Format(text, demandName);
     }
 
     protected virtual void GenerateTalkPopup(FieldAvatarBase control, string message, bool isResizeFreely)
