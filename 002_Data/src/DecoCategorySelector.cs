@@ -87,10 +87,10 @@ public class DecoCategorySelector : MonoBehaviour
 	private void SetIcons()
 	{
 		currentIcon.spriteName = FindCategoryIconName(currentCategory);
-		Category nextCategory = GetNextCategory(currentCategory, true);
-		Category nextCategory2 = GetNextCategory(currentCategory, false);
-		leftIcon.spriteName = FindCategoryIconName(nextCategory);
-		rightIcon.spriteName = FindCategoryIconName(nextCategory2);
+		Category leftCategory = GetNextCategory(currentCategory, true);
+		Category rightCategory = GetNextCategory(currentCategory, false);
+		leftIcon.spriteName = FindCategoryIconName(leftCategory);
+		rightIcon.spriteName = FindCategoryIconName(rightCategory);
 	}
 
 	/// <summary>
