@@ -540,8 +540,8 @@ public abstract class FacilityBase : TileObject
 			throw new Exception("ショップから登録が消えています: MstFacilityId = " + this.Model.mstFacilityId);
 		}
 		UnityEngine.Object.Instantiate(SharedPrefab.Find("DecoPutBack"), base.transform.position, Quaternion.identity);
-		Vector3 vector = SingletonBehaviour<IconLauncher>.Instance.WorldToUIPoint(base.transform);
-		SingletonBehaviour<IconLauncher>.Instance.CreateHomingDecorationIcon(vector, mstShop.ImagePath, 1);
+		Vector3 uiPoint = SingletonBehaviour<IconLauncher>.Instance.WorldToUIPoint(base.transform);
+		SingletonBehaviour<IconLauncher>.Instance.CreateHomingDecorationIcon(uiPoint, mstShop.ImagePath, 1);
 	}
 
 	[SerializeField]
