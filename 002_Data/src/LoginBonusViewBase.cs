@@ -131,11 +131,11 @@ public abstract class LoginBonusViewBase : BaseUI
         maidAvarar.Load(DummyAvatarModelFactory.Maid());
         maidAvarar.Flip = true;
 
-        var vector = tweenMaidPosition.transform.localPosition;
+        var maidPosition = tweenMaidPosition.transform.localPosition;
         // The character stands one cell per day past day 1: for day 4, 116 * 3 = 348 px plus the
         // offset; day 0 or 1 adds nothing.
-        vector.x += cellWidth * Mathf.Clamp(index - 1, 0, int.MaxValue) + offset;
-        tweenMaidPosition.transform.localPosition = vector;
+        maidPosition.x += cellWidth * Mathf.Clamp(index - 1, 0, int.MaxValue) + offset;
+        tweenMaidPosition.transform.localPosition = maidPosition;
     }
 
     private void SetScrollViewPosition(int index)
