@@ -218,17 +218,17 @@ public class ParadeRewardRankingListSubject : MonoBehaviour
 		{
 			if (category == EvtParadeReward.Category.AverageTimeRanking)
 			{
-				foreach (ParadeRewardRankingListItem current in this.averageTimeRankingListItems)
+				foreach (ParadeRewardRankingListItem item in this.averageTimeRankingListItems)
 				{
-					current.HideSelectIcon();
+					item.HideSelectIcon();
 				}
 			}
 		}
 		else
 		{
-			foreach (ParadeRewardRankingListItem current2 in this.rankingListItems)
+			foreach (ParadeRewardRankingListItem item in this.rankingListItems)
 			{
-				current2.HideSelectIcon();
+				item.HideSelectIcon();
 			}
 		}
 	}
