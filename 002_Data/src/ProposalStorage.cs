@@ -26,14 +26,14 @@ public class ProposalStorage : BaseSQLiteStorage<ProposalRecord>
 		{
 			if (!recordIds.Contains(proposalModel.id.Value))
 			{
-				ProposalRecord proposalRecord2 = ProposalStorage.FindOrCreate(proposalModel.id.Value);
+				ProposalRecord newRecord = ProposalStorage.FindOrCreate(proposalModel.id.Value);
 				// A nonzero state means the offer was already handled. The record is saved
 				// below, so this value is persisted.
 				if (proposalModel.state != 0)
 				{
-					proposalRecord2.showedOffer = true;
+					newRecord.showedOffer = true;
 				}
-				proposalRecord2.Save();
+				newRecord.Save();
 			}
 		}
 	}
