@@ -88,10 +88,10 @@ public class OrderBoardDetail : MonoBehaviour
             moneyIconObj.SetActive (false);
             expIconObj.SetActive (false);
             rankIconObj.SetActive (true);
-            // The IsPrincessOrder check must match the runtime type, or model2 is null and reading
+            // The IsPrincessOrder check must match the runtime type, or princessOrder is null and reading
             // Title throws.
-            PrincessOrderModel model2 = orderModel as PrincessOrderModel;
-            orderTitle.text = model2.Title;
+            PrincessOrderModel princessOrder = orderModel as PrincessOrderModel;
+            orderTitle.text = princessOrder.Title;
             SetPrincessOrderRankPointLabel ();
             CheckCostume ();
         } else if(orderModel.IsKingOrder){
