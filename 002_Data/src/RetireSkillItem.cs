@@ -22,12 +22,12 @@ public class RetireSkillItem : MonoBehaviour
 	public void ReceiveSettings(Skill.Type type, int beforeLevel, int afterLevel)
 	{
 		label.text = type.SkillText();
-		var stars = GenerateStars(beforeSkillPos);
+		var beforeStars = GenerateStars(beforeSkillPos);
 		// The second argument is false for both rows, so the two rows are set up the same way and
 		// differ only in level.
-		stars.ReceiveSettings(beforeLevel, false);
-		var stars2 = GenerateStars(afterSkillPos);
-		stars2.ReceiveSettings(afterLevel, false);
+		beforeStars.ReceiveSettings(beforeLevel, false);
+		var afterStars = GenerateStars(afterSkillPos);
+		afterStars.ReceiveSettings(afterLevel, false);
 	}
 
 	/// <summary>
