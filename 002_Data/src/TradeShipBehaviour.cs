@@ -85,11 +85,10 @@ public class TradeShipBehaviour : MonoBehaviour {
 			.AddTo(this.disposables);
 
 	/// <summary>
-	/// Clear after Dispose leaves the disposed container empty; a disposed CompositeDisposable
-	/// disposes anything added later at once, so bindings made after this do not stay alive.
+	/// Clear disposes the bindings and keeps the container usable, so a later BindModel stays
+	/// alive.
 	/// </summary>
 	public void UnbindModel() {
-		this.disposables.Dispose();
 		this.disposables.Clear();
 	}
 

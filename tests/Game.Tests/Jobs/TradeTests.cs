@@ -427,6 +427,33 @@ public class TradeTests : SceneTest
 	}
 
 	[Fact]
+	public void ShipBoundAgainShowsItsHullRepaired()
+	{
+		// The hull worn (50 of 100).
+		using (ShipInHarbor(ship => ship["tradeShipStatus"]["durability"] = 50))
+		{
+			var view = OpenHarbor();
+			var model = view.GetComponentInChildren<TradeShipStatusView>().GetComponentInChildren<TradeShipBehaviour>();
+			Until(() => model.transform.Find("broken").gameObject.activeSelf, "the worn hull is shown");
+			// The ship's model unbound and bound again to the ship.
+			model.UnbindModel();
+			model.BindModel(Game.User.TradeShip);
+
+			// The hull repaired by Arthur: the whole hull shown.
+			view.GetComponentInChildren<TradeShipStatusView>().OnRepairButton();
+			var select = Open<AvatarSelectWindow>();
+			Until(() => Object.FindObjectsOfType<AvatarSelectItem>().Any(i => i.IsSelect && i.avatar.id == 1), "Arthur is picked");
+			select.OnDecideButton();
+			Sent("Post /api/trade_ship/repair");
+			GameTime.BaseTime = GameTime.Now.DateTimeOffset.AddMinutes(31);
+			Sent("Patch /api/trade_ship/repair_complete");
+			Until(() => Game.User.TradeShip.CurrentDurability == 100, "the repair is done");
+			Until(() => model.transform.Find("normal").gameObject.activeSelf && !model.transform.Find("broken").gameObject.activeSelf, "the whole hull is shown");
+			Assert.Empty(Exceptions);
+		}
+	}
+
+	[Fact]
 	public void VoyageRewardedAtHomeThenRepairStarted()
 	{
 		// Back home from Hilminer (the voyage's reward not received yet), the hull worn (85 of 100).
