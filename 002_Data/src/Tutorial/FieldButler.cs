@@ -17,12 +17,12 @@ namespace Tutorial
 		public Vector2 offset;
 		
 		/// <summary>
-		/// With no target the offset is used as an absolute position rather than relative to a
-		/// field object.
+		/// With no target, or a FieldObject target (for which GetObject gives no object), the offset
+		/// is used as an absolute position rather than relative to a field object.
 		/// </summary>
 		public Vector3 GetPosition(Target target)
 		{
-			if ( target.type == Target.Type.None ){
+			if ( target.type == Target.Type.None || target.type == Target.Type.FieldObject ){
 				return offset;
 			}
 

@@ -147,6 +147,34 @@ public class TutorialSceneTests : SceneTest, System.IDisposable
 	}
 
 	[Fact]
+	public void TheButlerStandsOnTheFieldForAStepThatPointsAtAFieldObject()
+	{
+		using (new ServedUser(u => { u["user"]["tutorialState"] = "InitializeStep1"; u["proposals"] = new Newtonsoft.Json.Linq.JArray(); }))
+		{
+			StartScene("Ingame");
+			RunUntil(() => Shown<BringFriendView>() != null, "the town's tutorial has begun", 60);
+			// Its step pointing at a field object, the butler shown at (3, 4) on the field.
+			var step = SingletonBehaviour<TutorialManager>.Instance.CurrentStepGroup;
+			var type = step.Target.type;
+			step.Target.type = Tutorial.Target.Type.FieldObject;
+			step.FieldButler.offset = new Vector2(3, 4);
+			try
+			{
+				step.ShowFieldButler();
+				var butler = Field<AvatarControl>(Field<List<Tutorial.Step>>(step, "steps")[0], "tutorialButler");
+				Assert.Equal(new Vector2(3, 4), (Vector2)butler.transform.position);
+				step.HideFieldButler();
+			}
+			finally
+			{
+				step.Target.type = type;
+				step.FieldButler.offset = Vector2.zero;
+			}
+		}
+		Assert.Empty(Exceptions);
+	}
+
+	[Fact]
 	public void TheTownsTutorialMarriesTheHeadAndTheAuntThenEnds()
 	{
 		// A new player: no marriage offers yet, none to poll for.
