@@ -44,8 +44,8 @@ public class CityProductEnhanceToolSelectWindow : WindowUI {
             });
         }
 
-        // The Pill group uses just the first tool; every other group needs at least two tools.
-        var isEnhance = Game.User.TradeShip.CurrentCity.MstCity.EnhanceGroup == CityEnhanceGroup.Pill;
+        // The Advance group uses just the first tool; every other group needs at least two tools.
+        var isEnhance = Game.User.TradeShip.CurrentCity.MstCity.EnhanceGroup == CityEnhanceGroup.Advance;
         if (isEnhance)
         {
             SetupElementsForAdvance();

@@ -343,6 +343,40 @@ public class TradeTests : SceneTest
 		}
 	}
 
+	[Fact]
+	public void WheatBakedWithTheOneToolOfAnAdvanceCity()
+	{
+		// Gullwick's (city 3) enhance is of the Advance group: its bread from wheat (product 1) takes one tool, a plank
+		// (item 11). A sack of wheat and a plank in the hold, the ship in that port.
+		using (new ServedAnswer("api/master_data.d/enhance_tools.json",
+			"{ \"enhanceTools\": [{ \"id\": 7, \"useMstItemId\": 11, \"bonusSuccessProbability\": 20, \"mstEnhanceProductId\": 1 }] }"))
+		using (ShipInPort(ship =>
+		{
+			ship["tradeShipVoyage"]["toMstCityId"] = ship["tradeShipStatus"]["currentMstCityId"] = 3;
+			ship["productContainers"] = Newtonsoft.Json.Linq.JArray.Parse("[{ \"id\": 43, \"tradeShipId\": 1, \"category\": \"Item\", \"productId\": 1, \"productSubId\": null, \"locked\": false }, "
+				+ "{ \"id\": 44, \"tradeShipId\": 1, \"category\": \"Item\", \"productId\": 11, \"productSubId\": null, \"locked\": false }]");
+		}))
+		{
+			ReadyIngame();
+			Object.FindObjectsOfType<TradeShipHarbor>().Single().OnTap(true);
+			Open<TradeVoyageView>().WorldMapView.CityIcons.Single(c => c.MstCity.Id == 3).OnClicked();
+			Open<TradeVoyageCityMenuView>().OnModifyButton();
+			var enhance = Open<CityProductEnhanceView>();
+			enhance.OnMaterialSelectButton();
+			Open<CityProductEnhanceMaterialSelectWindow>().GetComponentInChildren<CityProductEnhanceElementButton>().OnTap();
+
+			// The tools offered: none, the plank, crystals. The plank picked, and the wheat baked with it.
+			enhance.OnToolSelectButton();
+			var tools = Open<CityProductEnhanceToolSelectWindow>().GetComponentsInChildren<CityProductEnhanceElementButton>();
+			Assert.Equal(3, tools.Length);
+			tools[1].OnTap();
+			enhance.OnEnhanceButton();
+			Open<CityProductEnhanceConfirmWindow>().OnOKButtonClicked();
+			Assert.Equal("Patch /api/trade_ship/city/enhance?mst_enhance_product_id=1&amount=1&mst_enhance_tool_id=7", Sent("Patch /api/trade_ship/city/enhance"));
+			Assert.Empty(Exceptions);
+		}
+	}
+
 	// A cut-in tapped away once it has played (for a second: a tap before that is dropped), and gone.
 	void Dismiss<T>() where T : CutinWindowBase
 	{
