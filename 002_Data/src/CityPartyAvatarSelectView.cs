@@ -145,14 +145,14 @@ public class CityPartyAvatarSelectView : BaseUI
             {
                 item.Selection = false;
             }
-            // An avatar picked in the detail window joins the party only if its row is currently
-            // live in the scroll view.
+            // An avatar picked in the detail window joins the party; its row is highlighted only if
+            // it is currently live in the scroll view.
             var avatarItem = items.Find(i => i.Container == ac);
             if (avatarItem != null)
             {
                 avatarItem.Selection = true;
-                OnJoinParty();
             }
+            OnJoinParty();
         }).AddTo(detailWindow);
     }
 

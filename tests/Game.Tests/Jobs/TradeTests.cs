@@ -488,6 +488,36 @@ public class TradeTests : SceneTest
 	}
 
 	[Fact]
+	public void CrewMemberPagedToInThePartysDetailGoesToIt()
+	{
+		// All eight of the family on board (the list has rows for seven), the ship's purse 1000.
+		using (ShipInPort(ship =>
+		{
+			ship["tradeShipStatus"]["money"] = 1000;
+			ship["avatarContainers"] = new Newtonsoft.Json.Linq.JArray(new[] { 1, 2, 3, 301, 321, 322, 401, 501 }.Select((id, i) => new Newtonsoft.Json.Linq.JObject {
+				{ "id", 11 + i }, { "tradeShipId", 1 }, { "avatarId", id }, { "isCaptain", id == 1 } }));
+		}))
+		{
+			// The list dragged on by three rows (of 200): Daphne, the youngest of age and first in the list, is out of view.
+			OpenPort().OnPartyButton();
+			Open<CityPartyAvatarSelectWindow>();
+			var crew = Open<CityPartyAvatarSelectView>();
+			Until(() => Object.FindObjectsOfType<CityPartyAvatarSelectItem>().Any(i => i.Container != null && i.Container.AvatarId == 301), "the crew is listed");
+			crew.GetComponentInChildren<UIRollScrollView>().MoveRelative(new Vector3(-600f, 0f, 0f));
+			Until(() => Object.FindObjectsOfType<CityPartyAvatarSelectItem>().All(i => i.Container.AvatarId != 301), "Daphne's row is scrolled away");
+
+			// Gwen's detail opened, paged back to Daphne, and Daphne picked: she goes to the party.
+			Object.FindObjectsOfType<CityPartyAvatarSelectItem>().First(i => i.Container.AvatarId == 321).OnDetail();
+			var detail = Open<TradeAvatarDetailWindow>();
+			detail.OnLeftAvatarButton();
+			detail.OnSelection();
+			Assert.Contains("avatar_id=301", Sent("Get /api/trade_ship/city_party/candidates"));
+			Until(() => !detail, "the detail window is closed");
+			Assert.Empty(Exceptions);
+		}
+	}
+
+	[Fact]
 	public void VoyageRewardedAtHomeThenRepairStarted()
 	{
 		// Back home from Hilminer (the voyage's reward not received yet), the hull worn (85 of 100).
