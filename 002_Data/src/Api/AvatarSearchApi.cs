@@ -61,8 +61,8 @@ namespace Api {
 		/// </summary>
 		// /api/avatars/search/clarified_singles
 		public static Promise<AvatarSearchPagerModel> ClarifiedSingles(int page, AvatarModel model) {
-			// Sends the searching avatar's own gender.
-			var gender = model.IsMale ? AvatarModel.Gender.Male : AvatarModel.Gender.Female;
+			// Sends the gender opposite to the searching avatar's, as Search and Suggest do.
+			var gender = model.IsMale ? AvatarModel.Gender.Female : AvatarModel.Gender.Male;
 			var param = new WWWForm ();
 			param.AddField ("gender", (int)gender);
 			param.AddField ("page", page);

@@ -137,6 +137,19 @@ public class MarriageTests : SceneTest
 	}
 
 	[Fact]
+	public void SingleMemberListsTheConfirmedSinglesOfTheOtherGender()
+	{
+		ReadyIngame();
+		// Edmund, a man, ticks the confirmed singles at church: women (gender 1) are asked for, as in the search. (The
+		// tick's blank icon starts shown, so the first tap clears it and the second ticks it.)
+		ChurchRow<ChurchNotApproach>("Edmund").OnArrangedMarriageButton();
+		var list = Open<ChurchListView>();
+		list.OnClarifiedButton();
+		list.OnClarifiedButton();
+		Assert.Contains("gender=1", Sent("Get /api/avatars/search/clarified_singles?"));
+	}
+
+	[Fact]
 	public void ProposalsAreFollowedUpAtChurch()
 	{
 		ReadyIngame();
