@@ -131,8 +131,8 @@ public class KioskHistoryItem : MonoBehaviour
 		else
 		{
 			// Looks the item up in the current player's inventory, not the buyer's, to build the
-			// icon.
-			ItemModel item = Game.User.Items.Find(i => i.mstItemId == product.MstItem.Id);
+			// icon; an item the player no longer holds gets a zero-amount model.
+			ItemModel item = Game.User.Items.FindByMstID(product.MstItem.Id);
 
 			// アイテムアイコン
 			itemIcon.Initialize(item);

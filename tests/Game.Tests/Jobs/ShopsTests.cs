@@ -135,6 +135,23 @@ public class ShopsTests : SceneTest
 	}
 
 	[Fact]
+	public void KioskHistoryShowsTheIconOfGoodsNoLongerHeld()
+	{
+		ReadyIngame();
+		// Beatrice bought item 2, of which the user holds none now: its row still shows the item's icon.
+		Game.User.Items.Remove(Game.User.Items.FindByMstID(2));
+		Tap<KioskFacillity>();
+		Shown<KioskView>().OpneKioskHistory();
+		var history = Shown<KioskHistoryView>();
+		KioskHistoryItem row = null;
+		RunUntil(() => (row = history.GetComponentInChildren<KioskHistoryItem>()) != null, "the history shows the purchase");
+		var icon = row.GetComponentInChildren<InventoryItem>(true);
+		Assert.NotNull(icon.Item);
+		Assert.Equal(2, icon.Item.mstItemId);
+		Assert.Empty(Exceptions);
+	}
+
+	[Fact]
 	public void OrderBoardDeletesAnOrderAndDeliversAnotherAndThePrincessOrder()
 	{
 		// A duke (rank 11: the princess's orders are open to him; he has seen the university's tip of rank 3); his town's
