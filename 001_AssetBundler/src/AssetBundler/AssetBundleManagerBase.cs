@@ -172,6 +172,7 @@ namespace AssetBundler
             bundleReferences.Clear();
             loadReferences.Clear();
             loadingSemaphore.Clear();
+            convertingList.Clear();
         }
 
         void ReleaseLoadReference(string assetBundleName)

@@ -19,4 +19,21 @@ public class AssetBundleTests
 
 		Assert.True(loader.IsCacheExists("Icons/Item"));
 	}
+
+	[Fact]
+	public void ABundleAbortedWhileItLoadsCanBeLoadedAgain()
+	{
+		GameHarness.Start();
+		AppConfig.Environment.Update(GameHarness.Await(Api.GameApi.CheckVersionEndpoint(), 5000));
+		var loader = SingletonBehaviour<AssetBundleLoader>.Instance;
+		var manifest = loader.Initialize();
+		GameHarness.RunUntil(() => manifest.IsDone, 5000);
+
+		// A scene change aborts every load, here one that waits for the bundle's bytes.
+		loader.Load<Object>("Icons/Item", asset => { });
+		loader.AbortAll();
+		var loaded = false;
+		loader.Load<Object>("Icons/Item", asset => loaded = asset != null);
+		GameHarness.RunUntil(() => loaded, 5000);
+	}
 }
