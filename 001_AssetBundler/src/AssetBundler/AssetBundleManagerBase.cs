@@ -236,6 +236,13 @@ namespace AssetBundler
         IEnumerator AssetbundleOperation<T>(
             AssetRequest<T> request) where T : UnityEngine.Object
         {
+            // マニフェストがロードされていない
+            if (manifest == null)
+            {
+                request.CallError(new System.Exception("AssetBundle Manager: No Manifest"));
+                yield break;
+            }
+
             System.Action _onAbort = () =>
             {
                 Debug.LogWarningFormat("!! onAbort !!: {0}", request.AssetName);

@@ -36,4 +36,15 @@ public class AssetBundleTests
 		loader.Load<Object>("Icons/Item", asset => loaded = asset != null);
 		GameHarness.RunUntil(() => loaded, 5000);
 	}
+
+	[Fact]
+	public void AnAssetAskedForBeforeTheManifestIsThereGetsAnError()
+	{
+		GameHarness.Start();
+		System.Exception error = null;
+		var request = new AssetBundler.AssetRequest<Object>("icons/item");
+		request.OnError = e => error = e;
+		request.Load();
+		GameHarness.RunUntil(() => error != null, 50);
+	}
 }
