@@ -85,7 +85,12 @@ namespace AssetBundler
 
         public void LoadAssetBundleAsync(Action<AssetBundle> onComplete, Action<Exception> onError)
         {
-            // Runs synchronously; onError is never called and a null bundle reaches onComplete.
+            // Runs synchronously; a failed download goes to onError, as it holds no bundle.
+            if (Error != null)
+            {
+                onError(new Exception(Error));
+                return;
+            }
             onComplete(LoadAssetBundle());
         }
 

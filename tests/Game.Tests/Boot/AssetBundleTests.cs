@@ -21,6 +21,24 @@ public class AssetBundleTests
 	}
 
 	[Fact]
+	public void ABundleTheAssetHostFailsToSendEndsInAnError()
+	{
+		GameHarness.Start();
+		AppConfig.Environment.Update(GameHarness.Await(Api.GameApi.CheckVersionEndpoint(), 5000));
+		var manifest = SingletonBehaviour<AssetBundleLoader>.Instance.Initialize();
+		GameHarness.RunUntil(() => manifest.IsDone, 5000);
+
+		System.Exception error = null;
+		using (new ServedAnswer("assetbundles/android/broken.unity3d.status.json", "500"))
+		{
+			var request = new AssetBundler.AssetRequest<Object>("broken");
+			request.OnError = e => error = e;
+			request.Load();
+			GameHarness.RunUntil(() => error != null, 5000);
+		}
+	}
+
+	[Fact]
 	public void ABundleAbortedWhileItLoadsCanBeLoadedAgain()
 	{
 		GameHarness.Start();
