@@ -87,10 +87,10 @@ namespace LocalDataBase {
 			}
 			catch(Exception e){
 				Debug.LogWarning ("Load DB Fail.\n" + e.Message);
-				// If opening fails, the file is deleted and opening is tried again on a fresh
-				// file.
+				// If opening fails, the file is deleted and opening is tried once again on a fresh
+				// file; if that fails too, the error is thrown to the caller.
 				ClearDBFile ();
-				LoadDB ();
+				connection = new SQLiteConnection(FilePath, SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create, false);
 			}
 		}
 
@@ -230,7 +230,8 @@ namespace LocalDataBase {
 		/// </summary>
 		public void CloseConnection()
 		{
-			this.connection.Dispose();
+			// A connection that never opened has nothing to close.
+			if (this.connection != null) this.connection.Dispose();
 			// Clears the singleton so the next access reopens; a replaced instance's finalizer
 			// leaves its successor alone.
 			if (instance == this) instance = null;
