@@ -32,13 +32,13 @@ namespace Api
 
         public static Promise<bool> CheckAccess()
         {
-            // The deferred is resolved only on success; the error handler returns false and never
-            // rejects it, so on failure the promise stays pending.
+            // The deferred is resolved on success; on failure the error handler rejects it and
+            // returns false, so the global error handler does not run.
             var d = new Deferred<bool>();
             ServerApi.Request(path + "/check_access", HTTPMethods.Get, null, (res) =>
             {
                 d.Resolve(true);
-            }, null, (res) => { return false; });
+            }, null, (res) => { d.Reject(new Exception(res.DataAsText)); return false; });
             return d;
         }
 

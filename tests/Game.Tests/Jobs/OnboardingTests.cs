@@ -39,6 +39,21 @@ public class OnboardingTests : SceneTest
 		Assert.Empty(Exceptions);
 	}
 
+	[Fact]
+	public void AnAccessCheckThatTheServerRefusesFails()
+	{
+		StartScene("Title");
+		RunUntil(() => SceneController.Current is TitleController && SceneController.Current.Loaded, "the title scene is loaded");
+
+		System.Exception failed = null;
+		using (new ServedAnswer("api/game/check_access.status.json", "403"))
+		{
+			Game.CheckAccess().Fail(e => failed = e);
+			RunUntil(() => failed != null, "the refused access check fails");
+		}
+		Assert.Empty(Exceptions);
+	}
+
 	static bool Shows<T>() where T : Component
 	{
 		var ui = (T)Object.FindObjectOfType(typeof(T));
