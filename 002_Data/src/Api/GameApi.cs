@@ -56,7 +56,7 @@ namespace Api
                     assetHost = header.ContainsKey("cdn-url") ? header["cdn-url"][0] : AssetConfig.Host
                 };
                 d.Resolve(e);
-            }, null, res => { return !ignoreError; });
+            }, null, res => { d.Reject(new Exception(res.DataAsText)); return !ignoreError; });
 
             return d;
         }

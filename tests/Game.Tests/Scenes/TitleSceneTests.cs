@@ -18,4 +18,21 @@ public class TitleSceneTests : SceneTest
 		Assert.Equal("Ingame", SceneManager.GetActiveScene().name);
 		Assert.Empty(Exceptions);
 	}
+
+	[Fact]
+	public void AStartWhoseVersionCheckFailsFreesTheTitleForAnotherTry()
+	{
+		StartScene("Title");
+		RunUntil(() => SceneController.Current is TitleController && SceneController.Current.Loaded, "the title scene is loaded");
+		var title = SceneController.Current;
+
+		using (new ServedAnswer("api/game/check_version.status.json", "500"))
+		{
+			((TitleController)title).OnStartButtonClicked();
+			Assert.True(SingletonBehaviour<UIManager>.Instance.IsLocked);
+			RunUntil(() => !SingletonBehaviour<UIManager>.Instance.IsLocked, "the failed check frees the input");
+		}
+		Assert.Same(title, SceneController.Current);
+		Assert.Empty(Exceptions);
+	}
 }
