@@ -160,9 +160,13 @@ public struct GameTime : IComparable, IComparable<GameTime>, IEquatable<GameTime
 
     public static GameTime Parse( string s )
     {
-        // DateTimeOffset.Parse reads with the current culture and throws on null or unreadable
-        // text. Text without an offset is taken as device local time before it is converted to the
-        // base offset.
+        // The server's form "yyyy-MM-dd HH:mm:ss zzz" reads the same in every culture. Any other
+        // text, as ToString writes it, DateTimeOffset.Parse reads with the current culture and
+        // throws on null or unreadable text. Text without an offset is taken as device local time
+        // before it is converted to the base offset.
+        DateTimeOffset server;
+        if( DateTimeOffset.TryParseExact( s, "yyyy-MM-dd HH:mm:ss zzz", CultureInfo.InvariantCulture, DateTimeStyles.None, out server ) )
+            return new GameTime( server );
         return new GameTime( DateTimeOffset.Parse( s ) );
     }
 
@@ -498,7 +502,7 @@ public struct GameTime : IComparable, IComparable<GameTime>, IEquatable<GameTime
     public static implicit operator GameTime( string str )
     {
         // Same as Parse, so assigning an unreadable string to a GameTime throws.
-        return new GameTime( DateTimeOffset.Parse( str ) );
+        return Parse( str );
     }
 
     public static implicit operator GameTime( DateTimeOffset dateTime )
@@ -653,8 +657,8 @@ public class GameTimeConverter : JsonConverter
         if( string.IsNullOrEmpty( value ) && nullable )
             return null;
 
-        // Reads with the current culture, matching the current-culture text that WriteJson
-        // produces.
+        // Reads the server's form in any culture, and the current-culture text that WriteJson
+        // produces with the current culture.
         return GameTime.Parse( value );
 
     }//public override object ReadJson(...)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using Newtonsoft.Json;
 using Xunit;
 
@@ -104,6 +105,22 @@ public class InfrastructureGameTimeTests : IDisposable
 		Assert.Null(read.until);
 		Assert.Null(read.since);
 		Assert.Equal(read.at, again.at);
+	}
+
+	[Fact]
+	public void AServersJsonTimeReadsTheSameUnderAnotherCalendar_AndWhatIsWrittenThereReadsBack()
+	{
+		var culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("th-TH");
+		try {
+			var read = JsonConvert.DeserializeObject<Stored>("{\"at\":\"2020-01-01 03:00:00 +00:00\"}");
+			var again = JsonConvert.DeserializeObject<Stored>(JsonConvert.SerializeObject(read));
+
+			Assert.Equal(new DateTimeOffset(2020, 1, 1, 3, 0, 0, TimeSpan.Zero), read.at.DateTimeOffset);
+			Assert.Equal(read.at, again.at);
+		} finally {
+			CultureInfo.CurrentCulture = culture;
+		}
 	}
 
 	[Theory]
