@@ -4,15 +4,21 @@ using Xunit;
 /// <summary>Job 5, asset bundles: the manifest and then a bundle come from the asset host and are kept in the cache.</summary>
 public class AssetBundleTests
 {
-	[Fact]
-	public void TheManifestThenABundleComeFromTheAssetHostAndAreCached()
+	/// <summary>The game started, its environment set by the version check, and the manifest loaded.</summary>
+	static AssetBundleLoader LoaderWithManifest()
 	{
 		GameHarness.Start();
 		AppConfig.Environment.Update(GameHarness.Await(Api.GameApi.CheckVersionEndpoint(), 5000));
 		var loader = SingletonBehaviour<AssetBundleLoader>.Instance;
-
 		var manifest = loader.Initialize();
 		GameHarness.RunUntil(() => manifest.IsDone, 5000);
+		return loader;
+	}
+
+	[Fact]
+	public void TheManifestThenABundleComeFromTheAssetHostAndAreCached()
+	{
+		var loader = LoaderWithManifest();
 		var loaded = false;
 		loader.Load<Object>("Icons/Item", asset => loaded = asset != null);
 		GameHarness.RunUntil(() => loaded, 5000);
@@ -23,10 +29,7 @@ public class AssetBundleTests
 	[Fact]
 	public void ABundleTheAssetHostFailsToSendEndsInAnError()
 	{
-		GameHarness.Start();
-		AppConfig.Environment.Update(GameHarness.Await(Api.GameApi.CheckVersionEndpoint(), 5000));
-		var manifest = SingletonBehaviour<AssetBundleLoader>.Instance.Initialize();
-		GameHarness.RunUntil(() => manifest.IsDone, 5000);
+		LoaderWithManifest();
 
 		System.Exception error = null;
 		using (new ServedAnswer("assetbundles/android/broken.unity3d.status.json", "500"))
@@ -41,11 +44,7 @@ public class AssetBundleTests
 	[Fact]
 	public void ABundleAbortedWhileItLoadsCanBeLoadedAgain()
 	{
-		GameHarness.Start();
-		AppConfig.Environment.Update(GameHarness.Await(Api.GameApi.CheckVersionEndpoint(), 5000));
-		var loader = SingletonBehaviour<AssetBundleLoader>.Instance;
-		var manifest = loader.Initialize();
-		GameHarness.RunUntil(() => manifest.IsDone, 5000);
+		var loader = LoaderWithManifest();
 
 		// A scene change aborts every load, here one that waits for the bundle's bytes.
 		loader.Load<Object>("Icons/Item", asset => { });
